@@ -1,0 +1,22 @@
+using MatrixCommon = Matrix.Common;
+
+namespace Matrix.ConfigurationTool.ViewModels
+{
+    /// <summary>
+    ///  This class specifies a view model associated with a NavigationElementDisplay value.
+    /// </summary>
+    ///
+    internal sealed class NavigationElementDisplayViewModel : NamedEnumViewModel<MatrixCommon.NavigationElementDisplay>
+    {
+        #region Constructors
+        /// <summary>
+        ///  Creates a new exemplar.
+        /// </summary>
+        /// <param name="value">The enum value.</param>
+        /// <param name="name">The localized name for the enum value.</param>
+        public NavigationElementDisplayViewModel(MatrixCommon.NavigationElementDisplay value, string name) : base(value, name)
+        {
+        }
+        #endregion
+    }
+}

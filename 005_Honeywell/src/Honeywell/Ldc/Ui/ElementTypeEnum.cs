@@ -1,0 +1,23 @@
+namespace Honeywell.Ldc.Ui
+{
+    /// <summary>
+    /// ET_NONE is zero, so a default value means no element.
+    /// </summary>
+    public enum ElementTypeEnum
+    {
+        ET_NONE,
+        ET_BACKGROUND,
+        ET_LINE,
+        ET_RECT,
+        ET_ROUNDRECT,
+        ET_ELLIPSE,
+        ET_ARC,
+        ET_PIE,
+        ET_POLYLINE,
+        ET_GROUP,
+        ET_TEXT,
+        ET_IMG,
+        ET_ICON,
+        ET_ICON_RECT,
+    }
+}

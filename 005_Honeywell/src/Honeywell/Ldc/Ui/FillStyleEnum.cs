@@ -1,0 +1,11 @@
+namespace Honeywell.Ldc.Ui
+{
+    public enum FillStyleEnum
+    {
+        /// <summary>
+        /// FS_NULL draws no fill.
+        /// </summary>
+        FS_SOLID,
+        FS_NULL,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Matrix.Workstation.AdviseEvents
+{
+    internal interface IAdviseEventReporter
+    {
+        void Add(AdviseEvent adviseEvent);
+    }
+}

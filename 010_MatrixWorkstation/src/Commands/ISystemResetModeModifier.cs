@@ -1,0 +1,11 @@
+using System;
+
+namespace Matrix.Workstation.Commands
+{
+    
+    public interface ISystemResetModeModifier
+    {
+        event EventHandler Changed;
+        SystemResetMode GetModifier();
+    }
+}

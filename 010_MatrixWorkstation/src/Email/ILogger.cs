@@ -1,0 +1,7 @@
+namespace Matrix.Workstation.Email
+{
+    interface ILogger
+    {
+        void Log(string message);
+    }
+}

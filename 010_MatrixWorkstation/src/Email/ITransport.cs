@@ -1,0 +1,8 @@
+namespace Matrix.Workstation.Email
+{
+    interface ITransport
+    {
+        void Send(EmailMessage message);
+        void Configure(Configuration configuration);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Matrix.Workstation.History
+{
+    internal interface IPrinterLogger
+    {
+        bool IsRunning { get; }
+        void Print(string text);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Matrix.Workstation.History
+{
+    
+    public enum SqlEqualityOperator
+    {
+        Equal,
+        Contains,
+        Less,
+        LessOrEqual,
+        Greater,
+        GreaterOrEqual
+    }
+}

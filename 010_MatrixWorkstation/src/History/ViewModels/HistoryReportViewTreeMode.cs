@@ -1,0 +1,9 @@
+namespace Matrix.Workstation.History.ViewModels
+{
+    
+    public enum HistoryReportViewTreeMode
+    {
+        Points,
+        Screen
+    }
+}

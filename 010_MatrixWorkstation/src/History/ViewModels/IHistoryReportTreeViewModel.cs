@@ -1,0 +1,13 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Matrix.Common;
+
+namespace Matrix.Workstation.History.ViewModels
+{
+    internal interface IHistoryReportTreeViewModel : IEnumerable<HistoryReportTreeItemViewModel>, IEnumerable,
+                                                      IDisposable
+    {
+        DelegateCommand<HistoryReportTreeItemViewModel> ViewEventsCommand { get; }
+    }
+}

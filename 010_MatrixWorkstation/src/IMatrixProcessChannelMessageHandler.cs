@@ -1,0 +1,11 @@
+using System.Security.Principal;
+using Matrix.Common;
+using Matrix.Common.Cmd;
+
+namespace Matrix.Workstation
+{
+    internal interface IMatrixProcessChannelMessageHandler
+    {
+        void Receive(string[] args);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Matrix.Workstation
+{
+    internal interface IMessageDialog
+    {
+        void OpenMessage(string message, string caption = "");
+    }
+}

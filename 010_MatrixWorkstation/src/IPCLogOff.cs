@@ -1,0 +1,9 @@
+using Matrix.Common;
+
+namespace Matrix.Workstation
+{
+    internal interface IPCLogOff
+    {
+        void LogOff();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Matrix.Workstation
+{
+    internal interface IPromptDialog
+    {
+        bool OpenPrompt(string message, string caption = "");
+    }
+}

@@ -1,0 +1,7 @@
+namespace Matrix.Workstation.NetLogic
+{
+    internal interface ILogicComputable
+    {
+        bool Evaluate();
+    }
+}

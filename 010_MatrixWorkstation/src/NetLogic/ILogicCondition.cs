@@ -1,0 +1,7 @@
+namespace Matrix.Workstation.NetLogic
+{
+    internal interface ILogicCondition : ILogicComputable
+    {
+        bool IsInverted { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Matrix.Workstation
+{
+    public enum NfnAudioPagingErrorType
+    {
+        Other,
+        Preemption,
+        DvcTrouble
+    }
+}

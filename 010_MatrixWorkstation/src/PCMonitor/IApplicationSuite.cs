@@ -1,0 +1,9 @@
+namespace Matrix.Workstation.PCMonitor
+{
+    internal interface IApplicationSuite
+    {
+        bool IsRunning { get; }
+
+        void Start();
+    }
+}

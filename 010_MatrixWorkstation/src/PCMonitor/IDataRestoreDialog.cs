@@ -1,0 +1,9 @@
+using Matrix.Common;
+
+namespace Matrix.Workstation.PCMonitor
+{
+    internal interface IDataRestoreDialog
+    {
+        IDataDirectory GetDirectory();
+    }
+}

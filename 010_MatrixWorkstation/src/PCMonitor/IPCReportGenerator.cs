@@ -1,0 +1,7 @@
+namespace Matrix.Workstation.PCMonitor
+{
+    public interface IPCReportGenerator
+    {
+        string Generate();
+    }
+}

@@ -1,0 +1,13 @@
+using Matrix.Common.Interop.BrimelinSharedKernel;
+
+namespace Matrix.Workstation.SmokeControl
+{
+    internal interface ITroubleEventGenerator
+    {
+        /// <summary>
+        /// IsOffNormal defaults to true, so an event created without that argument is off-normal.
+        /// </summary>
+        void CreateTroubleEvent(IDevice device, EvntPlEnumState state, string eventDescription,
+            bool IsOffNormal = true);
+    }
+}

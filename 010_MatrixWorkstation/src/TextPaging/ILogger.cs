@@ -1,0 +1,8 @@
+namespace Matrix.Workstation.TextPaging
+{
+    
+    internal interface ILogger
+    {
+        void Log(string message);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Matrix.Workstation.ViewModels
+{
+    public enum NfnWalkTestStep
+    {
+        Configure,
+        Run
+    }
+}

@@ -1,0 +1,11 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum NfnWalkTestTarget
+    {
+        Panel,
+        Loops,
+        Detector,
+        GeneralZone
+    }
+}

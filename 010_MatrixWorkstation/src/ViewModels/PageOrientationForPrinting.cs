@@ -1,0 +1,12 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum PageOrientationForPrinting
+    {
+        Unknown,
+        Landscape,
+        Portrait,
+        ReverseLandscape,
+        ReversePortrait            
+    }   
+}

@@ -1,0 +1,9 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum SmokeControlDeviceState
+    {
+        Normal,
+        Fault
+    }
+}

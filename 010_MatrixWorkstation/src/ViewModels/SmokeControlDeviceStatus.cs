@@ -1,0 +1,9 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum SmokeControlDeviceStatus
+    {
+        On_Open,
+        Off_Close
+    }
+}

@@ -1,0 +1,10 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum SmokeControlDeviceType
+    {
+        Fan,
+        Damper,
+        Operation
+    }
+}

@@ -1,0 +1,12 @@
+namespace Matrix.Workstation.ViewModels
+{
+    
+    public enum WalkTestFilterType
+    {
+        Equal,
+        NotEqual,
+        Contains,
+        LessOrEqual,
+        GreaterOrEqual
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Controls;
+using Infragistics.Windows.DockManager;
+using Matrix.Common;
+using Matrix.Common.Ui.Views;
+using Matrix.Workstation.ViewModels;
+
+namespace Matrix.Workstation.Views
+{
+    public sealed partial class SystemExplorerPane
+    {
+        /// <summary>
+        /// The view model is set before the markup is built so bindings resolve against it.
+        /// </summary>
+        internal SystemExplorerPane(SystemExplorerPaneViewModel viewModel)
+        {
+            DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}

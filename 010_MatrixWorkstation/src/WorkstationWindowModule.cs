@@ -1,0 +1,82 @@
+using System;
+using System.Windows;
+using Matrix.Common;
+using Matrix.Workstation.PCMonitor;
+using Matrix.Workstation.Users;
+using Matrix.Workstation.ViewModels;
+using Matrix.Workstation.Views;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// Builds the main window, its menu items and the layout manager, then replaces the splash
+    /// screen.
+    /// </summary>
+    internal sealed class WorkstationWindowModule : IModule
+    {
+        public WorkstationWindowModule(ModularizationModule modularization, EventListModule eventList, DataModule data, UserModule user, PCMonitorModule pcMonitor)
+        {
+            Modularization = modularization;
+            EventList = eventList;
+            Data = data;
+            User = user;
+            PCMonitor = pcMonitor;
+        }
+
+        private ModularizationModule Modularization { get; }
+        private DataModule Data { get; }
+        private UserModule User { get; }
+        private EventListModule EventList { get; }
+        private PCMonitorModule PCMonitor { get; }
+        private LayoutManager LayoutManager { get; set; }
+        private IDisposable JumpList { get; set; }
+
+        void IModule.Initialize()
+        {
+            DefaultLayoutFactory defaultLayoutFactory = new DefaultLayoutFactory(Data.KeyPermissions, Modularization.ContentPaneCatalog);
+            // Constructed only for its side effect of setting LayoutMoveResizePermisson.Current
+            // for layout code.
+            new LayoutMoveResizePermisson(User.UserLoginService, Data.KeyPermissions.CanUseMultiMonitor);
+
+            Modularization.ViewModelLocator.Register(new ResetLayoutMenuItem(User.UserLoginService, defaultLayoutFactory, Modularization.ModularView));
+            Modularization.ViewModelLocator.Register(new AboutMenuItem(new SplashDialog(Data.HardwareKey)));
+            Modularization.ViewModelLocator.Register(new ExitMenuItem(Modularization.DialogService, PCMonitor.ShutdownService, User.UserLoginService));
+            Modularization.ViewModelLocator.Register(new TopEventViewModel(Modularization.EventAggregator, Data.WorkstationData, EventList.MainEventListService, EventList.DeviceContextMenuViewModelFactory));
+            Modularization.ViewModelLocator.Register(new MenuViewModel(Modularization.ViewModelLocator));
+
+            WorkstationWindow workstationWindow = new WorkstationWindow(new WorkstationWindowViewModel(User.UserLoginService, Modularization.KeyCommandCatalog));
+            // The dock controller must be attached before LayoutManager is created so the layout
+            // can act on the dock manager.
+            Modularization.ModularView.Attach(new DockController(workstationWindow.DockManager));
+
+            LayoutManager = new LayoutManager(Modularization.EventAggregator, Data.WorkstationData, Data.KeyPermissions, defaultLayoutFactory, Modularization.ModularView);
+
+            // The layout is saved only when the window is actually allowed to close.
+            workstationWindow.Closing += (sender, e) =>
+            {
+                if (workstationWindow.CanClose)
+                {
+                    LayoutManager.SaveFinal();
+                }
+            };
+
+            // Lets another process request a layout reset through the process channel.
+            Modularization.MatrixProcessChannelMessageHandler.Add("RESET_LAYOUT", LayoutManager.Reset);
+
+            Application.Current.MainWindow = workstationWindow;
+            workstationWindow.Show();
+            // The splash screen is disposed only after the main window is showing, so the screen
+            // is never empty.
+            Data.SplashScreen.Dispose();
+
+            JumpList = WorkstationJumpList.Create();
+        }
+
+        public void Dispose()
+        {
+            (Application.Current?.MainWindow as WorkstationWindow)?.ForceClose();
+            LayoutManager?.Dispose();
+            JumpList?.Dispose();
+        }
+    }
+}
