@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+
+namespace Matrix.Common
+{
+    /// <summary>
+    /// The folders and files of the suite's installation and data.
+    /// </summary>
+    public class MatrixFileSystem
+    {
+        /// <summary>
+        /// The security log database, kept in the user's local application data.
+        /// </summary>
+        public static string SecurityLogDbPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Honeywell", "Matrix", "Databases", "SecurityLog.mdb");
+    }
+}
