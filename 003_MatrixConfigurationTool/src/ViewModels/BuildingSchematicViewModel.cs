@@ -1,4 +1,3 @@
-using Honeywell.Ldc.Ui.Draw;
 using Matrix.Common;
 using Prism.Mvvm;
 using System.Collections.Generic;

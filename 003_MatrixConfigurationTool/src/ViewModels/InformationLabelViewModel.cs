@@ -2,7 +2,6 @@ using Matrix.Common;
 
 using Prism.Mvvm;
 
-using Honeywell.Ldc.Ui.Draw;
 
 using System;
 using System.Collections.Generic;

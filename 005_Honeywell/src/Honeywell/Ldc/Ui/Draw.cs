@@ -4,6 +4,7 @@ using System.Drawing;
 using std;
 using System.Security;
 using System.Runtime.InteropServices;
+using static Draw.Exports;
 namespace Honeywell.Ldc.Ui {
   /// <summary>
   /// 绘图区域
@@ -339,7 +340,7 @@ namespace Honeywell.Ldc.Ui {
     /// <summary>
     /// 获取画布上矢量图的数量
     /// </summary>
-    public unsafe UInt32 IconCount { get { if (area_proxy_ != null) { return area_draw_element_count(area_proxy_->proxy); } return 0; } }
+    public unsafe UInt32 IconCount { get { if (area_proxy_ != null) { return area_icon_count(area_proxy_->proxy); } return 0; } }
     /// <summary>
     /// 获取选中图元的数量
     /// </summary>
@@ -356,7 +357,7 @@ namespace Honeywell.Ldc.Ui {
     /// <summary>
     /// 获取当前开发工具
     /// </summary>
-    public unsafe ToolEnum Tool { get { if (area_proxy_ != null) { return (ToolEnum)area_tool(area_proxy_->proxy); } return ToolEnum.T_VIEW; } }
+    public unsafe ToolEnum Tool { get { if (area_proxy_ != null) { return (ToolEnum)area_tool(area_proxy_->proxy); } return ToolEnum.T_VIEW; } set { if (area_proxy_ != null) { area_tool2(area_proxy_->proxy, (int)value); } } }
     /// <summary>
     /// 获取或设置是否显示网格
     /// </summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Controls;
-using Honeywell.Ldc.Activation;
 using System.Drawing;
 using System.Windows.Input;
 

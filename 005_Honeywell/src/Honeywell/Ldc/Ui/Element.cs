@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using Draw;
+using static Draw.Exports;
 
 namespace Honeywell.Ldc.Ui
 {
@@ -11,7 +12,7 @@ namespace Honeywell.Ldc.Ui
     {
         public unsafe Element(IntPtr element)
         {
-            element_ = (Draw.IElement*)element.ToPointer();
+            element_ = (global::Draw.IElement*)element.ToPointer();
         }
 
         public unsafe int Id
@@ -35,16 +36,67 @@ namespace Honeywell.Ldc.Ui
         /// <summary>
         /// Replaces the wrapped pointer; Handle and Id then refer to the new element.
         /// </summary>
-        public unsafe void native_handle(Draw.IElement* value)
+        public unsafe void native_handle(global::Draw.IElement* value)
         {
             element_ = value;
         }
 
-        public unsafe Draw.IElement* native_handle()
+        public unsafe global::Draw.IElement* native_handle()
         {
             return element_;
         }
 
-        protected unsafe Draw.IElement* element_;
+        public unsafe ElementTypeEnum Type
+        {
+            get
+            {
+                return (ElementTypeEnum)element_type(element_);
+            }
+        }
+
+        /// <summary>
+        /// True for both icon kinds: an icon with caption and image, and a plain icon rectangle.
+        /// </summary>
+        public bool IsIcon
+        {
+            get
+            {
+                return Type == ElementTypeEnum.ET_ICON || Type == ElementTypeEnum.ET_ICON_RECT;
+            }
+        }
+
+        public unsafe bool FillOpacity
+        {
+            get
+            {
+                return element_fill_opacity(element_);
+            }
+        }
+
+        public unsafe int FillColor
+        {
+            get
+            {
+                return (int)element_fill_color(element_);
+            }
+        }
+
+        public unsafe HatchStyleEnum HatchStyle
+        {
+            get
+            {
+                return (HatchStyleEnum)element_hatch_style(element_);
+            }
+        }
+
+        public unsafe int ObjectId
+        {
+            get
+            {
+                return element_object_id(element_);
+            }
+        }
+
+        protected unsafe global::Draw.IElement* element_;
     }
 }

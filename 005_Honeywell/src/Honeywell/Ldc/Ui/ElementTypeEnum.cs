@@ -19,5 +19,7 @@ namespace Honeywell.Ldc.Ui
         ET_IMG,
         ET_ICON,
         ET_ICON_RECT,
+        Line = ET_LINE, Rectangle = ET_RECT, RoundRectangle = ET_ROUNDRECT, Ellipse = ET_ELLIPSE, Arc = ET_ARC, Circle = ET_PIE,
+        Polyline = ET_POLYLINE, Group = ET_GROUP, Image = ET_IMG, Icon = ET_ICON, cIMAGE = ET_IMG, cRECANGLE = ET_ICON_RECT, cIMAGE_ICON = ET_ICON,
     }
 }

@@ -10,9 +10,9 @@ namespace Honeywell.Ldc.Ui
         public unsafe ExtractCriteria()
         {
             // Allocates 28 bytes natively; this size must match the native struct layout.
-            Draw.ExtractCriteria* ptr = (Draw.ExtractCriteria*)__CbGroupOperator.@new(28u);
+            global::Draw.ExtractCriteria* ptr = (global::Draw.ExtractCriteria*)__CbGroupOperator.@new(28u);
             bool flag = false;
-            Draw.ExtractCriteria* draw_ExtractCriteria;
+            global::Draw.ExtractCriteria* draw_ExtractCriteria;
             try
             {
                 // On a failed allocation criteria_ stays null and later property access
@@ -77,6 +77,10 @@ namespace Honeywell.Ldc.Ui
                 }
                 return new string(ptr2);
             }
+            set
+            {
+                StringImpl.WStringAssign(&criteria_->RegEx, value);
+            }
         }
 
         public unsafe System.IntPtr NativeHandle
@@ -104,6 +108,6 @@ namespace Honeywell.Ldc.Ui
             GC.SuppressFinalize(this);
         }
 
-        private unsafe Draw.ExtractCriteria* criteria_;
+        private unsafe global::Draw.ExtractCriteria* criteria_;
     }
 }

@@ -14,9 +14,9 @@ namespace Honeywell.Ldc.Ui
         public unsafe ExtractMatch()
         {
             // Size must equal the native struct, and the same size is passed to delete.
-            Draw.ExtractMatch* ptr = (Draw.ExtractMatch*)__CbGroupOperator.@new(112u);
+            global::Draw.ExtractMatch* ptr = (global::Draw.ExtractMatch*)__CbGroupOperator.@new(112u);
             bool flag = false;
-            Draw.ExtractMatch* draw_ExtractMatch;
+            global::Draw.ExtractMatch* draw_ExtractMatch;
             try
             {
                 if (ptr != null)
@@ -48,7 +48,7 @@ namespace Honeywell.Ldc.Ui
         /// </summary>
         private unsafe void DestroyNative()
         {
-            Draw.ExtractMatch* ptr = match_;
+            global::Draw.ExtractMatch* ptr = match_;
             if (ptr != null)
             {
                 ExtractMatchImpl.ExtractMatchClear(ptr);
@@ -219,6 +219,6 @@ namespace Honeywell.Ldc.Ui
             GC.SuppressFinalize(this);
         }
 
-        private unsafe Draw.ExtractMatch* match_;
+        private unsafe global::Draw.ExtractMatch* match_;
     }
 }

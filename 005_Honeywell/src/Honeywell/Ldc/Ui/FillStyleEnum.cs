@@ -7,5 +7,6 @@ namespace Honeywell.Ldc.Ui
         /// </summary>
         FS_SOLID,
         FS_NULL,
+        Solid = FS_SOLID, None = FS_NULL,
     }
 }

@@ -12,5 +12,6 @@ namespace Honeywell.Ldc.Ui
         PS_BDIAGONAL,
         PS_CROSS,
         PS_DIACROSS,
+        None = PS_NONE,
     }
 }

@@ -13,7 +13,7 @@ namespace Honeywell.Ldc.Ui
     {
         public unsafe KeyEventArgs(IntPtr value)
         {
-            data_ = (Draw.AreaKeyEventData*)value.ToPointer();
+            data_ = (global::Draw.AreaKeyEventData*)value.ToPointer();
         }
 
         public unsafe int Key
@@ -61,6 +61,6 @@ namespace Honeywell.Ldc.Ui
             }
         }
 
-        private unsafe Draw.AreaKeyEventData* data_;
+        private unsafe global::Draw.AreaKeyEventData* data_;
     }
 }

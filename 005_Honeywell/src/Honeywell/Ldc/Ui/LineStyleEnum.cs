@@ -11,5 +11,6 @@ namespace Honeywell.Ldc.Ui
         /// LS_NULL draws no line.
         /// </summary>
         LS_NULL,
+        Solid = LS_SOLID,
     }
 }

@@ -16,7 +16,7 @@ namespace Honeywell.Ldc.Ui
         /// </summary>
         public unsafe MouseEventArgs(IntPtr value)
         {
-            data_ = (Draw.AreaMouseEventData*)value.ToPointer();
+            data_ = (global::Draw.AreaMouseEventData*)value.ToPointer();
         }
 
         public unsafe int X
@@ -32,6 +32,17 @@ namespace Honeywell.Ldc.Ui
             get
             {
                 return data_->Y;
+            }
+        }
+
+        /// <summary>
+        /// Id of the icon under the pointer; 0 when the pointer is over no icon.
+        /// </summary>
+        public unsafe int IconId
+        {
+            get
+            {
+                return data_->IconId;
             }
         }
 
@@ -77,6 +88,6 @@ namespace Honeywell.Ldc.Ui
             }
         }
 
-        private unsafe Draw.AreaMouseEventData* data_;
+        private unsafe global::Draw.AreaMouseEventData* data_;
     }
 }

@@ -5,7 +5,7 @@ namespace Honeywell.Ldc.Ui
     /// Owns a native overview proxy through a raw pointer; Dispose must run to free it, as no
     /// finalizer releases it.
     /// </summary>
-    public unsafe class Overview : IDisposable
+    public unsafe partial class Overview : IDisposable
     {
         #region Interop section 
         #region Callback
@@ -49,6 +49,7 @@ namespace Honeywell.Ldc.Ui
         public Draw Parent
         {
             get{ return parent_;}
+            set{ parent_ = value; AttachParent(); }
         }
         #endregion
         #region EventManager

@@ -18,5 +18,9 @@ namespace Honeywell.Ldc.Ui
         TA_SELECT_ALL_ICON,
         TA_SELECT_ALL_DRAW,
         TA_SELECT_ALL,
+        GroupElements = TA_GROUP, UngroupElement = TA_UNGROUP, ElementToFront = TA_MOVE_FRONT, ElementForward = TA_MOVE_FORWARD,
+        ElementToBack = TA_MOVE_BACK, ElementBackward = TA_MOVE_BACKWARD, ElementBigger = TA_ROTATE_LEFT, RotateElementRight = TA_ROTATE_RIGHT,
+        FlipElementHorizontal = TA_FLIP_HORIZONTAL, FlipElementVertical = TA_FLIP_VERTICAL,
+        SelectIcons = TA_SELECT_ALL_ICON, SelectDrawingElements = TA_SELECT_ALL_DRAW, SelectAll = TA_SELECT_ALL,
     }
 }

@@ -15,5 +15,7 @@ namespace Honeywell.Ldc.Ui
         T_PIE,
         T_POLYLINE,
         T_TEXT,
+        None = T_VIEW, Select = T_SELECT, Line = T_LINE, Rectangle = T_RECT, RoundRectangle = T_ROUND_RECT,
+        Ellipse = T_ELLIPSE, Arc = T_ARC, Circle = T_PIE, Polyline = T_POLYLINE, Text = T_TEXT,
     }
 }
