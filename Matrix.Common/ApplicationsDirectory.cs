@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Matrix.Common
 {
     /// <summary>
@@ -11,5 +13,9 @@ namespace Matrix.Common
         }
 
         public string Directory { get; }
+
+        public string CertificateManagerDirectory => Path.Combine(Directory, "CertificateManager");
+
+        public string LicenseManagerDirectory => Path.Combine(Directory, "LicenseManager");
     }
 }

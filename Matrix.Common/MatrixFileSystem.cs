@@ -6,11 +6,13 @@ namespace Matrix.Common
     /// <summary>
     /// The folders and files of the suite's installation and data.
     /// </summary>
-    public class MatrixFileSystem
+    public class MatrixFileSystem : IMatrixFileSystem
     {
         public MatrixFileSystem()
         {
             Applications = new ApplicationsDirectory(Path.Combine(MatrixApplication.RootPath, "Applications"));
+            LiveData = new LiveDataDirectory(Path.Combine(MatrixApplication.RootPath, "LiveData"));
+            Pc = new PcDirectory();
         }
 
         /// <summary>
@@ -19,5 +21,32 @@ namespace Matrix.Common
         public static string SecurityLogDbPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Honeywell", "Matrix", "Databases", "SecurityLog.mdb");
 
         public ApplicationsDirectory Applications { get; }
+
+        /// <summary>
+        /// The data of this PC: its systems, one folder each, and the programs' own files.
+        /// </summary>
+        public LiveDataDirectory LiveData { get; }
+
+        public PcDirectory Pc { get; }
+
+        public string CreatePath(string directory, string name)
+        {
+            return directory.CombinePaths(name);
+        }
+
+        public ISystemDirectory GetSystemDirectory(string directory)
+        {
+            return new SystemDirectory(directory);
+        }
+
+        public bool FileExists(string file)
+        {
+            return File.Exists(file);
+        }
+
+        public void CopyFile(string source, string destination, bool overwrite = false)
+        {
+            File.Copy(source, destination, overwrite);
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace Matrix.IncidentMonitorDataMigration
                 {
                     // A missing screen id is treated as 1, and an id with no matching floor falls
                     // back to the campus screen.
-                    IBackgroundImageConversion floorConversion = FloorConversions.FirstOrDefault(fvFloor => fvFloor.Legacy.Id == annotationGroup.Key.GetValueOrDefault(1)) ?? CampusConversion;
+                    IBackgroundImageConversion floorConversion = (IBackgroundImageConversion)FloorConversions.FirstOrDefault(fvFloor => fvFloor.Legacy.Id == annotationGroup.Key.GetValueOrDefault(1)) ?? CampusConversion;
 
                     // Only reached when CampusConversion itself is null.
                     if (floorConversion == null)

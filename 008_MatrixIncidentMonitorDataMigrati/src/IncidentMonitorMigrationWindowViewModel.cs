@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using Matrix.Common;
-using Prism.Commands;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 using Prism.Mvvm;
 
 namespace Matrix.IncidentMonitorDataMigration

@@ -49,9 +49,9 @@ namespace Matrix.IncidentMonitorDataMigration
                 result = originalDirectory;
             }
 
-            // Reads the data file through WorkingSystem, whose path was resolved before the move;
-            // the description is written whether or not the move succeeded.
-            MatrixDataFile matrixDatafile = new MatrixDataFile(WorkingSystem.MatrixDataFile);
+            // Reads the data file in the folder that holds the system now (WorkingSystem's path was
+            // resolved before the move); the description is written whether or not the move succeeded.
+            MatrixDataFile matrixDatafile = new MatrixDataFile(FileSystem.GetSystemDirectory(result).MatrixDataFile);
             MatrixData data = matrixDatafile.Read();
             data.SystemDescription = campusName;
             matrixDatafile.Write(data);

@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using Matrix.Common.Ui.ViewModels;
 using Matrix.Common.Ui.Views;
 using Matrix.LicenseManager.View;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 
 namespace Matrix.LicenseManager
 {

@@ -4,7 +4,6 @@ namespace Matrix.Common.Db
     using System.Collections.Generic;
     using System.Linq;
 
-    using Matrix.Common.Ui.Client.Helpers;
 
 
     /// <summary>Represents the properties for the Gateway table.</summary>

@@ -1,0 +1,14 @@
+namespace Matrix.Common
+{
+    public static class ColorExtensions
+    {
+        /// <summary>
+        /// The Win32 colour value (0x00BBGGRR) that the data files and the drawing engine keep;
+        /// the alpha is dropped.
+        /// </summary>
+        public static int ToWin32(this System.Windows.Media.Color color)
+        {
+            return color.R | color.G << 8 | color.B << 16;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace Matrix.Common
+{
+    /// <summary>
+    /// The folders and files of the suite's installation and data, as the programs use them.
+    /// </summary>
+    public interface IMatrixFileSystem
+    {
+        ApplicationsDirectory Applications { get; }
+
+        LiveDataDirectory LiveData { get; }
+
+        PcDirectory Pc { get; }
+
+        string CreatePath(string directory, string name);
+
+        ISystemDirectory GetSystemDirectory(string directory);
+
+        bool FileExists(string file);
+
+        void CopyFile(string source, string destination, bool overwrite = false);
+    }
+}
