@@ -17,21 +17,24 @@ namespace Matrix.Common
     public static class LoggerProvider
     {
         public static ILogger Current { get; set; } = new TraceLogger();
+    }
 
-        private sealed class TraceLogger : ILogger
+    /// <summary>
+    /// Writes the messages to the trace listeners.
+    /// </summary>
+    internal sealed class TraceLogger : ILogger
+    {
+        public void Log(Exception exception)
         {
-            public void Log(Exception exception)
-            {
-                Log(exception.ToString(), true);
-            }
+            Log(exception.ToString(), true);
+        }
 
-            public void Log(string message, bool isError)
-            {
-                if (isError)
-                    Trace.TraceError(message);
-                else
-                    Trace.TraceInformation(message);
-            }
+        public void Log(string message, bool isError)
+        {
+            if (isError)
+                Trace.TraceError(message);
+            else
+                Trace.TraceInformation(message);
         }
     }
 }

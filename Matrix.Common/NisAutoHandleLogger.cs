@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 
@@ -12,6 +11,7 @@ namespace Matrix.Common
     public sealed class NisAutoHandleLogger : ILogger
     {
         private readonly object sync = new object();
+        private readonly TraceLogger trace = new TraceLogger();
 
         public NisAutoHandleLogger(string applicationName)
         {
@@ -28,10 +28,7 @@ namespace Matrix.Common
 
         public void Log(string message, bool isError)
         {
-            if (isError)
-                Trace.TraceError(message);
-            else
-                Trace.TraceInformation(message);
+            trace.Log(message, isError);
 
             // A log that can't be written must not stop the program.
             try
