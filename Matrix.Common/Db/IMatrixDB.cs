@@ -6,15 +6,28 @@ namespace Matrix.Common
 {
     /// <summary>
     /// The system database (Matrix.mdb). GetX fills the record and tells whether it was found,
-    /// NewX adds a row and fills the record with it, WriteX stores the record's fields.
+    /// NewX adds a row and fills the record with it, WriteX stores the record's fields, DeleteX
+    /// removes its row. The keys that GetXKey gives and GetXByKey takes are the row keys as text.
     /// </summary>
     public interface IMatrixDB : IDisposable
     {
+        MatrixDBList<DbNetwork> GetNetworkList();
+
+        bool GetNetworkByKey(ref DbNetwork network, string key);
+
+        string GetNetworkKey(ref DbNetwork network);
+
         bool NewNetwork(ref DbNetwork network, string description, int networkType);
+
+        MatrixDBList<DbGateway> GetGatewayList(int networkNum);
 
         bool GetGateway(ref DbGateway gateway, int networkNum, string ipAddress);
 
         bool NewGateway(ref DbGateway gateway, int networkNum, string ipAddress);
+
+        MatrixDBList<DbScreen> GetScreenList();
+
+        MatrixDBList<DbScreen> GetScreenList(int parentKey);
 
         bool GetScreen(ref DbScreen screen, int screenKey);
 
@@ -22,33 +35,127 @@ namespace Matrix.Common
 
         bool WriteScreen(ref DbScreen screen);
 
+        MatrixDBList<DbScreenProperty> GetScreenPropertyList(int screenKey);
+
+        bool GetScreenProperty(ref DbScreenProperty property, int screenPropertyKey);
+
         bool NewScreenProperty(ref DbScreenProperty property, string name, string value, int screenKey);
+
+        bool WriteScreenProperty(ref DbScreenProperty property);
+
+        bool DeleteScreenProperty(ref DbScreenProperty property);
+
+        MatrixDBList<DbScreenLink> GetScreenLinkList(int screenKey);
+
+        bool GetScreenLink(ref DbScreenLink link, int screenLinkKey);
+
+        bool NewScreenLink(ref DbScreenLink link, int screenKey, string fileName);
+
+        bool WriteScreenLink(ref DbScreenLink link);
+
+        bool DeleteScreenLink(ref DbScreenLink link);
+
+        MatrixDBList<DbNode> GetNodeList(int networkNum);
 
         bool GetNode(ref DbNode node, int networkNum, string address);
 
+        bool GetNodeByKey(ref DbNode node, string key);
+
+        string GetNodeKey(ref DbNode node);
+
         bool NewNode(ref DbNode node, int networkNum, string address, string description, int nodeType);
+
+        MatrixDBList<DbDevice> GetDeviceList();
+
+        MatrixDBList<DbDevice> GetDeviceListByLocation(int networkNum, string nodeAddress);
 
         bool GetDevice(ref DbDevice device, int networkNum, string nodeAddress, string address);
 
+        bool GetDeviceByKey(ref DbDevice device, string key);
+
+        string GetDeviceKey(ref DbDevice device);
+
         bool NewDevice(ref DbDevice device, int networkNum, string nodeAddress, string address, string description, int deviceType, int autoNavigate, string pointAlias);
+
+        bool MoveDeviceNode(ref DbDevice device, int networkNum, string nodeAddress, string address);
+
+        IconMatrixDBList GetIconList();
+
+        bool GetIcon(ref DbIcon icon, int iconKey);
 
         bool NewIcon(ref DbIcon icon, string iconPath, string caption, int chemicalKey, int screenKey, int macroKey, int audioGroupKey, int smokeControlOperationId, int screenPropertyScreenKey);
 
         bool WriteIcon(ref DbIcon icon);
 
+        bool DeleteIcon(ref DbIcon icon);
+
+        MatrixDBList<DbDeviceIcon> GetDeviceIconList();
+
+        DeviceIconMatrixDBList GetDeviceIconListByIcon(int iconKey);
+
+        DeviceIconMatrixDBList GetDeviceIconListByDevice(int networkNum, string nodeAddress, string pointAddress);
+
+        bool GetDeviceIcon(ref DbDeviceIcon deviceIcon, int iconKey, int networkNum, string nodeAddress, string pointAddress);
+
         bool NewDeviceIcon(ref DbDeviceIcon deviceIcon, int iconKey, int networkNum, string nodeAddress, string pointAddress);
 
+        bool DeleteDeviceIcon(ref DbDeviceIcon deviceIcon);
+
+        MatrixDBList<DbIconProperty> GetIconPropertyList(int iconKey);
+
+        bool GetIconProperty(ref DbIconProperty property, int iconPropertyKey);
+
         bool NewIconProperty(ref DbIconProperty property, string name, string value, int iconKey);
+
+        bool WriteIconProperty(ref DbIconProperty property);
+
+        bool DeleteIconProperty(ref DbIconProperty property);
+
+        MatrixDBList<DbIconScreen> GetIconScreenListByIcon(int iconKey);
+
+        bool GetIconScreen(ref DbIconScreen iconScreen, int iconKey, int screenKey);
 
         bool NewIconScreen(ref DbIconScreen iconScreen, int iconKey, int screenKey, double height, double width, double top, double left);
 
         bool WriteIconScreen(ref DbIconScreen iconScreen);
 
+        bool MoveIconScreen(ref DbIconScreen iconScreen, int screenKey);
+
+        bool DeleteIconScreen(ref DbIconScreen iconScreen);
+
+        MatrixDBList<DbIconScreenProperty> GetIconScreenPropertyListByIcon(int iconKey);
+
         bool GetIconScreenProperty(ref DbIconScreenProperty property, int iconKey, int screenPropertyKey);
 
         bool NewIconScreenProperty(ref DbIconScreenProperty property, int iconKey, int screenPropertyKey);
 
-        DbList<DbChemical> GetChemicalList();
+        bool DeleteIconScreenProperty(ref DbIconScreenProperty property);
+
+        MatrixDBList<DbIconLink> GetIconLinkList(int iconKey);
+
+        bool GetIconLink(ref DbIconLink link, int iconKey, int type);
+
+        bool NewIconLink(ref DbIconLink link, int iconKey, string fileName, int type);
+
+        bool WriteIconLink(ref DbIconLink link);
+
+        bool DeleteIconLink(ref DbIconLink link);
+
+        MatrixDBList<DbIconImage> GetIconImageList(int iconKey);
+
+        bool NewIconImage(ref DbIconImage image, int iconKey, int statusClassNum, string fileName);
+
+        MatrixDBList<DbDefaultDeviceIcon> GetDefaultDeviceIconList();
+
+        bool GetDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey);
+
+        bool NewDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey, string iconPath);
+
+        bool WriteDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon);
+
+        bool DeleteDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon);
+
+        MatrixDBList<DbChemical> GetChemicalList();
 
         bool GetChemical(ref DbChemical chemical, int chemicalKey);
 
@@ -56,26 +163,108 @@ namespace Matrix.Common
 
         bool WriteChemical(ref DbChemical chemical);
 
-        bool GetDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey);
+        bool DeleteChemical(ref DbChemical chemical);
 
-        bool NewDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey, string iconPath);
+        MatrixDBList<DbMacro> GetMacroList();
+
+        MatrixDBList<DbAudioGroup> GetAudioGroupList();
+
+        bool NewAudioGroup(ref DbAudioGroup audioGroup, string description, int type, int input);
+
+        MatrixDBList<DbAudioPoint> GetAudioPointList(int audioGroupKey);
+
+        bool NewAudioPoint(ref DbAudioPoint point, int audioGroupKey, int linkType, string linkKey, int zoneNum);
+
+        MatrixDBList<DbDvcInput> GetDvcInputList();
+
+        bool NewDvcInput(ref DbDvcInput input, string description, int inputNumber, int priority, int inputType);
+
+        MatrixDBList<DbOutputAppliance> GetOutputApplianceList();
+
+        bool GetOutputAppliance(ref DbOutputAppliance appliance, string ipAddress, int aType);
+
+        bool NewOutputAppliance(ref DbOutputAppliance appliance, string description, string ipAddress, int aType);
+
+        bool WriteOutputAppliance(ref DbOutputAppliance appliance);
+
+        bool DeleteOutputAppliance(ref DbOutputAppliance appliance);
+
+        MatrixDBList<DbStatusClass> GetStatusClassList();
+
+        bool GetStatusClass(ref DbStatusClass statusClass, int statusClassNum);
+
+        bool WriteStatusClass(ref DbStatusClass statusClass);
+
+        MatrixDBList<DbControlProfile> GetControlProfileList();
+
+        bool GetControlProfile(ref DbControlProfile profile, int controlProfileKey);
+
+        bool NewControlProfile(ref DbControlProfile profile, string description);
+
+        bool WriteControlProfile(ref DbControlProfile profile);
+
+        bool DeleteControlProfile(ref DbControlProfile profile);
+
+        MatrixDBList<DbControlProfileNode> GetControlProfileNodeList(int controlProfileKey);
+
+        bool GetControlProfileNode(ref DbControlProfileNode node, int controlProfileKey, int networkNum, string nodeAddress);
+
+        bool NewControlProfileNode(ref DbControlProfileNode node, int controlProfileKey, int networkNum, string nodeAddress);
+
+        bool DeleteControlProfileNode(ref DbControlProfileNode node);
+
+        MatrixDBList<DbMonitoringProfile> GetMonitoringProfileList();
+
+        MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey);
+
+        MatrixDBList<DbUser> GetUserList();
+
+        bool NewUser(ref DbUser user, string firstName, int passwordAlgorithm, string passwordHash, int monitoringProfileKey, int controlProfileKey);
+    }
+
+    public static class MatrixDBExtensions
+    {
+        /// <summary>GetScreen for callers that take the record as out.</summary>
+        public static bool GetScreen(this IMatrixDB db, out DbScreen screen, int screenKey)
+        {
+            screen = default(DbScreen);
+            return db.GetScreen(ref screen, screenKey);
+        }
     }
 
     /// <summary>Records read by a GetXList call; the callers dispose it when done.</summary>
-    public sealed class DbList<T> : IEnumerable<T>, IDisposable
+    public class MatrixDBList<T> : IEnumerable<T>, IDisposable
     {
         private readonly List<T> items;
 
-        internal DbList(IEnumerable<T> items)
+        internal MatrixDBList(IEnumerable<T> items)
         {
             this.items = new List<T>(items);
         }
+
+        public int Count => items.Count;
 
         public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public void Dispose()
+        {
+        }
+    }
+
+    public sealed class IconMatrixDBList : MatrixDBList<DbIcon>
+    {
+        internal IconMatrixDBList(IEnumerable<DbIcon> items)
+            : base(items)
+        {
+        }
+    }
+
+    public sealed class DeviceIconMatrixDBList : MatrixDBList<DbDeviceIcon>
+    {
+        internal DeviceIconMatrixDBList(IEnumerable<DbDeviceIcon> items)
+            : base(items)
         {
         }
     }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Matrix.Common.Db;
+using static Matrix.Common.Db.DbSchema;
 
 namespace Matrix.Common
 {
@@ -12,6 +14,12 @@ namespace Matrix.Common
     /// </summary>
     public sealed class MatrixDb : IMatrixDB
     {
+        /// <summary>The devices with the network and address of their node.</summary>
+        private const string DeviceQuery = "SELECT [MatrixDevice].*, [DeviceLocations].[Net], [DeviceLocations].[Node] FROM [MatrixDevice] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
+
+        /// <summary>The device icons with the network, node and point address of their device.</summary>
+        private const string DeviceIconQuery = "SELECT [DeviceIcon].[IconKey], [DeviceIcon].[DeviceKey], [Net], [Node], [Point] FROM ([DeviceIcon] INNER JOIN [MatrixDevice] ON [MatrixDevice].[DeviceKey] = [DeviceIcon].[DeviceKey]) INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
+
         public MatrixDb(string filePath)
         {
             Database = new DaoDatabase(filePath, MatDBPwd);
@@ -27,40 +35,32 @@ namespace Matrix.Common
 
         /// <summary>
         /// Makes the Matrix.mdb of a new system: creates the file with every table, the site
-        /// network (1) and the home screen. On an existing file it adds only the tables and fields
-        /// that are missing.
+        /// network (1), the home screen and the current version. On an existing file it adds only
+        /// the tables and fields that are missing, and sets the version.
         /// </summary>
         public static void Create(string filePath)
         {
             using (var database = new DaoDatabase(filePath, MatDBPwd, false, true))
             {
-                var definition = new DaoDatabaseDefinition(database);
-                foreach (var table in GetSchema())
-                {
-                    if (!definition.HasTable(table.Name))
-                    {
-                        definition.AddTable(table);
-                        continue;
-                    }
-                    foreach (var field in table.Fields.Where(f => !definition.HasField(table.Name, f.Name)))
-                    {
-                        definition.AddField(table.Name, field);
-                    }
-                }
+                Apply(database, GetSchema());
 
                 if (database.ExecuteScalar("SELECT COUNT(*) FROM [Network] WHERE [NetworkKey] = 1") is long networks && networks == 0)
                     database.ExecuteNonQuery("INSERT INTO [Network] ([NetworkKey], [Description], [AppType]) VALUES (1, @p0, 0)", "Site");
                 if (database.ExecuteScalar("SELECT COUNT(*) FROM [BaseScreen] WHERE [ScreenKey] = @p0", DbScreen.HomeScreenId) is long screens && screens == 0)
                     database.ExecuteNonQuery("INSERT INTO [BaseScreen] ([ScreenKey], [ParentKey], [BuildingID], [Description], [BackgroundImage], [AutoId]) VALUES (@p0, @p1, 0, @p2, '', '')", DbScreen.HomeScreenId, DbScreen.HomeScreenParentId, "Home");
+                if (database.ExecuteNonQuery("UPDATE [Version] SET [VersionNo] = @p0", MatrixDBVersion.Current) == 0)
+                    database.ExecuteNonQuery("INSERT INTO [Version] ([VersionNo]) VALUES (@p0)", MatrixDBVersion.Current);
             }
         }
 
         private static IEnumerable<TableDefinition> GetSchema()
         {
+            yield return Table("Version", Text("VersionNo"));
             yield return Table("Network", Key("NetworkKey"), Text("Description"), Long("AppType"));
             yield return Table("BaseGateway", Key("GatewayKey"), Long("NetworkKey"), Text("IPAddress"));
             yield return Table("BaseScreen", Key("ScreenKey"), Long("ParentKey"), Long("BuildingID"), Text("Description"), Text("BackgroundImage"), Text("AutoId"));
             yield return Table("ScreenProperty", Key("ScreenPropertyKey"), Long("ScreenKey"), Text("PropertyName"), Memo("PropertyValue"));
+            yield return Table("ScreenLink", Key("ScreenLinkKey"), Long("ScreenKey"), Text("LinkedFile"));
             yield return Table("DeviceLocations", Key("LocationKey"), Long("Net"), Text("Node"), Text("Description"), Long("NodeType"));
             yield return Table("MatrixDevice", Key("DeviceKey"), Long("LocationKey"), Text("Point"), Text("Description"), Long("DeviceType"), Long("AutoNavigate"), Text("PointAlias"));
             yield return Table("Icon", Key("IconKey"), Text("FilePath"), Text("Caption"), Long("ChemicalKey"), Long("ScreenKey"), Long("MacroKey"), Long("AudioGroupKey"), Long("SmokeControlOperationId"), Long("ScreenPropertyScreenKey"));
@@ -68,34 +68,35 @@ namespace Matrix.Common
             yield return Table("IconProperty", Key("IconPropertyKey"), Long("IconKey"), Text("PropertyName"), Memo("PropertyValue"));
             yield return Table("IconScreen", Long("IconKey"), Long("ScreenKey"), Double("IconLeft"), Double("IconTop"), Double("IconWidth"), Double("IconHeight"));
             yield return Table("IconScreenProperty", Long("IconKey"), Long("ScreenPropertyKey"));
+            yield return Table("IconLink", Key("IconLinkKey"), Long("IconKey"), Long("LinkType"), Text("LinkedFile"));
+            yield return Table("IconStatusClass", Long("IconKey"), Long("StatusClassNum"), Text("IconPath"));
             yield return Table("Chemical", Key("ChemicalKey"), Text("Name"), Long("HealthHazard"), Long("Flammability"), Long("Reactivity"), Text("File"), Text("CustomSpecialHazard"),
                 YesNo("AvoidWater"), YesNo("IsOxidizer"), YesNo("IsSimpleAsphyxiant"), YesNo("IsCorrosive"), YesNo("IsPoisonous"), YesNo("IsCryogenic"), YesNo("IsRadioactive"), YesNo("IsAcid"), YesNo("IsAlkaline"), YesNo("IsCombustionToxic"));
             yield return Table("DefaultDeviceIcon", Long("DeviceTypeKey"), Text("IconPath"));
+            yield return Table("Macros", Key("MacroKey"), Text("Description"));
+            yield return Table("AudioGroups", Key("AudioGroupKey"), Text("Name"), Long("Type"), Long("Input"));
+            yield return Table("AudioPoints", Long("AudioGroupKey"), Long("LinkType"), Text("LinkKey"), Long("ZoneNum"));
+            yield return Table("DvcInputs", Long("Input"), Text("Description"), Long("Priority"), Long("InputType"));
+            yield return Table("OutputAppliance", Key("OutputKey"), Text("Description"), Text("IPAddress"), Long("AType"));
+            yield return Table("StatusClass", Long("StatusClass"), Text("Description"), Long("NumDescription"), Long("IconColor"), Text("WaveFile"), YesNo("HasSound"), YesNo("Visible"));
+            yield return Table("ControlProfiles", Key("ControlProfileKey"), Text("Description"));
+            yield return Table("ControlProfileNodes", Long("ControlProfileKey"), Long("Net"), Text("Node"));
+            yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));
+            yield return Table("MonitoringAssignments", Long("ProfileKey"), Long("LocationKey"), Long("Status"));
+            yield return Table("Users", Key("UserKey"), Text("FirstName"), Long("PasswordAlgorithm"), Text("PasswordHash"), Long("MonitoringProfileKey"), Long("ControlProfileKey"));
         }
-
-        private static TableDefinition Table(string name, params FieldDefinition[] fields)
-        {
-            var table = new TableDefinition(name);
-            foreach (var field in fields)
-            {
-                table.Fields.Add(field);
-            }
-            return table;
-        }
-
-        private static FieldDefinition Key(string name) => new FieldDefinition(name, FieldTypeDefinition.AUTOINCREMENT, true);
-
-        private static FieldDefinition Long(string name) => new FieldDefinition(name, FieldTypeDefinition.LONGINTEGER, false) { DefaultValue = 0 };
-
-        private static FieldDefinition Double(string name) => new FieldDefinition(name, FieldTypeDefinition.DOUBLE, false) { DefaultValue = 0 };
-
-        private static FieldDefinition YesNo(string name) => new FieldDefinition(name, FieldTypeDefinition.YESNO, false) { DefaultValue = false };
-
-        private static FieldDefinition Text(string name) => new FieldDefinition(name, FieldTypeDefinition.TEXT, false) { AllowZeroLength = true };
-
-        private static FieldDefinition Memo(string name) => new FieldDefinition(name, FieldTypeDefinition.MEMO, false) { AllowZeroLength = true };
 
         #region Networks and gateways
+
+        public MatrixDBList<DbNetwork> GetNetworkList() => ReadList(ReadNetwork, "SELECT * FROM [Network] ORDER BY [NetworkKey]");
+
+        public bool GetNetworkByKey(ref DbNetwork network, string key)
+        {
+            return Read(ref network, ReadNetwork, "SELECT * FROM [Network] WHERE [NetworkKey] = @p0", key);
+        }
+
+        /// <summary>A network's key is its number.</summary>
+        public string GetNetworkKey(ref DbNetwork network) => ToKey(network.NetworkNum);
 
         public bool NewNetwork(ref DbNetwork network, string description, int networkType)
         {
@@ -103,6 +104,11 @@ namespace Matrix.Common
             network.Description = description;
             network.NetworkType = networkType;
             return true;
+        }
+
+        public MatrixDBList<DbGateway> GetGatewayList(int networkNum)
+        {
+            return ReadList(ReadGateway, "SELECT * FROM [BaseGateway] WHERE [NetworkKey] = @p0 ORDER BY [GatewayKey]", networkNum);
         }
 
         public bool GetGateway(ref DbGateway gateway, int networkNum, string ipAddress)
@@ -118,6 +124,13 @@ namespace Matrix.Common
             return true;
         }
 
+        private static DbNetwork ReadNetwork(IRecordset rs) => new DbNetwork
+        {
+            NetworkNum = (int)rs["NetworkKey"],
+            Description = (string)rs["Description"],
+            NetworkType = (int)rs["AppType"]
+        };
+
         private static DbGateway ReadGateway(IRecordset rs) => new DbGateway
         {
             GatewayKey = (int)rs["GatewayKey"],
@@ -128,6 +141,14 @@ namespace Matrix.Common
         #endregion
 
         #region Screens
+
+        public MatrixDBList<DbScreen> GetScreenList() => ReadList(ReadScreen, "SELECT * FROM [BaseScreen] ORDER BY [ScreenKey]");
+
+        /// <summary>The children of the screen; those of HomeScreenParentId are the home screen.</summary>
+        public MatrixDBList<DbScreen> GetScreenList(int parentKey)
+        {
+            return ReadList(ReadScreen, "SELECT * FROM [BaseScreen] WHERE [ParentKey] = @p0 ORDER BY [ScreenKey]", parentKey);
+        }
 
         public bool GetScreen(ref DbScreen screen, int screenKey)
         {
@@ -154,6 +175,16 @@ namespace Matrix.Common
                 screen.ScreenKey, screen.ParentKey, screen.BuildingID, screen.Description, screen.BackgroundImage, screen.AutoId) > 0;
         }
 
+        public MatrixDBList<DbScreenProperty> GetScreenPropertyList(int screenKey)
+        {
+            return ReadList(ReadScreenProperty, "SELECT * FROM [ScreenProperty] WHERE [ScreenKey] = @p0 ORDER BY [ScreenPropertyKey]", screenKey);
+        }
+
+        public bool GetScreenProperty(ref DbScreenProperty property, int screenPropertyKey)
+        {
+            return Read(ref property, ReadScreenProperty, "SELECT * FROM [ScreenProperty] WHERE [ScreenPropertyKey] = @p0", screenPropertyKey);
+        }
+
         public bool NewScreenProperty(ref DbScreenProperty property, string name, string value, int screenKey)
         {
             property.ScreenPropertyKey = Database.Insert("INSERT INTO [ScreenProperty] ([ScreenKey], [PropertyName], [PropertyValue]) VALUES (@p0, @p1, @p2)", screenKey, name, value);
@@ -161,6 +192,48 @@ namespace Matrix.Common
             property.PropertyName = name;
             property.PropertyValue = value;
             return true;
+        }
+
+        public bool WriteScreenProperty(ref DbScreenProperty property)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [ScreenProperty] SET [ScreenKey] = @p1, [PropertyName] = @p2, [PropertyValue] = @p3 WHERE [ScreenPropertyKey] = @p0",
+                property.ScreenPropertyKey, property.ScreenKey, property.PropertyName, property.PropertyValue) > 0;
+        }
+
+        /// <summary>Also removes the property from the icons that show it.</summary>
+        public bool DeleteScreenProperty(ref DbScreenProperty property)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [IconScreenProperty] WHERE [ScreenPropertyKey] = @p0", property.ScreenPropertyKey);
+            return Database.ExecuteNonQuery("DELETE FROM [ScreenProperty] WHERE [ScreenPropertyKey] = @p0", property.ScreenPropertyKey) > 0;
+        }
+
+        public MatrixDBList<DbScreenLink> GetScreenLinkList(int screenKey)
+        {
+            return ReadList(ReadScreenLink, "SELECT * FROM [ScreenLink] WHERE [ScreenKey] = @p0 ORDER BY [ScreenLinkKey]", screenKey);
+        }
+
+        public bool GetScreenLink(ref DbScreenLink link, int screenLinkKey)
+        {
+            return Read(ref link, ReadScreenLink, "SELECT * FROM [ScreenLink] WHERE [ScreenLinkKey] = @p0", screenLinkKey);
+        }
+
+        public bool NewScreenLink(ref DbScreenLink link, int screenKey, string fileName)
+        {
+            link.ScreenLinkKey = Database.Insert("INSERT INTO [ScreenLink] ([ScreenKey], [LinkedFile]) VALUES (@p0, @p1)", screenKey, fileName);
+            link.ScreenKey = screenKey;
+            link.FileName = fileName;
+            return true;
+        }
+
+        public bool WriteScreenLink(ref DbScreenLink link)
+        {
+            return Database.ExecuteNonQuery("UPDATE [ScreenLink] SET [ScreenKey] = @p1, [LinkedFile] = @p2 WHERE [ScreenLinkKey] = @p0", link.ScreenLinkKey, link.ScreenKey, link.FileName) > 0;
+        }
+
+        public bool DeleteScreenLink(ref DbScreenLink link)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [ScreenLink] WHERE [ScreenLinkKey] = @p0", link.ScreenLinkKey) > 0;
         }
 
         private static DbScreen ReadScreen(IRecordset rs) => new DbScreen
@@ -173,13 +246,45 @@ namespace Matrix.Common
             AutoId = (string)rs["AutoId"]
         };
 
+        private static DbScreenProperty ReadScreenProperty(IRecordset rs) => new DbScreenProperty
+        {
+            ScreenPropertyKey = (int)rs["ScreenPropertyKey"],
+            ScreenKey = (int)rs["ScreenKey"],
+            PropertyName = (string)rs["PropertyName"],
+            PropertyValue = (string)rs["PropertyValue"]
+        };
+
+        private static DbScreenLink ReadScreenLink(IRecordset rs) => new DbScreenLink
+        {
+            ScreenLinkKey = (int)rs["ScreenLinkKey"],
+            ScreenKey = (int)rs["ScreenKey"],
+            FileName = (string)rs["LinkedFile"]
+        };
+
         #endregion
 
         #region Nodes and devices
 
+        public MatrixDBList<DbNode> GetNodeList(int networkNum)
+        {
+            return ReadList(ReadNode, "SELECT * FROM [DeviceLocations] WHERE [Net] = @p0 ORDER BY [LocationKey]", networkNum);
+        }
+
         public bool GetNode(ref DbNode node, int networkNum, string address)
         {
             return Read(ref node, ReadNode, "SELECT * FROM [DeviceLocations] WHERE [Net] = @p0 AND [Node] = @p1", networkNum, address);
+        }
+
+        public bool GetNodeByKey(ref DbNode node, string key)
+        {
+            return Read(ref node, ReadNode, "SELECT * FROM [DeviceLocations] WHERE [LocationKey] = @p0", key);
+        }
+
+        /// <summary>The key of the node with the record's network and address in this database, or null.</summary>
+        public string GetNodeKey(ref DbNode node)
+        {
+            var row = default(DbNode);
+            return GetNode(ref row, node.NetworkNum, node.Address) ? ToKey(row.NodeKey) : null;
         }
 
         public bool NewNode(ref DbNode node, int networkNum, string address, string description, int nodeType)
@@ -192,11 +297,28 @@ namespace Matrix.Common
             return true;
         }
 
+        public MatrixDBList<DbDevice> GetDeviceList() => ReadList(ReadDevice, DeviceQuery + " ORDER BY [DeviceKey]");
+
+        public MatrixDBList<DbDevice> GetDeviceListByLocation(int networkNum, string nodeAddress)
+        {
+            return ReadList(ReadDevice, DeviceQuery + " WHERE [Net] = @p0 AND [Node] = @p1 ORDER BY [DeviceKey]", networkNum, nodeAddress);
+        }
+
         public bool GetDevice(ref DbDevice device, int networkNum, string nodeAddress, string address)
         {
-            return Read(ref device, ReadDevice,
-                "SELECT [MatrixDevice].*, [DeviceLocations].[Net], [DeviceLocations].[Node] FROM [MatrixDevice] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey] WHERE [Net] = @p0 AND [Node] = @p1 AND [Point] = @p2",
-                networkNum, nodeAddress, address);
+            return Read(ref device, ReadDevice, DeviceQuery + " WHERE [Net] = @p0 AND [Node] = @p1 AND [Point] = @p2", networkNum, nodeAddress, address);
+        }
+
+        public bool GetDeviceByKey(ref DbDevice device, string key)
+        {
+            return Read(ref device, ReadDevice, DeviceQuery + " WHERE [DeviceKey] = @p0", key);
+        }
+
+        /// <summary>The key of the device with the record's network, node and address in this database, or null.</summary>
+        public string GetDeviceKey(ref DbDevice device)
+        {
+            var row = default(DbDevice);
+            return GetDevice(ref row, device.NetworkNum, device.NodeAddress, device.Address) ? ToKey(row.DeviceKey) : null;
         }
 
         /// <summary>The device's node must exist; without it nothing is added.</summary>
@@ -217,6 +339,21 @@ namespace Matrix.Common
             device.DeviceType = deviceType;
             device.AutoNavigate = autoNavigate;
             device.PointAlias = pointAlias;
+            return true;
+        }
+
+        /// <summary>Moves the device to another node, which must exist, under a new address.</summary>
+        public bool MoveDeviceNode(ref DbDevice device, int networkNum, string nodeAddress, string address)
+        {
+            var node = default(DbNode);
+            if (!GetNode(ref node, networkNum, nodeAddress)
+                || Database.ExecuteNonQuery("UPDATE [MatrixDevice] SET [LocationKey] = @p1, [Point] = @p2 WHERE [DeviceKey] = @p0", device.DeviceKey, node.NodeKey, address) == 0)
+                return false;
+
+            device.NodeKey = node.NodeKey;
+            device.NetworkNum = networkNum;
+            device.NodeAddress = nodeAddress;
+            device.Address = address;
             return true;
         }
 
@@ -246,6 +383,13 @@ namespace Matrix.Common
 
         #region Icons
 
+        public IconMatrixDBList GetIconList() => new IconMatrixDBList(ReadList(ReadIcon, "SELECT * FROM [Icon] ORDER BY [IconKey]"));
+
+        public bool GetIcon(ref DbIcon icon, int iconKey)
+        {
+            return Read(ref icon, ReadIcon, "SELECT * FROM [Icon] WHERE [IconKey] = @p0", iconKey);
+        }
+
         public bool NewIcon(ref DbIcon icon, string iconPath, string caption, int chemicalKey, int screenKey, int macroKey, int audioGroupKey, int smokeControlOperationId, int screenPropertyScreenKey)
         {
             icon = new DbIcon
@@ -272,6 +416,34 @@ namespace Matrix.Common
                 icon.IconKey, icon.IconPath, icon.Caption, icon.ChemicalKey, icon.ScreenKey, icon.MacroKey, icon.AudioGroupKey, icon.SmokeControlOperationId, icon.ScreenPropertyScreenKey) > 0;
         }
 
+        /// <summary>Deletes the icon together with the rows that belong to it.</summary>
+        public bool DeleteIcon(ref DbIcon icon)
+        {
+            foreach (var table in new[] { "DeviceIcon", "IconProperty", "IconScreen", "IconScreenProperty", "IconLink", "IconStatusClass" })
+            {
+                Database.ExecuteNonQuery($"DELETE FROM [{table}] WHERE [IconKey] = @p0", icon.IconKey);
+            }
+            return Database.ExecuteNonQuery("DELETE FROM [Icon] WHERE [IconKey] = @p0", icon.IconKey) > 0;
+        }
+
+        public MatrixDBList<DbDeviceIcon> GetDeviceIconList() => ReadList(ReadDeviceIcon, DeviceIconQuery);
+
+        public DeviceIconMatrixDBList GetDeviceIconListByIcon(int iconKey)
+        {
+            return new DeviceIconMatrixDBList(ReadList(ReadDeviceIcon, DeviceIconQuery + " WHERE [DeviceIcon].[IconKey] = @p0", iconKey));
+        }
+
+        public DeviceIconMatrixDBList GetDeviceIconListByDevice(int networkNum, string nodeAddress, string pointAddress)
+        {
+            return new DeviceIconMatrixDBList(ReadList(ReadDeviceIcon, DeviceIconQuery + " WHERE [Net] = @p0 AND [Node] = @p1 AND [Point] = @p2", networkNum, nodeAddress, pointAddress));
+        }
+
+        public bool GetDeviceIcon(ref DbDeviceIcon deviceIcon, int iconKey, int networkNum, string nodeAddress, string pointAddress)
+        {
+            return Read(ref deviceIcon, ReadDeviceIcon, DeviceIconQuery + " WHERE [DeviceIcon].[IconKey] = @p0 AND [Net] = @p1 AND [Node] = @p2 AND [Point] = @p3",
+                iconKey, networkNum, nodeAddress, pointAddress);
+        }
+
         /// <summary>The device must exist; without it nothing is added.</summary>
         public bool NewDeviceIcon(ref DbDeviceIcon deviceIcon, int iconKey, int networkNum, string nodeAddress, string pointAddress)
         {
@@ -291,6 +463,21 @@ namespace Matrix.Common
             return true;
         }
 
+        public bool DeleteDeviceIcon(ref DbDeviceIcon deviceIcon)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [DeviceIcon] WHERE [IconKey] = @p0 AND [DeviceKey] = @p1", deviceIcon.IconKey, deviceIcon.DeviceKey) > 0;
+        }
+
+        public MatrixDBList<DbIconProperty> GetIconPropertyList(int iconKey)
+        {
+            return ReadList(ReadIconProperty, "SELECT * FROM [IconProperty] WHERE [IconKey] = @p0 ORDER BY [IconPropertyKey]", iconKey);
+        }
+
+        public bool GetIconProperty(ref DbIconProperty property, int iconPropertyKey)
+        {
+            return Read(ref property, ReadIconProperty, "SELECT * FROM [IconProperty] WHERE [IconPropertyKey] = @p0", iconPropertyKey);
+        }
+
         public bool NewIconProperty(ref DbIconProperty property, string name, string value, int iconKey)
         {
             property.IconPropertyKey = Database.Insert("INSERT INTO [IconProperty] ([IconKey], [PropertyName], [PropertyValue]) VALUES (@p0, @p1, @p2)", iconKey, name, value);
@@ -298,6 +485,28 @@ namespace Matrix.Common
             property.PropertyName = name;
             property.PropertyValue = value;
             return true;
+        }
+
+        public bool WriteIconProperty(ref DbIconProperty property)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [IconProperty] SET [IconKey] = @p1, [PropertyName] = @p2, [PropertyValue] = @p3 WHERE [IconPropertyKey] = @p0",
+                property.IconPropertyKey, property.IconKey, property.PropertyName, property.PropertyValue) > 0;
+        }
+
+        public bool DeleteIconProperty(ref DbIconProperty property)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [IconProperty] WHERE [IconPropertyKey] = @p0", property.IconPropertyKey) > 0;
+        }
+
+        public MatrixDBList<DbIconScreen> GetIconScreenListByIcon(int iconKey)
+        {
+            return ReadList(ReadIconScreen, "SELECT * FROM [IconScreen] WHERE [IconKey] = @p0 ORDER BY [ScreenKey]", iconKey);
+        }
+
+        public bool GetIconScreen(ref DbIconScreen iconScreen, int iconKey, int screenKey)
+        {
+            return Read(ref iconScreen, ReadIconScreen, "SELECT * FROM [IconScreen] WHERE [IconKey] = @p0 AND [ScreenKey] = @p1", iconKey, screenKey);
         }
 
         public bool NewIconScreen(ref DbIconScreen iconScreen, int iconKey, int screenKey, double height, double width, double top, double left)
@@ -317,10 +526,28 @@ namespace Matrix.Common
                 iconScreen.IconKey, iconScreen.ScreenKey, iconScreen.Left, iconScreen.Top, iconScreen.Width, iconScreen.Height) > 0;
         }
 
+        /// <summary>Places the icon on another screen where it stood on this one.</summary>
+        public bool MoveIconScreen(ref DbIconScreen iconScreen, int screenKey)
+        {
+            if (Database.ExecuteNonQuery("UPDATE [IconScreen] SET [ScreenKey] = @p2 WHERE [IconKey] = @p0 AND [ScreenKey] = @p1", iconScreen.IconKey, iconScreen.ScreenKey, screenKey) == 0)
+                return false;
+            iconScreen.ScreenKey = screenKey;
+            return true;
+        }
+
+        public bool DeleteIconScreen(ref DbIconScreen iconScreen)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [IconScreen] WHERE [IconKey] = @p0 AND [ScreenKey] = @p1", iconScreen.IconKey, iconScreen.ScreenKey) > 0;
+        }
+
+        public MatrixDBList<DbIconScreenProperty> GetIconScreenPropertyListByIcon(int iconKey)
+        {
+            return ReadList(ReadIconScreenProperty, "SELECT * FROM [IconScreenProperty] WHERE [IconKey] = @p0", iconKey);
+        }
+
         public bool GetIconScreenProperty(ref DbIconScreenProperty property, int iconKey, int screenPropertyKey)
         {
-            return Read(ref property, rs => new DbIconScreenProperty { IconKey = (int)rs["IconKey"], ScreenPropertyKey = (int)rs["ScreenPropertyKey"] },
-                "SELECT * FROM [IconScreenProperty] WHERE [IconKey] = @p0 AND [ScreenPropertyKey] = @p1", iconKey, screenPropertyKey);
+            return Read(ref property, ReadIconScreenProperty, "SELECT * FROM [IconScreenProperty] WHERE [IconKey] = @p0 AND [ScreenPropertyKey] = @p1", iconKey, screenPropertyKey);
         }
 
         public bool NewIconScreenProperty(ref DbIconScreenProperty property, int iconKey, int screenPropertyKey)
@@ -330,10 +557,61 @@ namespace Matrix.Common
             return true;
         }
 
+        public bool DeleteIconScreenProperty(ref DbIconScreenProperty property)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [IconScreenProperty] WHERE [IconKey] = @p0 AND [ScreenPropertyKey] = @p1", property.IconKey, property.ScreenPropertyKey) > 0;
+        }
+
+        public MatrixDBList<DbIconLink> GetIconLinkList(int iconKey)
+        {
+            return ReadList(ReadIconLink, "SELECT * FROM [IconLink] WHERE [IconKey] = @p0 ORDER BY [IconLinkKey]", iconKey);
+        }
+
+        public bool GetIconLink(ref DbIconLink link, int iconKey, int type)
+        {
+            return Read(ref link, ReadIconLink, "SELECT * FROM [IconLink] WHERE [IconKey] = @p0 AND [LinkType] = @p1", iconKey, type);
+        }
+
+        public bool NewIconLink(ref DbIconLink link, int iconKey, string fileName, int type)
+        {
+            link.IconLinkKey = Database.Insert("INSERT INTO [IconLink] ([IconKey], [LinkType], [LinkedFile]) VALUES (@p0, @p1, @p2)", iconKey, type, fileName);
+            link.IconKey = iconKey;
+            link.FileName = fileName;
+            link.Type = type;
+            return true;
+        }
+
+        public bool WriteIconLink(ref DbIconLink link)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [IconLink] SET [IconKey] = @p1, [LinkType] = @p2, [LinkedFile] = @p3 WHERE [IconLinkKey] = @p0",
+                link.IconLinkKey, link.IconKey, link.Type, link.FileName) > 0;
+        }
+
+        public bool DeleteIconLink(ref DbIconLink link)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [IconLink] WHERE [IconLinkKey] = @p0", link.IconLinkKey) > 0;
+        }
+
+        public MatrixDBList<DbIconImage> GetIconImageList(int iconKey)
+        {
+            return ReadList(
+                rs => new DbIconImage { IconKey = (int)rs["IconKey"], StatusClassNum = (int)rs["StatusClassNum"], FileName = (string)rs["IconPath"] },
+                "SELECT * FROM [IconStatusClass] WHERE [IconKey] = @p0 ORDER BY [StatusClassNum]", iconKey);
+        }
+
+        public bool NewIconImage(ref DbIconImage image, int iconKey, int statusClassNum, string fileName)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [IconStatusClass] ([IconKey], [StatusClassNum], [IconPath]) VALUES (@p0, @p1, @p2)", iconKey, statusClassNum, fileName);
+            image = new DbIconImage { IconKey = iconKey, StatusClassNum = statusClassNum, FileName = fileName };
+            return true;
+        }
+
+        public MatrixDBList<DbDefaultDeviceIcon> GetDefaultDeviceIconList() => ReadList(ReadDefaultDeviceIcon, "SELECT * FROM [DefaultDeviceIcon] ORDER BY [DeviceTypeKey]");
+
         public bool GetDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey)
         {
-            return Read(ref defaultDeviceIcon, rs => new DbDefaultDeviceIcon { DeviceTypeKey = (int)rs["DeviceTypeKey"], IconPath = (string)rs["IconPath"] },
-                "SELECT * FROM [DefaultDeviceIcon] WHERE [DeviceTypeKey] = @p0", deviceTypeKey);
+            return Read(ref defaultDeviceIcon, ReadDefaultDeviceIcon, "SELECT * FROM [DefaultDeviceIcon] WHERE [DeviceTypeKey] = @p0", deviceTypeKey);
         }
 
         public bool NewDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon, int deviceTypeKey, string iconPath)
@@ -343,17 +621,81 @@ namespace Matrix.Common
             return true;
         }
 
+        public bool WriteDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon)
+        {
+            return Database.ExecuteNonQuery("UPDATE [DefaultDeviceIcon] SET [IconPath] = @p1 WHERE [DeviceTypeKey] = @p0", defaultDeviceIcon.DeviceTypeKey, defaultDeviceIcon.IconPath) > 0;
+        }
+
+        public bool DeleteDefaultDeviceIcon(ref DbDefaultDeviceIcon defaultDeviceIcon)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [DefaultDeviceIcon] WHERE [DeviceTypeKey] = @p0", defaultDeviceIcon.DeviceTypeKey) > 0;
+        }
+
+        private static DbIcon ReadIcon(IRecordset rs) => new DbIcon
+        {
+            IconKey = (int)rs["IconKey"],
+            IconPath = (string)rs["FilePath"],
+            Caption = (string)rs["Caption"],
+            ChemicalKey = (int)rs["ChemicalKey"],
+            ScreenKey = (int)rs["ScreenKey"],
+            MacroKey = (int)rs["MacroKey"],
+            AudioGroupKey = (int)rs["AudioGroupKey"],
+            SmokeControlOperationId = (int)rs["SmokeControlOperationId"],
+            ScreenPropertyScreenKey = (int)rs["ScreenPropertyScreenKey"]
+        };
+
+        private static DbDeviceIcon ReadDeviceIcon(IRecordset rs) => new DbDeviceIcon
+        {
+            IconKey = (int)rs["IconKey"],
+            DeviceKey = (int)rs["DeviceKey"],
+            NetworkNum = (int)rs["Net"],
+            NodeAddress = (string)rs["Node"],
+            PointAddress = (string)rs["Point"]
+        };
+
+        private static DbIconProperty ReadIconProperty(IRecordset rs) => new DbIconProperty
+        {
+            IconPropertyKey = (int)rs["IconPropertyKey"],
+            IconKey = (int)rs["IconKey"],
+            PropertyName = (string)rs["PropertyName"],
+            PropertyValue = (string)rs["PropertyValue"]
+        };
+
+        private static DbIconScreen ReadIconScreen(IRecordset rs) => new DbIconScreen
+        {
+            IconKey = (int)rs["IconKey"],
+            ScreenKey = (int)rs["ScreenKey"],
+            Left = (double)rs["IconLeft"],
+            Top = (double)rs["IconTop"],
+            Width = (double)rs["IconWidth"],
+            Height = (double)rs["IconHeight"]
+        };
+
+        private static DbIconScreenProperty ReadIconScreenProperty(IRecordset rs) => new DbIconScreenProperty
+        {
+            IconKey = (int)rs["IconKey"],
+            ScreenPropertyKey = (int)rs["ScreenPropertyKey"]
+        };
+
+        private static DbIconLink ReadIconLink(IRecordset rs) => new DbIconLink
+        {
+            IconLinkKey = (int)rs["IconLinkKey"],
+            IconKey = (int)rs["IconKey"],
+            FileName = (string)rs["LinkedFile"],
+            Type = (int)rs["LinkType"]
+        };
+
+        private static DbDefaultDeviceIcon ReadDefaultDeviceIcon(IRecordset rs) => new DbDefaultDeviceIcon
+        {
+            DeviceTypeKey = (int)rs["DeviceTypeKey"],
+            IconPath = (string)rs["IconPath"]
+        };
+
         #endregion
 
         #region Chemicals
 
-        public DbList<DbChemical> GetChemicalList()
-        {
-            using (var rs = Database.Query("SELECT * FROM [Chemical] ORDER BY [Name]"))
-            {
-                return new DbList<DbChemical>(rs.Select(ReadChemical).ToList());
-            }
-        }
+        public MatrixDBList<DbChemical> GetChemicalList() => ReadList(ReadChemical, "SELECT * FROM [Chemical] ORDER BY [Name]");
 
         public bool GetChemical(ref DbChemical chemical, int chemicalKey)
         {
@@ -394,6 +736,11 @@ namespace Matrix.Common
                 chemical.IsSimpleAsphyxiant, chemical.IsCorrosive, chemical.IsPoisonous, chemical.IsCryogenic, chemical.IsRadioactive, chemical.IsAcid, chemical.IsAlkaline, chemical.IsCombustionToxic) > 0;
         }
 
+        public bool DeleteChemical(ref DbChemical chemical)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [Chemical] WHERE [ChemicalKey] = @p0", chemical.ChemicalKey) > 0;
+        }
+
         private static DbChemical ReadChemical(IRecordset rs) => new DbChemical
         {
             ChemicalKey = (int)rs["ChemicalKey"],
@@ -417,7 +764,233 @@ namespace Matrix.Common
 
         #endregion
 
+        #region Macros, audio groups, DVC inputs and output appliances
+
+        public MatrixDBList<DbMacro> GetMacroList()
+        {
+            return ReadList(rs => new DbMacro { MacroKey = (int)rs["MacroKey"], Description = (string)rs["Description"] }, "SELECT * FROM [Macros] ORDER BY [MacroKey]");
+        }
+
+        public MatrixDBList<DbAudioGroup> GetAudioGroupList()
+        {
+            return ReadList(
+                rs => new DbAudioGroup { AudioGroupKey = (int)rs["AudioGroupKey"], Description = (string)rs["Name"], Type = (int)rs["Type"], Input = (int)rs["Input"] },
+                "SELECT * FROM [AudioGroups] ORDER BY [AudioGroupKey]");
+        }
+
+        public bool NewAudioGroup(ref DbAudioGroup audioGroup, string description, int type, int input)
+        {
+            var key = Database.Insert("INSERT INTO [AudioGroups] ([Name], [Type], [Input]) VALUES (@p0, @p1, @p2)", description, type, input);
+            audioGroup = new DbAudioGroup { AudioGroupKey = key, Description = description, Type = type, Input = input };
+            return true;
+        }
+
+        public MatrixDBList<DbAudioPoint> GetAudioPointList(int audioGroupKey)
+        {
+            return ReadList(
+                rs => new DbAudioPoint { AudioGroupKey = (int)rs["AudioGroupKey"], LinkType = (int)rs["LinkType"], LinkKey = (string)rs["LinkKey"], ZoneNum = (int)rs["ZoneNum"] },
+                "SELECT * FROM [AudioPoints] WHERE [AudioGroupKey] = @p0", audioGroupKey);
+        }
+
+        public bool NewAudioPoint(ref DbAudioPoint point, int audioGroupKey, int linkType, string linkKey, int zoneNum)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [AudioPoints] ([AudioGroupKey], [LinkType], [LinkKey], [ZoneNum]) VALUES (@p0, @p1, @p2, @p3)", audioGroupKey, linkType, linkKey, zoneNum);
+            point = new DbAudioPoint { AudioGroupKey = audioGroupKey, LinkType = linkType, LinkKey = linkKey, ZoneNum = zoneNum };
+            return true;
+        }
+
+        public MatrixDBList<DbDvcInput> GetDvcInputList()
+        {
+            return ReadList(
+                rs => new DbDvcInput { Input = (int)rs["Input"], Description = (string)rs["Description"], Priority = (int)rs["Priority"], InputType = (int)rs["InputType"] },
+                "SELECT * FROM [DvcInputs] ORDER BY [Input]");
+        }
+
+        public bool NewDvcInput(ref DbDvcInput input, string description, int inputNumber, int priority, int inputType)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [DvcInputs] ([Input], [Description], [Priority], [InputType]) VALUES (@p0, @p1, @p2, @p3)", inputNumber, description, priority, inputType);
+            input = new DbDvcInput { Input = inputNumber, Description = description, Priority = priority, InputType = inputType };
+            return true;
+        }
+
+        public MatrixDBList<DbOutputAppliance> GetOutputApplianceList() => ReadList(ReadOutputAppliance, "SELECT * FROM [OutputAppliance] ORDER BY [OutputKey]");
+
+        public bool GetOutputAppliance(ref DbOutputAppliance appliance, string ipAddress, int aType)
+        {
+            return Read(ref appliance, ReadOutputAppliance, "SELECT * FROM [OutputAppliance] WHERE [IPAddress] = @p0 AND [AType] = @p1", ipAddress, aType);
+        }
+
+        public bool NewOutputAppliance(ref DbOutputAppliance appliance, string description, string ipAddress, int aType)
+        {
+            var key = Database.Insert("INSERT INTO [OutputAppliance] ([Description], [IPAddress], [AType]) VALUES (@p0, @p1, @p2)", description, ipAddress, aType);
+            appliance = new DbOutputAppliance { OutputKey = key, Description = description, IPAddress = ipAddress, AType = aType };
+            return true;
+        }
+
+        public bool WriteOutputAppliance(ref DbOutputAppliance appliance)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [OutputAppliance] SET [Description] = @p1, [IPAddress] = @p2, [AType] = @p3 WHERE [OutputKey] = @p0",
+                appliance.OutputKey, appliance.Description, appliance.IPAddress, appliance.AType) > 0;
+        }
+
+        public bool DeleteOutputAppliance(ref DbOutputAppliance appliance)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [OutputAppliance] WHERE [OutputKey] = @p0", appliance.OutputKey) > 0;
+        }
+
+        private static DbOutputAppliance ReadOutputAppliance(IRecordset rs) => new DbOutputAppliance
+        {
+            OutputKey = (int)rs["OutputKey"],
+            Description = (string)rs["Description"],
+            IPAddress = (string)rs["IPAddress"],
+            AType = (int)rs["AType"]
+        };
+
+        #endregion
+
+        #region Status classes
+
+        public MatrixDBList<DbStatusClass> GetStatusClassList() => ReadList(ReadStatusClass, "SELECT * FROM [StatusClass] ORDER BY [StatusClass]");
+
+        public bool GetStatusClass(ref DbStatusClass statusClass, int statusClassNum)
+        {
+            return Read(ref statusClass, ReadStatusClass, "SELECT * FROM [StatusClass] WHERE [StatusClass] = @p0", statusClassNum);
+        }
+
+        public bool WriteStatusClass(ref DbStatusClass statusClass)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [StatusClass] SET [Description] = @p1, [NumDescription] = @p2, [IconColor] = @p3, [WaveFile] = @p4, [HasSound] = @p5, [Visible] = @p6 WHERE [StatusClass] = @p0",
+                statusClass.StatusClassNum, statusClass.Description, statusClass.ResId, statusClass.Color, statusClass.SoundFile, statusClass.HasSound, statusClass.IsVisible) > 0;
+        }
+
+        private static DbStatusClass ReadStatusClass(IRecordset rs) => new DbStatusClass
+        {
+            StatusClassNum = (int)rs["StatusClass"],
+            Description = (string)rs["Description"],
+            ResId = (int)rs["NumDescription"],
+            Color = (int)rs["IconColor"],
+            SoundFile = (string)rs["WaveFile"],
+            HasSound = (bool)rs["HasSound"],
+            IsVisible = (bool)rs["Visible"]
+        };
+
+        #endregion
+
+        #region Profiles and users
+
+        public MatrixDBList<DbControlProfile> GetControlProfileList() => ReadList(ReadControlProfile, "SELECT * FROM [ControlProfiles] ORDER BY [ControlProfileKey]");
+
+        public bool GetControlProfile(ref DbControlProfile profile, int controlProfileKey)
+        {
+            return Read(ref profile, ReadControlProfile, "SELECT * FROM [ControlProfiles] WHERE [ControlProfileKey] = @p0", controlProfileKey);
+        }
+
+        public bool NewControlProfile(ref DbControlProfile profile, string description)
+        {
+            profile.ControlProfileKey = Database.Insert("INSERT INTO [ControlProfiles] ([Description]) VALUES (@p0)", description);
+            profile.Description = description;
+            return true;
+        }
+
+        public bool WriteControlProfile(ref DbControlProfile profile)
+        {
+            return Database.ExecuteNonQuery("UPDATE [ControlProfiles] SET [Description] = @p1 WHERE [ControlProfileKey] = @p0", profile.ControlProfileKey, profile.Description) > 0;
+        }
+
+        /// <summary>Deletes the profile with its nodes.</summary>
+        public bool DeleteControlProfile(ref DbControlProfile profile)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [ControlProfileNodes] WHERE [ControlProfileKey] = @p0", profile.ControlProfileKey);
+            return Database.ExecuteNonQuery("DELETE FROM [ControlProfiles] WHERE [ControlProfileKey] = @p0", profile.ControlProfileKey) > 0;
+        }
+
+        public MatrixDBList<DbControlProfileNode> GetControlProfileNodeList(int controlProfileKey)
+        {
+            return ReadList(ReadControlProfileNode, "SELECT * FROM [ControlProfileNodes] WHERE [ControlProfileKey] = @p0 ORDER BY [Net], [Node]", controlProfileKey);
+        }
+
+        public bool GetControlProfileNode(ref DbControlProfileNode node, int controlProfileKey, int networkNum, string nodeAddress)
+        {
+            return Read(ref node, ReadControlProfileNode, "SELECT * FROM [ControlProfileNodes] WHERE [ControlProfileKey] = @p0 AND [Net] = @p1 AND [Node] = @p2", controlProfileKey, networkNum, nodeAddress);
+        }
+
+        public bool NewControlProfileNode(ref DbControlProfileNode node, int controlProfileKey, int networkNum, string nodeAddress)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [ControlProfileNodes] ([ControlProfileKey], [Net], [Node]) VALUES (@p0, @p1, @p2)", controlProfileKey, networkNum, nodeAddress);
+            node = new DbControlProfileNode { ControlProfileKey = controlProfileKey, NetworkNum = networkNum, NodeAddress = nodeAddress };
+            return true;
+        }
+
+        public bool DeleteControlProfileNode(ref DbControlProfileNode node)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [ControlProfileNodes] WHERE [ControlProfileKey] = @p0 AND [Net] = @p1 AND [Node] = @p2", node.ControlProfileKey, node.NetworkNum, node.NodeAddress) > 0;
+        }
+
+        public MatrixDBList<DbMonitoringProfile> GetMonitoringProfileList()
+        {
+            return ReadList(rs => new DbMonitoringProfile { MonitoringProfileKey = (int)rs["ProfileKey"], Name = (string)rs["Name"] }, "SELECT * FROM [MonitoringProfiles] ORDER BY [ProfileKey]");
+        }
+
+        public MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey)
+        {
+            return ReadList(
+                rs => new DbMonitoringProfileAssignment { MonitoringProfileKey = (int)rs["ProfileKey"], NetworkNum = (int)rs["Net"], NodeAddress = (string)rs["Node"] },
+                "SELECT [MonitoringAssignments].[ProfileKey], [Net], [Node] FROM [MonitoringAssignments] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MonitoringAssignments].[LocationKey] WHERE [ProfileKey] = @p0",
+                monitoringProfileKey);
+        }
+
+        public MatrixDBList<DbUser> GetUserList()
+        {
+            return ReadList(
+                rs => new DbUser
+                {
+                    UserKey = (int)rs["UserKey"],
+                    FirstName = (string)rs["FirstName"],
+                    PasswordAlgorithm = (int)rs["PasswordAlgorithm"],
+                    PasswordHash = (string)rs["PasswordHash"],
+                    MonitoringProfileKey = (int)rs["MonitoringProfileKey"],
+                    ControlProfileKey = (int)rs["ControlProfileKey"]
+                },
+                "SELECT * FROM [Users] ORDER BY [UserKey]");
+        }
+
+        public bool NewUser(ref DbUser user, string firstName, int passwordAlgorithm, string passwordHash, int monitoringProfileKey, int controlProfileKey)
+        {
+            var key = Database.Insert(
+                "INSERT INTO [Users] ([FirstName], [PasswordAlgorithm], [PasswordHash], [MonitoringProfileKey], [ControlProfileKey]) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                firstName, passwordAlgorithm, passwordHash, monitoringProfileKey, controlProfileKey);
+            user = new DbUser
+            {
+                UserKey = key,
+                FirstName = firstName,
+                PasswordAlgorithm = passwordAlgorithm,
+                PasswordHash = passwordHash,
+                MonitoringProfileKey = monitoringProfileKey,
+                ControlProfileKey = controlProfileKey
+            };
+            return true;
+        }
+
+        private static DbControlProfile ReadControlProfile(IRecordset rs) => new DbControlProfile
+        {
+            ControlProfileKey = (int)rs["ControlProfileKey"],
+            Description = (string)rs["Description"]
+        };
+
+        private static DbControlProfileNode ReadControlProfileNode(IRecordset rs) => new DbControlProfileNode
+        {
+            ControlProfileKey = (int)rs["ControlProfileKey"],
+            NetworkNum = (int)rs["Net"],
+            NodeAddress = (string)rs["Node"]
+        };
+
+        #endregion
+
         public void Dispose() => Database.Dispose();
+
+        private static string ToKey(int key) => key.ToString(CultureInfo.InvariantCulture);
 
         /// <summary>Fills <paramref name="record"/> from the first row of the query, if there is one.</summary>
         private bool Read<T>(ref T record, Func<IRecordset, T> read, string sql, params object[] parameters)
@@ -428,6 +1001,14 @@ namespace Matrix.Common
                     return false;
                 record = read(rs);
                 return true;
+            }
+        }
+
+        private MatrixDBList<T> ReadList<T>(Func<IRecordset, T> read, string sql, params object[] parameters)
+        {
+            using (var rs = Database.Query(sql, parameters))
+            {
+                return new MatrixDBList<T>(rs.Select(read).ToList());
             }
         }
     }

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using static Matrix.Common.Db.DbSchema;
+
+namespace Matrix.Common.Db
+{
+    /// <summary>
+    /// The product's catalog (MstStat.mdb): the types of application, node and device and the
+    /// status classes. A lookup that finds nothing gives null.
+    /// </summary>
+    public interface IMstStatDB : IDisposable
+    {
+        AppType GetAppType(int id);
+
+        NodeType GetNodeType(int id);
+
+        DeviceType GetDeviceType(int id);
+
+        IEnumerable<DeviceType> GetDeviceTypes();
+
+        IEnumerable<PointTypeCategory> GetPointTypeCategories();
+
+        StatusClass GetStatusClass(int id);
+    }
+
+    /// <summary>An application type: a kind of network, program or appliance.</summary>
+    public sealed class AppType
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+    }
+
+    /// <summary>A kind of node (panel); AppName names its plug-in menu file.</summary>
+    public sealed class NodeType
+    {
+        public const int Undefined = 0;
+
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string AppName { get; set; }
+    }
+
+    /// <summary>A kind of device (point); Icon is its icon file without the extension.</summary>
+    public sealed class DeviceType
+    {
+        public const int DeviceTypeUnavailable = 0;
+
+        public int Id { get; set; }
+
+        public string Description { get; set; }
+
+        /// <summary>The string number of the description.</summary>
+        public int NumDescription { get; set; }
+
+        public string Icon { get; set; }
+
+        /// <summary>The PointTypeCategory of the type.</summary>
+        public int CategoryKey { get; set; }
+    }
+
+    /// <summary>A group of device types.</summary>
+    public sealed class PointTypeCategory
+    {
+        public int Id { get; set; }
+
+        public string Description { get; set; }
+    }
+
+    /// <summary>A status class as the product delivers it.</summary>
+    public sealed class StatusClass
+    {
+        public int Id { get; set; }
+
+        public string DefaultAudioFile { get; set; }
+    }
+
+    public sealed class MstStatDB : IMstStatDB
+    {
+        public MstStatDB(string filePath)
+        {
+            Database = new DaoDatabase(filePath);
+        }
+
+        private DaoDatabase Database { get; }
+
+        /// <summary>Makes an empty catalog file, or adds the tables and fields that it lacks.</summary>
+        public static void Create(string filePath)
+        {
+            using (var database = new DaoDatabase(filePath, null, false, true))
+            {
+                Apply(database, new[]
+                {
+                    Table("AppType", Long("Id"), Text("Name")),
+                    Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
+                    Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
+                    Table("PointTypeCategory", Long("Id"), Text("Description")),
+                    Table("StatusClass", Long("Id"), Text("DefaultAudioFile"))
+                });
+            }
+        }
+
+        public AppType GetAppType(int id) =>
+            Read(rs => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"] }, "SELECT * FROM [AppType] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public NodeType GetNodeType(int id) =>
+            Read(rs => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] }, "SELECT * FROM [NodeType] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public DeviceType GetDeviceType(int id) => Read(ReadDeviceType, "SELECT * FROM [DeviceType] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public IEnumerable<DeviceType> GetDeviceTypes() => Read(ReadDeviceType, "SELECT * FROM [DeviceType] ORDER BY [Id]");
+
+        public IEnumerable<PointTypeCategory> GetPointTypeCategories() =>
+            Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
+
+        public StatusClass GetStatusClass(int id) =>
+            Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public void Dispose() => Database.Dispose();
+
+        private static DeviceType ReadDeviceType(IRecordset rs) => new DeviceType
+        {
+            Id = (int)rs["Id"],
+            Description = (string)rs["Description"],
+            NumDescription = (int)rs["NumDescription"],
+            Icon = (string)rs["Icon"],
+            CategoryKey = (int)rs["CategoryKey"]
+        };
+
+        private List<T> Read<T>(Func<IRecordset, T> read, string sql, params object[] parameters)
+        {
+            using (var rs = Database.Query(sql, parameters))
+            {
+                return rs.Select(read).ToList();
+            }
+        }
+    }
+}
