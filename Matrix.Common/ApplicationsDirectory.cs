@@ -17,5 +17,15 @@ namespace Matrix.Common
         public string CertificateManagerDirectory => Path.Combine(Directory, "CertificateManager");
 
         public string LicenseManagerDirectory => Path.Combine(Directory, "LicenseManager");
+
+        /// <summary>
+        /// The database of the panel types: node, device and application types, floor areas.
+        /// </summary>
+        public string MstStatDbFile => Path.Combine(Directory, "MstStat.mdb");
+
+        /// <summary>
+        /// The command menus of the node types, one AppName.cfg file each.
+        /// </summary>
+        public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Matrix.Common
 {
@@ -6,7 +8,7 @@ namespace Matrix.Common
     /// A folder of a system's files (backgrounds, icons, documents ...), whose files are named
     /// by their file name alone.
     /// </summary>
-    public sealed class FileSystemDirectory
+    public class FileSystemDirectory : IFileSystemDirectory
     {
         public FileSystemDirectory(string directory)
         {
@@ -14,6 +16,8 @@ namespace Matrix.Common
         }
 
         public string Directory { get; }
+
+        public bool Exists => System.IO.Directory.Exists(Directory);
 
         public string GetFilePath(string fileName)
         {
@@ -25,13 +29,28 @@ namespace Matrix.Common
             return File.Exists(GetFilePath(fileName));
         }
 
+        public IEnumerable<string> GetFiles(bool recursive)
+        {
+            return Exists
+                ? System.IO.Directory.GetFiles(Directory, "*", recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
+                : Enumerable.Empty<string>();
+        }
+
         /// <summary>
         /// Copies the file in under its own name.
         /// </summary>
         public void AddFile(string sourceFile, bool overwrite = false)
         {
+            AddFile(sourceFile, Path.GetFileName(sourceFile), overwrite);
+        }
+
+        /// <summary>
+        /// Copies the file in under the given name.
+        /// </summary>
+        public void AddFile(string sourceFile, string fileName, bool overwrite)
+        {
             Create();
-            File.Copy(sourceFile, GetFilePath(Path.GetFileName(sourceFile)), overwrite);
+            File.Copy(sourceFile, GetFilePath(fileName), overwrite);
         }
 
         public void Create()

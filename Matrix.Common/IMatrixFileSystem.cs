@@ -11,11 +11,19 @@ namespace Matrix.Common
 
         PcDirectory Pc { get; }
 
+        ISystemDirectory LiveSystem { get; }
+
+        ISystemDirectory ConfigurationSystem { get; }
+
         string CreatePath(string directory, string name);
 
         ISystemDirectory GetSystemDirectory(string directory);
 
         bool FileExists(string file);
+
+        string GetDirectoryName(string path);
+
+        string GetFileNameWithoutExtension(string path);
 
         void CopyFile(string source, string destination, bool overwrite = false);
     }

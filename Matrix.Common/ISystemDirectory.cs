@@ -3,10 +3,8 @@ namespace Matrix.Common
     /// <summary>
     /// The folder of one system: its database, its data file and the folders of its files.
     /// </summary>
-    public interface ISystemDirectory
+    public interface ISystemDirectory : IFileSystemDirectory
     {
-        string Directory { get; }
-
         string MatrixDbFile { get; }
 
         string MatrixDataFile { get; }
@@ -17,10 +15,23 @@ namespace Matrix.Common
 
         FileSystemDirectory DeviceIcons { get; }
 
+        FileSystemDirectory Buttons { get; }
+
         FileSystemDirectory Labels { get; }
+
+        FileSystemDirectory Images { get; }
+
+        FileSystemDirectory Audio { get; }
+
+        FileSystemDirectory Videos { get; }
 
         FileSystemDirectory Documents { get; }
 
         void CreateSubDirectories();
+
+        /// <summary>
+        /// Deletes every file of the system, its subfolders' files included; the folders stay.
+        /// </summary>
+        void Clear();
     }
 }

@@ -8,9 +8,34 @@ namespace Matrix.Common
         public LiveDataDirectory(string directory)
         {
             Directory = directory;
+            LiveSystem = new SystemDirectory(directory.CombinePaths("System"));
+            ConfigurationSystem = new SystemDirectory(directory.CombinePaths("ConfigurationSystem"));
         }
 
         public string Directory { get; }
+
+        /// <summary>
+        /// The system that the workstation runs.
+        /// </summary>
+        public ISystemDirectory LiveSystem { get; }
+
+        /// <summary>
+        /// The Configuration Tool's working copy of a system, which the workstation imports when
+        /// the tool marks it updated in the system data file.
+        /// </summary>
+        public ISystemDirectory ConfigurationSystem { get; }
+
+        /// <summary>
+        /// The state that the programs of this PC share: the last update of the configuration
+        /// system, the user logged in.
+        /// </summary>
+        public string SystemDataFile => Directory.CombinePaths("System.dat");
+
+        public string ConfigurationToolDataFile => Directory.CombinePaths("ConfigurationTool", "ConfigurationTool.dat");
+
+        public string WsConfigFile => Directory.CombinePaths("Workstation", "WsConfig.dat");
+
+        public string WorkstationDbFile => Directory.CombinePaths("Workstation", "Workstation.mdb");
 
         public string GetDirectoryPath(string name)
         {
@@ -20,6 +45,11 @@ namespace Matrix.Common
         public bool ContainsDirectory(string name)
         {
             return System.IO.Directory.Exists(GetDirectoryPath(name));
+        }
+
+        public void Create()
+        {
+            System.IO.Directory.CreateDirectory(Directory);
         }
     }
 }

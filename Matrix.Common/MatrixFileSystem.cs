@@ -29,6 +29,13 @@ namespace Matrix.Common
 
         public PcDirectory Pc { get; }
 
+        public ISystemDirectory LiveSystem => LiveData.LiveSystem;
+
+        /// <summary>
+        /// The system that the Configuration Tool edits.
+        /// </summary>
+        public ISystemDirectory ConfigurationSystem => LiveData.ConfigurationSystem;
+
         public string CreatePath(string directory, string name)
         {
             return directory.CombinePaths(name);
@@ -42,6 +49,16 @@ namespace Matrix.Common
         public bool FileExists(string file)
         {
             return File.Exists(file);
+        }
+
+        public string GetDirectoryName(string path)
+        {
+            return Path.GetDirectoryName(path);
+        }
+
+        public string GetFileNameWithoutExtension(string path)
+        {
+            return Path.GetFileNameWithoutExtension(path);
         }
 
         public void CopyFile(string source, string destination, bool overwrite = false)

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 
 namespace Matrix.Common
 {
     public static class ObservableCollectionExtensions
     {
-        public static void AddRange<T>(this ObservableCollection<T> collection, IEnumerable<T> items)
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
         {
             foreach (var item in items)
                 collection.Add(item);

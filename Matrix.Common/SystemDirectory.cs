@@ -1,22 +1,26 @@
+using System.IO;
+
 namespace Matrix.Common
 {
-    public sealed class SystemDirectory : ISystemDirectory
+    public sealed class SystemDirectory : FileSystemDirectory, ISystemDirectory
     {
         public const string MatrixDbFileName = "Matrix.mdb";
 
         public const string MatrixDataFileName = "Matrix.dat";
 
         public SystemDirectory(string directory)
+            : base(directory)
         {
-            Directory = directory;
             Backgrounds = new FileSystemDirectory(directory.CombinePaths("Backgrounds", "Images"));
             BackgroundObjects = new FileSystemDirectory(directory.CombinePaths("Backgrounds", "Objects"));
             DeviceIcons = new FileSystemDirectory(directory.CombinePaths("Devices"));
+            Buttons = new FileSystemDirectory(directory.CombinePaths("Buttons"));
             Labels = new FileSystemDirectory(directory.CombinePaths("Labels"));
+            Images = new FileSystemDirectory(directory.CombinePaths("Images"));
+            Audio = new FileSystemDirectory(directory.CombinePaths("Audio"));
+            Videos = new FileSystemDirectory(directory.CombinePaths("Videos"));
             Documents = new FileSystemDirectory(directory.CombinePaths("Documents"));
         }
-
-        public string Directory { get; }
 
         public string MatrixDbFile => Directory.CombinePaths(MatrixDbFileName);
 
@@ -34,14 +38,34 @@ namespace Matrix.Common
 
         public FileSystemDirectory DeviceIcons { get; }
 
+        /// <summary>
+        /// The icons of the macro, audio and navigation buttons.
+        /// </summary>
+        public FileSystemDirectory Buttons { get; }
+
         public FileSystemDirectory Labels { get; }
+
+        /// <summary>
+        /// The linked media that the icons open: images, sounds, videos and documents.
+        /// </summary>
+        public FileSystemDirectory Images { get; }
+
+        public FileSystemDirectory Audio { get; }
+
+        public FileSystemDirectory Videos { get; }
 
         public FileSystemDirectory Documents { get; }
 
         public void CreateSubDirectories()
         {
-            foreach (var directory in new[] { Backgrounds, BackgroundObjects, DeviceIcons, Labels, Documents })
+            foreach (var directory in new[] { Backgrounds, BackgroundObjects, DeviceIcons, Buttons, Labels, Images, Audio, Videos, Documents })
                 directory.Create();
+        }
+
+        public void Clear()
+        {
+            foreach (var file in GetFiles(true))
+                File.Delete(file);
         }
     }
 }

@@ -5,7 +5,6 @@ using Matrix.Common;
 using Matrix.Common.Data.Initialization;
 using Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.Common.Ui.Views;
-using Matrix.Workstation;
 
 namespace Matrix.ConfigurationTool
 {

@@ -2,7 +2,6 @@ using System;
 using Matrix.Common;
 using Matrix.Common.Data.Initialization;
 using Matrix.Common.Interop.LdcSharedKernel;
-using Matrix.Workstation;
 
 namespace Matrix.ConfigurationTool
 {

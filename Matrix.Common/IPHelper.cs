@@ -1,0 +1,22 @@
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Matrix.Common
+{
+    public static class IPHelper
+    {
+        /// <summary>
+        /// The first IPv4 address of this PC, or the loopback address when it has none.
+        /// </summary>
+        public static byte[] LocalHostIP => (Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork) ?? IPAddress.Loopback).GetAddressBytes();
+
+        /// <summary>
+        /// The address in dotted form, e.g. "10.0.0.5".
+        /// </summary>
+        public static string ToString(byte[] address)
+        {
+            return new IPAddress(address).ToString();
+        }
+    }
+}

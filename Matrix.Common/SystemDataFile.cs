@@ -1,0 +1,53 @@
+using System;
+using System.Globalization;
+
+namespace Matrix.Common
+{
+    /// <summary>
+    /// The state that the programs of this PC share, one key=value line each.
+    /// </summary>
+    public sealed class SystemData
+    {
+        /// <summary>
+        /// 0 when nobody is logged in.
+        /// </summary>
+        public int CurrentlyLoggedInUserId { get; set; }
+    }
+
+    public sealed class SystemDataFile
+    {
+        public SystemDataFile(string fileName)
+        {
+            FileName = fileName;
+        }
+
+        public string FileName { get; }
+
+        /// <summary>
+        /// A missing file or key reads as the default value.
+        /// </summary>
+        public SystemData Read()
+        {
+            using (var file = new KeyValueFile(FileName))
+            {
+                return new SystemData
+                {
+                    CurrentlyLoggedInUserId = int.TryParse(file.Get("CurrentlyLoggedInUserId", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var id) ? id : 0
+                };
+            }
+        }
+
+        /// <summary>
+        /// Marks the configuration system updated at the given time, for the workstation to import;
+        /// null clears the mark.
+        /// </summary>
+        public void WriteLastUpdate(DateTime? lastUpdate)
+        {
+            using (var file = new KeyValueFile(FileName))
+            {
+                file.Set("LastUpdate", lastUpdate?.ToString("o", CultureInfo.InvariantCulture));
+                file.Save();
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using Matrix.Common.Db;
+
+namespace Matrix.Common
+{
+    /// <summary>
+    /// The workstation's configuration file (WsConfig.dat), with its layout and monitoring settings.
+    /// </summary>
+    public sealed class WsConfigFile
+    {
+        public WsConfigFile(string fileName)
+        {
+            FileName = fileName;
+        }
+
+        public string FileName { get; }
+    }
+
+    /// <summary>
+    /// What the Configuration Tool reads of the workstation on this PC.
+    /// </summary>
+    public sealed class WorkstationInfo
+    {
+        public WorkstationInfo(WsConfigFile wsConfigFile, WorkstationDB workstationDb, IMatrixDB matrixDb)
+        {
+            WorkstationDb = workstationDb;
+        }
+
+        private WorkstationDB WorkstationDb { get; }
+
+        /// <summary>
+        /// The monitoring profile that the workstation's test monitoring uses; 0 when none is set.
+        /// </summary>
+        public int TestMonitoringProfileId => int.TryParse(WorkstationDb.GetParameter("TestMonitoringProfile")?.Value, out var id) ? id : 0;
+    }
+}
