@@ -79,8 +79,7 @@ namespace Matrix.ConfigurationTool
                         },
                         progressMonitor.SetProgress);
                 },
-                progressMessage: "Migrating...".Translate(10659),
-                showCancel: false);
+                title: "Migrating...".Translate(10659));
 
             return nonMigrateableDevices;
         }
