@@ -29,6 +29,39 @@ namespace Matrix.ConfigurationTool
         private DeviceConversionLookup DeviceConversions { get; }
 
         /// <summary>
+        /// Copies the links of the converted devices with their files; a link that the new device
+        /// already has for the same status class and type is skipped.
+        /// </summary>
+        public void Run()
+        {
+            var destination = DestinationDb.GetDeviceLinkList()
+                .ToList()
+                .Select(x => BuildKey(x.NetworkNum, x.NodeAddress, x.PointAddress, (int)x.Type, x.StatusClassNum))
+                .ToHashSet(System.StringComparer.Ordinal);
+
+            SourceDb.GetDeviceLinkList().ToList().ForEachWithProgress(old =>
+            {
+                // Links of devices with no conversion are dropped.
+                var conversion = DeviceConversions.GetValueOrDefault(old.NetworkNum, old.NodeAddress, old.PointAddress);
+                if (conversion == null)
+                {
+                    return;
+                }
+
+                var device = conversion.New;
+                if (!destination.Add(BuildKey(device.NetworkNum, device.NodeAddress, device.Address, (int)old.Type, old.StatusClassNum)))
+                {
+                    return;
+                }
+
+                // Each link type has its own folder.
+                var file = FileSystem.CopyFileUnique(old.FileName, old.Type);
+                var @new = new DbDeviceLink();
+                DestinationDb.NewDeviceLink(ref @new, device.NetworkNum, device.NodeAddress, device.Address, old.StatusClassNum, old.Type, file, old.PlayOnAlarm);
+            }, ProgressReporter);
+        }
+
+        /// <summary>
         /// Builds a key from the parameters.
         /// </summary>
         /// <param name="network">The network.</param>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Matrix.Common;
 using static System.Linq.Enumerable;
@@ -15,6 +16,25 @@ namespace Matrix.ConfigurationTool
         }
 
         private DeviceConversionLookup DeviceConversions { get; }
+
+        /// <summary>
+        /// Adds every source macro under a new key. A stored macro is its key and description
+        /// only, so no device of it is left to map.
+        /// </summary>
+        public IEnumerable<MacroConversion> Run()
+        {
+            var conversions = new List<MacroConversion>();
+
+            SourceDb.GetMacroList().ToList().ForEachWithProgress(old =>
+            {
+                var @new = new DbMacro();
+                DestinationDb.NewMacro(ref @new, old.Description);
+
+                conversions.Add(new MacroConversion(old, @new));
+            }, ProgressReporter);
+
+            return conversions;
+        }
     }
 
     /// <summary>

@@ -101,6 +101,10 @@ namespace Matrix.Common
 
         bool DeleteDeviceIcon(ref DbDeviceIcon deviceIcon);
 
+        MatrixDBList<DbDeviceLink> GetDeviceLinkList();
+
+        bool NewDeviceLink(ref DbDeviceLink link, int networkNum, string nodeAddress, string pointAddress, int statusClassNum, DbIconLinkTypeEnum type, string fileName, bool playOnAlarm);
+
         MatrixDBList<DbIconProperty> GetIconPropertyList(int iconKey);
 
         bool GetIconProperty(ref DbIconProperty property, int iconPropertyKey);
@@ -167,6 +171,8 @@ namespace Matrix.Common
 
         MatrixDBList<DbMacro> GetMacroList();
 
+        bool NewMacro(ref DbMacro macro, string description);
+
         MatrixDBList<DbAudioGroup> GetAudioGroupList();
 
         bool NewAudioGroup(ref DbAudioGroup audioGroup, string description, int type, int input);
@@ -215,7 +221,11 @@ namespace Matrix.Common
 
         MatrixDBList<DbMonitoringProfile> GetMonitoringProfileList();
 
+        bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name);
+
         MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey);
+
+        bool NewMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status, int networkNum, string nodeAddress);
 
         MatrixDBList<DbUser> GetUserList();
 

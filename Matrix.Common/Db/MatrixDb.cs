@@ -20,6 +20,9 @@ namespace Matrix.Common
         /// <summary>The device icons with the network, node and point address of their device.</summary>
         private const string DeviceIconQuery = "SELECT [DeviceIcon].[IconKey], [DeviceIcon].[DeviceKey], [Net], [Node], [Point] FROM ([DeviceIcon] INNER JOIN [MatrixDevice] ON [MatrixDevice].[DeviceKey] = [DeviceIcon].[DeviceKey]) INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
 
+        /// <summary>The device links with the network, node and point address of their device.</summary>
+        private const string DeviceLinkQuery = "SELECT [MatrixDeviceLinks].*, [Net], [Node], [Point] FROM ([MatrixDeviceLinks] INNER JOIN [MatrixDevice] ON [MatrixDevice].[DeviceKey] = [MatrixDeviceLinks].[DeviceKey]) INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
+
         public MatrixDb(string filePath)
         {
             Database = new DaoDatabase(filePath, MatDBPwd);
@@ -69,6 +72,7 @@ namespace Matrix.Common
             yield return Table("IconScreen", Long("IconKey"), Long("ScreenKey"), Double("IconLeft"), Double("IconTop"), Double("IconWidth"), Double("IconHeight"));
             yield return Table("IconScreenProperty", Long("IconKey"), Long("ScreenPropertyKey"));
             yield return Table("IconLink", Key("IconLinkKey"), Long("IconKey"), Long("LinkType"), Text("LinkedFile"));
+            yield return Table("MatrixDeviceLinks", Long("DeviceKey"), Long("StatusClass"), Long("LinkType"), Text("LinkedFile"), YesNo("PlayOnAlarm"));
             yield return Table("IconStatusClass", Long("IconKey"), Long("StatusClassNum"), Text("IconPath"));
             yield return Table("Chemical", Key("ChemicalKey"), Text("Name"), Long("HealthHazard"), Long("Flammability"), Long("Reactivity"), Text("File"), Text("CustomSpecialHazard"),
                 YesNo("AvoidWater"), YesNo("IsOxidizer"), YesNo("IsSimpleAsphyxiant"), YesNo("IsCorrosive"), YesNo("IsPoisonous"), YesNo("IsCryogenic"), YesNo("IsRadioactive"), YesNo("IsAcid"), YesNo("IsAlkaline"), YesNo("IsCombustionToxic"));
@@ -468,6 +472,31 @@ namespace Matrix.Common
             return Database.ExecuteNonQuery("DELETE FROM [DeviceIcon] WHERE [IconKey] = @p0 AND [DeviceKey] = @p1", deviceIcon.IconKey, deviceIcon.DeviceKey) > 0;
         }
 
+        public MatrixDBList<DbDeviceLink> GetDeviceLinkList() => ReadList(ReadDeviceLink, DeviceLinkQuery);
+
+        /// <summary>The device must exist; without it nothing is added.</summary>
+        public bool NewDeviceLink(ref DbDeviceLink link, int networkNum, string nodeAddress, string pointAddress, int statusClassNum, DbIconLinkTypeEnum type, string fileName, bool playOnAlarm)
+        {
+            var device = default(DbDevice);
+            if (!GetDevice(ref device, networkNum, nodeAddress, pointAddress))
+                return false;
+
+            Database.ExecuteNonQuery(
+                "INSERT INTO [MatrixDeviceLinks] ([DeviceKey], [StatusClass], [LinkType], [LinkedFile], [PlayOnAlarm]) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                device.DeviceKey, statusClassNum, (int)type, fileName, playOnAlarm);
+            link = new DbDeviceLink
+            {
+                NetworkNum = networkNum,
+                NodeAddress = nodeAddress,
+                PointAddress = pointAddress,
+                StatusClassNum = statusClassNum,
+                Type = type,
+                FileName = fileName,
+                PlayOnAlarm = playOnAlarm
+            };
+            return true;
+        }
+
         public MatrixDBList<DbIconProperty> GetIconPropertyList(int iconKey)
         {
             return ReadList(ReadIconProperty, "SELECT * FROM [IconProperty] WHERE [IconKey] = @p0 ORDER BY [IconPropertyKey]", iconKey);
@@ -653,6 +682,17 @@ namespace Matrix.Common
             PointAddress = (string)rs["Point"]
         };
 
+        private static DbDeviceLink ReadDeviceLink(IRecordset rs) => new DbDeviceLink
+        {
+            NetworkNum = (int)rs["Net"],
+            NodeAddress = (string)rs["Node"],
+            PointAddress = (string)rs["Point"],
+            StatusClassNum = (int)rs["StatusClass"],
+            Type = (DbIconLinkTypeEnum)(int)rs["LinkType"],
+            FileName = (string)rs["LinkedFile"],
+            PlayOnAlarm = (bool)rs["PlayOnAlarm"]
+        };
+
         private static DbIconProperty ReadIconProperty(IRecordset rs) => new DbIconProperty
         {
             IconPropertyKey = (int)rs["IconPropertyKey"],
@@ -769,6 +809,13 @@ namespace Matrix.Common
         public MatrixDBList<DbMacro> GetMacroList()
         {
             return ReadList(rs => new DbMacro { MacroKey = (int)rs["MacroKey"], Description = (string)rs["Description"] }, "SELECT * FROM [Macros] ORDER BY [MacroKey]");
+        }
+
+        public bool NewMacro(ref DbMacro macro, string description)
+        {
+            var key = Database.Insert("INSERT INTO [Macros] ([Description]) VALUES (@p0)", description);
+            macro = new DbMacro { MacroKey = key, Description = description };
+            return true;
         }
 
         public MatrixDBList<DbAudioGroup> GetAudioGroupList()
@@ -933,12 +980,31 @@ namespace Matrix.Common
             return ReadList(rs => new DbMonitoringProfile { MonitoringProfileKey = (int)rs["ProfileKey"], Name = (string)rs["Name"] }, "SELECT * FROM [MonitoringProfiles] ORDER BY [ProfileKey]");
         }
 
+        public bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name)
+        {
+            var key = Database.Insert("INSERT INTO [MonitoringProfiles] ([Name]) VALUES (@p0)", name);
+            profile = new DbMonitoringProfile { MonitoringProfileKey = key, Name = name };
+            return true;
+        }
+
         public MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey)
         {
             return ReadList(
-                rs => new DbMonitoringProfileAssignment { MonitoringProfileKey = (int)rs["ProfileKey"], NetworkNum = (int)rs["Net"], NodeAddress = (string)rs["Node"] },
-                "SELECT [MonitoringAssignments].[ProfileKey], [Net], [Node] FROM [MonitoringAssignments] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MonitoringAssignments].[LocationKey] WHERE [ProfileKey] = @p0",
+                rs => new DbMonitoringProfileAssignment { MonitoringProfileKey = (int)rs["ProfileKey"], NetworkNum = (int)rs["Net"], NodeAddress = (string)rs["Node"], Status = (int)rs["Status"] },
+                "SELECT [MonitoringAssignments].[ProfileKey], [Net], [Node], [Status] FROM [MonitoringAssignments] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MonitoringAssignments].[LocationKey] WHERE [ProfileKey] = @p0",
                 monitoringProfileKey);
+        }
+
+        /// <summary>The node must exist; without it nothing is added.</summary>
+        public bool NewMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status, int networkNum, string nodeAddress)
+        {
+            var node = default(DbNode);
+            if (!GetNode(ref node, networkNum, nodeAddress))
+                return false;
+
+            Database.ExecuteNonQuery("INSERT INTO [MonitoringAssignments] ([ProfileKey], [LocationKey], [Status]) VALUES (@p0, @p1, @p2)", monitoringProfileKey, node.NodeKey, status);
+            assignment = new DbMonitoringProfileAssignment { MonitoringProfileKey = monitoringProfileKey, NetworkNum = networkNum, NodeAddress = nodeAddress, Status = status };
+            return true;
         }
 
         public MatrixDBList<DbUser> GetUserList()
