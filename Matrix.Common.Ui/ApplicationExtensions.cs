@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace Matrix.Common
 {
@@ -7,7 +8,8 @@ namespace Matrix.Common
     {
         /// <summary>
         /// Runs the action on the application's UI thread and waits for it; at once when already
-        /// there, or when there is no application.
+        /// there, or when there is no application. (Invoke(Action) sends at this priority too; Mono's
+        /// WindowsBase, under which the tests run, lacks that overload.)
         /// </summary>
         public static void InvokeUi(this Application application, Action action)
         {
@@ -15,7 +17,7 @@ namespace Matrix.Common
             if (dispatcher == null || dispatcher.CheckAccess())
                 action();
             else
-                dispatcher.Invoke(action);
+                dispatcher.Invoke(DispatcherPriority.Send, action);
         }
     }
 }
