@@ -59,7 +59,7 @@ namespace Matrix.ConfigurationTool
             {
                 // Because of the length check above, "ZONE" addresses here are always "ZONE"
                 // followed by a single character.
-                return string.Format("Zone0{0}", point.Substring(4, 2));
+                return string.Format("Zone0{0}", point.Substring(4, 1));
             }
             else if (point.StartsWith("ZN", StringComparison.Ordinal))
             {

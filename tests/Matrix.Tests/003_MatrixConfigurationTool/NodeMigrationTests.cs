@@ -53,6 +53,7 @@ namespace Matrix.Tests.ConfigurationTool
         [InlineData(typeof(Afp200ToNfnTranslator), "12M05", "")]
         [InlineData(typeof(Afp400ToNfnTranslator), "BC-07", "BC 07")]
         [InlineData(typeof(Afp400ToNfnTranslator), "ZN051", "Zone005")]
+        [InlineData(typeof(Afp400ToNfnTranslator), "ZONE5", "Zone05")]
         [InlineData(typeof(Afp400ToNfnTranslator), "M10005", "")]
         [InlineData(typeof(Am2020ToNfnTranslator), "01D23", "L01D023")]
         [InlineData(typeof(Am2020ToNfnTranslator), "01Z23", "")]
