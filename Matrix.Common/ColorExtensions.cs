@@ -10,5 +10,13 @@ namespace Matrix.Common
         {
             return color.R | color.G << 8 | color.B << 16;
         }
+
+        /// <summary>
+        /// The colour of a Win32 colour value (0x00BBGGRR), opaque.
+        /// </summary>
+        public static System.Windows.Media.Color ToColor(this int value)
+        {
+            return System.Windows.Media.Color.FromRgb((byte)value, (byte)(value >> 8), (byte)(value >> 16));
+        }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Net;
 
 namespace Matrix.Common
 {
@@ -22,6 +24,23 @@ namespace Matrix.Common
         {
             return string.IsNullOrEmpty(value) ? defaultValue : value;
         }
+
+        /// <summary>
+        /// The value followed by <paramref name="text"/> put into <paramref name="format"/> (as
+        /// " - {0}"), or the value alone when the text is null or empty.
+        /// </summary>
+        public static string AppendIfNotEmpty(this string value, string text, string format)
+        {
+            return string.IsNullOrEmpty(text) ? value : value + string.Format(format, text);
+        }
+
+        /// <summary>
+        /// Whether the text is an IPv4 address in dotted form, e.g. "10.0.0.5".
+        /// </summary>
+        public static bool IsValidIPAddress(this string value)
+        {
+            return value != null && value.Split('.').Length == 4 && IPAddress.TryParse(value, out _);
+        }
     }
 
     public static class DictionaryExtensions
@@ -29,6 +48,14 @@ namespace Matrix.Common
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
         {
             return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        /// <summary>
+        /// Sets the key's value, adding the key when missing.
+        /// </summary>
+        public static void AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
+        {
+            dictionary[key] = value;
         }
     }
 
@@ -83,10 +110,56 @@ namespace Matrix.Common
                 return unique;
             };
         }
+
+        /// <summary>
+        /// A name that none of the names has (ignoring case), of at most maxLength characters:
+        /// <paramref name="name"/>, or when that is taken the name with (1), (2) ... added.
+        /// </summary>
+        public static string GetUniqueName(this IEnumerable<string> names, int maxLength, string name = "New")
+        {
+            return names.GetUniqueNameFunction(n => n, maxLength)(name);
+        }
+
+        /// <summary>
+        /// The first item that matches, or null when none does.
+        /// </summary>
+        public static T? FirstOrNull<T>(this IEnumerable<T> source, Func<T, bool> predicate) where T : struct
+        {
+            foreach (var item in source)
+            {
+                if (predicate(item))
+                    return item;
+            }
+            return null;
+        }
+
+        public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source)
+        {
+            return new ObservableCollection<T>(source);
+        }
+
+        /// <summary>
+        /// True when all values are true, false when all are false (or there are none), null when
+        /// they differ.
+        /// </summary>
+        public static bool? ToTriState(this IEnumerable<bool> source)
+        {
+            var values = source.Distinct().ToList();
+            return values.Count > 1 ? (bool?)null : values.Count == 1 && values[0];
+        }
     }
 
     public static class ObjectExtensions
     {
+        /// <summary>
+        /// Compares by null alone: 0 when both or neither are null, less than 0 when only the value
+        /// is null, more than 0 when only the other is.
+        /// </summary>
+        public static int NullCompare<T>(this T value, T other) where T : class
+        {
+            return (value != null).CompareTo(other != null);
+        }
+
         public static bool In<T>(this T value, params T[] values)
         {
             return values.Contains(value);
@@ -106,6 +179,14 @@ namespace Matrix.Common
 
     public static class EnumExtensions
     {
+        /// <summary>
+        /// Whether every bit of <paramref name="flag"/> is set in the value.
+        /// </summary>
+        public static bool HasFlag(this int value, int flag)
+        {
+            return (value & flag) == flag;
+        }
+
         /// <summary>
         /// The member with the given number, or the default when the enum has none.
         /// </summary>

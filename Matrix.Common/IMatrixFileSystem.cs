@@ -15,9 +15,13 @@ namespace Matrix.Common
 
         ISystemDirectory ConfigurationSystem { get; }
 
-        string CreatePath(string directory, string name);
+        /// <summary>The directory joined with the names in order.</summary>
+        string CreatePath(string directory, params string[] names);
 
         ISystemDirectory GetSystemDirectory(string directory);
+
+        /// <summary>The system whose database this is: the folder that holds the file.</summary>
+        ISystemDirectory FromMatrixDbFile(string matrixDbFile);
 
         bool FileExists(string file);
 

@@ -9,6 +9,9 @@ namespace Matrix.Common
 
         string MatrixDataFile { get; }
 
+        /// <summary>The system's database written as XML.</summary>
+        string MatrixXmlFile { get; }
+
         FileSystemDirectory Backgrounds { get; }
 
         FileSystemDirectory BackgroundObjects { get; }
@@ -33,5 +36,10 @@ namespace Matrix.Common
         /// Deletes every file of the system, its subfolders' files included; the folders stay.
         /// </summary>
         void Clear();
+
+        /// <summary>
+        /// Deletes the system's folder with all it holds.
+        /// </summary>
+        void Delete();
     }
 }

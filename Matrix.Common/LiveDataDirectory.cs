@@ -10,6 +10,7 @@ namespace Matrix.Common
             Directory = directory;
             LiveSystem = new SystemDirectory(directory.CombinePaths("System"));
             ConfigurationSystem = new SystemDirectory(directory.CombinePaths("ConfigurationSystem"));
+            ConfigurationTool = new FileSystemDirectory(directory.CombinePaths("ConfigurationTool"));
         }
 
         public string Directory { get; }
@@ -24,6 +25,11 @@ namespace Matrix.Common
         /// the tool marks it updated in the system data file.
         /// </summary>
         public ISystemDirectory ConfigurationSystem { get; }
+
+        /// <summary>
+        /// The Configuration Tool's own files.
+        /// </summary>
+        public FileSystemDirectory ConfigurationTool { get; }
 
         /// <summary>
         /// The state that the programs of this PC share: the last update of the configuration

@@ -35,5 +35,35 @@ namespace Matrix.Common
         public const string EnterMigrationCode = "Enter the migration code:";
         public const string MigrationHint = "The migration code comes with the license file.";
         public const string EnterValidMigrationCode = "Enter a valid migration code.";
+
+        // Configuration Tool
+        public const string BuildingSchematicContainsDevices = "The building schematic contains devices.";
+        public const string CancelBuildingSchematics = "Cancel the changes to the building schematics?";
+        public const string CannotEditDamperToFan = "A damper column cannot be changed to a fan column.";
+        public const string CannotEditFanToDamper = "A fan column cannot be changed to a damper column.";
+        public const string CannotEditShaftToDamper = "A shaft column cannot be changed to a damper column.";
+        public const string CannotEditShaftToFan = "A shaft column cannot be changed to a fan column.";
+        public const string CannotEditStaicaseToDamper = "A staircase column cannot be changed to a damper column.";
+        public const string CannotEditStaicaseToFan = "A staircase column cannot be changed to a fan column.";
+        public const string ColumnContainDevice = "The column contains devices.";
+        public const string CustomizeBuilding = "Customize Building";
+        public const string CustomizeBuildingLayout = "Customize the building layout?";
+        public const string DeleteSmokeoperation = "Delete the smoke control operations of %1?";
+        public const string DXFValidationMsg = "The DXF file is not supported:";
+        public const string FileNotSupportedMsg = "File Not Supported";
+        public const string FloorContainsDevices = "The floor contains devices.";
+        public const string FloorCountValidation = "A building needs at least one floor or basement.";
+        public const string FloorLabelCannotAdd = "A floor label column cannot be added.";
+        public const string FloorLabelCannotRemove = "The last floor label column cannot be removed.";
+        public const string FloorLabelRequired = "Every floor needs a floor label.";
+        public const string Left = "Left";
+        public const string MaximumFiveColumnsAllowed = "At most five columns are allowed.";
+        public const string MinimumThreeCoulumnRequired = "At least three columns are required.";
+        public const string PleaseSelectColumn = "Please select a column.";
+        public const string Right = "Right";
+        public const string SecurityLogEntryForMonitoringProfilesAdded = "Monitoring profile %1 added.";
+        public const string SecurityLogMonitoringProfilesWindowName = "Monitoring Profiles";
+        public const string UniqueFloorLabelRequired = "The floor labels of building %BuildingName must be unique.";
+        public const string UniqueNameRequired = "Every building needs a unique name.";
     }
 }

@@ -15,5 +15,10 @@ namespace Matrix.Common
         /// The folder of the configuration files that the tools share (EncryptedConfiguration.DAT ...).
         /// </summary>
         public static string SystemResourcePath => Path.Combine(RootPath, "SystemResource");
+
+        /// <summary>
+        /// The live data folder, which holds the systems of this PC.
+        /// </summary>
+        public static string RootDataPath => Path.Combine(RootPath, "LiveData");
     }
 }

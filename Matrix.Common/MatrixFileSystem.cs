@@ -11,7 +11,7 @@ namespace Matrix.Common
         public MatrixFileSystem()
         {
             Applications = new ApplicationsDirectory(Path.Combine(MatrixApplication.RootPath, "Applications"));
-            LiveData = new LiveDataDirectory(Path.Combine(MatrixApplication.RootPath, "LiveData"));
+            LiveData = new LiveDataDirectory(MatrixApplication.RootDataPath);
             Pc = new PcDirectory();
         }
 
@@ -36,14 +36,19 @@ namespace Matrix.Common
         /// </summary>
         public ISystemDirectory ConfigurationSystem => LiveData.ConfigurationSystem;
 
-        public string CreatePath(string directory, string name)
+        public string CreatePath(string directory, params string[] names)
         {
-            return directory.CombinePaths(name);
+            return directory.CombinePaths(names);
         }
 
         public ISystemDirectory GetSystemDirectory(string directory)
         {
             return new SystemDirectory(directory);
+        }
+
+        public ISystemDirectory FromMatrixDbFile(string matrixDbFile)
+        {
+            return GetSystemDirectory(Path.GetDirectoryName(matrixDbFile));
         }
 
         public bool FileExists(string file)

@@ -12,6 +12,12 @@ namespace Matrix.Common
         /// 0 when nobody is logged in.
         /// </summary>
         public int CurrentlyLoggedInUserId { get; set; }
+
+        /// <summary>
+        /// The security flags of the log-in on this PC; with 1024 the Configuration Tool opens the
+        /// live system without a log-in of its own.
+        /// </summary>
+        public int UserSecurityLevel { get; set; }
     }
 
     public sealed class SystemDataFile
@@ -32,7 +38,8 @@ namespace Matrix.Common
             {
                 return new SystemData
                 {
-                    CurrentlyLoggedInUserId = int.TryParse(file.Get("CurrentlyLoggedInUserId", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var id) ? id : 0
+                    CurrentlyLoggedInUserId = int.TryParse(file.Get("CurrentlyLoggedInUserId", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var id) ? id : 0,
+                    UserSecurityLevel = int.TryParse(file.Get("UserSecurityLevel", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var level) ? level : 0
                 };
             }
         }

@@ -26,6 +26,8 @@ namespace Matrix.Common
 
         public string MatrixDataFile => Directory.CombinePaths(MatrixDataFileName);
 
+        public string MatrixXmlFile => Directory.CombinePaths("Matrix.xml");
+
         /// <summary>
         /// The floor plan images of the screens.
         /// </summary>
@@ -66,6 +68,11 @@ namespace Matrix.Common
         {
             foreach (var file in GetFiles(true))
                 File.Delete(file);
+        }
+
+        public void Delete()
+        {
+            System.IO.Directory.Delete(Directory, true);
         }
     }
 }

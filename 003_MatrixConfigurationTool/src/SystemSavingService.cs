@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Matrix.Common;
-using Matrix.ConfigurationToolCommon;
 using Prism.Events;
 
 namespace Matrix.ConfigurationTool

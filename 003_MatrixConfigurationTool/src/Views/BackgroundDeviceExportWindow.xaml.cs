@@ -1,8 +1,5 @@
 using Matrix.ConfigurationTool.ViewModels;
 using Matrix.Common;
-using Matrix.Common.Ui.Converters;
-using Matrix.Common.Ui.Helpers;
-using Matrix.Common.Ui.Interfaces;
 using Matrix.Common.Ui.Views;
 using System.CodeDom.Compiler;
 using System.Windows;

@@ -34,5 +34,39 @@ namespace Matrix.Common.Data.Initialization
             IsAdminPasswordPromptIncluded = true;
             return this;
         }
+
+        // The steps below are asked for by the programs but taken by no procedure here: the
+        // procedures show no window to prompt with, the systems hold no system password and no
+        // default files, and the floor plans are kept in the infinite canvas's form already.
+
+        /// <summary>The floor plans of an older system are to be converted to the infinite canvas.</summary>
+        public Configuration IncludeFloorplanToInfiniteCanvasUpgrader()
+        {
+            return this;
+        }
+
+        /// <summary>The procedure is to show its progress; <paramref name="directory"/> is the program's data folder.</summary>
+        public Configuration IncludeProgress(string directory)
+        {
+            return this;
+        }
+
+        /// <summary>The system's password is to be asked for before the system is opened.</summary>
+        public Configuration IncludeSystemPasswordPrompt()
+        {
+            return this;
+        }
+
+        /// <summary>The user is to be asked for the system's description.</summary>
+        public Configuration IncludeSystemDescriptionPrompt()
+        {
+            return this;
+        }
+
+        /// <summary>The default files are not to be added to the system.</summary>
+        public Configuration ExcludeDefaultFiles()
+        {
+            return this;
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace Matrix.Common.Data.Initialization
     /// Makes a new system in the configured folder: its file folders, an empty Matrix database
     /// and its data file.
     /// </summary>
-    public sealed class Creator
+    public sealed class Creator : IProcedure
     {
         public Creator(Configuration configuration)
         {

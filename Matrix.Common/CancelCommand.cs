@@ -1,0 +1,46 @@
+using System;
+using System.Windows.Input;
+
+namespace Matrix.Common
+{
+    /// <summary>
+    /// A command whose action tells whether it went through: false keeps a window open or stops a
+    /// close.
+    /// </summary>
+    public interface ICancelCommand : ICommand
+    {
+        /// <param name="query">Passed to the action: true when the user asked for it and it may be refused.</param>
+        bool Execute(bool query);
+    }
+
+    /// <summary>
+    /// An ICancelCommand over a function; run as a plain ICommand (a button), it is asked with
+    /// query true and its result is dropped.
+    /// </summary>
+    public class DelegateCancelCommand : ICancelCommand
+    {
+        private readonly Func<bool, bool> execute;
+
+        public DelegateCancelCommand(Func<bool, bool> execute)
+        {
+            this.execute = execute ?? throw new ArgumentNullException(nameof(execute));
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public bool Execute(bool query)
+        {
+            return execute(query);
+        }
+
+        void ICommand.Execute(object parameter)
+        {
+            execute(true);
+        }
+    }
+}
