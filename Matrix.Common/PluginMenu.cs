@@ -59,6 +59,12 @@ namespace Matrix.Common
 
         private IDictionary<string, string> Values { get; }
 
+        /// <summary>The menu text (Name=), which also names the command.</summary>
+        public string Name => Values.GetValueOrDefault("Name", string.Empty);
+
+        /// <summary>The command sent to the panel (CommandId=), 0 when the item has none.</summary>
+        public int CommandId => int.Parse(Values.GetValueOrDefault("CommandId", "0"), CultureInfo.InvariantCulture);
+
         /// <summary>
         /// An item that starts a program (Application=1) rather than sending a command.
         /// </summary>

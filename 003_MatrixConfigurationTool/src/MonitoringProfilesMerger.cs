@@ -30,7 +30,7 @@ namespace Matrix.ConfigurationTool
             SourceDb.GetMonitoringProfileList().ToList().ForEachWithProgress(old =>
             {
                 var @new = new DbMonitoringProfile();
-                DestinationDb.NewMonitoringProfile(ref @new, old.Name);
+                DestinationDb.NewMonitoringProfile(ref @new, old.Description);
 
                 foreach (var assignment in SourceDb.GetMonitoringProfileAssignmentList(old.MonitoringProfileKey).ToList())
                 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Matrix.Common;
-using Matrix.ConfigurationToolCommon;
 using Prism.Events;
 
 namespace Matrix.ConfigurationTool
@@ -101,7 +100,7 @@ namespace Matrix.ConfigurationTool
                                                                         };
                                                xcopy.Execute(FileSystem.ConfigurationSystem.Directory, savePath);
                                            },
-                   "Saving...".Translate(9591), canCancel: false);
+                   "Saving...".Translate(9591));
 
                 // Discard the original System folder in LiveData after the save as has completed
                 var sourceSystem = FileSystem.FromMatrixDbFile(FileSystem.CreatePath(FileSystem.LiveData.Directory,

@@ -65,6 +65,8 @@ namespace Matrix.Common
 
         bool NewNode(ref DbNode node, int networkNum, string address, string description, int nodeType);
 
+        bool DeleteNode(ref DbNode node);
+
         MatrixDBList<DbDevice> GetDeviceList();
 
         MatrixDBList<DbDevice> GetDeviceListByLocation(int networkNum, string nodeAddress);
@@ -78,6 +80,8 @@ namespace Matrix.Common
         bool NewDevice(ref DbDevice device, int networkNum, string nodeAddress, string address, string description, int deviceType, int autoNavigate, string pointAlias);
 
         bool MoveDeviceNode(ref DbDevice device, int networkNum, string nodeAddress, string address);
+
+        bool WriteDevice(ref DbDevice device);
 
         IconMatrixDBList GetIconList();
 
@@ -173,6 +177,18 @@ namespace Matrix.Common
 
         bool NewMacro(ref DbMacro macro, string description);
 
+        bool GetMacro(ref DbMacro macro, int macroKey);
+
+        bool WriteMacro(ref DbMacro macro);
+
+        bool DeleteMacro(ref DbMacro macro);
+
+        MatrixDBList<DbMacroOption> GetMacroOptionList(int macroKey);
+
+        bool NewMacroOption(ref DbMacroOption option, int macroKey, int networkNum, string nodeAddress, string pointAddress, int macroAction);
+
+        bool DeleteMacroOption(ref DbMacroOption option);
+
         MatrixDBList<DbAudioGroup> GetAudioGroupList();
 
         bool NewAudioGroup(ref DbAudioGroup audioGroup, string description, int type, int input);
@@ -223,13 +239,61 @@ namespace Matrix.Common
 
         bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name);
 
+        bool GetMonitoringProfile(ref DbMonitoringProfile profile, int monitoringProfileKey);
+
+        bool WriteMonitoringProfile(ref DbMonitoringProfile profile);
+
         MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey);
 
         bool NewMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status, int networkNum, string nodeAddress);
 
+        MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileStatusAssignmentList(int monitoringProfileKey);
+
+        bool NewMonitoringProfileStatusAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status);
+
+        bool DeleteMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment);
+
         MatrixDBList<DbUser> GetUserList();
 
+        bool GetUser(ref DbUser user, int userKey);
+
         bool NewUser(ref DbUser user, string firstName, int passwordAlgorithm, string passwordHash, int monitoringProfileKey, int controlProfileKey);
+
+        BuildingDetailsMatrixDBList BuildingDetailsGetList();
+
+        bool BuildingDetailsNew(ref DbBuildingDetails building, uint floorCount, uint basementCount, string description);
+
+        bool WriteBuildingDetails(ref DbBuildingDetails building);
+
+        bool BuildingDetailsDelete(ref DbBuildingDetails building);
+
+        MatrixDBList<DbFloorMapping> FloorMappingGetList();
+
+        bool FloorMappingNew(ref DbFloorMapping floor, uint buildingId, uint floorLevel, string description);
+
+        bool WriteFloorMapping(ref DbFloorMapping floor);
+
+        bool FloorMappingDelete(ref DbFloorMapping floor);
+
+        MatrixDBList<DbBuildingSchematicsLayout> BuildingSchematicsLayoutGetList();
+
+        bool BuildingSchematicsLayoutNew(ref DbBuildingSchematicsLayout column, int buildingId, int columnNumber, string columnName, int columnType);
+
+        bool BuildingSchematicsLayoutWrite(ref DbBuildingSchematicsLayout column);
+
+        bool BuildingSchematicsLayoutDelete(ref DbBuildingSchematicsLayout column);
+
+        MatrixDBList<DbSmokeControlDevice> SmokeControlDeviceGetList();
+
+        bool SmokeControlDeviceNew(ref DbSmokeControlDevice device, int deviceId, int floorId, int floorAreaId);
+
+        bool WriteSmokeControlDevice(ref DbSmokeControlDevice device);
+
+        MatrixDBList<DbSmokeControlZone> SmokeControlZoneGetList();
+
+        bool SmokeControlZoneNew(ref DbSmokeControlZone zone, int screenId, int color, int objectId, int pattern);
+
+        bool WriteSmokeControlZone(ref DbSmokeControlZone zone);
     }
 
     public static class MatrixDBExtensions
@@ -239,6 +303,12 @@ namespace Matrix.Common
         {
             screen = default(DbScreen);
             return db.GetScreen(ref screen, screenKey);
+        }
+
+        /// <summary>NewIconLink for callers that hold the link type as the enum.</summary>
+        public static bool NewIconLink(this IMatrixDB db, ref DbIconLink link, int iconKey, string fileName, DbIconLinkTypeEnum type)
+        {
+            return db.NewIconLink(ref link, iconKey, fileName, (int)type);
         }
     }
 
@@ -274,6 +344,14 @@ namespace Matrix.Common
     public sealed class DeviceIconMatrixDBList : MatrixDBList<DbDeviceIcon>
     {
         internal DeviceIconMatrixDBList(IEnumerable<DbDeviceIcon> items)
+            : base(items)
+        {
+        }
+    }
+
+    public sealed class BuildingDetailsMatrixDBList : MatrixDBList<DbBuildingDetails>
+    {
+        internal BuildingDetailsMatrixDBList(IEnumerable<DbBuildingDetails> items)
             : base(items)
         {
         }

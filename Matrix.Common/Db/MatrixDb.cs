@@ -77,7 +77,8 @@ namespace Matrix.Common
             yield return Table("Chemical", Key("ChemicalKey"), Text("Name"), Long("HealthHazard"), Long("Flammability"), Long("Reactivity"), Text("File"), Text("CustomSpecialHazard"),
                 YesNo("AvoidWater"), YesNo("IsOxidizer"), YesNo("IsSimpleAsphyxiant"), YesNo("IsCorrosive"), YesNo("IsPoisonous"), YesNo("IsCryogenic"), YesNo("IsRadioactive"), YesNo("IsAcid"), YesNo("IsAlkaline"), YesNo("IsCombustionToxic"));
             yield return Table("DefaultDeviceIcon", Long("DeviceTypeKey"), Text("IconPath"));
-            yield return Table("Macros", Key("MacroKey"), Text("Description"));
+            yield return Table("Macros", Key("MacroKey"), Text("Description"), YesNo("RequireConfirmation"), Long("MultiFunctionAction"), Text("MacroGroup"));
+            yield return Table("MacroOptions", Long("MacroKey"), Long("DeviceKey"), Long("Action"));
             yield return Table("AudioGroups", Key("AudioGroupKey"), Text("Name"), Long("Type"), Long("Input"));
             yield return Table("AudioPoints", Long("AudioGroupKey"), Long("LinkType"), Text("LinkKey"), Long("ZoneNum"));
             yield return Table("DvcInputs", Long("Input"), Text("Description"), Long("Priority"), Long("InputType"));
@@ -88,6 +89,11 @@ namespace Matrix.Common
             yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));
             yield return Table("MonitoringAssignments", Long("ProfileKey"), Long("LocationKey"), Long("Status"));
             yield return Table("Users", Key("UserKey"), Text("FirstName"), Long("PasswordAlgorithm"), Text("PasswordHash"), Long("MonitoringProfileKey"), Long("ControlProfileKey"));
+            yield return Table("BuildingDetails", Key("ID"), Text("Description"), Long("FloorCount"), Long("BasementCount"));
+            yield return Table("FloorMapping", Key("ID"), Long("BuildingID"), Text("Description"), Long("FloorLevel"));
+            yield return Table("BuildingSchematicsLayout", Key("ID"), Long("BuildingID"), Long("ColumnNumber"), Text("ColumnName"), Long("ColumnType"));
+            yield return Table("SmokeControlDevice", Long("DeviceID"), Long("FloorID"), Long("FloorAreaID"), Long("ZoneID"));
+            yield return Table("SmokeControlZone", Key("ZoneID"), Long("ScreenID"), Long("ObjectID"), Long("Color"), Long("Pattern"));
         }
 
         #region Networks and gateways
@@ -301,6 +307,11 @@ namespace Matrix.Common
             return true;
         }
 
+        public bool DeleteNode(ref DbNode node)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [DeviceLocations] WHERE [Net] = @p0 AND [Node] = @p1", node.NetworkNum, node.Address) > 0;
+        }
+
         public MatrixDBList<DbDevice> GetDeviceList() => ReadList(ReadDevice, DeviceQuery + " ORDER BY [DeviceKey]");
 
         public MatrixDBList<DbDevice> GetDeviceListByLocation(int networkNum, string nodeAddress)
@@ -359,6 +370,14 @@ namespace Matrix.Common
             device.NodeAddress = nodeAddress;
             device.Address = address;
             return true;
+        }
+
+        /// <summary>Writes the description, type, navigation and alias; MoveDeviceNode changes the address.</summary>
+        public bool WriteDevice(ref DbDevice device)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [MatrixDevice] SET [Description] = @p1, [DeviceType] = @p2, [AutoNavigate] = @p3, [PointAlias] = @p4 WHERE [DeviceKey] = @p0",
+                device.DeviceKey, device.Description, device.DeviceType, device.AutoNavigate, device.PointAlias) > 0;
         }
 
         private static DbNode ReadNode(IRecordset rs) => new DbNode
@@ -606,7 +625,7 @@ namespace Matrix.Common
             link.IconLinkKey = Database.Insert("INSERT INTO [IconLink] ([IconKey], [LinkType], [LinkedFile]) VALUES (@p0, @p1, @p2)", iconKey, type, fileName);
             link.IconKey = iconKey;
             link.FileName = fileName;
-            link.Type = type;
+            link.Type = (DbIconLinkTypeEnum)type;
             return true;
         }
 
@@ -722,7 +741,7 @@ namespace Matrix.Common
             IconLinkKey = (int)rs["IconLinkKey"],
             IconKey = (int)rs["IconKey"],
             FileName = (string)rs["LinkedFile"],
-            Type = (int)rs["LinkType"]
+            Type = (DbIconLinkTypeEnum)(int)rs["LinkType"]
         };
 
         private static DbDefaultDeviceIcon ReadDefaultDeviceIcon(IRecordset rs) => new DbDefaultDeviceIcon
@@ -808,13 +827,59 @@ namespace Matrix.Common
 
         public MatrixDBList<DbMacro> GetMacroList()
         {
-            return ReadList(rs => new DbMacro { MacroKey = (int)rs["MacroKey"], Description = (string)rs["Description"] }, "SELECT * FROM [Macros] ORDER BY [MacroKey]");
+            return ReadList(ReadMacro, "SELECT * FROM [Macros] ORDER BY [MacroKey]");
+        }
+
+        public bool GetMacro(ref DbMacro macro, int macroKey)
+        {
+            return Read(ref macro, ReadMacro, "SELECT * FROM [Macros] WHERE [MacroKey] = @p0", macroKey);
+        }
+
+        public bool WriteMacro(ref DbMacro macro)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [Macros] SET [Description] = @p1, [RequireConfirmation] = @p2, [MultiFunctionAction] = @p3, [MacroGroup] = @p4 WHERE [MacroKey] = @p0",
+                macro.MacroKey, macro.Description, macro.RequireConfirmation, macro.MultiFunctionAction, macro.MacroGroup) > 0;
+        }
+
+        /// <summary>Deletes the macro with its options.</summary>
+        public bool DeleteMacro(ref DbMacro macro)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [MacroOptions] WHERE [MacroKey] = @p0", macro.MacroKey);
+            return Database.ExecuteNonQuery("DELETE FROM [Macros] WHERE [MacroKey] = @p0", macro.MacroKey) > 0;
+        }
+
+        public MatrixDBList<DbMacroOption> GetMacroOptionList(int macroKey)
+        {
+            return ReadList(
+                rs => new DbMacroOption { MacroKey = (int)rs["MacroKey"], NetworkNum = (int)rs["Net"], NodeAddress = (string)rs["Node"], PointAddress = (string)rs["Point"], MacroAction = (int)rs["Action"] },
+                "SELECT [MacroOptions].*, [Net], [Node], [Point] FROM ([MacroOptions] INNER JOIN [MatrixDevice] ON [MatrixDevice].[DeviceKey] = [MacroOptions].[DeviceKey]) INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey] WHERE [MacroKey] = @p0",
+                macroKey);
+        }
+
+        /// <summary>The device must exist; without it nothing is added.</summary>
+        public bool NewMacroOption(ref DbMacroOption option, int macroKey, int networkNum, string nodeAddress, string pointAddress, int macroAction)
+        {
+            var device = default(DbDevice);
+            if (!GetDevice(ref device, networkNum, nodeAddress, pointAddress))
+                return false;
+
+            Database.ExecuteNonQuery("INSERT INTO [MacroOptions] ([MacroKey], [DeviceKey], [Action]) VALUES (@p0, @p1, @p2)", macroKey, device.DeviceKey, macroAction);
+            option = new DbMacroOption { MacroKey = macroKey, NetworkNum = networkNum, NodeAddress = nodeAddress, PointAddress = pointAddress, MacroAction = macroAction };
+            return true;
+        }
+
+        public bool DeleteMacroOption(ref DbMacroOption option)
+        {
+            var device = default(DbDevice);
+            return GetDevice(ref device, option.NetworkNum, option.NodeAddress, option.PointAddress)
+                && Database.ExecuteNonQuery("DELETE FROM [MacroOptions] WHERE [MacroKey] = @p0 AND [DeviceKey] = @p1", option.MacroKey, device.DeviceKey) > 0;
         }
 
         public bool NewMacro(ref DbMacro macro, string description)
         {
             var key = Database.Insert("INSERT INTO [Macros] ([Description]) VALUES (@p0)", description);
-            macro = new DbMacro { MacroKey = key, Description = description };
+            macro = new DbMacro { MacroKey = key, Description = description, MacroGroup = string.Empty };
             return true;
         }
 
@@ -885,6 +950,15 @@ namespace Matrix.Common
         {
             return Database.ExecuteNonQuery("DELETE FROM [OutputAppliance] WHERE [OutputKey] = @p0", appliance.OutputKey) > 0;
         }
+
+        private static DbMacro ReadMacro(IRecordset rs) => new DbMacro
+        {
+            MacroKey = (int)rs["MacroKey"],
+            Description = (string)rs["Description"],
+            RequireConfirmation = (bool)rs["RequireConfirmation"],
+            MultiFunctionAction = (DbMacroMultiFunctionActionEnum)(int)rs["MultiFunctionAction"],
+            MacroGroup = (string)rs["MacroGroup"]
+        };
 
         private static DbOutputAppliance ReadOutputAppliance(IRecordset rs) => new DbOutputAppliance
         {
@@ -977,13 +1051,23 @@ namespace Matrix.Common
 
         public MatrixDBList<DbMonitoringProfile> GetMonitoringProfileList()
         {
-            return ReadList(rs => new DbMonitoringProfile { MonitoringProfileKey = (int)rs["ProfileKey"], Name = (string)rs["Name"] }, "SELECT * FROM [MonitoringProfiles] ORDER BY [ProfileKey]");
+            return ReadList(ReadMonitoringProfile, "SELECT * FROM [MonitoringProfiles] ORDER BY [ProfileKey]");
+        }
+
+        public bool GetMonitoringProfile(ref DbMonitoringProfile profile, int monitoringProfileKey)
+        {
+            return Read(ref profile, ReadMonitoringProfile, "SELECT * FROM [MonitoringProfiles] WHERE [ProfileKey] = @p0", monitoringProfileKey);
+        }
+
+        public bool WriteMonitoringProfile(ref DbMonitoringProfile profile)
+        {
+            return Database.ExecuteNonQuery("UPDATE [MonitoringProfiles] SET [Name] = @p1 WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey, profile.Description) > 0;
         }
 
         public bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name)
         {
             var key = Database.Insert("INSERT INTO [MonitoringProfiles] ([Name]) VALUES (@p0)", name);
-            profile = new DbMonitoringProfile { MonitoringProfileKey = key, Name = name };
+            profile = new DbMonitoringProfile { MonitoringProfileKey = key, Description = name };
             return true;
         }
 
@@ -1007,19 +1091,38 @@ namespace Matrix.Common
             return true;
         }
 
-        public MatrixDBList<DbUser> GetUserList()
+        /// <summary>The assignments of the profile that name a status and no node.</summary>
+        public MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileStatusAssignmentList(int monitoringProfileKey)
         {
             return ReadList(
-                rs => new DbUser
-                {
-                    UserKey = (int)rs["UserKey"],
-                    FirstName = (string)rs["FirstName"],
-                    PasswordAlgorithm = (int)rs["PasswordAlgorithm"],
-                    PasswordHash = (string)rs["PasswordHash"],
-                    MonitoringProfileKey = (int)rs["MonitoringProfileKey"],
-                    ControlProfileKey = (int)rs["ControlProfileKey"]
-                },
-                "SELECT * FROM [Users] ORDER BY [UserKey]");
+                rs => new DbMonitoringProfileAssignment { MonitoringProfileKey = (int)rs["ProfileKey"], Status = (int)rs["Status"] },
+                "SELECT * FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0 AND [LocationKey] = 0",
+                monitoringProfileKey);
+        }
+
+        public bool NewMonitoringProfileStatusAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [MonitoringAssignments] ([ProfileKey], [LocationKey], [Status]) VALUES (@p0, 0, @p1)", monitoringProfileKey, status);
+            assignment = new DbMonitoringProfileAssignment { MonitoringProfileKey = monitoringProfileKey, Status = status };
+            return true;
+        }
+
+        /// <summary>Deletes the node's assignment, or with no node the status assignment.</summary>
+        public bool DeleteMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment)
+        {
+            if (assignment.NodeAddress == null)
+                return Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0 AND [LocationKey] = 0 AND [Status] = @p1", assignment.MonitoringProfileKey, assignment.Status) > 0;
+
+            var node = default(DbNode);
+            return GetNode(ref node, assignment.NetworkNum, assignment.NodeAddress)
+                && Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0 AND [LocationKey] = @p1", assignment.MonitoringProfileKey, node.NodeKey) > 0;
+        }
+
+        public MatrixDBList<DbUser> GetUserList() => ReadList(ReadUser, "SELECT * FROM [Users] ORDER BY [UserKey]");
+
+        public bool GetUser(ref DbUser user, int userKey)
+        {
+            return Read(ref user, ReadUser, "SELECT * FROM [Users] WHERE [UserKey] = @p0", userKey);
         }
 
         public bool NewUser(ref DbUser user, string firstName, int passwordAlgorithm, string passwordHash, int monitoringProfileKey, int controlProfileKey)
@@ -1039,6 +1142,22 @@ namespace Matrix.Common
             return true;
         }
 
+        private static DbMonitoringProfile ReadMonitoringProfile(IRecordset rs) => new DbMonitoringProfile
+        {
+            MonitoringProfileKey = (int)rs["ProfileKey"],
+            Description = (string)rs["Name"]
+        };
+
+        private static DbUser ReadUser(IRecordset rs) => new DbUser
+        {
+            UserKey = (int)rs["UserKey"],
+            FirstName = (string)rs["FirstName"],
+            PasswordAlgorithm = (int)rs["PasswordAlgorithm"],
+            PasswordHash = (string)rs["PasswordHash"],
+            MonitoringProfileKey = (int)rs["MonitoringProfileKey"],
+            ControlProfileKey = (int)rs["ControlProfileKey"]
+        };
+
         private static DbControlProfile ReadControlProfile(IRecordset rs) => new DbControlProfile
         {
             ControlProfileKey = (int)rs["ControlProfileKey"],
@@ -1050,6 +1169,153 @@ namespace Matrix.Common
             ControlProfileKey = (int)rs["ControlProfileKey"],
             NetworkNum = (int)rs["Net"],
             NodeAddress = (string)rs["Node"]
+        };
+
+        #endregion
+
+        #region Building schematics and smoke control
+
+        public BuildingDetailsMatrixDBList BuildingDetailsGetList()
+        {
+            return new BuildingDetailsMatrixDBList(ReadList(ReadBuildingDetails, "SELECT * FROM [BuildingDetails] ORDER BY [ID]"));
+        }
+
+        public bool BuildingDetailsNew(ref DbBuildingDetails building, uint floorCount, uint basementCount, string description)
+        {
+            var id = Database.Insert("INSERT INTO [BuildingDetails] ([Description], [FloorCount], [BasementCount]) VALUES (@p0, @p1, @p2)", description, (int)floorCount, (int)basementCount);
+            building = new DbBuildingDetails { ID = id, Description = description, FloorCount = (int)floorCount, BasementCount = (int)basementCount };
+            return true;
+        }
+
+        public bool WriteBuildingDetails(ref DbBuildingDetails building)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [BuildingDetails] SET [Description] = @p1, [FloorCount] = @p2, [BasementCount] = @p3 WHERE [ID] = @p0",
+                building.ID, building.Description, building.FloorCount, building.BasementCount) > 0;
+        }
+
+        /// <summary>Deletes the building with its floors and layout columns.</summary>
+        public bool BuildingDetailsDelete(ref DbBuildingDetails building)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [FloorMapping] WHERE [BuildingID] = @p0", building.ID);
+            Database.ExecuteNonQuery("DELETE FROM [BuildingSchematicsLayout] WHERE [BuildingID] = @p0", building.ID);
+            return Database.ExecuteNonQuery("DELETE FROM [BuildingDetails] WHERE [ID] = @p0", building.ID) > 0;
+        }
+
+        public MatrixDBList<DbFloorMapping> FloorMappingGetList() => ReadList(ReadFloorMapping, "SELECT * FROM [FloorMapping] ORDER BY [ID]");
+
+        /// <summary>The level is read as signed, so a basement passed as (uint)-1 is stored as -1.</summary>
+        public bool FloorMappingNew(ref DbFloorMapping floor, uint buildingId, uint floorLevel, string description)
+        {
+            var level = unchecked((int)floorLevel);
+            var id = Database.Insert("INSERT INTO [FloorMapping] ([BuildingID], [Description], [FloorLevel]) VALUES (@p0, @p1, @p2)", (int)buildingId, description, level);
+            floor = new DbFloorMapping { ID = id, BuildingID = (int)buildingId, Description = description, FloorLevel = level };
+            return true;
+        }
+
+        public bool WriteFloorMapping(ref DbFloorMapping floor)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [FloorMapping] SET [BuildingID] = @p1, [Description] = @p2, [FloorLevel] = @p3 WHERE [ID] = @p0",
+                floor.ID, floor.BuildingID, floor.Description, floor.FloorLevel) > 0;
+        }
+
+        public bool FloorMappingDelete(ref DbFloorMapping floor)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [FloorMapping] WHERE [ID] = @p0", floor.ID) > 0;
+        }
+
+        public MatrixDBList<DbBuildingSchematicsLayout> BuildingSchematicsLayoutGetList()
+        {
+            return ReadList(ReadBuildingSchematicsLayout, "SELECT * FROM [BuildingSchematicsLayout] ORDER BY [ID]");
+        }
+
+        public bool BuildingSchematicsLayoutNew(ref DbBuildingSchematicsLayout column, int buildingId, int columnNumber, string columnName, int columnType)
+        {
+            var id = Database.Insert(
+                "INSERT INTO [BuildingSchematicsLayout] ([BuildingID], [ColumnNumber], [ColumnName], [ColumnType]) VALUES (@p0, @p1, @p2, @p3)",
+                buildingId, columnNumber, columnName, columnType);
+            column = new DbBuildingSchematicsLayout { ID = id, BuildingID = buildingId, ColumnNumber = columnNumber, ColumnName = columnName, ColumnType = columnType };
+            return true;
+        }
+
+        public bool BuildingSchematicsLayoutWrite(ref DbBuildingSchematicsLayout column)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [BuildingSchematicsLayout] SET [BuildingID] = @p1, [ColumnNumber] = @p2, [ColumnName] = @p3, [ColumnType] = @p4 WHERE [ID] = @p0",
+                column.ID, column.BuildingID, column.ColumnNumber, column.ColumnName, column.ColumnType) > 0;
+        }
+
+        public bool BuildingSchematicsLayoutDelete(ref DbBuildingSchematicsLayout column)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [BuildingSchematicsLayout] WHERE [ID] = @p0", column.ID) > 0;
+        }
+
+        public MatrixDBList<DbSmokeControlDevice> SmokeControlDeviceGetList()
+        {
+            return ReadList(
+                rs => new DbSmokeControlDevice { DeviceID = (int)rs["DeviceID"], FloorID = (int)rs["FloorID"], FloorAreaID = (int)rs["FloorAreaID"], ZoneID = (int)rs["ZoneID"] },
+                "SELECT * FROM [SmokeControlDevice] ORDER BY [DeviceID]");
+        }
+
+        public bool SmokeControlDeviceNew(ref DbSmokeControlDevice device, int deviceId, int floorId, int floorAreaId)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [SmokeControlDevice] ([DeviceID], [FloorID], [FloorAreaID], [ZoneID]) VALUES (@p0, @p1, @p2, 0)", deviceId, floorId, floorAreaId);
+            device = new DbSmokeControlDevice { DeviceID = deviceId, FloorID = floorId, FloorAreaID = floorAreaId };
+            return true;
+        }
+
+        public bool WriteSmokeControlDevice(ref DbSmokeControlDevice device)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [SmokeControlDevice] SET [FloorID] = @p1, [FloorAreaID] = @p2, [ZoneID] = @p3 WHERE [DeviceID] = @p0",
+                device.DeviceID, device.FloorID, device.FloorAreaID, device.ZoneID) > 0;
+        }
+
+        public MatrixDBList<DbSmokeControlZone> SmokeControlZoneGetList()
+        {
+            return ReadList(
+                rs => new DbSmokeControlZone { ZoneID = (int)rs["ZoneID"], ScreenID = (int)rs["ScreenID"], ObjectID = (int)rs["ObjectID"], Color = (int)rs["Color"], Pattern = (int)rs["Pattern"] },
+                "SELECT * FROM [SmokeControlZone] ORDER BY [ZoneID]");
+        }
+
+        public bool SmokeControlZoneNew(ref DbSmokeControlZone zone, int screenId, int color, int objectId, int pattern)
+        {
+            var id = Database.Insert("INSERT INTO [SmokeControlZone] ([ScreenID], [ObjectID], [Color], [Pattern]) VALUES (@p0, @p1, @p2, @p3)", screenId, objectId, color, pattern);
+            zone = new DbSmokeControlZone { ZoneID = id, ScreenID = screenId, ObjectID = objectId, Color = color, Pattern = pattern };
+            return true;
+        }
+
+        public bool WriteSmokeControlZone(ref DbSmokeControlZone zone)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [SmokeControlZone] SET [ScreenID] = @p1, [ObjectID] = @p2, [Color] = @p3, [Pattern] = @p4 WHERE [ZoneID] = @p0",
+                zone.ZoneID, zone.ScreenID, zone.ObjectID, zone.Color, zone.Pattern) > 0;
+        }
+
+        private static DbBuildingDetails ReadBuildingDetails(IRecordset rs) => new DbBuildingDetails
+        {
+            ID = (int)rs["ID"],
+            Description = (string)rs["Description"],
+            FloorCount = (int)rs["FloorCount"],
+            BasementCount = (int)rs["BasementCount"]
+        };
+
+        private static DbFloorMapping ReadFloorMapping(IRecordset rs) => new DbFloorMapping
+        {
+            ID = (int)rs["ID"],
+            BuildingID = (int)rs["BuildingID"],
+            Description = (string)rs["Description"],
+            FloorLevel = (int)rs["FloorLevel"]
+        };
+
+        private static DbBuildingSchematicsLayout ReadBuildingSchematicsLayout(IRecordset rs) => new DbBuildingSchematicsLayout
+        {
+            ID = (int)rs["ID"],
+            BuildingID = (int)rs["BuildingID"],
+            ColumnNumber = (int)rs["ColumnNumber"],
+            ColumnName = (string)rs["ColumnName"],
+            ColumnType = (int)rs["ColumnType"]
         };
 
         #endregion

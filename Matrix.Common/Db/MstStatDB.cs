@@ -22,6 +22,10 @@ namespace Matrix.Common.Db
         IEnumerable<PointTypeCategory> GetPointTypeCategories();
 
         StatusClass GetStatusClass(int id);
+
+        IEnumerable<Status> GetStatuses();
+
+        IEnumerable<FloorAreas> GetFloorAreas();
     }
 
     /// <summary>An application type: a kind of network, program or appliance.</summary>
@@ -48,6 +52,9 @@ namespace Matrix.Common.Db
     public sealed class DeviceType
     {
         public const int DeviceTypeUnavailable = 0;
+
+        /// <summary>A smoke-control operation, which the zones drawn on screens are linked to.</summary>
+        public const int SmokeControl_Operation = 200;
 
         public int Id { get; set; }
 
@@ -78,6 +85,27 @@ namespace Matrix.Common.Db
         public string DefaultAudioFile { get; set; }
     }
 
+    /// <summary>An event status of the panels and the status class it belongs to.</summary>
+    public sealed class Status
+    {
+        public int Id { get; set; }
+
+        public string OffNormalName { get; set; }
+
+        /// <summary>The string number of the off-normal name.</summary>
+        public int NumOffNormal { get; set; }
+
+        public int StatusClass { get; set; }
+    }
+
+    /// <summary>A kind of column of a building schematic (staircase, floor area, fans ...).</summary>
+    public sealed class FloorAreas
+    {
+        public int Id { get; set; }
+
+        public string Description { get; set; }
+    }
+
     public sealed class MstStatDB : IMstStatDB
     {
         public MstStatDB(string filePath)
@@ -98,7 +126,9 @@ namespace Matrix.Common.Db
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description")),
-                    Table("StatusClass", Long("Id"), Text("DefaultAudioFile"))
+                    Table("StatusClass", Long("Id"), Text("DefaultAudioFile")),
+                    Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass")),
+                    Table("FloorAreas", Long("Id"), Text("Description"))
                 });
             }
         }
@@ -118,6 +148,12 @@ namespace Matrix.Common.Db
 
         public StatusClass GetStatusClass(int id) =>
             Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public IEnumerable<Status> GetStatuses() =>
+            Read(rs => new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"] }, "SELECT * FROM [Status] ORDER BY [Id]");
+
+        public IEnumerable<FloorAreas> GetFloorAreas() =>
+            Read(rs => new FloorAreas { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [FloorAreas] ORDER BY [Id]");
 
         public void Dispose() => Database.Dispose();
 

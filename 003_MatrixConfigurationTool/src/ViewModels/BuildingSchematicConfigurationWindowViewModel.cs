@@ -329,8 +329,7 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
             if (HasChanges)
             {
-                DialogService dialogService = new DialogService();
-                if (!dialogService.YesNo(MLStrings.CancelBuildingSchematics, "Configuration Tool".Translate(6132)))
+                if (!DialogService.YesNo(MLStrings.CancelBuildingSchematics, "Configuration Tool".Translate(6132)))
                 {
                     return false;
                 }
@@ -742,7 +741,7 @@ namespace Matrix.ConfigurationTool.ViewModels
                 _BuildingSchematics.Value.HasChanges = true;
                 AddDefaultlayout(_BuildingSchematics.Value);
                 DialogCommand dialog = new DialogCommand(new DialogLauncher(DialogService), () => { return CreateBuildingLayoutCustomizationWindow(); });
-                var result = new DialogService().YesNo(MLStrings.CustomizeBuildingLayout, MLStrings.CustomizeBuilding);
+                var result = DialogService.YesNo(MLStrings.CustomizeBuildingLayout, MLStrings.CustomizeBuilding);
                 if (result)
                 {
                     dialog.Execute(_BuildingSchematics.Value);

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Unity;
-using Unity.Attributes;
 
 namespace Matrix.ConfigurationTool.ViewModels
 {

@@ -168,6 +168,8 @@ namespace Matrix.ConfigurationTool.ViewModels
         }
         public virtual bool IsValid => true;
 
+        public abstract bool IsDirty { get; }
+
         public bool IsReadOnly
         {
             get => _isReadOnly;

@@ -1,12 +1,10 @@
-using MatrixCommon = Matrix.Common;
-
 namespace Matrix.ConfigurationTool.ViewModels
 {
     /// <summary>
     ///  This class specifies a view model associated with a NavigationElementDisplay value.
     /// </summary>
     ///
-    internal sealed class NavigationElementDisplayViewModel : NamedEnumViewModel<MatrixCommon.NavigationElementDisplay>
+    internal sealed class NavigationElementDisplayViewModel : NamedEnumViewModel<NavigationElementDisplay>
     {
         #region Constructors
         /// <summary>
@@ -14,7 +12,7 @@ namespace Matrix.ConfigurationTool.ViewModels
         /// </summary>
         /// <param name="value">The enum value.</param>
         /// <param name="name">The localized name for the enum value.</param>
-        public NavigationElementDisplayViewModel(MatrixCommon.NavigationElementDisplay value, string name) : base(value, name)
+        public NavigationElementDisplayViewModel(NavigationElementDisplay value, string name) : base(value, name)
         {
         }
         #endregion

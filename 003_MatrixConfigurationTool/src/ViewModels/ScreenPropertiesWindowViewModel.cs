@@ -1,5 +1,3 @@
-using Matrix.ConfigurationTool.ViewModels.PropertiesEditors;
-
 namespace Matrix.ConfigurationTool.ViewModels
 {
     internal sealed class ScreenPropertiesWindowViewModel : EditorViewModel<ScreenViewModel>

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Matrix.ConfigurationTool
+{
+    /// <summary>
+    /// Walks the trees of view models (screens with their child screens and parents).
+    /// </summary>
+    internal static class TreeExtensions
+    {
+        /// <summary>
+        /// The item and every item below it, each before its children.
+        /// </summary>
+        public static IEnumerable<T> Flatten<T>(this T item, Func<T, IEnumerable<T>> children)
+        {
+            return item.ToEnumerable().Concat(children(item).SelectMany(child => child.Flatten(children)));
+        }
+
+        /// <summary>
+        /// The item and the items that next leads to, up to the first null; for a parent link,
+        /// the item and its ancestors.
+        /// </summary>
+        public static IEnumerable<T> Flatten<T>(this T item, Func<T, T> next)
+            where T : class
+        {
+            for (var current = item; current != null; current = next(current))
+            {
+                yield return current;
+            }
+        }
+
+        public static IEnumerable<T> ToEnumerable<T>(this T item)
+        {
+            yield return item;
+        }
+    }
+}
