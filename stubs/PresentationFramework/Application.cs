@@ -5,5 +5,9 @@ namespace System.Windows
     public class Application
     {
         public static Application Current => null;
+
+        public void Shutdown()
+        {
+        }
     }
 }
