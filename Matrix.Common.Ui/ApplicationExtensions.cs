@@ -19,5 +19,18 @@ namespace Matrix.Common
             else
                 dispatcher.Invoke(DispatcherPriority.Send, action);
         }
+
+        /// <summary>
+        /// Queues the action on the application's UI thread, to run once it is idle; at once when
+        /// there is no application.
+        /// </summary>
+        public static void InvokeUiIdle(this Application application, Action action)
+        {
+            var dispatcher = application?.Dispatcher;
+            if (dispatcher == null)
+                action();
+            else
+                dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, action);
+        }
     }
 }

@@ -24,6 +24,11 @@ namespace Matrix.Common
         public string MstStatDbFile => Path.Combine(Directory, "MstStat.mdb");
 
         /// <summary>
+        /// The empty workstation database that a new workstation starts from.
+        /// </summary>
+        public string WorkstationDbTemplateFile => Path.Combine(Directory, "Workstation.mdb");
+
+        /// <summary>
         /// The command menus of the node types, one AppName.cfg file each.
         /// </summary>
         public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");

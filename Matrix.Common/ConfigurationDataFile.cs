@@ -1,11 +1,15 @@
+using System.Globalization;
+
 namespace Matrix.Common
 {
     /// <summary>
-    /// The Configuration Tool's own settings, kept in the live data folder. It holds no value yet:
-    /// each comes with the screen of the tool that uses it.
+    /// The Configuration Tool's own settings, kept in the live data folder; each came with the
+    /// screen of the tool that uses it.
     /// </summary>
     public sealed class ConfigurationData
     {
+        /// <summary>The size of an icon that a point dragged onto the floor plan gets.</summary>
+        public double DragDropSize { get; set; } = 32;
     }
 
     public sealed class ConfigurationDataFile
@@ -19,13 +23,22 @@ namespace Matrix.Common
 
         public ConfigurationData Read()
         {
-            return new ConfigurationData();
+            var data = new ConfigurationData();
+            using (var file = new KeyValueFile(FileName))
+            {
+                if (double.TryParse(file.Get(nameof(data.DragDropSize), null), NumberStyles.Float, CultureInfo.InvariantCulture, out var size))
+                    data.DragDropSize = size;
+            }
+            return data;
         }
 
         public void Write(ConfigurationData data)
         {
             using (var file = new KeyValueFile(FileName))
+            {
+                file.Set(nameof(data.DragDropSize), data.DragDropSize.ToString(CultureInfo.InvariantCulture));
                 file.Save();
+            }
         }
     }
 }

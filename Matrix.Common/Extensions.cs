@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -40,6 +42,15 @@ namespace Matrix.Common
         public static bool IsValidIPAddress(this string value)
         {
             return value != null && value.Split('.').Length == 4 && IPAddress.TryParse(value, out _);
+        }
+
+        /// <summary>
+        /// The words of a search text, upper-cased in the current culture, each once; none for a
+        /// blank or null text.
+        /// </summary>
+        public static IReadOnlyCollection<string> ToSearchTerms(this string value)
+        {
+            return (value ?? string.Empty).ToUpper(CultureInfo.CurrentCulture).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Distinct().ToList();
         }
     }
 
@@ -131,6 +142,22 @@ namespace Matrix.Common
                     return item;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The items that are of the type, as that type.
+        /// </summary>
+        public static IEnumerable<T> TryCast<T>(this IEnumerable source)
+        {
+            return source.OfType<T>();
+        }
+
+        /// <summary>
+        /// The item at the index, or the type's default when the index is out of range.
+        /// </summary>
+        public static T GetValueAtIndexOrDefault<T>(this IList<T> source, int index)
+        {
+            return index >= 0 && index < source.Count ? source[index] : default(T);
         }
 
         public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source)

@@ -30,5 +30,8 @@ namespace Matrix.Common
         string GetFileNameWithoutExtension(string path);
 
         void CopyFile(string source, string destination, bool overwrite = false);
+
+        /// <summary>Deletes the file; one that does not exist is no error.</summary>
+        void DeleteFile(string file);
     }
 }

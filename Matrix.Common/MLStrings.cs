@@ -57,6 +57,8 @@ namespace Matrix.Common
         public const string FloorLabelCannotRemove = "The last floor label column cannot be removed.";
         public const string FloorLabelRequired = "Every floor needs a floor label.";
         public const string Left = "Left";
+        public const string LicenseRequired = "A license is required to run the Configuration Tool.";
+        public const string LinkToOperation = "Link to Operation";
         public const string MaximumFiveColumnsAllowed = "At most five columns are allowed.";
         public const string MinimumThreeCoulumnRequired = "At least three columns are required.";
         public const string PleaseSelectColumn = "Please select a column.";

@@ -70,5 +70,10 @@ namespace Matrix.Common
         {
             File.Copy(source, destination, overwrite);
         }
+
+        public void DeleteFile(string file)
+        {
+            File.Delete(file);
+        }
     }
 }

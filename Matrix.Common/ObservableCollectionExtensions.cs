@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Matrix.Common
@@ -8,6 +9,14 @@ namespace Matrix.Common
         {
             foreach (var item in items)
                 collection.Add(item);
+        }
+
+        /// <summary>
+        /// Inserts the item at the index, kept within the list: at the end when the index is past it.
+        /// </summary>
+        public static void InsertSafe<T>(this IList<T> list, int index, T item)
+        {
+            list.Insert(Math.Max(0, Math.Min(index, list.Count)), item);
         }
     }
 }

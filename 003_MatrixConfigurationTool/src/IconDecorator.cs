@@ -1,5 +1,6 @@
 using System.Windows.Media;
 using Honeywell.Ldc.Ui;
+using Matrix.Common;
 
 namespace Matrix.ConfigurationTool
 {

@@ -27,13 +27,19 @@ namespace Matrix.Common
 
         MatrixDBList<DbScreen> GetScreenList();
 
-        MatrixDBList<DbScreen> GetScreenList(int parentKey);
+        ScreenMatrixDBList GetScreenList(int parentKey);
 
         bool GetScreen(ref DbScreen screen, int screenKey);
 
         bool NewScreen(ref DbScreen screen, int parentKey, int buildingID, string description, string backgroundImage, string autoId);
 
         bool WriteScreen(ref DbScreen screen);
+
+        /// <summary>Moves the screen under the parent, to the one-based position among its children.</summary>
+        bool MoveScreen(DbScreen screen, int parentKey, int position);
+
+        /// <summary>Deletes the screen and the screens below it, with their properties, links and icon places.</summary>
+        bool DeleteScreen(DbScreen screen);
 
         MatrixDBList<DbScreenProperty> GetScreenPropertyList(int screenKey);
 
@@ -83,6 +89,9 @@ namespace Matrix.Common
 
         bool WriteDevice(ref DbDevice device);
 
+        /// <summary>Deletes the device with its icon assignments, links and macro options.</summary>
+        bool DeleteDevice(ref DbDevice device);
+
         IconMatrixDBList GetIconList();
 
         bool GetIcon(ref DbIcon icon, int iconKey);
@@ -118,6 +127,8 @@ namespace Matrix.Common
         bool WriteIconProperty(ref DbIconProperty property);
 
         bool DeleteIconProperty(ref DbIconProperty property);
+
+        MatrixDBList<DbIconScreen> GetIconScreenList();
 
         MatrixDBList<DbIconScreen> GetIconScreenListByIcon(int iconKey);
 
@@ -329,6 +340,14 @@ namespace Matrix.Common
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public void Dispose()
+        {
+        }
+    }
+
+    public sealed class ScreenMatrixDBList : MatrixDBList<DbScreen>
+    {
+        internal ScreenMatrixDBList(IEnumerable<DbScreen> items)
+            : base(items)
         {
         }
     }

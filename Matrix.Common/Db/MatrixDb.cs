@@ -23,6 +23,9 @@ namespace Matrix.Common
         /// <summary>The device links with the network, node and point address of their device.</summary>
         private const string DeviceLinkQuery = "SELECT [MatrixDeviceLinks].*, [Net], [Node], [Point] FROM ([MatrixDeviceLinks] INNER JOIN [MatrixDevice] ON [MatrixDevice].[DeviceKey] = [MatrixDeviceLinks].[DeviceKey]) INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
 
+        /// <summary>The node that stands for the smoke control system on the site network: node 0, which no panel has.</summary>
+        public const string SmokeControlNodeAddress = "N000";
+
         public MatrixDb(string filePath)
         {
             Database = new DaoDatabase(filePath, MatDBPwd);
@@ -61,7 +64,7 @@ namespace Matrix.Common
             yield return Table("Version", Text("VersionNo"));
             yield return Table("Network", Key("NetworkKey"), Text("Description"), Long("AppType"));
             yield return Table("BaseGateway", Key("GatewayKey"), Long("NetworkKey"), Text("IPAddress"));
-            yield return Table("BaseScreen", Key("ScreenKey"), Long("ParentKey"), Long("BuildingID"), Text("Description"), Text("BackgroundImage"), Text("AutoId"));
+            yield return Table("BaseScreen", Key("ScreenKey"), Long("ParentKey"), Long("BuildingID"), Text("Description"), Text("BackgroundImage"), Text("AutoId"), Long("ScreenOrder"));
             yield return Table("ScreenProperty", Key("ScreenPropertyKey"), Long("ScreenKey"), Text("PropertyName"), Memo("PropertyValue"));
             yield return Table("ScreenLink", Key("ScreenLinkKey"), Long("ScreenKey"), Text("LinkedFile"));
             yield return Table("DeviceLocations", Key("LocationKey"), Long("Net"), Text("Node"), Text("Description"), Long("NodeType"));
@@ -154,10 +157,10 @@ namespace Matrix.Common
 
         public MatrixDBList<DbScreen> GetScreenList() => ReadList(ReadScreen, "SELECT * FROM [BaseScreen] ORDER BY [ScreenKey]");
 
-        /// <summary>The children of the screen; those of HomeScreenParentId are the home screen.</summary>
-        public MatrixDBList<DbScreen> GetScreenList(int parentKey)
+        /// <summary>The children of the screen in their order; those of HomeScreenParentId are the home screen.</summary>
+        public ScreenMatrixDBList GetScreenList(int parentKey)
         {
-            return ReadList(ReadScreen, "SELECT * FROM [BaseScreen] WHERE [ParentKey] = @p0 ORDER BY [ScreenKey]", parentKey);
+            return new ScreenMatrixDBList(ReadList(ReadScreen, "SELECT * FROM [BaseScreen] WHERE [ParentKey] = @p0 ORDER BY [ScreenOrder], [ScreenKey]", parentKey));
         }
 
         public bool GetScreen(ref DbScreen screen, int screenKey)
@@ -165,10 +168,11 @@ namespace Matrix.Common
             return Read(ref screen, ReadScreen, "SELECT * FROM [BaseScreen] WHERE [ScreenKey] = @p0", screenKey);
         }
 
+        /// <summary>The new screen comes last among the parent's children.</summary>
         public bool NewScreen(ref DbScreen screen, int parentKey, int buildingID, string description, string backgroundImage, string autoId)
         {
             screen.ScreenKey = Database.Insert(
-                "INSERT INTO [BaseScreen] ([ParentKey], [BuildingID], [Description], [BackgroundImage], [AutoId]) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                "INSERT INTO [BaseScreen] ([ParentKey], [BuildingID], [Description], [BackgroundImage], [AutoId], [ScreenOrder]) VALUES (@p0, @p1, @p2, @p3, @p4, (SELECT COALESCE(MAX([ScreenOrder]), 0) + 1 FROM [BaseScreen] WHERE [ParentKey] = @p0))",
                 parentKey, buildingID, description, backgroundImage, autoId);
             screen.ParentKey = parentKey;
             screen.BuildingID = buildingID;
@@ -183,6 +187,32 @@ namespace Matrix.Common
             return Database.ExecuteNonQuery(
                 "UPDATE [BaseScreen] SET [ParentKey] = @p1, [BuildingID] = @p2, [Description] = @p3, [BackgroundImage] = @p4, [AutoId] = @p5 WHERE [ScreenKey] = @p0",
                 screen.ScreenKey, screen.ParentKey, screen.BuildingID, screen.Description, screen.BackgroundImage, screen.AutoId) > 0;
+        }
+
+        public bool MoveScreen(DbScreen screen, int parentKey, int position)
+        {
+            var keys = ReadList(rs => (int)rs["ScreenKey"], "SELECT [ScreenKey] FROM [BaseScreen] WHERE [ParentKey] = @p0 AND [ScreenKey] <> @p1 ORDER BY [ScreenOrder], [ScreenKey]", parentKey, screen.ScreenKey).ToList();
+            keys.InsertSafe(position - 1, screen.ScreenKey);
+            if (Database.ExecuteNonQuery("UPDATE [BaseScreen] SET [ParentKey] = @p1 WHERE [ScreenKey] = @p0", screen.ScreenKey, parentKey) == 0)
+                return false;
+            for (var i = 0; i < keys.Count; i++)
+                Database.ExecuteNonQuery("UPDATE [BaseScreen] SET [ScreenOrder] = @p1 WHERE [ScreenKey] = @p0", keys[i], i + 1);
+            return true;
+        }
+
+        public bool DeleteScreen(DbScreen screen)
+        {
+            using (var children = GetScreenList(screen.ScreenKey))
+            {
+                foreach (var child in children)
+                    DeleteScreen(child);
+            }
+            Database.ExecuteNonQuery("DELETE FROM [IconScreenProperty] WHERE [ScreenPropertyKey] IN (SELECT [ScreenPropertyKey] FROM [ScreenProperty] WHERE [ScreenKey] = @p0)", screen.ScreenKey);
+            foreach (var table in new[] { "ScreenProperty", "ScreenLink", "IconScreen" })
+            {
+                Database.ExecuteNonQuery($"DELETE FROM [{table}] WHERE [ScreenKey] = @p0", screen.ScreenKey);
+            }
+            return Database.ExecuteNonQuery("DELETE FROM [BaseScreen] WHERE [ScreenKey] = @p0", screen.ScreenKey) > 0;
         }
 
         public MatrixDBList<DbScreenProperty> GetScreenPropertyList(int screenKey)
@@ -380,6 +410,15 @@ namespace Matrix.Common
                 device.DeviceKey, device.Description, device.DeviceType, device.AutoNavigate, device.PointAlias) > 0;
         }
 
+        public bool DeleteDevice(ref DbDevice device)
+        {
+            foreach (var table in new[] { "DeviceIcon", "MatrixDeviceLinks", "MacroOptions" })
+            {
+                Database.ExecuteNonQuery($"DELETE FROM [{table}] WHERE [DeviceKey] = @p0", device.DeviceKey);
+            }
+            return Database.ExecuteNonQuery("DELETE FROM [MatrixDevice] WHERE [DeviceKey] = @p0", device.DeviceKey) > 0;
+        }
+
         private static DbNode ReadNode(IRecordset rs) => new DbNode
         {
             NodeKey = (int)rs["LocationKey"],
@@ -546,6 +585,8 @@ namespace Matrix.Common
         {
             return Database.ExecuteNonQuery("DELETE FROM [IconProperty] WHERE [IconPropertyKey] = @p0", property.IconPropertyKey) > 0;
         }
+
+        public MatrixDBList<DbIconScreen> GetIconScreenList() => ReadList(ReadIconScreen, "SELECT * FROM [IconScreen] ORDER BY [IconKey], [ScreenKey]");
 
         public MatrixDBList<DbIconScreen> GetIconScreenListByIcon(int iconKey)
         {

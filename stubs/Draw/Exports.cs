@@ -248,6 +248,13 @@ namespace Draw
 		public static uint element_fill_color(IElement* element) { return E(element).FillColor; }
 		public static int element_hatch_style(IElement* element) { return E(element).HatchStyle; }
 		public static int element_object_id(IElement* element) { return E(element).ObjectId; }
+		/// <summary>Adds the element to the area's selection, or takes it out.</summary>
+		public static void element_select(IElement* element, bool select)
+		{
+			ElementData e = ElementData.From(element);
+			if (e == null || e.Owner == null) { return; }
+			e.Owner.Select(e.Owner.Selected.Where(x => x != e).Concat(select ? new[] { e } : new ElementData[0]).ToList());
+		}
 		public static double icon_left(IElement* icon) { return E(icon).Left; }
 		public static void icon_left2(IElement* icon, double value) { E(icon).Left = value; }
 		public static double icon_top(IElement* icon) { return E(icon).Top; }

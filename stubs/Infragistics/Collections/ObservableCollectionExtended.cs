@@ -1,7 +1,9 @@
 // Stand-in for Infragistics' ObservableCollectionExtended<T> (InfragisticsWPF4.v17.1): the members
 // that the suite calls.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 
 namespace Infragistics.Collections
@@ -11,7 +13,50 @@ namespace Infragistics.Collections
     /// </summary>
     public class ObservableCollectionExtended<T> : ObservableCollection<T>
     {
+        private int updateCount;
+
         public event EventHandler<ItemPropertyChangedEventArgs> ItemPropertyChanged;
+
+        /// <summary>
+        /// Holds back the collection's change notices until the matching EndUpdate.
+        /// </summary>
+        public void BeginUpdate()
+        {
+            updateCount++;
+        }
+
+        /// <summary>
+        /// Ends an update; the last one gives a single Reset notice for the changes held back.
+        /// </summary>
+        public void EndUpdate()
+        {
+            if (--updateCount == 0)
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        /// <summary>
+        /// Replaces the items with the given ones, in one update.
+        /// </summary>
+        public void ReInitialize(IEnumerable<T> items)
+        {
+            BeginUpdate();
+            try
+            {
+                Clear();
+                foreach (var item in items)
+                    Add(item);
+            }
+            finally
+            {
+                EndUpdate();
+            }
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            if (updateCount == 0)
+                base.OnCollectionChanged(e);
+        }
 
         protected override void InsertItem(int index, T item)
         {

@@ -97,6 +97,15 @@ namespace Honeywell.Ldc.Ui
             }
         }
 
+        /// <summary>
+        /// Adds the element to the area's selection, or with false takes it out; the rest of the
+        /// selection stays.
+        /// </summary>
+        public unsafe void Select(bool select)
+        {
+            element_select(element_, select);
+        }
+
         protected unsafe global::Draw.IElement* element_;
     }
 }
