@@ -6,7 +6,6 @@ using Matrix.Common.Ui;
 using Matrix.Common.Ui.Views;
 using Matrix.Common.SoftwareLicensing;
 using Microsoft.Win32;
-using Prism.Modularity;
 using Matrix.ConfigurationTool.Modularization.Menu;
 using System.IO;
 using MessageBox = Matrix.Common.Ui.Views.MessageBox;

@@ -30,7 +30,10 @@ namespace Matrix.ConfigurationTool
         /// </summary>
         public void Initialize()
         {
-            new ConfigurationToolWindow(new ConfigurationToolWindowViewModel(Data.DataStore, Data.MatrixFileSystem, Data.HardwareKey, Modularization.DialogService, Modularization.EventAggregator, Data.SystemFileLocator, DataInitialization.SystemSavingService, Client.GatewayImporter)).Show();
+            var window = new ConfigurationToolWindow(new ConfigurationToolWindowViewModel(Data.DataStore, Data.MatrixFileSystem, Data.HardwareKey, Modularization.DialogService, Modularization.EventAggregator, Data.SystemFileLocator, DataInitialization.SystemSavingService, Client.GatewayImporter));
+            // The menu takes the commands that MenuModule registered.
+            window.Menu.DataContext = Modularization.ViewModelLocator.Get<MenuCommandsViewModel>();
+            window.Show();
         }
 
         public void Dispose()

@@ -5,12 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Matrix.Common;
 using Matrix.Common.Ui.Views;
-using Matrix.ConfigurationTool.Properties;
 using Matrix.ConfigurationTool.ViewModels;
 using Matrix.ConfigurationTool.Views;
-using Matrix.ConfigurationToolCommon;
-using Matrix.ConfigurationToolCommon.ViewModels;
-using Matrix.Notifier.Client.Common;
 using Honeywell.Ldc.Ui;
 using Prism;
 using Screen = System.Windows.Forms.Screen;
@@ -104,7 +100,7 @@ namespace Matrix.ConfigurationTool
         /// <summary>
         /// Delete acts on whatever is selected on the floor plan, wherever focus is in the window.
         /// </summary>
-        private void OnKeyUp(object sender, KeyEventArgs e)
+        private void OnKeyUp(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Delete)
             {

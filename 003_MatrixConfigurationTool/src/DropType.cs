@@ -8,11 +8,21 @@ namespace Matrix.ConfigurationTool
         /// <summary>
         /// Dropping onto.
         /// </summary>
-        On,
+        Onto,
 
         /// <summary>
         /// Dropping under.
         /// </summary>
-        Under
+        Under,
+
+        /// <summary>
+        /// A drop on the strip under a tree item (ScreenTreeControl's Rectangle): the same as Under.
+        /// </summary>
+        Floor = Under,
+
+        /// <summary>
+        /// A drop on a tree item itself: the same as Onto.
+        /// </summary>
+        Device = Onto
     }
 }

@@ -2,8 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using Honeywell.Ldc.Ui;
 using Matrix.Common;
-using Matrix.ConfigurationToolCommon;
-using Matrix.ConfigurationToolCommon.ViewModels;
 
 namespace Matrix.ConfigurationTool
 {
