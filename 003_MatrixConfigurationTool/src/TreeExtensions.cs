@@ -30,6 +30,20 @@ namespace Matrix.ConfigurationTool
             }
         }
 
+        /// <summary>
+        /// Inserts the item before the first item that sorts after it, so a sorted list stays sorted.
+        /// </summary>
+        public static void InsertSorted<T>(this IList<T> list, T item, IComparer<T> comparer)
+        {
+            var index = 0;
+            while (index < list.Count && comparer.Compare(list[index], item) <= 0)
+            {
+                index++;
+            }
+
+            list.Insert(index, item);
+        }
+
         public static IEnumerable<T> ToEnumerable<T>(this T item)
         {
             yield return item;

@@ -1,5 +1,4 @@
 using Matrix.Common;
-using Matrix.ConfigurationTool.ViewModels.PropertiesEditors;
 using Prism.Events;
 using Prism.Mvvm;
 using System;

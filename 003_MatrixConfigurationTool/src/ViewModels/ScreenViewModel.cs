@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
@@ -107,7 +108,7 @@ namespace Matrix.ConfigurationTool.ViewModels
             storedProperties.Except(Properties.Select(p => p.Id)).ToList().ForEach(Database.DeleteScreenProperty);
             Properties.ForEach(p => Database.UpdateScreenProperty(p.Id, Id, p.Name, p.Value));
 
-            Result = new ScreenPropertiesEditorResult(Id, Name.Value.Trim(), Background.FileName, IsAddingMultiple && AddAnother);
+            Result = new ScreenPropertiesEditorResult(Id, Name.Value.Trim(), Background.FileName, new List<ExtractMatch>(), IsAddingMultiple && AddAnother);
             return true;
         }
 
@@ -165,12 +166,13 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
         }
 
-        public ScreenPropertiesEditorResult(int id, string name, string backgroundImage, bool isAddingMultiple)
+        public ScreenPropertiesEditorResult(int id, string name, string backgroundImage, IEnumerable<ExtractMatch> extractMatches, bool isAddingMultiple)
         {
             IsSaved = true;
             Id = id;
             Name = name;
             BackgroundImage = backgroundImage;
+            ExtractMatches = extractMatches;
             IsAddingMultiple = isAddingMultiple;
         }
 
@@ -181,6 +183,11 @@ namespace Matrix.ConfigurationTool.ViewModels
         public string Name { get; }
 
         public string BackgroundImage { get; }
+
+        /// <summary>
+        /// The points found on the background, for the editor to offer for import.
+        /// </summary>
+        public IEnumerable<ExtractMatch> ExtractMatches { get; }
 
         /// <summary>
         /// The user asked to add another screen after this one.
