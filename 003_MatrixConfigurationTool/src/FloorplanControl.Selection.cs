@@ -17,6 +17,9 @@ namespace Matrix.ConfigurationTool {
 
             this.UpdateSelectedTypes();
 
+            // The host reports the style of the selection; reading it must not write it back, nor
+            // may what the toolbar resets when a Has* flag goes false.
+            this.IsUpdatingSelection = true;
             var count = this.Host.SelectedElementCount;
             var mask = count > 0 ? this.Host.SelectedElementCombinedEditablePropertyMask : 0;
             this.HasTextProperties = (mask & PropType.PT_FONT) != 0;
@@ -25,9 +28,6 @@ namespace Matrix.ConfigurationTool {
             this.HasFillColor = (mask & PropType.PT_FILL_COLOR) != 0;
             this.HasHatchStyle = (mask & PropType.PT_FILL_HATCH) != 0;
             this.HasActionProperties = count > 0;
-
-            // The host reports the style of the selection; reading it must not write it back.
-            this.IsUpdatingSelection = true;
             this.FontName = this.Host.AreaFontName;
             this.FontHeight = this.Host.AreaFontHeight;
             this.IsFontBold = this.Host.FontBold;

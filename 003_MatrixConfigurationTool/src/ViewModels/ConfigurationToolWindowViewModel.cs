@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 using Honeywell.Ldc.Ui;
 using Matrix.Common;
 using Prism.Events;
@@ -38,6 +39,8 @@ namespace Matrix.ConfigurationTool.ViewModels
         private IEnumerable _selectedIcons = new object[0];
         private bool _isSimulatingEvents;
         private bool _isLoaded;
+        private int _lineColor;
+        private int _fillColor;
 
         public ConfigurationToolWindowViewModel(IDataStore dataStore, IMatrixFileSystem fileSystem, IHardwareKey hardwareKey, IDialogService dialogService, IEventAggregator eventAggregator, SystemFileLocator fileLocator, SystemSavingService savingService, GatewayImporter gatewayImporter)
         {
@@ -51,7 +54,6 @@ namespace Matrix.ConfigurationTool.ViewModels
             SystemTree = new FloorplanSystemViewModel(dataStore, this, dialogService);
             SmokeControlSchematics = new SmokeControlSchematicsControlViewModel();
             ResizeWindow = new IconResizeWindowViewModel(this);
-            IconDataContextProxy = new IconDataContextProxy();
 
             LoadCommand = new DelegateCommand(Load);
             ResizeCommand = new DelegateCommand(ShowResizeWindow);
@@ -62,9 +64,11 @@ namespace Matrix.ConfigurationTool.ViewModels
             ShowDeviceCommand = new DelegateCommand<FloorplanDeviceViewModel>(ShowDevice);
             LinkSmokeControlZoneToOperatonCommand = new DelegateCommand<FloorplanScreenViewModel>(LinkSmokeControlZoneToOperation);
 
+            SetLineColorCommand = new DelegateCommand(() => PickColor(ref _lineColor, nameof(LineColor)));
+            SetFillColorCommand = new DelegateCommand(() => PickColor(ref _fillColor, nameof(FillColor)));
             AddImageCommand = new DelegateCommand(AddImage);
             AddBackgroundCommand = new DelegateCommand(AddBackground);
-            AddScreenCommand = new DelegateCommand(() => ScreenTree.AddScreen(ScreenTree.SelectedScreen));
+            AddScreenCommand = new DelegateCommand(() => ScreenTree.AddScreen(ScreenTree.SelectedScreen ?? ScreenTree.Screens.First()));
             AddNavigationCommand = new DelegateCommand(() => PlaceIcon(DialogService.EditNavigationElement(DataStore, FileSystem, FileLocator, null, null)));
             AddPointCommand = new DelegateCommand(AddPoint);
             AddMacroButtonCommand = new DelegateCommand(() => PlaceIcon(DialogService.EditMacroButton(DataStore, FileSystem, FileLocator, null)));
@@ -130,8 +134,6 @@ namespace Matrix.ConfigurationTool.ViewModels
 
         public IconResizeWindowViewModel ResizeWindow { get; }
 
-        public IIconDataContextProxy IconDataContextProxy { get; }
-
         /// <summary>
         /// The filled element that the context menu links to a smoke-control operation.
         /// </summary>
@@ -150,6 +152,22 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
             get => _selectedIcons;
             set => SetProperty(ref _selectedIcons, value);
+        }
+
+        /// <summary>
+        /// The line and fill colours of the plan's selection and of new drawings; kept as Win32
+        /// values, so the class holds no WPF type.
+        /// </summary>
+        public Color LineColor
+        {
+            get => _lineColor.ToColor();
+            set => SetProperty(ref _lineColor, value.ToWin32());
+        }
+
+        public Color FillColor
+        {
+            get => _fillColor.ToColor();
+            set => SetProperty(ref _fillColor, value.ToWin32());
         }
 
         /// <summary>
@@ -180,6 +198,8 @@ namespace Matrix.ConfigurationTool.ViewModels
         public ICommand NavigateCommand { get; }
         public ICommand ShowDeviceCommand { get; }
         public ICommand LinkSmokeControlZoneToOperatonCommand { get; }
+        public ICommand SetLineColorCommand { get; }
+        public ICommand SetFillColorCommand { get; }
         public ICommand AddImageCommand { get; }
         public ICommand AddBackgroundCommand { get; }
         public ICommand AddScreenCommand { get; }
@@ -678,6 +698,19 @@ namespace Matrix.ConfigurationTool.ViewModels
             // The width is set before showing, so it is not taken as a resize.
             ResizeWindow.Value = (int)(SelectedIconList.FirstOrDefault()?.Width ?? ResizeWindow.Value);
             ResizeWindow.IsVisible = true;
+        }
+
+        /// <summary>
+        /// Lets the user pick a colour, starting from the current one; nothing changes on cancel.
+        /// </summary>
+        private void PickColor(ref int color, string propertyName)
+        {
+            var picked = DialogService.GetColor(System.Drawing.ColorTranslator.FromWin32(color));
+
+            if (picked != null)
+            {
+                SetProperty(ref color, picked.Value, propertyName);
+            }
         }
 
         private void AddImage()
