@@ -305,6 +305,8 @@ namespace Matrix.Common
         bool SmokeControlZoneNew(ref DbSmokeControlZone zone, int screenId, int color, int objectId, int pattern);
 
         bool WriteSmokeControlZone(ref DbSmokeControlZone zone);
+
+        bool SmokeControlZoneDelete(ref DbSmokeControlZone zone);
     }
 
     public static class MatrixDBExtensions

@@ -1334,6 +1334,11 @@ namespace Matrix.Common
                 zone.ZoneID, zone.ScreenID, zone.ObjectID, zone.Color, zone.Pattern) > 0;
         }
 
+        public bool SmokeControlZoneDelete(ref DbSmokeControlZone zone)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [SmokeControlZone] WHERE [ZoneID] = @p0", zone.ZoneID) > 0;
+        }
+
         private static DbBuildingDetails ReadBuildingDetails(IRecordset rs) => new DbBuildingDetails
         {
             ID = (int)rs["ID"],
