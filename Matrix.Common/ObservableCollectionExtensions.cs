@@ -9,5 +9,7 @@ namespace Matrix.Common
             foreach (var item in items)
                 collection.Add(item);
         }
+
+        public static void AddRange<T>(this ICollection<T> collection, params T[] items) => collection.AddRange((IEnumerable<T>)items);
     }
 }

@@ -16,7 +16,8 @@ namespace Matrix.Common.Db
 
         void Close();
 
-        void Execute(string sql);
+        /// <summary>Runs the statement; false when the database refuses it (a table that exists ...).</summary>
+        bool Execute(string sql);
 
         /// <summary>
         /// Reads the rows of the query at once; a recordset on one table writes its fields back

@@ -83,7 +83,8 @@ namespace Matrix.Common
             yield return Table("AudioPoints", Long("AudioGroupKey"), Long("LinkType"), Text("LinkKey"), Long("ZoneNum"));
             yield return Table("DvcInputs", Long("Input"), Text("Description"), Long("Priority"), Long("InputType"));
             yield return Table("OutputAppliance", Key("OutputKey"), Text("Description"), Text("IPAddress"), Long("AType"));
-            yield return Table("StatusClass", Long("StatusClass"), Text("Description"), Long("NumDescription"), Long("IconColor"), Text("WaveFile"), YesNo("HasSound"), YesNo("Visible"));
+            yield return Table("StatusClass", Long("StatusClass"), Text("Description"), Long("NumDescription"), Long("IconColor"), Text("WaveFile"), YesNo("HasSound"), YesNo("Visible"),
+                Long("Position"), new FieldDefinition("Allowed", FieldTypeDefinition.YESNO, false) { DefaultValue = true });
             yield return Table("ControlProfiles", Key("ControlProfileKey"), Text("Description"));
             yield return Table("ControlProfileNodes", Long("ControlProfileKey"), Long("Net"), Text("Node"));
             yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));

@@ -75,7 +75,18 @@ namespace Matrix.Common.Db
             connection = null;
         }
 
-        public void Execute(string sql) => ExecuteNonQuery(AccessSql.Translate(sql));
+        public bool Execute(string sql)
+        {
+            try
+            {
+                ExecuteNonQuery(AccessSql.Translate(sql));
+                return true;
+            }
+            catch (SqliteException)
+            {
+                return false;
+            }
+        }
 
         public IRecordset GetRecordset(string sql) => new Recordset(this, AccessSql.Translate(sql), new object[0]);
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Infragistics.Windows.DataPresenter;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.ConfigurationTool.ViewModels;
