@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Matrix.Common
 {
@@ -27,5 +29,19 @@ namespace Matrix.Common
         /// The command menus of the node types, one AppName.cfg file each.
         /// </summary>
         public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");
+
+        /// <summary>
+        /// The icon sets, one subfolder of IconSets each; none when the folder is missing.
+        /// </summary>
+        public IEnumerable<IconSetDirectory> IconSets
+        {
+            get
+            {
+                var directory = Path.Combine(Directory, "IconSets");
+                return System.IO.Directory.Exists(directory)
+                    ? System.IO.Directory.GetDirectories(directory).OrderBy(d => d).Select(d => new IconSetDirectory(d)).ToList()
+                    : Enumerable.Empty<IconSetDirectory>();
+            }
+        }
     }
 }

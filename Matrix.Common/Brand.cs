@@ -7,6 +7,11 @@ namespace Matrix.Common
     public static class Brand
     {
         public static KeyBrandStructProp Properties => new KeyBrandStructProp { Brand = (uint)KeyEnumBrand.Default };
+
+        /// <summary>
+        /// Whether the brand offers the application type; the default brand limits none.
+        /// </summary>
+        public static bool IsAppTypeAllowed(AppType appType) => true;
     }
 
     /// <summary>

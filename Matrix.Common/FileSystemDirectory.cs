@@ -53,6 +53,15 @@ namespace Matrix.Common
             File.Copy(sourceFile, GetFilePath(fileName), overwrite);
         }
 
+        /// <summary>
+        /// Copies in every file of the other folder (not its subfolders), replacing those of the same name.
+        /// </summary>
+        public void AddFiles(IFileSystemDirectory source)
+        {
+            foreach (var file in source.GetFiles(false))
+                AddFile(file, true);
+        }
+
         public void Create()
         {
             System.IO.Directory.CreateDirectory(Directory);

@@ -12,6 +12,22 @@ namespace Matrix.Common
         public static byte[] LocalHostIP => (Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork) ?? IPAddress.Loopback).GetAddressBytes();
 
         /// <summary>
+        /// Whether the address is a loopback address or one of this PC's own.
+        /// </summary>
+        public static bool IsIPLocal(IPAddress address)
+        {
+            return address != null && (IPAddress.IsLoopback(address) || Dns.GetHostAddresses(Dns.GetHostName()).Contains(address));
+        }
+
+        /// <summary>
+        /// The address of a dotted text ("10.0.0.5"), or null when it is none.
+        /// </summary>
+        public static IPAddress ToIPAddress(this string value)
+        {
+            return IPAddress.TryParse(value, out var address) ? address : null;
+        }
+
+        /// <summary>
         /// The address in dotted form, e.g. "10.0.0.5".
         /// </summary>
         public static string ToString(byte[] address)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Matrix.Common.Interop.LdcSharedKernel;
 
 namespace Matrix.Common
 {
@@ -20,5 +21,25 @@ namespace Matrix.Common
         /// The live data folder, which holds the systems of this PC.
         /// </summary>
         public static string RootDataPath => Path.Combine(RootPath, "LiveData");
+
+        /// <summary>
+        /// The folder of an installed program: Applications\{its application type}.
+        /// </summary>
+        public static string GetApplicationPath(AppType appType)
+        {
+            return Path.Combine(RootPath, "Applications", appType.ToString());
+        }
+
+        /// <summary>
+        /// The file name of the program that configures the application type, as the catalog
+        /// gives it; null when the catalog does not know the type.
+        /// </summary>
+        public static string GetConfigurationToolExeName(AppType appType)
+        {
+            using (var mstStatDb = new Db.MstStatDB(new MatrixFileSystem().Applications.MstStatDbFile))
+            {
+                return mstStatDb.GetAppType((int)appType)?.ConfigToolExeName;
+            }
+        }
     }
 }

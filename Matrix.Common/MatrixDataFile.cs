@@ -23,6 +23,21 @@ namespace Matrix.Common
         public int FloorplanBackgroundColor { get; set; }
 
         public int FloorplanForegroundColor { get; set; }
+
+        /// <summary>The zoom of the device icons on the floor plans, in percent.</summary>
+        public int IconZoom { get; set; }
+
+        public int NavigationAreaBorderColor { get; set; }
+
+        public NavigationAreaDisplay NavigationAreaDisplay { get; set; }
+
+        public NetworkDisplay IconNetworkDisplay { get; set; }
+
+        public NodeDisplay IconNodeDisplay { get; set; }
+
+        public DeviceDisplay IconDeviceDisplay { get; set; }
+
+        public MassNotificationMode MassNotificationMode { get; set; }
     }
 
     public sealed class MatrixDataFile
@@ -47,7 +62,14 @@ namespace Matrix.Common
                     SystemMode = (SystemModeEnum)GetInt(file, "SystemMode", (int)SystemModeEnum.Auto),
                     SntpIP = file.Get("SntpIP", string.Empty),
                     FloorplanBackgroundColor = GetInt(file, "FloorplanBackgroundColor", 0xFFFFFF),
-                    FloorplanForegroundColor = GetInt(file, "FloorplanForegroundColor", 0)
+                    FloorplanForegroundColor = GetInt(file, "FloorplanForegroundColor", 0),
+                    IconZoom = GetInt(file, "IconZoom", 100),
+                    NavigationAreaBorderColor = GetInt(file, "NavigationAreaBorderColor", 0),
+                    NavigationAreaDisplay = (NavigationAreaDisplay)GetInt(file, "NavigationAreaDisplay", 0),
+                    IconNetworkDisplay = (NetworkDisplay)GetInt(file, "IconNetworkDisplay", 0),
+                    IconNodeDisplay = (NodeDisplay)GetInt(file, "IconNodeDisplay", 0),
+                    IconDeviceDisplay = (DeviceDisplay)GetInt(file, "IconDeviceDisplay", 0),
+                    MassNotificationMode = (MassNotificationMode)GetInt(file, "MassNotificationMode", 0)
                 };
             }
         }
@@ -61,6 +83,13 @@ namespace Matrix.Common
                 file.Set("SntpIP", data.SntpIP);
                 file.Set("FloorplanBackgroundColor", data.FloorplanBackgroundColor.ToString(CultureInfo.InvariantCulture));
                 file.Set("FloorplanForegroundColor", data.FloorplanForegroundColor.ToString(CultureInfo.InvariantCulture));
+                file.Set("IconZoom", data.IconZoom.ToString(CultureInfo.InvariantCulture));
+                file.Set("NavigationAreaBorderColor", data.NavigationAreaBorderColor.ToString(CultureInfo.InvariantCulture));
+                file.Set("NavigationAreaDisplay", ((int)data.NavigationAreaDisplay).ToString(CultureInfo.InvariantCulture));
+                file.Set("IconNetworkDisplay", ((int)data.IconNetworkDisplay).ToString(CultureInfo.InvariantCulture));
+                file.Set("IconNodeDisplay", ((int)data.IconNodeDisplay).ToString(CultureInfo.InvariantCulture));
+                file.Set("IconDeviceDisplay", ((int)data.IconDeviceDisplay).ToString(CultureInfo.InvariantCulture));
+                file.Set("MassNotificationMode", ((int)data.MassNotificationMode).ToString(CultureInfo.InvariantCulture));
                 file.Save();
             }
         }

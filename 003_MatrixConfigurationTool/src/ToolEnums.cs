@@ -51,6 +51,9 @@ namespace Matrix.ConfigurationTool
         TroubleZone,
         Panel,
         DalSpeakerPoint,
+        ZoneTextDisplay,
+        ZoneRemote,
+        ZoneForeign,
         DvcPamPoint = 26,
         DvcNetworkPoint = 33,
         DvcAllSpeakers = 63

@@ -9,7 +9,7 @@ namespace Matrix.Common
     /// NewX adds a row and fills the record with it, WriteX stores the record's fields, DeleteX
     /// removes its row. The keys that GetXKey gives and GetXByKey takes are the row keys as text.
     /// </summary>
-    public interface IMatrixDB : IDisposable
+    public partial interface IMatrixDB : IDisposable
     {
         MatrixDBList<DbNetwork> GetNetworkList();
 

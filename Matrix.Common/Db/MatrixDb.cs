@@ -12,7 +12,7 @@ namespace Matrix.Common
     /// keep the names that the suite's SQL uses (Network, BaseGateway, BaseScreen, DeviceLocations,
     /// MatrixDevice, Icon, IconScreen ...). New values are passed as parameters.
     /// </summary>
-    public sealed class MatrixDb : IMatrixDB
+    public sealed partial class MatrixDb : IMatrixDB
     {
         /// <summary>The devices with the network and address of their node.</summary>
         private const string DeviceQuery = "SELECT [MatrixDevice].*, [DeviceLocations].[Net], [DeviceLocations].[Node] FROM [MatrixDevice] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";

@@ -13,6 +13,8 @@ namespace Matrix.Common.Db
     {
         AppType GetAppType(int id);
 
+        IEnumerable<AppType> GetAppTypes();
+
         NodeType GetNodeType(int id);
 
         DeviceType GetDeviceType(int id);
@@ -34,6 +36,9 @@ namespace Matrix.Common.Db
         public int Id { get; set; }
 
         public string Name { get; set; }
+
+        /// <summary>The program that configures an appliance of the type (e.g. gatewayconfigtool.exe); empty when none.</summary>
+        public string ConfigToolExeName { get; set; }
     }
 
     /// <summary>A kind of node (panel); AppName names its plug-in menu file.</summary>
@@ -122,7 +127,7 @@ namespace Matrix.Common.Db
             {
                 Apply(database, new[]
                 {
-                    Table("AppType", Long("Id"), Text("Name")),
+                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName")),
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description")),
@@ -133,8 +138,9 @@ namespace Matrix.Common.Db
             }
         }
 
-        public AppType GetAppType(int id) =>
-            Read(rs => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"] }, "SELECT * FROM [AppType] WHERE [Id] = @p0", id).FirstOrDefault();
+        public AppType GetAppType(int id) => Read(ReadAppType, "SELECT * FROM [AppType] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public IEnumerable<AppType> GetAppTypes() => Read(ReadAppType, "SELECT * FROM [AppType] ORDER BY [Id]");
 
         public NodeType GetNodeType(int id) =>
             Read(rs => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] }, "SELECT * FROM [NodeType] WHERE [Id] = @p0", id).FirstOrDefault();
@@ -156,6 +162,8 @@ namespace Matrix.Common.Db
             Read(rs => new FloorAreas { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [FloorAreas] ORDER BY [Id]");
 
         public void Dispose() => Database.Dispose();
+
+        private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty };
 
         private static DeviceType ReadDeviceType(IRecordset rs) => new DeviceType
         {

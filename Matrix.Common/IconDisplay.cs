@@ -1,0 +1,32 @@
+namespace Matrix.Common
+{
+    /// <summary>How the network of a device icon is named in its label.</summary>
+    public enum NetworkDisplay
+    {
+        None = 0,
+        NetworkName = 1
+    }
+
+    /// <summary>How the node of a device icon is named in its label.</summary>
+    public enum NodeDisplay
+    {
+        NoName = 0,
+        NodeNumber = 1,
+        NodeDescription = 2
+    }
+
+    /// <summary>How a device icon is named in its label.</summary>
+    public enum DeviceDisplay
+    {
+        DeviceNumber = 0,
+        DeviceDescription = 1,
+        Alias = 2
+    }
+
+    /// <summary>How the navigation areas of a floor plan are drawn: as delivered, or with the chosen border colour.</summary>
+    public enum NavigationAreaDisplay
+    {
+        Default = 0,
+        Custom = 1
+    }
+}
