@@ -12,7 +12,7 @@ namespace Matrix.Common
     /// keep the names that the suite's SQL uses (Network, BaseGateway, BaseScreen, DeviceLocations,
     /// MatrixDevice, Icon, IconScreen ...). New values are passed as parameters.
     /// </summary>
-    public sealed class MatrixDb : IMatrixDB
+    public sealed partial class MatrixDb : IMatrixDB
     {
         /// <summary>The devices with the network and address of their node.</summary>
         private const string DeviceQuery = "SELECT [MatrixDevice].*, [DeviceLocations].[Net], [DeviceLocations].[Node] FROM [MatrixDevice] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
@@ -1063,6 +1063,13 @@ namespace Matrix.Common
         public bool WriteMonitoringProfile(ref DbMonitoringProfile profile)
         {
             return Database.ExecuteNonQuery("UPDATE [MonitoringProfiles] SET [Name] = @p1 WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey, profile.Description) > 0;
+        }
+
+        /// <summary>Deletes the profile with its assignments.</summary>
+        public bool DeleteMonitoringProfile(ref DbMonitoringProfile profile)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey);
+            return Database.ExecuteNonQuery("DELETE FROM [MonitoringProfiles] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey) > 0;
         }
 
         public bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name)
