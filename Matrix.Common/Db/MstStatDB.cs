@@ -17,6 +17,8 @@ namespace Matrix.Common.Db
 
         NodeType GetNodeType(int id);
 
+        IEnumerable<NodeType> GetNodeTypes();
+
         DeviceType GetDeviceType(int id);
 
         IEnumerable<DeviceType> GetDeviceTypes();
@@ -39,6 +41,17 @@ namespace Matrix.Common.Db
 
         /// <summary>The program that configures an appliance of the type (e.g. gatewayconfigtool.exe); empty when none.</summary>
         public string ConfigToolExeName { get; set; }
+
+        /// <summary>The type's short name, as lists show it.</summary>
+        public string ShortName { get; set; }
+
+        public AppClass AppClass { get; set; }
+    }
+
+    /// <summary>The class of an application type; class 2 are the panel networks.</summary>
+    public sealed class AppClass
+    {
+        public int Id { get; set; }
     }
 
     /// <summary>A kind of node (panel); AppName names its plug-in menu file.</summary>
@@ -127,7 +140,7 @@ namespace Matrix.Common.Db
             {
                 Apply(database, new[]
                 {
-                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName")),
+                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName"), Text("ShortName"), Long("AppClass")),
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description")),
@@ -142,8 +155,9 @@ namespace Matrix.Common.Db
 
         public IEnumerable<AppType> GetAppTypes() => Read(ReadAppType, "SELECT * FROM [AppType] ORDER BY [Id]");
 
-        public NodeType GetNodeType(int id) =>
-            Read(rs => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] }, "SELECT * FROM [NodeType] WHERE [Id] = @p0", id).FirstOrDefault();
+        public NodeType GetNodeType(int id) => Read(ReadNodeType, "SELECT * FROM [NodeType] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public IEnumerable<NodeType> GetNodeTypes() => Read(ReadNodeType, "SELECT * FROM [NodeType] ORDER BY [Id]");
 
         public DeviceType GetDeviceType(int id) => Read(ReadDeviceType, "SELECT * FROM [DeviceType] WHERE [Id] = @p0", id).FirstOrDefault();
 
@@ -163,7 +177,10 @@ namespace Matrix.Common.Db
 
         public void Dispose() => Database.Dispose();
 
-        private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty };
+        private static NodeType ReadNodeType(IRecordset rs) => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] };
+
+        private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty,
+            ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] } };
 
         private static DeviceType ReadDeviceType(IRecordset rs) => new DeviceType
         {
