@@ -18,5 +18,7 @@ namespace Matrix.Common
         {
             list.Insert(Math.Max(0, Math.Min(index, list.Count)), item);
         }
+
+        public static void AddRange<T>(this ICollection<T> collection, params T[] items) => collection.AddRange((IEnumerable<T>)items);
     }
 }

@@ -9,7 +9,7 @@ namespace Matrix.Common
     /// NewX adds a row and fills the record with it, WriteX stores the record's fields, DeleteX
     /// removes its row. The keys that GetXKey gives and GetXByKey takes are the row keys as text.
     /// </summary>
-    public interface IMatrixDB : IDisposable
+    public partial interface IMatrixDB : IDisposable
     {
         MatrixDBList<DbNetwork> GetNetworkList();
 
@@ -253,6 +253,8 @@ namespace Matrix.Common
         bool GetMonitoringProfile(ref DbMonitoringProfile profile, int monitoringProfileKey);
 
         bool WriteMonitoringProfile(ref DbMonitoringProfile profile);
+
+        bool DeleteMonitoringProfile(ref DbMonitoringProfile profile);
 
         MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey);
 

@@ -12,7 +12,7 @@ namespace Matrix.Common
     /// keep the names that the suite's SQL uses (Network, BaseGateway, BaseScreen, DeviceLocations,
     /// MatrixDevice, Icon, IconScreen ...). New values are passed as parameters.
     /// </summary>
-    public sealed class MatrixDb : IMatrixDB
+    public sealed partial class MatrixDb : IMatrixDB
     {
         /// <summary>The devices with the network and address of their node.</summary>
         private const string DeviceQuery = "SELECT [MatrixDevice].*, [DeviceLocations].[Net], [DeviceLocations].[Node] FROM [MatrixDevice] INNER JOIN [DeviceLocations] ON [DeviceLocations].[LocationKey] = [MatrixDevice].[LocationKey]";
@@ -86,7 +86,8 @@ namespace Matrix.Common
             yield return Table("AudioPoints", Long("AudioGroupKey"), Long("LinkType"), Text("LinkKey"), Long("ZoneNum"));
             yield return Table("DvcInputs", Long("Input"), Text("Description"), Long("Priority"), Long("InputType"));
             yield return Table("OutputAppliance", Key("OutputKey"), Text("Description"), Text("IPAddress"), Long("AType"));
-            yield return Table("StatusClass", Long("StatusClass"), Text("Description"), Long("NumDescription"), Long("IconColor"), Text("WaveFile"), YesNo("HasSound"), YesNo("Visible"));
+            yield return Table("StatusClass", Long("StatusClass"), Text("Description"), Long("NumDescription"), Long("IconColor"), Text("WaveFile"), YesNo("HasSound"), YesNo("Visible"),
+                Long("Position"), new FieldDefinition("Allowed", FieldTypeDefinition.YESNO, false) { DefaultValue = true });
             yield return Table("ControlProfiles", Key("ControlProfileKey"), Text("Description"));
             yield return Table("ControlProfileNodes", Long("ControlProfileKey"), Long("Net"), Text("Node"));
             yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));
@@ -1103,6 +1104,13 @@ namespace Matrix.Common
         public bool WriteMonitoringProfile(ref DbMonitoringProfile profile)
         {
             return Database.ExecuteNonQuery("UPDATE [MonitoringProfiles] SET [Name] = @p1 WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey, profile.Description) > 0;
+        }
+
+        /// <summary>Deletes the profile with its assignments.</summary>
+        public bool DeleteMonitoringProfile(ref DbMonitoringProfile profile)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey);
+            return Database.ExecuteNonQuery("DELETE FROM [MonitoringProfiles] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey) > 0;
         }
 
         public bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name)
