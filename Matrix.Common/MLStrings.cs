@@ -36,6 +36,18 @@ namespace Matrix.Common
         public const string MigrationHint = "The migration code comes with the license file.";
         public const string EnterValidMigrationCode = "Enter a valid migration code.";
 
+        // Configuration Tool: smoke control
+        public const string AutoHeaderText = "Auto";
+        public const string DuplicatePointsNotAllowedMessage = "A point cannot be chosen twice.";
+        public const string NoneListItem = "(None)";
+        public const string OffHeaderText = "Off";
+        public const string OnHeaderText = "On";
+        public const string Smokeoperation_SelectallPoints = "Select a point on every row.";
+        public const string Switch1HeaderText = "Switch 1";
+        public const string Switch2HeaderText = "Switch 2";
+        public const string Switch3HeaderText = "Switch 3";
+        public const string WidgetTextRequired = "Every LED and button of every widget needs a text.";
+
         // Configuration Tool
         public const string BuildingSchematicContainsDevices = "The building schematic contains devices.";
         public const string CancelBuildingSchematics = "Cancel the changes to the building schematics?";

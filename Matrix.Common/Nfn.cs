@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace Matrix.Common
 {
@@ -15,5 +16,14 @@ namespace Matrix.Common
         {
             return "N" + node.ToString("000", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>A software zone of a panel: "Z" and its number, as Z12.</summary>
+        public static bool IsZone(string address) => address != null && Regex.IsMatch(address, @"^Z\d+$");
+
+        /// <summary>A logic zone of a panel: "LZ" and its number, as LZ3.</summary>
+        public static bool IsLogicZone(string address) => address != null && Regex.IsMatch(address, @"^LZ\d+$");
+
+        /// <summary>A module on a loop: "L", the loop, "M" and the module, as L1M2.</summary>
+        public static bool IsModule(string address) => address != null && Regex.IsMatch(address, @"^L\d+M\d+$");
     }
 }

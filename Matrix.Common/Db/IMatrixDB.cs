@@ -289,6 +289,24 @@ namespace Matrix.Common
 
         bool WriteSmokeControlDevice(ref DbSmokeControlDevice device);
 
+        MatrixDBList<DbFloorMapping> FloorMappingGetListByBuildingID(int buildingId);
+
+        DbSmokeControlDevice SmokeControlDeviceGetByID(int deviceId);
+
+        bool SmokeControlDeviceDelete(ref DbSmokeControlDevice device);
+
+        MatrixDBList<DbSmokeControlDeviceTimeOut> GetSmokeControlTimeOutDeviceList();
+
+        bool NewSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device, int deviceId, int timeOut, string expiry);
+
+        bool WriteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device);
+
+        bool DeleteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device);
+
+        MatrixDBList<DbSmokeControlWidgetConfiguration> GetSmokeControlWidgetConfigurationList();
+
+        bool WriteSmokeControlWidgetConfiguration(ref DbSmokeControlWidgetConfiguration widget);
+
         MatrixDBList<DbSmokeControlZone> SmokeControlZoneGetList();
 
         bool SmokeControlZoneNew(ref DbSmokeControlZone zone, int screenId, int color, int objectId, int pattern);

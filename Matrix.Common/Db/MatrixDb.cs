@@ -65,7 +65,7 @@ namespace Matrix.Common
             yield return Table("ScreenProperty", Key("ScreenPropertyKey"), Long("ScreenKey"), Text("PropertyName"), Memo("PropertyValue"));
             yield return Table("ScreenLink", Key("ScreenLinkKey"), Long("ScreenKey"), Text("LinkedFile"));
             yield return Table("DeviceLocations", Key("LocationKey"), Long("Net"), Text("Node"), Text("Description"), Long("NodeType"));
-            yield return Table("MatrixDevice", Key("DeviceKey"), Long("LocationKey"), Text("Point"), Text("Description"), Long("DeviceType"), Long("AutoNavigate"), Text("PointAlias"));
+            yield return Table("MatrixDevice", Key("DeviceKey"), Long("LocationKey"), Text("Point"), Text("Description"), Long("DeviceType"), Long("AutoNavigate"), Text("PointAlias"), Long("SCSWeeklyTestTimeOut"));
             yield return Table("Icon", Key("IconKey"), Text("FilePath"), Text("Caption"), Long("ChemicalKey"), Long("ScreenKey"), Long("MacroKey"), Long("AudioGroupKey"), Long("SmokeControlOperationId"), Long("ScreenPropertyScreenKey"));
             yield return Table("DeviceIcon", Long("IconKey"), Long("DeviceKey"));
             yield return Table("IconProperty", Key("IconPropertyKey"), Long("IconKey"), Text("PropertyName"), Memo("PropertyValue"));
@@ -93,6 +93,11 @@ namespace Matrix.Common
             yield return Table("FloorMapping", Key("ID"), Long("BuildingID"), Text("Description"), Long("FloorLevel"));
             yield return Table("BuildingSchematicsLayout", Key("ID"), Long("BuildingID"), Long("ColumnNumber"), Text("ColumnName"), Long("ColumnType"));
             yield return Table("SmokeControlDevice", Long("DeviceID"), Long("FloorID"), Long("FloorAreaID"), Long("ZoneID"));
+            yield return Table("SmokeControlDeviceTimeOut", Long("DeviceID"), Long("SCSTimeOut"), Text("Expiry"));
+            yield return Table("SmokeControlWidgetConfiguration", Key("Id"), Text("Description"), Long("ResId"), Long("DeviceType"),
+                Text("OnLEDText"), Long("OnLEDColor"), Text("OffLEDText"), Long("OffLEDColor"), Text("NormalLEDText"), Long("NormalLEDColor"),
+                Text("FaultLEDText"), Long("FaultLEDColor"), Text("Switch4LEDText"), Long("Switch4LEDColor"),
+                Text("AutoButtonText"), Text("OnButtonText"), Text("OffButtonText"), Text("Switch4ButtonText"));
             yield return Table("SmokeControlZone", Key("ZoneID"), Long("ScreenID"), Long("ObjectID"), Long("Color"), Long("Pattern"));
         }
 
@@ -399,7 +404,8 @@ namespace Matrix.Common
             Description = (string)rs["Description"],
             DeviceType = (int)rs["DeviceType"],
             AutoNavigate = (int)rs["AutoNavigate"],
-            PointAlias = (string)rs["PointAlias"]
+            PointAlias = (string)rs["PointAlias"],
+            SCSWeeklyTestTimeOut = (int)rs["SCSWeeklyTestTimeOut"]
         };
 
         #endregion
@@ -1291,6 +1297,84 @@ namespace Matrix.Common
             return Database.ExecuteNonQuery(
                 "UPDATE [SmokeControlZone] SET [ScreenID] = @p1, [ObjectID] = @p2, [Color] = @p3, [Pattern] = @p4 WHERE [ZoneID] = @p0",
                 zone.ZoneID, zone.ScreenID, zone.ObjectID, zone.Color, zone.Pattern) > 0;
+        }
+
+        public MatrixDBList<DbFloorMapping> FloorMappingGetListByBuildingID(int buildingId)
+        {
+            return ReadList(ReadFloorMapping, "SELECT * FROM [FloorMapping] WHERE [BuildingID] = @p0 ORDER BY [ID]", buildingId);
+        }
+
+        /// <summary>The placement of the device, or an empty record (DeviceID 0) when it has none.</summary>
+        public DbSmokeControlDevice SmokeControlDeviceGetByID(int deviceId)
+        {
+            return SmokeControlDeviceGetList().FirstOrDefault(d => d.DeviceID == deviceId);
+        }
+
+        public bool SmokeControlDeviceDelete(ref DbSmokeControlDevice device)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [SmokeControlDevice] WHERE [DeviceID] = @p0", device.DeviceID) > 0;
+        }
+
+        public MatrixDBList<DbSmokeControlDeviceTimeOut> GetSmokeControlTimeOutDeviceList()
+        {
+            return ReadList(
+                rs => new DbSmokeControlDeviceTimeOut { DeviceID = (int)rs["DeviceID"], SCSTimeOut = (int)rs["SCSTimeOut"], Expiry = (string)rs["Expiry"] },
+                "SELECT * FROM [SmokeControlDeviceTimeOut] ORDER BY [DeviceID]");
+        }
+
+        public bool NewSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device, int deviceId, int timeOut, string expiry)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [SmokeControlDeviceTimeOut] ([DeviceID], [SCSTimeOut], [Expiry]) VALUES (@p0, @p1, @p2)", deviceId, timeOut, expiry);
+            device = new DbSmokeControlDeviceTimeOut { DeviceID = deviceId, SCSTimeOut = timeOut, Expiry = expiry };
+            return true;
+        }
+
+        public bool WriteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [SmokeControlDeviceTimeOut] SET [SCSTimeOut] = @p1, [Expiry] = @p2 WHERE [DeviceID] = @p0",
+                device.DeviceID, device.SCSTimeOut, device.Expiry) > 0;
+        }
+
+        public bool DeleteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device)
+        {
+            return Database.ExecuteNonQuery("DELETE FROM [SmokeControlDeviceTimeOut] WHERE [DeviceID] = @p0", device.DeviceID) > 0;
+        }
+
+        public MatrixDBList<DbSmokeControlWidgetConfiguration> GetSmokeControlWidgetConfigurationList()
+        {
+            return ReadList(rs => new DbSmokeControlWidgetConfiguration
+            {
+                Id = (int)rs["Id"],
+                Description = (string)rs["Description"],
+                ResId = (int)rs["ResId"],
+                DeviceType = (int)rs["DeviceType"],
+                OnLEDText = (string)rs["OnLEDText"],
+                OnLEDColor = (int)rs["OnLEDColor"],
+                OffLEDText = (string)rs["OffLEDText"],
+                OffLEDColor = (int)rs["OffLEDColor"],
+                NormalLEDText = (string)rs["NormalLEDText"],
+                NormalLEDColor = (int)rs["NormalLEDColor"],
+                FaultLEDText = (string)rs["FaultLEDText"],
+                FaultLEDColor = (int)rs["FaultLEDColor"],
+                Switch4LEDText = (string)rs["Switch4LEDText"],
+                Switch4LEDColor = (int)rs["Switch4LEDColor"],
+                AutoButtonText = (string)rs["AutoButtonText"],
+                OnButtonText = (string)rs["OnButtonText"],
+                OffButtonText = (string)rs["OffButtonText"],
+                Switch4ButtonText = (string)rs["Switch4ButtonText"]
+            }, "SELECT * FROM [SmokeControlWidgetConfiguration] ORDER BY [Id]");
+        }
+
+        public bool WriteSmokeControlWidgetConfiguration(ref DbSmokeControlWidgetConfiguration widget)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [SmokeControlWidgetConfiguration] SET [Description] = @p1, [ResId] = @p2, [DeviceType] = @p3, [OnLEDText] = @p4, [OnLEDColor] = @p5, " +
+                "[OffLEDText] = @p6, [OffLEDColor] = @p7, [NormalLEDText] = @p8, [NormalLEDColor] = @p9, [FaultLEDText] = @p10, [FaultLEDColor] = @p11, " +
+                "[Switch4LEDText] = @p12, [Switch4LEDColor] = @p13, [AutoButtonText] = @p14, [OnButtonText] = @p15, [OffButtonText] = @p16, [Switch4ButtonText] = @p17 WHERE [Id] = @p0",
+                widget.Id, widget.Description, widget.ResId, widget.DeviceType, widget.OnLEDText, widget.OnLEDColor,
+                widget.OffLEDText, widget.OffLEDColor, widget.NormalLEDText, widget.NormalLEDColor, widget.FaultLEDText, widget.FaultLEDColor,
+                widget.Switch4LEDText, widget.Switch4LEDColor, widget.AutoButtonText, widget.OnButtonText, widget.OffButtonText, widget.Switch4ButtonText) > 0;
         }
 
         private static DbBuildingDetails ReadBuildingDetails(IRecordset rs) => new DbBuildingDetails

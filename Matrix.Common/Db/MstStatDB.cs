@@ -41,6 +41,9 @@ namespace Matrix.Common.Db
     {
         public const int Undefined = 0;
 
+        /// <summary>The node types of the panels that run smoke control (NFS family).</summary>
+        public static readonly int[] SmokeControlNodeTypes = { 20, 21, 22, 23 };
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -55,6 +58,10 @@ namespace Matrix.Common.Db
 
         /// <summary>A smoke-control operation, which the zones drawn on screens are linked to.</summary>
         public const int SmokeControl_Operation = 200;
+
+        public const int SmokeControl_Fan = 201;
+
+        public const int SmokeControl_Damper = 202;
 
         public int Id { get; set; }
 

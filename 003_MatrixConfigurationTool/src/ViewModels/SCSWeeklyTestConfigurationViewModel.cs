@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Matrix.Common;
-using Matrix.Common.Ui.Mvvm;
 using Prism.Mvvm;
 using Matrix.Common.Db;
 using System.Globalization;

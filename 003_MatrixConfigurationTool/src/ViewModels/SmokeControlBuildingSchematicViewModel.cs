@@ -1,7 +1,7 @@
 using Matrix.Common;
 using Matrix.Common.Db;
+using Db = Matrix.Common.Db;
 using Matrix.Common.Interop.LdcSharedKernel;
-using Matrix.Common.Ui.Models;
 using Matrix.Common.Ui.Views;
 using Prism.Mvvm;
 using System;
