@@ -52,7 +52,7 @@ namespace Matrix.ConfigurationTool.ViewModels
 
             ScreenTree = new FloorplanScreenTreeViewModel(dataStore, dialogService, this);
             SystemTree = new FloorplanSystemViewModel(dataStore, this, dialogService);
-            SmokeControlSchematics = new SmokeControlSchematicsControlViewModel();
+            SmokeControlSchematics = new SmokeControlSchematicsControlViewModel(dataStore, fileSystem, fileLocator, dialogService, ScreenTree);
             ResizeWindow = new IconResizeWindowViewModel(this);
 
             LoadCommand = new DelegateCommand(Load);
