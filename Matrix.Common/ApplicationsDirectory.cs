@@ -31,6 +31,18 @@ namespace Matrix.Common
         public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");
 
         /// <summary>
+        /// The key=value maps that the panel database importers translate types with, each from a
+        /// panel's type to the Matrix type.
+        /// </summary>
+        public string NfnToMatrixNodeTypeMapFile => Path.Combine(Directory, "Maps", "NfnToMatrixNodeType.map");
+
+        public string NupToMatrixDeviceTypeMapFile => Path.Combine(Directory, "Maps", "NupToMatrixDeviceType.map");
+
+        public string Afp400ToMatrixDeviceTypeMapFile => Path.Combine(Directory, "Maps", "Afp400ToMatrixDeviceType.map");
+
+        public string Am2020ToMatrixDeviceTypeMapFile => Path.Combine(Directory, "Maps", "Am2020ToMatrixDeviceType.map");
+
+        /// <summary>
         /// The icon sets, one subfolder of IconSets each; none when the folder is missing.
         /// </summary>
         public IEnumerable<IconSetDirectory> IconSets

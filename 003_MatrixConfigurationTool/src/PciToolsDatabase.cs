@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
+using Matrix.Common;
 
 namespace Matrix.ConfigurationTool
 {

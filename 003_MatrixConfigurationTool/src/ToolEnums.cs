@@ -55,6 +55,10 @@ namespace Matrix.ConfigurationTool
         ZoneRemote,
         ZoneForeign,
         DvcPamPoint = 26,
+        Amplifier,
+        AmpSignalInput,
+        AmpTemporalInput,
+        AmpZoneSpecific,
         DvcNetworkPoint = 33,
         DvcAllSpeakers = 63
     }

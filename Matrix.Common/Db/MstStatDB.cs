@@ -46,6 +46,9 @@ namespace Matrix.Common.Db
     {
         public const int Undefined = 0;
 
+        /// <summary>An AFP400 panel on an NFN network.</summary>
+        public const int NT_NFN_AFP400 = 9;
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -77,9 +80,15 @@ namespace Matrix.Common.Db
     /// <summary>A group of device types.</summary>
     public sealed class PointTypeCategory
     {
+        /// <summary>The category that holds every device type.</summary>
+        public const int AllDeviceCategory = 0;
+
         public int Id { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>The string number of the description.</summary>
+        public int ResourceNumber { get; set; }
     }
 
     /// <summary>A status class as the product delivers it.</summary>
@@ -130,7 +139,7 @@ namespace Matrix.Common.Db
                     Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName")),
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
-                    Table("PointTypeCategory", Long("Id"), Text("Description")),
+                    Table("PointTypeCategory", Long("Id"), Text("Description"), Long("ResourceNumber")),
                     Table("StatusClass", Long("Id"), Text("DefaultAudioFile")),
                     Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass")),
                     Table("FloorAreas", Long("Id"), Text("Description"))
@@ -150,7 +159,7 @@ namespace Matrix.Common.Db
         public IEnumerable<DeviceType> GetDeviceTypes() => Read(ReadDeviceType, "SELECT * FROM [DeviceType] ORDER BY [Id]");
 
         public IEnumerable<PointTypeCategory> GetPointTypeCategories() =>
-            Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
+            Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"], ResourceNumber = (int)rs["ResourceNumber"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
 
         public StatusClass GetStatusClass(int id) =>
             Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();

@@ -11,7 +11,7 @@ namespace Matrix.Common.Db
     /// The rows of a query, read at once. On a single-table query each row keeps its rowid, by
     /// which a field that is set is written back.
     /// </summary>
-    internal sealed class Recordset : IRecordset
+    internal sealed class Recordset : AdoRecordset
     {
         private const string RowIdColumn = "__RowId__";
 

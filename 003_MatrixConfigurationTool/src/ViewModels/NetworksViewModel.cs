@@ -30,7 +30,7 @@ namespace Matrix.ConfigurationTool.ViewModels
             AddGatewayCommand = new DelegateCommand(AddGateway, () => SelectedNetwork != null);
             DeleteCommand = new DelegateCommand(Delete, CanDelete);
             MigrateNodeCommand = new DelegateCommand(MigrateNode, () => SelectedNode != null);
-            ConfigureCommand = new DelegateCommand(Configure, () => SelectedGateway?.IpAddress.IsValid == true);
+            ConfigureCommand = new DelegateCommand(Configure, () => SelectedGateway != null);
             SaveCommand = new DelegateCancelCommand(Save);
         }
 
@@ -135,17 +135,31 @@ namespace Matrix.ConfigurationTool.ViewModels
                     DeletedGateways.Add(gateway.Model);
                 }
             }
-            else if (DialogService.YesNo("Are you sure you want to delete %1?".Translate(SelectedNetwork.Description.Value)))
+            else if (SelectedNetwork is PanelNetworkViewModel network && DialogService.YesNo("Are you sure you want to delete %1?".Translate(network.Description.Value)))
             {
-                Networks.Remove(SelectedNetwork);
-                if (SelectedNetwork.Id != 0)
+                // Taken before the removal, which clears the tree's selection.
+                Networks.Remove(network);
+                if (network.Id != 0)
                 {
-                    DeletedNetworks.Add(SelectedNetwork.Model);
-                    DeletedGateways.AddRange(SelectedNetwork.Gateways.Where(g => g.Id != 0).Select(g => g.Model));
+                    DeletedNetworks.Add(network.Model);
+                    DeletedGateways.AddRange(network.Gateways.Where(g => g.Id != 0).Select(g => g.Model));
                 }
             }
 
             SelectedItem = null;
+        }
+
+        /// <summary>
+        /// Opens the configuration program of the network's type at the gateway's address; an
+        /// invalid address opens nothing.
+        /// </summary>
+        private void Configure()
+        {
+            var appType = DataStore.MstStatDb.GetAppType(SelectedGateway.Network.Type.Value?.Value ?? 0);
+            if (appType != null)
+            {
+                new ApplicationConfigurationTool(appType).Open(SelectedGateway.IpAddress.Value);
+            }
         }
 
         /// <summary>
@@ -157,15 +171,6 @@ namespace Matrix.ConfigurationTool.ViewModels
             {
                 SelectedItem = null;
                 Networks.ForEach(n => n.LoadNodes());
-            }
-        }
-
-        private void Configure()
-        {
-            var appType = DataStore.MstStatDb.GetAppType(SelectedGateway.Network.Type.Value?.Value ?? 0);
-            if (appType != null)
-            {
-                new ApplicationConfigurationTool(appType).Open(SelectedGateway.IpAddress.Value);
             }
         }
 
@@ -206,7 +211,7 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
             Model = model;
             MatrixDb = matrixDb;
-            Description = new RequiredTextViewModel(model.Description);
+            Description = new RequiredTextViewModel(model.Description, () => RaisePropertyChanged(nameof(Name)));
             Type = new SingleSelectionViewModel<NamedValueViewModel>(types.FirstOrDefault(t => t.Value == model.NetworkType), types);
             Gateways.CollectionChanged += (sender, e) => RaisePropertyChanged(nameof(Children));
             Nodes.CollectionChanged += (sender, e) => RaisePropertyChanged(nameof(Children));
@@ -223,6 +228,8 @@ namespace Matrix.ConfigurationTool.ViewModels
         public int Id => Model.NetworkNum;
 
         public RequiredTextViewModel Description { get; }
+
+        public string Name => Description.Value;
 
         public SingleSelectionViewModel<NamedValueViewModel> Type { get; }
 
