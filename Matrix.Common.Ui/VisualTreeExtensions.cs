@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media;
 
 namespace System.Windows
@@ -15,6 +17,29 @@ namespace System.Windows
                     return found;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The first element of type T below the element, searched depth first, or null.
+        /// </summary>
+        public static T GetChildOfType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.FindVisualDescendents<T>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Every element of type T below the element, depth first.
+        /// </summary>
+        public static IEnumerable<T> FindVisualDescendents<T>(this DependencyObject element) where T : DependencyObject
+        {
+            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
+            {
+                var child = VisualTreeHelper.GetChild(element, i);
+                if (child is T found)
+                    yield return found;
+                foreach (var descendent in child.FindVisualDescendents<T>())
+                    yield return descendent;
+            }
         }
     }
 }

@@ -18,5 +18,13 @@ namespace Matrix.Common
         {
             return System.Windows.Media.Color.FromRgb((byte)value, (byte)(value >> 8), (byte)(value >> 16));
         }
+
+        /// <summary>
+        /// The same colour as a System.Drawing colour, as the WinForms colour dialog takes it.
+        /// </summary>
+        public static System.Drawing.Color ToDrawingColor(this System.Windows.Media.Color color)
+        {
+            return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+        }
     }
 }

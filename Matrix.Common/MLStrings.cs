@@ -60,7 +60,11 @@ namespace Matrix.Common
         public const string MaximumFiveColumnsAllowed = "At most five columns are allowed.";
         public const string MinimumThreeCoulumnRequired = "At least three columns are required.";
         public const string PleaseSelectColumn = "Please select a column.";
+        public const string ProhibitActiveProfileDeletingValidationMessage = "The profile is in use by the active test monitoring and cannot be deleted.";
+        public const string ProhibitActiveProfileEditingValidationMessage = "The profile is in use by the active test monitoring and cannot be edited.";
         public const string Right = "Right";
+        public const string SecurityLogControlProfileWindowName = "Control Profiles";
+        public const string SecurityLogEntryForControlProfileAdded = "Control profile %1 added.";
         public const string SecurityLogEntryForMonitoringProfilesAdded = "Monitoring profile %1 added.";
         public const string SecurityLogMonitoringProfilesWindowName = "Monitoring Profiles";
         public const string UniqueFloorLabelRequired = "The floor labels of building %BuildingName must be unique.";

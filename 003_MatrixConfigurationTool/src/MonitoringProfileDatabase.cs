@@ -11,7 +11,11 @@ namespace Matrix.ConfigurationTool
     /// </summary>
     internal sealed class MonitoringProfileDatabase
     {
-        public MonitoringProfileDatabase(IMatrixDB matrixDb, IMstStatDB mstStatDb)
+        /// <summary>
+        /// The system mode and the workstation are taken as the window passes them; what is read
+        /// and written here does not depend on them.
+        /// </summary>
+        public MonitoringProfileDatabase(IMatrixDB matrixDb, IMstStatDB mstStatDb, int systemMode, WorkstationInfo workstationInfo)
         {
             MatrixDb = matrixDb;
             MstStatDb = mstStatDb;
@@ -53,6 +57,11 @@ namespace Matrix.ConfigurationTool
                 .ToList();
         }
 
+        public IEnumerable<DbMonitoringProfile> GetMonitoringProfiles()
+        {
+            return MatrixDb.GetMonitoringProfileList().ToList();
+        }
+
         public int Add(string name)
         {
             var record = default(DbMonitoringProfile);
@@ -67,6 +76,18 @@ namespace Matrix.ConfigurationTool
             {
                 record.Description = name;
                 MatrixDb.WriteMonitoringProfile(ref record);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the profile with its exclusions; a missing profile is ignored.
+        /// </summary>
+        public void Delete(int id)
+        {
+            var record = default(DbMonitoringProfile);
+            if (MatrixDb.GetMonitoringProfile(ref record, id))
+            {
+                MatrixDb.DeleteMonitoringProfile(ref record);
             }
         }
 

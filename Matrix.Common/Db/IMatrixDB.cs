@@ -243,6 +243,8 @@ namespace Matrix.Common
 
         bool WriteMonitoringProfile(ref DbMonitoringProfile profile);
 
+        bool DeleteMonitoringProfile(ref DbMonitoringProfile profile);
+
         MatrixDBList<DbMonitoringProfileAssignment> GetMonitoringProfileAssignmentList(int monitoringProfileKey);
 
         bool NewMonitoringProfileAssignment(ref DbMonitoringProfileAssignment assignment, int monitoringProfileKey, int status, int networkNum, string nodeAddress);

@@ -1064,6 +1064,13 @@ namespace Matrix.Common
             return Database.ExecuteNonQuery("UPDATE [MonitoringProfiles] SET [Name] = @p1 WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey, profile.Description) > 0;
         }
 
+        /// <summary>Deletes the profile with its assignments.</summary>
+        public bool DeleteMonitoringProfile(ref DbMonitoringProfile profile)
+        {
+            Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey);
+            return Database.ExecuteNonQuery("DELETE FROM [MonitoringProfiles] WHERE [ProfileKey] = @p0", profile.MonitoringProfileKey) > 0;
+        }
+
         public bool NewMonitoringProfile(ref DbMonitoringProfile profile, string name)
         {
             var key = Database.Insert("INSERT INTO [MonitoringProfiles] ([Name]) VALUES (@p0)", name);

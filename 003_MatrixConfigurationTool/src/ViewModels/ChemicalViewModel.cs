@@ -26,9 +26,9 @@ namespace Matrix.ConfigurationTool.ViewModels
             IsRadioactive = new BoolViewModel(model?.IsRadioactive ?? false, OnChange);
 
 			CustomHazard = new TextViewModel(model?.CustomSpecialHazard, OnChange);
-			HealthHazard = new EnumViewModel<DbChemicalHealthHazardEnum>(model?.HealthHazard ?? DbChemicalHealthHazardEnum.NoDanger, OnChange);
-			Flammability = new EnumViewModel<DbChemicalFlammabilityEnum>(model?.Flammability ?? DbChemicalFlammabilityEnum.DoesNotBurn, OnChange);
-			Reactivity = new EnumViewModel<DbChemicalReactivityEnum>(model?.Reactivity ?? DbChemicalReactivityEnum.NormallyStable, OnChange);
+			HealthHazard = new EnumViewModel<DbChemicalHealthHazardEnum>((DbChemicalHealthHazardEnum?)model?.HealthHazard ?? DbChemicalHealthHazardEnum.NoDanger, OnChange);
+			Flammability = new EnumViewModel<DbChemicalFlammabilityEnum>((DbChemicalFlammabilityEnum?)model?.Flammability ?? DbChemicalFlammabilityEnum.DoesNotBurn, OnChange);
+			Reactivity = new EnumViewModel<DbChemicalReactivityEnum>((DbChemicalReactivityEnum?)model?.Reactivity ?? DbChemicalReactivityEnum.NormallyStable, OnChange);
 
 			DataSheetFile = dataSheetFileFactory.Create(model?.File, OnChange);
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using Honeywell.Ldc.Ui;
 using Matrix.Common;
-using Matrix.ConfigurationTool.ViewModels.PropertiesEditors;
 using Prism.Mvvm;
 
 namespace Matrix.ConfigurationTool.ViewModels

@@ -36,6 +36,18 @@ namespace Matrix.ConfigurationTool.Views
         public static readonly DependencyProperty SelectionCommandProperty = DependencyProperty.RegisterAttached(
             "SelectionCommand", typeof(ICommand), typeof(DialogBehavior), new PropertyMetadata(null, OnSelectionCommandChanged));
 
+        /// <summary>
+        /// On a window: runs this command once the window is loaded.
+        /// </summary>
+        public static readonly DependencyProperty LoadCommandProperty = DependencyProperty.RegisterAttached(
+            "LoadCommand", typeof(ICommand), typeof(DialogBehavior), new PropertyMetadata(null, OnLoadCommandChanged));
+
+        /// <summary>
+        /// On a window: runs this command once the window is closed.
+        /// </summary>
+        public static readonly DependencyProperty UnloadCommandProperty = DependencyProperty.RegisterAttached(
+            "UnloadCommand", typeof(ICommand), typeof(DialogBehavior), new PropertyMetadata(null, OnUnloadCommandChanged));
+
         public static object GetCloseCommand(DependencyObject d) => d.GetValue(CloseCommandProperty);
 
         public static void SetCloseCommand(DependencyObject d, object value) => d.SetValue(CloseCommandProperty, value);
@@ -47,6 +59,14 @@ namespace Matrix.ConfigurationTool.Views
         public static ICommand GetSelectionCommand(DependencyObject d) => (ICommand)d.GetValue(SelectionCommandProperty);
 
         public static void SetSelectionCommand(DependencyObject d, ICommand value) => d.SetValue(SelectionCommandProperty, value);
+
+        public static ICommand GetLoadCommand(DependencyObject d) => (ICommand)d.GetValue(LoadCommandProperty);
+
+        public static void SetLoadCommand(DependencyObject d, ICommand value) => d.SetValue(LoadCommandProperty, value);
+
+        public static ICommand GetUnloadCommand(DependencyObject d) => (ICommand)d.GetValue(UnloadCommandProperty);
+
+        public static void SetUnloadCommand(DependencyObject d, ICommand value) => d.SetValue(UnloadCommandProperty, value);
 
         private static void OnCloseCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -68,6 +88,22 @@ namespace Matrix.ConfigurationTool.Views
             {
                 // SetCurrentValue keeps the binding, which carries the item to the view model.
                 ((TreeView)d).SelectedItemChanged += (sender, args) => d.SetCurrentValue(SelectedItemProperty, args.NewValue);
+            }
+        }
+
+        private static void OnLoadCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue == null)
+            {
+                ((Window)d).Loaded += (sender, args) => GetLoadCommand(d)?.Execute(null);
+            }
+        }
+
+        private static void OnUnloadCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue == null)
+            {
+                ((Window)d).Closed += (sender, args) => GetUnloadCommand(d)?.Execute(null);
             }
         }
 

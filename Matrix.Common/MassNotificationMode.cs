@@ -1,0 +1,10 @@
+namespace Matrix.Common
+{
+    /// <summary>
+    /// How a system takes part in mass notification; None when it does not.
+    /// </summary>
+    public enum MassNotificationMode
+    {
+        None = 0
+    }
+}
