@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Matrix.Common.Ui.Helpers;
 using Matrix.ConfigurationTool.ViewModels;
 using Matrix.ConfigurationTool.Views;
 using Point = System.Windows.Point;
