@@ -31,7 +31,7 @@ namespace Matrix.ConfigurationTool.Modularization.Menu
                 new OpenCommand(Data.MatrixFileSystem, dialogs, events, Data.SystemFileLocator, Data.DataStore, DataInitialization.DataLoader, DataInitialization.LocalSystemImporter, DataInitialization.RemoteSytemImporter),
                 new SaveCommand(events, Data.SystemFileLocator),
                 new MergeCommand(Data.MatrixFileSystem, dialogs, events, Data.SystemFileLocator, Data.DataStore, Data.HardwareKey),
-                dialogs, events, Data.SystemFileLocator));
+                dialogs, events, Data.SystemFileLocator, Data.DataStore, Data.MatrixFileSystem));
         }
 
         public void Dispose()
