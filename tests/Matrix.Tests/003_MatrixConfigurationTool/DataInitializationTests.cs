@@ -154,7 +154,7 @@ namespace Matrix.Tests.ConfigurationTool
         }
 
         // A test double of an interface: each call is answered by the function given.
-        private sealed class Double<T> : RealProxy
+        internal sealed class Double<T> : RealProxy
         {
             private readonly Func<string, object[], object> answer;
 
