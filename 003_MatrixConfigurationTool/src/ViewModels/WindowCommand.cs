@@ -5,11 +5,12 @@ namespace Matrix.ConfigurationTool.ViewModels
 {
     /// <summary>
     /// A menu entry that creates its window on each run and shows it as a dialog over the main
-    /// window; the run ends when the window is closed.
+    /// window; the run ends when the window is closed. The window is typed only where it is shown,
+    /// so the menu is created without WPF's window type being loaded.
     /// </summary>
     internal sealed class WindowCommand : MenuCommand
     {
-        public WindowCommand(IDialogService dialogService, Func<Window> createWindow)
+        public WindowCommand(IDialogService dialogService, Func<object> createWindow)
         {
             DialogService = dialogService;
             CreateWindow = createWindow;
@@ -17,8 +18,8 @@ namespace Matrix.ConfigurationTool.ViewModels
 
         private IDialogService DialogService { get; }
 
-        private Func<Window> CreateWindow { get; }
+        private Func<object> CreateWindow { get; }
 
-        protected override void Execute() => CreateWindow().TryShowEditor(DialogService, false);
+        protected override void Execute() => ((Window)CreateWindow()).TryShowEditor(DialogService, false);
     }
 }

@@ -1,0 +1,28 @@
+// Stand-in (tests only) for PresentationFramework's DataGridLength: the members that code run by
+// the tests names (a grid column's width).
+namespace System.Windows.Controls
+{
+    public enum DataGridLengthUnitType
+    {
+        Auto,
+        Pixel,
+        SizeToCells,
+        SizeToHeader,
+        Star
+    }
+
+    public struct DataGridLength
+    {
+        public DataGridLength(double value, DataGridLengthUnitType type)
+        {
+            Value = value;
+            UnitType = type;
+        }
+
+        public static DataGridLength Auto => new DataGridLength(1, DataGridLengthUnitType.Auto);
+
+        public double Value { get; }
+
+        public DataGridLengthUnitType UnitType { get; }
+    }
+}
