@@ -31,11 +31,12 @@ namespace Matrix.ConfigurationTool
         }
 
         /// <summary>
-        /// An input that an audio group plays from is kept.
+        /// Only sequence inputs are deleted, so the panel's own inputs (listed or not) stay; an input
+        /// that an audio group plays from is kept.
         /// </summary>
         public bool CanDelete(int input)
         {
-            return CanUpdateInputType(input) && MatrixDb.GetAudioGroupList().ToList().All(g => g.Input != input);
+            return input.InRange(DbDvcInput.MinSequenceInput, DbDvcInput.MaxSequenceInput) && MatrixDb.GetAudioGroupList().ToList().All(g => g.Input != input);
         }
 
         public void Delete(int input)
