@@ -60,14 +60,6 @@ namespace Matrix.Common
         {
             return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
         }
-
-        /// <summary>
-        /// Sets the key's value, adding the key when missing.
-        /// </summary>
-        public static void AddOrReplace<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue value)
-        {
-            dictionary[key] = value;
-        }
     }
 
     public static class EnumerableExtensions

@@ -45,5 +45,13 @@ namespace Matrix.Common
         {
             return TranslatorProvider.Current.Translate(text, 0, args);
         }
+
+        /// <summary>
+        /// A text of the user interface (menus, labels), by the number of its entry.
+        /// </summary>
+        public static string TranslateUi(this string text, int number)
+        {
+            return TranslatorProvider.Current.Translate(text, number);
+        }
     }
 }

@@ -6,7 +6,7 @@ using Infragistics.Windows.DockManager;
 
 using Matrix.Common;
 
-namespace Matrix.Workstation
+namespace Matrix.Workstation.Views
 {
     using System.Windows.Interactivity;
 

@@ -4,6 +4,7 @@ using Infragistics.Windows.DockManager;
 using Infragistics.Windows.DockManager.Events;
 
 using Matrix.Common;
+using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation
 {

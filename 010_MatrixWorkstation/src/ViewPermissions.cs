@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Matrix.Common;
-using Matrix.Common.Interop;
+using LdcSharedKernel = Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.Workstation.Users;
 using Prism.Mvvm;
 

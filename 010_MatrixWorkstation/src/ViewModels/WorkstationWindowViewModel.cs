@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using Matrix.Common;
-using Matrix.Common.Ui.Configuration;
 using Matrix.Common.Ui.ViewModels;
-using Matrix.Workstation.Client;
 using Matrix.Workstation.Users;
 using Prism.Mvvm;
 

@@ -17,6 +17,19 @@ namespace Infragistics.Collections
 
         public event EventHandler<ItemPropertyChangedEventArgs> ItemPropertyChanged;
 
+        public ObservableCollectionExtended()
+        {
+        }
+
+        /// <summary>
+        /// A collection that starts with the given items.
+        /// </summary>
+        public ObservableCollectionExtended(IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                Add(item);
+        }
+
         /// <summary>
         /// Holds back the collection's change notices until the matching EndUpdate.
         /// </summary>

@@ -1,0 +1,48 @@
+using System.Windows;
+using System.Windows.Markup;
+
+namespace Matrix.Workstation.Views
+{
+    /// <summary>
+    /// Wires the named parts of markup that has no x:Class into the generated class that loads it,
+    /// as the markup compiler does for an x:Class: the n-th name is passed to Connect(n, part) once
+    /// the root is initialized, that is when its markup has loaded.
+    /// </summary>
+    internal static class ComponentConnector
+    {
+        public static readonly DependencyProperty NamesProperty = DependencyProperty.RegisterAttached(
+            "Names", typeof(string), typeof(ComponentConnector), new PropertyMetadata(null, OnNamesChanged));
+
+        public static string GetNames(DependencyObject element)
+        {
+            return (string)element.GetValue(NamesProperty);
+        }
+
+        public static void SetNames(DependencyObject element, string value)
+        {
+            element.SetValue(NamesProperty, value);
+        }
+
+        private static void OnNamesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var root = (FrameworkElement)d;
+            var names = ((string)e.NewValue).Split(' ');
+            void Connect()
+            {
+                for (var i = 0; i < names.Length; i++)
+                {
+                    ((IComponentConnector)root).Connect(i + 1, root.FindName(names[i]));
+                }
+            }
+
+            if (root.IsInitialized)
+            {
+                Connect();
+            }
+            else
+            {
+                root.Initialized += (sender, args) => Connect();
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+// Stand-in for the event arguments of Infragistics.Windows.DockManager.Events
+// (InfragisticsWPF4.DockManager.v17.1) that the suite handles.
+using System;
+using System.ComponentModel;
+
+namespace Infragistics.Windows.DockManager.Events
+{
+    /// <summary>
+    /// A pane is about to close; Cancel keeps it open.
+    /// </summary>
+    public class PaneClosingEventArgs : CancelEventArgs
+    {
+    }
+
+    public class PaneClosedEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>
+    /// Loading a layout met a pane by its name: NewPane, a placeholder of that name, is replaced by
+    /// the pane to show, or set to null to leave it out.
+    /// </summary>
+    public class InitializePaneContentEventArgs : EventArgs
+    {
+        public InitializePaneContentEventArgs(ContentPane newPane)
+        {
+            NewPane = newPane;
+        }
+
+        public ContentPane NewPane { get; set; }
+    }
+}
