@@ -93,6 +93,7 @@ namespace Matrix.Common
             yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));
             yield return Table("MonitoringAssignments", Long("ProfileKey"), Long("LocationKey"), Long("Status"));
             yield return Table("Users", Key("UserKey"), Text("FirstName"), Long("PasswordAlgorithm"), Text("PasswordHash"), Long("MonitoringProfileKey"), Long("ControlProfileKey"));
+            yield return Table("UserSecurity", Long("UserKey"), Long("SecurityOption"));
             yield return Table("BuildingDetails", Key("ID"), Text("Description"), Long("FloorCount"), Long("BasementCount"));
             yield return Table("FloorMapping", Key("ID"), Long("BuildingID"), Text("Description"), Long("FloorLevel"));
             yield return Table("BuildingSchematicsLayout", Key("ID"), Long("BuildingID"), Long("ColumnNumber"), Text("ColumnName"), Long("ColumnType"));

@@ -84,6 +84,20 @@ namespace Matrix.Common.Db
 
         public const int SmokeControl_Damper = 202;
 
+        public DeviceType()
+        {
+        }
+
+        /// <summary>A type that the catalog lacks; the catalog keeps no column for isCustom.</summary>
+        public DeviceType(int id, string description, int numDescription = int.MaxValue, string icon = null, bool isCustom = false, int categoryKey = 0)
+        {
+            Id = id;
+            Description = description;
+            NumDescription = numDescription;
+            Icon = icon;
+            CategoryKey = categoryKey;
+        }
+
         public int Id { get; set; }
 
         public string Description { get; set; }

@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+using System.Linq;
+using Matrix.Common;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// An icon of the floor plans: a device icon, a navigation, macro or audio button, or a label.
+    /// </summary>
+    public interface IIcon
+    {
+        int Id { get; }
+
+        string Caption { get; }
+
+        string ImageFile { get; }
+
+        IDevice Device { get; }
+
+        /// <summary>The screen that the icon navigates to; null when it is no navigation button.</summary>
+        IScreen NavigationScreen { get; }
+
+        Macro Macro { get; }
+
+        AudioGroup AudioGroup { get; }
+
+        /// <summary>The images shown in place of ImageFile for the events of a status class.</summary>
+        IEnumerable<EventIcon> EventIcons { get; }
+
+        /// <summary>Where the icon stands on the screens.</summary>
+        IEnumerable<ScreenIcon> Screens { get; }
+
+        /// <summary>The files linked to the icon's device.</summary>
+        IEnumerable<DeviceFileLink> FileLinks { get; }
+    }
+
+    public sealed class Icon : IIcon
+    {
+        public Icon(DbIcon icon)
+        {
+            Id = icon.IconKey;
+            Caption = icon.Caption;
+            ImageFile = icon.IconPath;
+        }
+
+        public int Id { get; }
+
+        public string Caption { get; }
+
+        public string ImageFile { get; }
+
+        public IDevice Device { get; internal set; }
+
+        public IScreen NavigationScreen { get; internal set; }
+
+        public Macro Macro { get; internal set; }
+
+        public AudioGroup AudioGroup { get; internal set; }
+
+        public IEnumerable<EventIcon> EventIcons { get; internal set; } = Enumerable.Empty<EventIcon>();
+
+        public IEnumerable<ScreenIcon> Screens => ScreenList;
+
+        public IEnumerable<DeviceFileLink> FileLinks => Device?.FileLinks ?? Enumerable.Empty<DeviceFileLink>();
+
+        internal List<ScreenIcon> ScreenList { get; } = new List<ScreenIcon>();
+    }
+
+    /// <summary>
+    /// An icon placed on a screen: its position and size there.
+    /// </summary>
+    public sealed class ScreenIcon
+    {
+        public ScreenIcon(IIcon icon, IScreen screen, DbIconScreen iconScreen)
+        {
+            Icon = icon;
+            Screen = screen;
+            X = iconScreen.Left;
+            Y = iconScreen.Top;
+            Width = iconScreen.Width;
+            Height = iconScreen.Height;
+        }
+
+        public IIcon Icon { get; }
+
+        public IScreen Screen { get; }
+
+        public double X { get; }
+
+        public double Y { get; }
+
+        public double Width { get; }
+
+        public double Height { get; }
+    }
+
+    /// <summary>
+    /// The image that an icon shows for the events of one status class.
+    /// </summary>
+    public sealed class EventIcon
+    {
+        public EventIcon(DbIconImage image)
+        {
+            StatusClassId = image.StatusClassNum;
+            ImageFile = image.FileName;
+        }
+
+        public int StatusClassId { get; }
+
+        public string ImageFile { get; }
+    }
+
+    /// <summary>
+    /// A macro that a button runs.
+    /// </summary>
+    public sealed class Macro
+    {
+        public Macro(DbMacro macro)
+        {
+            Id = macro.MacroKey;
+            Name = macro.Description;
+        }
+
+        public int Id { get; }
+
+        public string Name { get; }
+    }
+
+    /// <summary>
+    /// An audio group that a button pages.
+    /// </summary>
+    public sealed class AudioGroup
+    {
+        public AudioGroup(DbAudioGroup audioGroup)
+        {
+            Id = audioGroup.AudioGroupKey;
+            Name = audioGroup.Description;
+        }
+
+        public int Id { get; }
+
+        public string Name { get; }
+    }
+}

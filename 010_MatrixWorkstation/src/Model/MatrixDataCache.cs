@@ -1,0 +1,237 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Matrix.Common;
+using Matrix.Common.Db;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// The live model of the system in memory: networks, nodes, devices, screens, users, monitoring
+    /// profiles and the current events. A lookup that finds nothing gives null.
+    /// </summary>
+    public interface IMatrixDataCache
+    {
+        IEnumerable<INetwork> Networks { get; }
+
+        IEnumerable<IEvent> Events { get; }
+
+        IEnumerable<User> Users { get; }
+
+        INetwork GetNetwork(int address);
+
+        INode GetNode(string key);
+
+        IDevice GetDevice(string key);
+
+        IScreen GetScreen(int id);
+
+        User GetUser(int id);
+
+        MonitoringProfile GetMonitoringProfile(int id);
+    }
+
+    /// <summary>
+    /// Loaded from a system's Matrix.mdb, with the types of the product's catalog (MstStat.mdb).
+    /// </summary>
+    public sealed class MatrixDataCache : IMatrixDataCache
+    {
+        public MatrixDataCache(IMstStatDB mstStatDb, MatrixData matrixData)
+        {
+            MstStatDb = mstStatDb;
+            MatrixData = matrixData;
+        }
+
+        private IMstStatDB MstStatDb { get; }
+
+        private MatrixData MatrixData { get; }
+
+        public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
+
+        public IEnumerable<INetwork> Networks => NetworkMap.Values;
+
+        public IEnumerable<IEvent> Events => EventMap.Values;
+
+        public IEnumerable<User> Users => UserMap.Values;
+
+        private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
+
+        private Dictionary<string, Node> NodeMap { get; } = new Dictionary<string, Node>();
+
+        private Dictionary<string, Device> DeviceMap { get; } = new Dictionary<string, Device>();
+
+        private Dictionary<int, MatrixScreen> ScreenMap { get; } = new Dictionary<int, MatrixScreen>();
+
+        private Dictionary<string, IEvent> EventMap { get; } = new Dictionary<string, IEvent>();
+
+        private Dictionary<int, User> UserMap { get; set; } = new Dictionary<int, User>();
+
+        private Dictionary<int, MonitoringProfile> MonitoringProfileMap { get; set; } = new Dictionary<int, MonitoringProfile>();
+
+        public INetwork GetNetwork(int address) => NetworkMap.TryGetValue(address, out var network) ? network : null;
+
+        public INode GetNode(string key) => NodeMap.TryGetValue(key, out var node) ? node : null;
+
+        public IDevice GetDevice(string key) => DeviceMap.TryGetValue(key, out var device) ? device : null;
+
+        public IScreen GetScreen(int id) => ScreenMap.TryGetValue(id, out var screen) ? screen : null;
+
+        public User GetUser(int id) => UserMap.TryGetValue(id, out var user) ? user : null;
+
+        public MonitoringProfile GetMonitoringProfile(int id) => MonitoringProfileMap.TryGetValue(id, out var profile) ? profile : null;
+
+        /// <summary>
+        /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
+        /// and the users. A node or device whose network or node is missing is left out.
+        /// </summary>
+        public void Load(IMatrixDB db)
+        {
+            var appTypes = MstStatDb.GetAppTypes().ToDictionary(t => t.Id);
+            var nodeTypes = MstStatDb.GetNodeTypes().ToDictionary(t => t.Id);
+            var deviceTypes = MstStatDb.GetDeviceTypes().ToDictionary(t => t.Id);
+
+            foreach (var dbNetwork in db.GetNetworkList())
+            {
+                var network = new Network(dbNetwork.NetworkNum)
+                {
+                    Name = dbNetwork.Description,
+                    NetworkType = appTypes.TryGetValue(dbNetwork.NetworkType, out var appType) ? appType : new AppType { Id = dbNetwork.NetworkType, Name = string.Empty, ShortName = string.Empty }
+                };
+                NetworkMap[network.Address] = network;
+                network.GatewayList.AddRange(db.GetGatewayList(network.Address).Select(g => new Gateway(network, g.IPAddress)));
+
+                foreach (var dbNode in db.GetNodeList(network.Address))
+                {
+                    AddNode(new Node(network, dbNode.Address)
+                    {
+                        Description = dbNode.Description,
+                        NodeType = nodeTypes.TryGetValue(dbNode.NodeType, out var nodeType) ? nodeType : new NodeType { Id = dbNode.NodeType, Name = string.Empty }
+                    });
+                }
+            }
+
+            foreach (var dbDevice in db.GetDeviceList())
+            {
+                if (NodeMap.TryGetValue(Node.GetKey(dbDevice.NetworkNum, dbDevice.NodeAddress), out var node))
+                {
+                    AddDevice(new Device(node, dbDevice.Address)
+                    {
+                        DeviceId = dbDevice.DeviceKey,
+                        Description = dbDevice.Description,
+                        PointAlias = dbDevice.PointAlias,
+                        AutoNavigation = dbDevice.AutoNavigate,
+                        SCSWeeklyTestTimeOut = dbDevice.SCSWeeklyTestTimeOut,
+                        DeviceType = deviceTypes.TryGetValue(dbDevice.DeviceType, out var deviceType) ? deviceType
+                            : new DeviceType(dbDevice.DeviceType, "Unknown Type: % 1".Translate(5734, dbDevice.DeviceType.ToString(CultureInfo.CurrentCulture)))
+                    });
+                }
+            }
+
+            foreach (var link in db.GetDeviceLinkList())
+            {
+                if (GetDevice(Device.GetKey(link.NetworkNum, link.NodeAddress, link.PointAddress)) is Device device)
+                {
+                    device.FileLinkList.Add(new DeviceFileLink(device, link));
+                }
+            }
+
+            LoadScreens(db);
+            LoadUserCache(db);
+        }
+
+        /// <summary>
+        /// The screens, linked to their parents, and the icons placed on them.
+        /// </summary>
+        private void LoadScreens(IMatrixDB db)
+        {
+            foreach (var dbScreen in db.GetScreenList())
+            {
+                ScreenMap[dbScreen.ScreenKey] = new MatrixScreen(dbScreen);
+            }
+
+            foreach (var dbScreen in db.GetScreenList())
+            {
+                if (ScreenMap.TryGetValue(dbScreen.ParentKey, out var parent))
+                {
+                    var screen = ScreenMap[dbScreen.ScreenKey];
+                    screen.Parent = parent;
+                    parent.ScreenList.Add(screen);
+                }
+            }
+
+            var macros = db.GetMacroList().ToDictionary(m => m.MacroKey, m => new Macro(m));
+            var audioGroups = db.GetAudioGroupList().ToDictionary(a => a.AudioGroupKey, a => new AudioGroup(a));
+            var icons = new Dictionary<int, Icon>();
+            foreach (var dbIcon in db.GetIconList())
+            {
+                icons[dbIcon.IconKey] = new Icon(dbIcon)
+                {
+                    NavigationScreen = GetScreen(dbIcon.ScreenKey),
+                    Macro = macros.TryGetValue(dbIcon.MacroKey, out var macro) ? macro : null,
+                    AudioGroup = audioGroups.TryGetValue(dbIcon.AudioGroupKey, out var audioGroup) ? audioGroup : null,
+                    EventIcons = db.GetIconImageList(dbIcon.IconKey).Select(i => new EventIcon(i)).ToList()
+                };
+            }
+
+            foreach (var deviceIcon in db.GetDeviceIconList())
+            {
+                if (icons.TryGetValue(deviceIcon.IconKey, out var icon) && GetDevice(Device.GetKey(deviceIcon.NetworkNum, deviceIcon.NodeAddress, deviceIcon.PointAddress)) is Device device)
+                {
+                    icon.Device = device;
+                    device.IconList.Add(icon);
+                }
+            }
+
+            foreach (var iconScreen in db.GetIconScreenList())
+            {
+                if (icons.TryGetValue(iconScreen.IconKey, out var icon) && ScreenMap.TryGetValue(iconScreen.ScreenKey, out var screen))
+                {
+                    icon.ScreenList.Add(new ScreenIcon(icon, screen, iconScreen));
+                    screen.IconList.Add(icon);
+                }
+            }
+        }
+
+        /// <summary>Reloads the users and their permissions.</summary>
+        public void LoadUserCache(IMatrixDB db)
+        {
+            UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u, db.GetUserSecurityOptions(u.UserKey)));
+        }
+
+        /// <summary>Reloads the monitoring profiles.</summary>
+        public void LoadMonitoringProfile(IMatrixDB db)
+        {
+            MonitoringProfileMap = db.GetMonitoringProfileList().ToDictionary(p => p.MonitoringProfileKey,
+                p => new MonitoringProfile(p, db.GetMonitoringProfileAssignmentList(p.MonitoringProfileKey), db.GetMonitoringProfileStatusAssignmentList(p.MonitoringProfileKey)));
+        }
+
+        public void AddNode(Node node)
+        {
+            NodeMap[node.Key] = node;
+            ((Network)node.Network).NodeList.Add(node);
+        }
+
+        public void AddDevice(Device device)
+        {
+            DeviceMap[device.Key] = device;
+            ((Node)device.Node).DeviceList.Add(device);
+        }
+
+        /// <summary>Adds the event to the cache and to its device; an event of the same key is replaced.</summary>
+        public void AddEvent(Event @event)
+        {
+            RemoveEvent(@event);
+            EventMap[@event.Key] = @event;
+            ((Device)@event.Device).EventList.Add(@event);
+        }
+
+        public void RemoveEvent(Event @event)
+        {
+            if (EventMap.TryGetValue(@event.Key, out var existing))
+            {
+                EventMap.Remove(@event.Key);
+                ((Device)existing.Device).EventList.Remove(existing);
+            }
+        }
+    }
+}

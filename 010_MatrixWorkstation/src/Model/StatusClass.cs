@@ -1,0 +1,27 @@
+using Matrix.Common;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// A status class of the system: how its events are shown and sounded.
+    /// </summary>
+    public sealed class StatusClass
+    {
+        public StatusClass(DbStatusClass statusClass)
+        {
+            Id = statusClass.StatusClassNum;
+            Name = statusClass.Description.Translate(statusClass.ResId);
+            Color = statusClass.Color;
+            SoundFile = statusClass.SoundFile;
+        }
+
+        public int Id { get; }
+
+        public string Name { get; }
+
+        /// <summary>A Win32 colour (0x00BBGGRR).</summary>
+        public int Color { get; }
+
+        public string SoundFile { get; }
+    }
+}
