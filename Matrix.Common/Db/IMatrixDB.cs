@@ -272,6 +272,8 @@ namespace Matrix.Common
 
         bool NewUser(ref DbUser user, string firstName, int passwordAlgorithm, string passwordHash, int monitoringProfileKey, int controlProfileKey);
 
+        bool WriteUser(ref DbUser user);
+
         BuildingDetailsMatrixDBList BuildingDetailsGetList();
 
         bool BuildingDetailsNew(ref DbBuildingDetails building, uint floorCount, uint basementCount, string description);

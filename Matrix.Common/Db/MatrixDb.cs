@@ -92,8 +92,7 @@ namespace Matrix.Common
             yield return Table("ControlProfileNodes", Long("ControlProfileKey"), Long("Net"), Text("Node"));
             yield return Table("MonitoringProfiles", Key("ProfileKey"), Text("Name"));
             yield return Table("MonitoringAssignments", Long("ProfileKey"), Long("LocationKey"), Long("Status"));
-            yield return Table("Users", Key("UserKey"), Text("FirstName"), Long("PasswordAlgorithm"), Text("PasswordHash"), Long("MonitoringProfileKey"), Long("ControlProfileKey"));
-            yield return Table("UserSecurity", Long("UserKey"), Long("SecurityOption"));
+            yield return Table("Users", Key("UserKey"), Text("FirstName"), Long("PasswordAlgorithm"), Text("PasswordHash"), Long("MonitoringProfileKey"), Long("ControlProfileKey"), Long("SecurityOptions"));
             yield return Table("BuildingDetails", Key("ID"), Text("Description"), Long("FloorCount"), Long("BasementCount"));
             yield return Table("FloorMapping", Key("ID"), Long("BuildingID"), Text("Description"), Long("FloorLevel"));
             yield return Table("BuildingSchematicsLayout", Key("ID"), Long("BuildingID"), Long("ColumnNumber"), Text("ColumnName"), Long("ColumnType"));
@@ -1198,6 +1197,13 @@ namespace Matrix.Common
             return true;
         }
 
+        public bool WriteUser(ref DbUser user)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [Users] SET [FirstName] = @p1, [PasswordAlgorithm] = @p2, [PasswordHash] = @p3, [MonitoringProfileKey] = @p4, [ControlProfileKey] = @p5, [SecurityOptions] = @p6 WHERE [UserKey] = @p0",
+                user.UserKey, user.FirstName, user.PasswordAlgorithm, user.PasswordHash, user.MonitoringProfileKey, user.ControlProfileKey, user.SecurityOptions) > 0;
+        }
+
         private static DbMonitoringProfile ReadMonitoringProfile(IRecordset rs) => new DbMonitoringProfile
         {
             MonitoringProfileKey = (int)rs["ProfileKey"],
@@ -1211,7 +1217,8 @@ namespace Matrix.Common
             PasswordAlgorithm = (int)rs["PasswordAlgorithm"],
             PasswordHash = (string)rs["PasswordHash"],
             MonitoringProfileKey = (int)rs["MonitoringProfileKey"],
-            ControlProfileKey = (int)rs["ControlProfileKey"]
+            ControlProfileKey = (int)rs["ControlProfileKey"],
+            SecurityOptions = (int)rs["SecurityOptions"]
         };
 
         private static DbControlProfile ReadControlProfile(IRecordset rs) => new DbControlProfile

@@ -195,7 +195,7 @@ namespace Matrix.Workstation
         /// <summary>Reloads the users and their permissions.</summary>
         public void LoadUserCache(IMatrixDB db)
         {
-            UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u, db.GetUserSecurityOptions(u.UserKey)));
+            UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u));
         }
 
         /// <summary>Reloads the monitoring profiles.</summary>
@@ -217,10 +217,9 @@ namespace Matrix.Workstation
             ((Node)device.Node).DeviceList.Add(device);
         }
 
-        /// <summary>Adds the event to the cache and to its device; an event of the same key is replaced.</summary>
+        /// <summary>Adds the event to the cache and to its device.</summary>
         public void AddEvent(Event @event)
         {
-            RemoveEvent(@event);
             EventMap[@event.Key] = @event;
             ((Device)@event.Device).EventList.Add(@event);
         }

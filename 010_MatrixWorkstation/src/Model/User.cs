@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Matrix.Common;
 using Matrix.Common.Interop.LdcSharedKernel;
 
@@ -9,13 +8,13 @@ namespace Matrix.Workstation
     /// </summary>
     public sealed class User : ILoginServiceUser
     {
-        public User(DbUser user, IEnumerable<int> securityOptions)
+        public User(DbUser user)
         {
             Id = user.UserKey;
             Name = user.FirstName;
             PasswordAlgorithm = user.PasswordAlgorithm;
             PasswordHash = user.PasswordHash;
-            Permissions = new UserPermissions(securityOptions);
+            Permissions = new UserPermissions(user.SecurityOptions);
         }
 
         public int Id { get; }
@@ -33,24 +32,24 @@ namespace Matrix.Workstation
     }
 
     /// <summary>
-    /// The security options granted to a user.
+    /// The security options (SecurityOptionsEnum flags) granted to a user.
     /// </summary>
     public sealed class UserPermissions
     {
-        public UserPermissions(IEnumerable<int> securityOptions)
+        public UserPermissions(int securityOptions)
         {
-            SecurityOptions = new HashSet<int>(securityOptions);
+            SecurityOptions = securityOptions;
         }
 
-        private HashSet<int> SecurityOptions { get; }
+        private int SecurityOptions { get; }
 
-        public bool CanConfigureSystem => HasPermission((int)SecurityOptionsEnum.CanConfigureSystem);
+        public bool CanConfigureSystem => HasPermission((int)SecurityOptionsEnum.ConfigureSystem);
 
         public bool HasPointControl => HasPermission((int)SecurityOptionsEnum.PointControl);
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
-        /// <summary>Option None asks for nothing, so every user has it.</summary>
-        public bool HasPermission(int securityOption) => securityOption == (int)SecurityOptionsEnum.None || SecurityOptions.Contains(securityOption);
+        /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
+        public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }
 }
