@@ -1,0 +1,55 @@
+using Matrix.Common;
+using Matrix.Common.Interop.LdcSharedKernel;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// An operator of the workstation and what they are allowed to do.
+    /// </summary>
+    public sealed class User : ILoginServiceUser
+    {
+        public User(DbUser user)
+        {
+            Id = user.UserKey;
+            Name = user.FirstName;
+            PasswordAlgorithm = user.PasswordAlgorithm;
+            PasswordHash = user.PasswordHash;
+            Permissions = new UserPermissions(user.SecurityOptions);
+        }
+
+        public int Id { get; }
+
+        public string Name { get; }
+
+        /// <summary>The name as logs and messages show it.</summary>
+        public string NameFml => Name;
+
+        public int PasswordAlgorithm { get; set; }
+
+        public string PasswordHash { get; set; }
+
+        public UserPermissions Permissions { get; }
+    }
+
+    /// <summary>
+    /// The security options (SecurityOptionsEnum flags) granted to a user.
+    /// </summary>
+    public sealed class UserPermissions
+    {
+        public UserPermissions(int securityOptions)
+        {
+            SecurityOptions = securityOptions;
+        }
+
+        private int SecurityOptions { get; }
+
+        public bool CanConfigureSystem => HasPermission((int)SecurityOptionsEnum.ConfigureSystem);
+
+        public bool HasPointControl => HasPermission((int)SecurityOptionsEnum.PointControl);
+
+        public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
+
+        /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
+        public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
+    }
+}
