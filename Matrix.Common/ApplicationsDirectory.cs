@@ -31,6 +31,17 @@ namespace Matrix.Common
         public string WorkstationDbTemplateFile => Path.Combine(Directory, "Workstation.mdb");
 
         /// <summary>
+        /// The media delivered with the product, which a system's folders may name without holding.
+        /// </summary>
+        public FileSystemDirectory DefaultImages => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Images"));
+
+        public FileSystemDirectory DefaultAudio => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Audio"));
+
+        public FileSystemDirectory DefaultVideos => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Videos"));
+
+        public FileSystemDirectory DefaultDocuments => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Documents"));
+
+        /// <summary>
         /// The command menus of the node types, one AppName.cfg file each.
         /// </summary>
         public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");

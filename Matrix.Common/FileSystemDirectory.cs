@@ -24,6 +24,11 @@ namespace Matrix.Common
             return Directory.CombinePaths(fileName);
         }
 
+        /// <summary>
+        /// The path of the file of that name in the folder, as GetFilePath.
+        /// </summary>
+        public string GetFile(string fileName) => GetFilePath(fileName);
+
         public bool Contains(string fileName)
         {
             return File.Exists(GetFilePath(fileName));
@@ -60,6 +65,15 @@ namespace Matrix.Common
         {
             foreach (var file in source.GetFiles(false))
                 AddFile(file, true);
+        }
+
+        /// <summary>
+        /// Copies the file in under its own name unless the folder already holds one of that name.
+        /// </summary>
+        public void AddIfMissing(string sourceFile)
+        {
+            if (!Contains(Path.GetFileName(sourceFile)))
+                AddFile(sourceFile);
         }
 
         public void Create()

@@ -27,11 +27,15 @@ namespace Matrix.Common
 
         string GetDirectoryName(string path);
 
+        string GetFileName(string path);
+
         string GetFileNameWithoutExtension(string path);
 
         void CopyFile(string source, string destination, bool overwrite = false);
 
         /// <summary>Deletes the file; one that does not exist is no error.</summary>
         void DeleteFile(string file);
+
+        void MoveFile(string source, string destination);
     }
 }

@@ -30,6 +30,11 @@ namespace Matrix.Common
 
         FileSystemDirectory Documents { get; }
 
+        /// <summary>
+        /// The media files that the database no longer names, moved aside.
+        /// </summary>
+        FileSystemDirectory Archive { get; }
+
         void CreateSubDirectories();
 
         /// <summary>

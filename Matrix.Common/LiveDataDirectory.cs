@@ -11,6 +11,8 @@ namespace Matrix.Common
             LiveSystem = new SystemDirectory(directory.CombinePaths("System"));
             ConfigurationSystem = new SystemDirectory(directory.CombinePaths("ConfigurationSystem"));
             ConfigurationTool = new FileSystemDirectory(directory.CombinePaths("ConfigurationTool"));
+            Workstation = new FileSystemDirectory(directory.CombinePaths("Workstation"));
+            PCMonitor = new FileSystemDirectory(directory.CombinePaths("PCMonitor"));
         }
 
         public string Directory { get; }
@@ -32,6 +34,16 @@ namespace Matrix.Common
         public FileSystemDirectory ConfigurationTool { get; }
 
         /// <summary>
+        /// The workstation's own files: its settings, its database and the history.
+        /// </summary>
+        public FileSystemDirectory Workstation { get; }
+
+        /// <summary>
+        /// The PC monitor's files.
+        /// </summary>
+        public FileSystemDirectory PCMonitor { get; }
+
+        /// <summary>
         /// The state that the programs of this PC share: the last update of the configuration
         /// system, the user logged in.
         /// </summary>
@@ -42,6 +54,15 @@ namespace Matrix.Common
         public string WsConfigFile => Directory.CombinePaths("Workstation", "WsConfig.dat");
 
         public string WorkstationDbFile => Directory.CombinePaths("Workstation", "Workstation.mdb");
+
+        public string HistoryDbFile => Directory.CombinePaths("Workstation", "History.mdb");
+
+        /// <summary>
+        /// The NetLogic formulas (conditions and equations).
+        /// </summary>
+        public string FormulasDbFile => Directory.CombinePaths("NetLogic", "Formulas.mdb");
+
+        public string PCMonitorFile => Directory.CombinePaths("PCMonitor", "PCMonitor.dat");
 
         public string GetDirectoryPath(string name)
         {

@@ -61,6 +61,11 @@ namespace Matrix.Common
             return Path.GetDirectoryName(path);
         }
 
+        public string GetFileName(string path)
+        {
+            return Path.GetFileName(path);
+        }
+
         public string GetFileNameWithoutExtension(string path)
         {
             return Path.GetFileNameWithoutExtension(path);
@@ -74,6 +79,11 @@ namespace Matrix.Common
         public void DeleteFile(string file)
         {
             File.Delete(file);
+        }
+
+        public void MoveFile(string source, string destination)
+        {
+            File.Move(source, destination);
         }
     }
 }

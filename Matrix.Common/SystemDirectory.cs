@@ -20,6 +20,7 @@ namespace Matrix.Common
             Audio = new FileSystemDirectory(directory.CombinePaths("Audio"));
             Videos = new FileSystemDirectory(directory.CombinePaths("Videos"));
             Documents = new FileSystemDirectory(directory.CombinePaths("Documents"));
+            Archive = new FileSystemDirectory(directory.CombinePaths("Archive"));
         }
 
         public string MatrixDbFile => Directory.CombinePaths(MatrixDbFileName);
@@ -58,9 +59,11 @@ namespace Matrix.Common
 
         public FileSystemDirectory Documents { get; }
 
+        public FileSystemDirectory Archive { get; }
+
         public void CreateSubDirectories()
         {
-            foreach (var directory in new[] { Backgrounds, BackgroundObjects, DeviceIcons, Buttons, Labels, Images, Audio, Videos, Documents })
+            foreach (var directory in new[] { Backgrounds, BackgroundObjects, DeviceIcons, Buttons, Labels, Images, Audio, Videos, Documents, Archive })
                 directory.Create();
         }
 

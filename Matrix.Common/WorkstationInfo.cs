@@ -3,19 +3,6 @@ using Matrix.Common.Db;
 namespace Matrix.Common
 {
     /// <summary>
-    /// The workstation's configuration file (WsConfig.dat), with its layout and monitoring settings.
-    /// </summary>
-    public sealed class WsConfigFile
-    {
-        public WsConfigFile(string fileName)
-        {
-            FileName = fileName;
-        }
-
-        public string FileName { get; }
-    }
-
-    /// <summary>
     /// What the Configuration Tool reads of the workstation on this PC.
     /// </summary>
     public sealed class WorkstationInfo

@@ -402,7 +402,7 @@ namespace Matrix.Workstation
             get { return WorkstationDb.GetEmailServerConfig(); }
         }
 
-        public IEnumerable<Email> Emails
+        public IEnumerable<Matrix.Common.Db.Email> Emails
         {
             get { return WorkstationDb.GetEmails(); }
         }
@@ -609,12 +609,12 @@ namespace Matrix.Workstation
             return WorkstationDb.GetOutputFormat(outputFormatName);
         }
 
-        public Email Write(Email email)
+        public Matrix.Common.Db.Email Write(Matrix.Common.Db.Email email)
         {
             return WorkstationDb.Write(email);
         }
 
-        public void DeleteEmail(Email email)
+        public void DeleteEmail(Matrix.Common.Db.Email email)
         {
             WorkstationDb.DeleteEmail(email);
         }

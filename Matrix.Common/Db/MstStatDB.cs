@@ -29,6 +29,11 @@ namespace Matrix.Common.Db
 
         IEnumerable<Status> GetStatuses();
 
+        Status GetStatus(int id);
+
+        /// <summary>The priorities that the statuses take in particular system modes.</summary>
+        IEnumerable<StatusOverride> GetStatusOverrides();
+
         IEnumerable<FloorAreas> GetFloorAreas();
     }
 
@@ -130,6 +135,19 @@ namespace Matrix.Common.Db
         public int NumOffNormal { get; set; }
 
         public int StatusClass { get; set; }
+
+        /// <summary>The status's rank among events; the system mode may override it (StatusOverride).</summary>
+        public int Priority { get; set; }
+    }
+
+    /// <summary>The priority of a status in a system mode (SystemModeEnum as a number).</summary>
+    public sealed class StatusOverride
+    {
+        public int StatusId { get; set; }
+
+        public int SystemModeId { get; set; }
+
+        public int Priority { get; set; }
     }
 
     /// <summary>A kind of column of a building schematic (staircase, floor area, fans ...).</summary>
@@ -161,7 +179,8 @@ namespace Matrix.Common.Db
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description"), Long("ResourceNumber")),
                     Table("StatusClass", Long("Id"), Text("DefaultAudioFile")),
-                    Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass")),
+                    Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass"), Long("Priority")),
+                    Table("StatusOverride", Long("StatusId"), Long("SystemModeId"), Long("Priority")),
                     Table("FloorAreas", Long("Id"), Text("Description"))
                 });
             }
@@ -185,8 +204,12 @@ namespace Matrix.Common.Db
         public StatusClass GetStatusClass(int id) =>
             Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
 
-        public IEnumerable<Status> GetStatuses() =>
-            Read(rs => new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"] }, "SELECT * FROM [Status] ORDER BY [Id]");
+        public IEnumerable<Status> GetStatuses() => Read(ReadStatus, "SELECT * FROM [Status] ORDER BY [Id]");
+
+        public Status GetStatus(int id) => Read(ReadStatus, "SELECT * FROM [Status] WHERE [Id] = @p0", id).FirstOrDefault();
+
+        public IEnumerable<StatusOverride> GetStatusOverrides() =>
+            Read(rs => new StatusOverride { StatusId = (int)rs["StatusId"], SystemModeId = (int)rs["SystemModeId"], Priority = (int)rs["Priority"] }, "SELECT * FROM [StatusOverride]");
 
         public IEnumerable<FloorAreas> GetFloorAreas() =>
             Read(rs => new FloorAreas { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [FloorAreas] ORDER BY [Id]");
@@ -194,6 +217,9 @@ namespace Matrix.Common.Db
         public void Dispose() => Database.Dispose();
 
         private static NodeType ReadNodeType(IRecordset rs) => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] };
+
+        private static Status ReadStatus(IRecordset rs) =>
+            new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"], Priority = (int)rs["Priority"] };
 
         private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty,
             ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] } };

@@ -28,7 +28,7 @@ namespace Matrix.Common.Db
             $"INSERT INTO {SqliteDatabase.Quote(Table)} ({string.Join(", ", fields.Select(f => SqliteDatabase.Quote(f.Key)))}) VALUES ({string.Join(", ", fields.Select(f => ToLiteral(f.Value)))})";
 
         /// <summary>The value as the database stores it (FieldValue.ToDb), written as a literal.</summary>
-        private static string ToLiteral(object value)
+        internal static string ToLiteral(object value)
         {
             switch (FieldValue.ToDb(value))
             {

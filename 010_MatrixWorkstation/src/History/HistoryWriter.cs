@@ -1,0 +1,81 @@
+using System;
+using Matrix.Common;
+using Matrix.Common.Db;
+using static Matrix.Common.Db.HistoryDB;
+
+namespace Matrix.Workstation.History
+{
+    /// <summary>
+    /// Writes the records to the history database, and makes the records of the workstation's own
+    /// messages: a missing network, node or device shows as "N/A".
+    /// </summary>
+    internal sealed class HistoryWriter
+    {
+        public HistoryWriter(HistoryDB historyDb)
+        {
+            HistoryDb = historyDb;
+        }
+
+        private HistoryDB HistoryDb { get; }
+
+        /// <summary>Appends the record; the database is closed again after it.</summary>
+        public void Write(HistoryRecord record)
+        {
+            try
+            {
+                using (var recordset = HistoryDb.GetRecordset($"SELECT * FROM [{HistoryTable.TableName}] WHERE 1 = 0"))
+                {
+                    recordset.BeginNewRecord();
+                    recordset[HistoryTable.TimeLocal] = record.ActualTimeLocal;
+                    recordset[HistoryTable.ReceiveTime] = record.ReceivedTime;
+                    recordset[HistoryTable.TimeUtc] = record.ActualTimeUtc;
+                    recordset[HistoryTable.EventInfo] = record.EventStatus;
+                    recordset[HistoryTable.StatusClass] = record.StatusClass;
+                    recordset[HistoryTable.CardInfo] = record.CardInfo;
+                    recordset[HistoryTable.EventDesc] = record.EventDescription;
+                    recordset[HistoryTable.Ack] = record.Acknowledged;
+                    recordset[HistoryTable.ActionDesc] = record.ActionDescription;
+                    recordset[HistoryTable.AnalogInfo] = record.AnalogInfo;
+                    recordset[HistoryTable.NetNum] = record.NetworkNumber;
+                    recordset[HistoryTable.NetAlias] = record.NetworkAlias;
+                    recordset[HistoryTable.NodeAddr] = record.NodeAddress;
+                    recordset[HistoryTable.NodeAlias] = record.NodeAlias;
+                    recordset[HistoryTable.NodeType] = record.NodeType;
+                    recordset[HistoryTable.PointAddr] = record.DeviceAddress;
+                    recordset[HistoryTable.PointAlias] = record.DeviceAlias;
+                    recordset[HistoryTable.PointDesc] = record.DeviceDescription;
+                    recordset[HistoryTable.PointType] = record.DeviceType;
+                    recordset[HistoryTable.Screen] = record.Screen;
+                }
+            }
+            finally
+            {
+                HistoryDb.Close();
+            }
+        }
+
+        public static HistoryRecord CreateSoftwareHistoryRecord(string text, IDevice device) =>
+            Create(" ", text, "N/A".Translate(5822), device);
+
+        public static HistoryRecord CreateSoftwareHistoryRecord(string eventDescription, string actionDescription) =>
+            Create(" ", eventDescription, actionDescription, null);
+
+        /// <summary>The status fills the record's event status.</summary>
+        public static HistoryRecord CreateSmokeControlHistoryRecord(string text, IDevice device, string status) =>
+            Create(status, text, "N/A".Translate(5822), device);
+
+        private static HistoryRecord Create(string eventStatus, string eventDescription, string actionDescription, IDevice device)
+        {
+            var notAvailable = "N/A".Translate(5822);
+            var node = device?.Node;
+            var network = node?.Network;
+            var deviceType = device?.DeviceType != null
+                ? device.DeviceType.Description.Translate(device.DeviceType.NumDescription)
+                : "Device Type Unavailable".Translate(833);
+            return new HistoryRecord(DateTime.Now, DateTime.Now, DateTime.UtcNow, eventStatus, "Normal".Translate(1229), string.Empty, eventDescription, false,
+                actionDescription, string.Empty, network?.Address ?? 0, network?.Name.DefaultIfEmpty(" ") ?? " ", node?.Address ?? notAvailable,
+                node?.Description ?? notAvailable, node?.NodeType?.Name ?? "Node Not Defined", device?.Address ?? notAvailable,
+                device?.Description ?? string.Empty, device?.Description ?? string.Empty, deviceType, string.Empty);
+        }
+    }
+}
