@@ -12,6 +12,15 @@ namespace Matrix.Common
         /// Whether the brand offers the application type; the default brand limits none.
         /// </summary>
         public static bool IsAppTypeAllowed(AppType appType) => true;
+
+        /// <summary>Whether the brand prints events automatically; the default brand limits none, as for the rest below.</summary>
+        public static bool CanAutomaticPrint(this KeyEnumBrand brand) => true;
+
+        public static bool CanReceiveBackgroundEvents(this KeyEnumBrand brand) => true;
+
+        public static bool CanBlockAcknowledge(this KeyEnumBrand brand) => true;
+
+        public static bool CanMonitorFan(this KeyEnumBrand brand) => true;
     }
 
     /// <summary>

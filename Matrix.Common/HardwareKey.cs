@@ -8,6 +8,37 @@ namespace Matrix.Common
     public interface IHardwareKey
     {
         KeyEnumBrand Brand { get; }
+
+        KeyEnumState State { get; }
+
+        string SerialNumber { get; }
+
+        /// <summary>The months that a trial key runs; 0 for a key that is no trial.</summary>
+        int TrialMonths { get; }
+
+        bool IsInternational { get; }
+
+        bool CanUseWorkstation { get; }
+
+        bool CanUseVersion4 { get; }
+
+        bool CanUseNetLogic { get; }
+
+        bool CanUseMultiMonitor { get; }
+
+        bool CanUseTestMonitoring { get; }
+
+        bool CanUlControl { get; }
+
+        bool CanSmokeControl { get; }
+
+        bool CanTextPage { get; }
+
+        bool CanEmail { get; }
+
+        bool CanAudioPage { get; }
+
+        bool CanUlAudioPage { get; }
     }
 
     public sealed class HardwareKey : IHardwareKey
@@ -16,5 +47,35 @@ namespace Matrix.Common
         /// The brand that the key carries; Default when no key is present.
         /// </summary>
         public KeyEnumBrand Brand => KeyEnumBrand.Default;
+
+        public KeyEnumState State => KeyEnumState.KEYST_MISSING_KEY;
+
+        public string SerialNumber => string.Empty;
+
+        public int TrialMonths => 0;
+
+        public bool IsInternational => false;
+
+        public bool CanUseWorkstation => false;
+
+        public bool CanUseVersion4 => false;
+
+        public bool CanUseNetLogic => false;
+
+        public bool CanUseMultiMonitor => false;
+
+        public bool CanUseTestMonitoring => false;
+
+        public bool CanUlControl => false;
+
+        public bool CanSmokeControl => false;
+
+        public bool CanTextPage => false;
+
+        public bool CanEmail => false;
+
+        public bool CanAudioPage => false;
+
+        public bool CanUlAudioPage => false;
     }
 }

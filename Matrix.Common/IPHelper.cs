@@ -11,6 +11,8 @@ namespace Matrix.Common
         /// </summary>
         public static byte[] LocalHostIP => (Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork) ?? IPAddress.Loopback).GetAddressBytes();
 
+        public static string LocalHostName => Dns.GetHostName();
+
         /// <summary>
         /// Whether the address is a loopback address or one of this PC's own.
         /// </summary>
