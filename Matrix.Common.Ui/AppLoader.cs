@@ -39,6 +39,11 @@ namespace Matrix.Common.Ui
                 {
                     app.Run();
                 }
+                catch (AppStartException e)
+                {
+                    if (!string.IsNullOrEmpty(e.Message))
+                        MessageBox.Show(e.Message, displayName.Translate(number));
+                }
                 catch (Exception e)
                 {
                     LoggerProvider.Current.Log(e);

@@ -191,6 +191,19 @@ namespace Matrix.Common
         {
             return values.Contains(value);
         }
+
+        /// <summary>
+        /// Stores the value and runs changed; false, and nothing run, when the value is unchanged.
+        /// </summary>
+        public static bool SetField<T>(ref T field, T value, Action changed = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            changed?.Invoke();
+            return true;
+        }
     }
 
     public static class FileInfoExtensions

@@ -83,5 +83,9 @@ namespace Matrix.Common
         public const string SecurityLogMonitoringProfilesWindowName = "Monitoring Profiles";
         public const string UniqueFloorLabelRequired = "The floor labels of building %BuildingName must be unique.";
         public const string UniqueNameRequired = "Every building needs a unique name.";
+
+        // Workstation
+        public const string SmokeControlDeviceStatus = "Smoke Control Device Status";
+        public const string SmokeControlOperations = "Smoke Control Operations";
     }
 }

@@ -17,6 +17,25 @@ namespace Matrix.Common
             return new Cancellation(cancellation);
         }
 
+        /// <summary>
+        /// Runs the action on a pool thread at once and then every period in milliseconds, until the
+        /// result is disposed. An action that throws ends the polling.
+        /// </summary>
+        public static IDisposable Poll(Action action, int period)
+        {
+            var cancellation = new CancellationTokenSource();
+            var token = cancellation.Token;
+            Task.Run(async () =>
+            {
+                while (!token.IsCancellationRequested)
+                {
+                    action();
+                    await Task.Delay(period, token);
+                }
+            }, token);
+            return new Cancellation(cancellation);
+        }
+
         private sealed class Cancellation : IDisposable
         {
             private readonly CancellationTokenSource source;

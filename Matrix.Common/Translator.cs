@@ -9,6 +9,12 @@ namespace Matrix.Common
     /// </summary>
     public class Translator
     {
+        /// <summary>Whether the language is written right to left; English is not.</summary>
+        public virtual bool IsRightToLeft => false;
+
+        /// <summary>The font family that printed texts take.</summary>
+        public virtual string DefaultFont => "Arial";
+
         public virtual string Translate(string text, int number, params string[] args)
         {
             if (text == null || args == null)
@@ -44,6 +50,14 @@ namespace Matrix.Common
         public static string Translate(this string text, params string[] args)
         {
             return TranslatorProvider.Current.Translate(text, 0, args);
+        }
+
+        /// <summary>
+        /// A text that a control shows, such as a menu item's header with its access key after "_".
+        /// </summary>
+        public static string TranslateUi(this string text, int number = 0)
+        {
+            return TranslatorProvider.Current.Translate(text, number);
         }
     }
 }

@@ -1,11 +1,10 @@
 namespace Matrix.Workstation
 {
     using System.Windows;
+    using Matrix.Common;
     using Matrix.Common.Ui.Views;
     using Matrix.Common.Ui.ViewModels;
     using Microsoft.Win32;
-
-    using H = Honeywell.Log.HoneywellLogger;
 
     /// <summary>
     /// Blocking modal dialogs for prompts, messages, text input and file selection. Each method

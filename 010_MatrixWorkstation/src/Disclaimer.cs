@@ -6,6 +6,7 @@ namespace Matrix.Workstation
     using Common.Ui.Views;
     using System;
     using System.Windows;
+    using MessageBox = Common.Ui.Views.MessageBox;
 
     /// <summary>
     /// Shows the non-UL safety disclaimer once per process and aborts startup if the operator

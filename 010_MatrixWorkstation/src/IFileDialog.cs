@@ -1,5 +1,4 @@
 using System.Windows;
-using Infragistics.Windows.Editors;
 using Matrix.Common.Ui.Views;
 using Microsoft.Win32;
 

@@ -1,6 +1,5 @@
 using System.Security.Principal;
 using Matrix.Common;
-using Matrix.Common.Cmd;
 
 namespace Matrix.Workstation
 {

@@ -3,6 +3,7 @@ namespace Matrix.Workstation
     using System;
     using System.Collections.Generic;
     using System.Runtime.Remoting;
+    using Matrix.Common;
 
     public sealed class MatrixProcessChannelMessageHandler : IMatrixProcessChannelMessageHandler
     {

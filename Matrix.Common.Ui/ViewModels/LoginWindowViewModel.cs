@@ -17,6 +17,15 @@ namespace Matrix.Common.Ui.ViewModels
             LoginService = loginService;
         }
 
+        /// <summary>
+        /// The Workstation's log-in: it passes its data cache, and true. The window asks for a
+        /// name and a password only, so neither is read.
+        /// </summary>
+        public LoginWindowViewModel(ILoginService loginService, bool canLogOut, bool isWorkstation, object matrixDataCache)
+            : this(loginService, canLogOut)
+        {
+        }
+
         private ILoginService LoginService { get; }
 
         public string UserName

@@ -84,6 +84,21 @@ namespace Matrix.Common.Db
 
         public const int SmokeControl_Damper = 202;
 
+        public DeviceType()
+        {
+        }
+
+        /// <summary>A type made in place of one that the catalog lacks.</summary>
+        /// <param name="reserved">A flag of the catalog's that nothing reads.</param>
+        public DeviceType(int id, string description, int numDescription = 0, string icon = null, bool reserved = false, int categoryKey = 0)
+        {
+            Id = id;
+            Description = description;
+            NumDescription = numDescription;
+            Icon = icon;
+            CategoryKey = categoryKey;
+        }
+
         public int Id { get; set; }
 
         public string Description { get; set; }

@@ -2,8 +2,6 @@ namespace Matrix.Workstation.Client;
 
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Output;
-using Honeywell.Uoi.Data;
 
 /// <summary>
 /// Provide data from the active configuration that is used by the client event printer to determine

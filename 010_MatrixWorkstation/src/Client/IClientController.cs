@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Matrix.Common;
-using Matrix.Common.Interop.BrimelinClientKernel;
-using Matrix.Common.Interop.BrimelinSharedKernel;
+using Matrix.Common.Interop.LdcClientKernel;
+using Matrix.Common.Interop.LdcSharedKernel;
 
 namespace Matrix.Workstation.Client
 {

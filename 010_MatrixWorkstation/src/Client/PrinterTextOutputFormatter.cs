@@ -1,7 +1,6 @@
 namespace Matrix.Workstation.Client;
 
 using System;
-using Matrix.Common.Output;
 using Matrix.Common;
 
 /// <summary>

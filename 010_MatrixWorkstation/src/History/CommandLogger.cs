@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Workstation.Resources;
 
 namespace Matrix.Workstation.History
 {
@@ -25,7 +24,7 @@ namespace Matrix.Workstation.History
 
         public void Log(string message)
         {
-            SystemLogger.Log(message, null);
+            SystemLogger.Log(message, (IDevice)null);
         }
 
         public void Log(string message, INetwork network)

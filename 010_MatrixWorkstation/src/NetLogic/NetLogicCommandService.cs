@@ -17,7 +17,7 @@ internal sealed class NetLogicCommandService
     public NetLogicCommandService(
         CommandFileLocator commandFileLocator,
         CommandPermissions commandPermissions,
-        Client netLogicClient,
+        Common.Client netLogicClient,
         IDevice device)
     {
         Device = device;

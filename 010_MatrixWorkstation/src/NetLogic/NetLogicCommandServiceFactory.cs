@@ -23,7 +23,7 @@ internal sealed class NetLogicCommandServiceFactory
     /// <summary>
     /// A new service is built for each call, bound to one device and one client handle.
     /// </summary>
-    public NetLogicCommandService Create(IDevice device, Client client)
+    public NetLogicCommandService Create(IDevice device, Common.Client client)
     {
         return new NetLogicCommandService(CommandFileLocator, CommandPermissions, client, device);
     }

@@ -15,7 +15,7 @@ namespace Matrix.Workstation.NetLogic
             // false and Dispose does nothing.
             if (Configuration.IsAllowed)
             {
-                Client = new Client(Common.Interop.LdcSharedKernel.AppType.NetLogic, "NetLogic Equation Solver".Translate(5041), false);
+                Client = new Common.Client(Common.Interop.LdcSharedKernel.AppType.NetLogic, "NetLogic Equation Solver".Translate(5041), false);
 
                 foreach (var network in MatrixDataCache.Networks)
                 {
@@ -46,10 +46,10 @@ namespace Matrix.Workstation.NetLogic
 
         private IMatrixDataCache MatrixDataCache { get; }
         private NetLogicConfiguration Configuration { get; }
-        private Client Client { get; set; }
+        private Common.Client Client { get; set; }
         private IDisposable PollingTask { get; }
 
-        public Client InternalClient => Client;
+        public Common.Client InternalClient => Client;
 
         /// <summary>Raised when an event is reported via the network.</summary>
         public event EventHandler EventChange;
