@@ -168,7 +168,7 @@ namespace Matrix.Common
         }
     }
 
-    public static class ObjectExtensions
+    public static class ValueExtensions
     {
         /// <summary>
         /// Compares by null alone: 0 when both or neither are null, less than 0 when only the value
@@ -182,19 +182,6 @@ namespace Matrix.Common
         public static bool In<T>(this T value, params T[] values)
         {
             return values.Contains(value);
-        }
-
-        /// <summary>
-        /// Stores the value and runs changed; false, and nothing run, when the value is unchanged.
-        /// </summary>
-        public static bool SetField<T>(ref T field, T value, Action changed = null)
-        {
-            if (EqualityComparer<T>.Default.Equals(field, value))
-                return false;
-
-            field = value;
-            changed?.Invoke();
-            return true;
         }
     }
 

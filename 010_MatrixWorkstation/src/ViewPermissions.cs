@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Matrix.Common;
-using LdcSharedKernel = Matrix.Common.Interop.LdcSharedKernel;
+using Matrix.Common.Interop;
 using Matrix.Workstation.Users;
 using Prism.Mvvm;
 

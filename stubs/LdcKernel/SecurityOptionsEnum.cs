@@ -13,6 +13,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         PointControl = 2,
         ConfigureSystem = 4,
         Diagnostics = 8,
-        StatusClass = 16
+        StatusClass = 16,
+        AudioPage = 32
     }
 }

@@ -1,0 +1,22 @@
+// Stand-in for Prism's ObjectExtensions: the member that the suite calls.
+using System;
+using System.Collections.Generic;
+
+namespace Prism.Mvvm
+{
+    public static class ObjectExtensions
+    {
+        /// <summary>
+        /// Stores the value and runs changed; false, and nothing run, when the value is unchanged.
+        /// </summary>
+        public static bool SetField<T>(ref T field, T value, Action changed = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            changed?.Invoke();
+            return true;
+        }
+    }
+}
