@@ -89,6 +89,18 @@ namespace Matrix.Common.Db
 
         public const int SmokeControl_Damper = 202;
 
+        /// <summary>The zone types as the panel importers give them (DeviceTypes): a special (function)
+        /// zone and a trouble zone are general (auto) zones, a releasing zone a forced one.</summary>
+        public const int GeneralZone = (int)DeviceTypes.DT_AUTO_ZONE;
+
+        public const int FunctionZone = GeneralZone;
+
+        public const int TroubleZone = GeneralZone;
+
+        public const int LogicZone = (int)DeviceTypes.DT_LOGIC_ZONE;
+
+        public const int ReleasingZone = (int)DeviceTypes.DT_FORCED_ZONE;
+
         public DeviceType()
         {
         }
@@ -141,6 +153,15 @@ namespace Matrix.Common.Db
     /// <summary>An event status of the panels and the status class it belongs to.</summary>
     public sealed class Status
     {
+        /// <summary>The activations of non-fire points (a monitored input, a control output, an
+        /// addressable input). The source fixes no numbers: these are the suite's own, apart from the
+        /// silence and reset codes (140-181) that the cloud gateway's test events name.</summary>
+        public const int PointActive = 101;
+
+        public const int ControlPointOn = 102;
+
+        public const int AddressableInputOn = 103;
+
         public int Id { get; set; }
 
         public string OffNormalName { get; set; }
