@@ -20,7 +20,11 @@ namespace Matrix.Common
     {
         DeviceNumber = 0,
         DeviceDescription = 1,
-        Alias = 2
+        Alias = 2,
+
+        /// <summary>Names the Workstation's code gives DeviceDescription (a label showing the description, else the address).</summary>
+        Description = DeviceDescription,
+        Address = DeviceDescription
     }
 
     /// <summary>How the navigation areas of a floor plan are drawn: as delivered, or with the chosen border colour.</summary>

@@ -5,6 +5,9 @@ namespace Matrix.Common
     /// </summary>
     public enum MassNotificationMode
     {
-        None = 0
+        None = 0,
+
+        /// <summary>Activations end (reset) on their own when their cause clears.</summary>
+        NonLatching = 1
     }
 }

@@ -70,6 +70,9 @@ namespace Matrix.Common.Db
         /// <summary>An AFP400 panel on an NFN network.</summary>
         public const int NT_NFN_AFP400 = 9;
 
+        /// <summary>The fire panels of an NFN network (AFP400 and the NFS family), whose objects the NFN properties browse.</summary>
+        public static readonly int[] NfnClassicNodeTypes = { NT_NFN_AFP400, 20, 21, 22, 23 };
+
         public int Id { get; set; }
 
         public string Name { get; set; }

@@ -14,6 +14,12 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         ConfigureSystem = 4,
         Diagnostics = 8,
         StatusClass = 16,
-        AudioPage = 32
+        AudioPage = 32,
+        FieldAcknowledge = 128,
+        Activate = 256,
+        Disable = 512,
+        Silence = 1024,
+        Reset = 2048,
+        Evacuate = 4096
     }
 }

@@ -7,7 +7,7 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Holds the behaviors attached to an object.
     /// </summary>
-    public static class Interaction
+    public static partial class Interaction
     {
         public static readonly DependencyProperty BehaviorsProperty =
             DependencyProperty.RegisterAttached("Behaviors", typeof(BehaviorCollection), typeof(Interaction));

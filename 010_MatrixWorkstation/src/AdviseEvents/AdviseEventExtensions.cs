@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Matrix.Common;
-using Matrix.Workstation.Audit;
 
 namespace Matrix.Workstation.AdviseEvents
 {

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Matrix.Common;
 using Prism.Commands;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 using Prism.Mvvm;
 
 namespace Matrix.Workstation.AdviseEvents

@@ -12,6 +12,8 @@ namespace Matrix.Workstation
     /// </summary>
     public interface IMatrixDataCache
     {
+        MassNotificationMode MassNotificationMode { get; }
+
         IEnumerable<INetwork> Networks { get; }
 
         IEnumerable<IEvent> Events { get; }

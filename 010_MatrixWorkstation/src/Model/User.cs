@@ -49,6 +49,18 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        public bool CanFieldAck => HasPermission((int)SecurityOptionsEnum.FieldAcknowledge);
+
+        public bool CanActivate => HasPermission((int)SecurityOptionsEnum.Activate);
+
+        public bool CanDisable => HasPermission((int)SecurityOptionsEnum.Disable);
+
+        public bool CanSilence => HasPermission((int)SecurityOptionsEnum.Silence);
+
+        public bool CanReset => HasPermission((int)SecurityOptionsEnum.Reset);
+
+        public bool CanEvacuate => HasPermission((int)SecurityOptionsEnum.Evacuate);
+
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }
