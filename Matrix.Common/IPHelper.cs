@@ -21,6 +21,8 @@ namespace Matrix.Common
             return address != null && (IPAddress.IsLoopback(address) || Dns.GetHostAddresses(Dns.GetHostName()).Contains(address));
         }
 
+        public static bool IsIPLocal(byte[] address) => address != null && IsIPLocal(new IPAddress(address));
+
         /// <summary>
         /// The address of a dotted text ("10.0.0.5"), or null when it is none.
         /// </summary>
@@ -36,5 +38,10 @@ namespace Matrix.Common
         {
             return new IPAddress(address).ToString();
         }
+
+        /// <summary>
+        /// The address in dotted form, or an empty text when there is none.
+        /// </summary>
+        public static string ToIPAddressString(this byte[] address) => address == null ? string.Empty : ToString(address);
     }
 }

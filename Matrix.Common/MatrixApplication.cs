@@ -6,10 +6,23 @@ namespace Matrix.Common
 {
     /// <summary>
     /// Where the suite is installed. Each program runs from the installation folder, so the
-    /// root defaults to the running program's own folder.
+    /// root defaults to the running program's own folder. An instance is one application type.
     /// </summary>
-    public static class MatrixApplication
+    public sealed class MatrixApplication
     {
+        public MatrixApplication(AppType appType)
+        {
+            AppType = appType;
+        }
+
+        public AppType AppType { get; }
+
+        /// <summary>
+        /// The type's short name as the catalog gives it, or the type's own name when the catalog
+        /// does not know the type.
+        /// </summary>
+        public string ShortName => GetCatalogEntry(AppType)?.ShortName ?? AppType.ToString();
+
         public static string RootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
         /// <summary>
@@ -36,10 +49,28 @@ namespace Matrix.Common
         /// </summary>
         public static string GetConfigurationToolExeName(AppType appType)
         {
+            return GetCatalogEntry(appType)?.ConfigToolExeName;
+        }
+
+        /// <summary>
+        /// Whether the suite may use the application type: the catalog knows it.
+        /// </summary>
+        public static bool IsTypeAllowed(AppType appType) => GetCatalogEntry(appType) != null;
+
+        private static Db.AppType GetCatalogEntry(AppType appType)
+        {
             using (var mstStatDb = new Db.MstStatDB(new MatrixFileSystem().Applications.MstStatDbFile))
             {
-                return mstStatDb.GetAppType((int)appType)?.ConfigToolExeName;
+                return mstStatDb.GetAppType((int)appType);
             }
         }
+    }
+
+    public static class AppTypeExtensions
+    {
+        /// <summary>
+        /// See MatrixApplication.IsTypeAllowed.
+        /// </summary>
+        public static bool IsTypeAllowed(this AppType appType) => MatrixApplication.IsTypeAllowed(appType);
     }
 }

@@ -7,8 +7,10 @@ namespace Matrix.Common
     /// <summary>
     /// Reads a message of the suite's TCP protocol, its fields in the order they were written.
     /// Layout, little-endian: a header of four UInt32 (message code, sub code, action, user data),
-    /// then the fields: a value is an Int32; a Unicode text is a UInt16 count of UTF-16 code units
-    /// followed by the units. Reading past the end gives 0 or an empty text.
+    /// then the fields: a value is an Int32, a byte a Byte, a bit field a UInt32; a Unicode text is a
+    /// UInt16 count of UTF-16 code units followed by the units; an array is a UInt16 count followed by
+    /// its items; an application address is the four bytes of an IPv4 address, the application type as
+    /// a byte, and the PC's identity as a text. Reading past the end gives 0 or an empty text.
     /// </summary>
     public sealed class MatrixTcpProtocolReader
     {
@@ -32,6 +34,28 @@ namespace Matrix.Common
             var value = (Int32)Read(position, 4);
             position += 4;
             return value;
+        }
+
+        public Byte GetByteValue()
+        {
+            var value = (Byte)Read(position, 1);
+            position += 1;
+            return value;
+        }
+
+        public Int32 GetArrayLength()
+        {
+            var value = (Int32)Read(position, 2);
+            position += 2;
+            return value;
+        }
+
+        public String GetUnicode() => GetUnicode(Int32.MaxValue);
+
+        public AppAddr GetApplicationAddress()
+        {
+            var ip = new[] { GetByteValue(), GetByteValue(), GetByteValue(), GetByteValue() };
+            return new AppAddr { IP = ip, AppType = GetByteValue(), Id = GetUnicode() };
         }
 
         /// <summary>

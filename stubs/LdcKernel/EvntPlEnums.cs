@@ -1,0 +1,38 @@
+// Stand-in: the enums of the kernel's panel events (LdcSharedKernel), with the members the suite
+// names. The kernel is not available, so the numbers are this stand-in's own; as the suite reads
+// them, a state up to 126 is normal, and a state from kEvntPlAckedOffNorm up latches.
+using System;
+
+namespace Matrix.Common.Interop.LdcSharedKernel
+{
+    public enum EvntPlEnumState
+    {
+        evntNormal0 = 0,
+        EnumState_PI_EventMarkerState_UNMARKED = 0,
+        kEvntPlNormWait = 1,
+        kEvntPlAckedNorm = 2,
+        kEvntPlAckedOffNorm = 127,
+        kEvntPlOffNormWait = 128,
+        EnumState_PI_EventMarkerState_MARKED = 255,
+        evntNormal255 = 255
+    }
+
+    public enum EvntPlEnumAckState
+    {
+        evntOff = 0,
+        kEvntPlAcked = 1
+    }
+
+    [Flags]
+    public enum EvntPlEnumEventType
+    {
+        evntIndicators = 1,
+        evntSilenceState = 2
+    }
+
+    public enum EvntPlEnumClearScope
+    {
+        clrAll = 0,
+        clrDevice = 1
+    }
+}
