@@ -31,6 +31,11 @@ namespace Matrix.Common
         public string WorkstationDbTemplateFile => Path.Combine(Directory, "Workstation.mdb");
 
         /// <summary>
+        /// The empty history database that a new or repaired history starts from.
+        /// </summary>
+        public string HistoryDbTemplateFile => Path.Combine(Directory, "History.mdb");
+
+        /// <summary>
         /// The media delivered with the product, which a system's folders may name without holding.
         /// </summary>
         public FileSystemDirectory DefaultImages => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Images"));

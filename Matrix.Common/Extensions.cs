@@ -88,6 +88,27 @@ namespace Matrix.Common
             source.ForEachWithProgress(action, progressReporter.SetProgress);
         }
 
+        /// <summary>
+        /// As ForEachWithProgress, taking the items one by one and counting the percentage of the
+        /// total steps given.
+        /// </summary>
+        public static void ForEachWithProgress<T>(this IEnumerable<T> source, Action<T> action, int totalSteps, Action<int> setProgress)
+        {
+            var done = 0;
+            foreach (var item in source)
+            {
+                action(item);
+                if (totalSteps > 0)
+                    setProgress(Math.Min(100, ++done * 100 / totalSteps));
+            }
+        }
+
+        /// <summary>The item and, depth first, all items below it.</summary>
+        public static IEnumerable<T> Flatten<T>(this T root, Func<T, IEnumerable<T>> children)
+        {
+            return new[] { root }.Concat(children(root).SelectMany(child => child.Flatten(children)));
+        }
+
         public static HashSet<TKey> ToHashSet<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
         {
             return new HashSet<TKey>(source.Select(keySelector));

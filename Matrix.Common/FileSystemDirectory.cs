@@ -76,6 +76,18 @@ namespace Matrix.Common
                 AddFile(sourceFile);
         }
 
+        /// <summary>
+        /// The path of the file of that name, or, when the folder holds one already, of the first
+        /// free "name (n).ext".
+        /// </summary>
+        public string GetUniqueFilePath(string fileName)
+        {
+            var path = GetFilePath(fileName);
+            for (int n = 1; File.Exists(path); n++)
+                path = GetFilePath($"{Path.GetFileNameWithoutExtension(fileName)} ({n}){Path.GetExtension(fileName)}");
+            return path;
+        }
+
         public void Create()
         {
             System.IO.Directory.CreateDirectory(Directory);

@@ -6,6 +6,9 @@ namespace Matrix.Common
 {
     public static class TaskHelpers
     {
+        /// <summary>Runs the action on a pool thread.</summary>
+        public static Task Run(Action action) => Task.Run(action);
+
         /// <summary>
         /// Runs the action once on a pool thread after the delay in milliseconds; disposing the
         /// result before then cancels it.
@@ -21,7 +24,10 @@ namespace Matrix.Common
         /// Runs the action on a pool thread at once and then every period in milliseconds, until the
         /// result is disposed. An action that throws ends the polling.
         /// </summary>
-        public static IDisposable Poll(Action action, int period)
+        public static IDisposable Poll(Action action, int period) => Poll(token => action(), period);
+
+        /// <summary>As Poll, handing the action the token that disposing cancels.</summary>
+        public static IDisposable Poll(Action<CancellationToken> action, int period)
         {
             var cancellation = new CancellationTokenSource();
             var token = cancellation.Token;
@@ -29,7 +35,7 @@ namespace Matrix.Common
             {
                 while (!token.IsCancellationRequested)
                 {
-                    action();
+                    action(token);
                     await Task.Delay(period, token);
                 }
             }, token);

@@ -31,6 +31,9 @@ namespace Matrix.Common.Db
             Screen = screen;
         }
 
+        /// <summary>The record's number in the table (SeqNum), set when it is read back.</summary>
+        public int SequenceNumber { get; internal set; }
+
         public DateTime ActualTimeLocal { get; }
 
         public DateTime ReceivedTime { get; }

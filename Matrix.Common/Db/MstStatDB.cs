@@ -25,7 +25,7 @@ namespace Matrix.Common.Db
 
         IEnumerable<PointTypeCategory> GetPointTypeCategories();
 
-        StatusClass GetStatusClass(int id);
+        MstStatusClass GetStatusClass(int id);
 
         IEnumerable<Status> GetStatuses();
 
@@ -143,7 +143,7 @@ namespace Matrix.Common.Db
     }
 
     /// <summary>A status class as the product delivers it.</summary>
-    public sealed class StatusClass
+    public sealed class MstStatusClass
     {
         public int Id { get; set; }
 
@@ -236,8 +236,8 @@ namespace Matrix.Common.Db
         public IEnumerable<PointTypeCategory> GetPointTypeCategories() =>
             Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"], ResourceNumber = (int)rs["ResourceNumber"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
 
-        public StatusClass GetStatusClass(int id) =>
-            Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
+        public MstStatusClass GetStatusClass(int id) =>
+            Read(rs => new MstStatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
 
         public IEnumerable<Status> GetStatuses() => Read(ReadStatus, "SELECT * FROM [Status] ORDER BY [Id]");
 

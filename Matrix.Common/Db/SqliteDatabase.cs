@@ -163,6 +163,9 @@ namespace Matrix.Common.Db
         private static readonly Regex Top = new Regex(@"^\s*SELECT\s+(DISTINCT\s+)?TOP\s+(\d+)\s+", RegexOptions.IgnoreCase);
         private static readonly Regex DeleteStar = new Regex(@"^\s*DELETE\s+\*\s+FROM\s", RegexOptions.IgnoreCase);
 
+        // A quoted string (left as it is) or a #date# literal.
+        private static readonly Regex DateLiteral = new Regex(@"'(?:[^']|'')*'|#([^#'\r\n]+)#");
+
         // One table after FROM, and no join: the only queries whose rows can be written back.
         private static readonly Regex SingleTable = new Regex(@"^\s*SELECT\s+(?<columns>.*?)\s+FROM\s+(\[(?<table>[^\]]+)\]|(?<table>\w+))(\s+(AS\s+)?\w+)?\s*(WHERE\b|ORDER\b|;|$)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
@@ -174,6 +177,10 @@ namespace Matrix.Common.Db
                 // SELECT TOP n ... becomes SELECT ... LIMIT n.
                 sql = "SELECT " + top.Groups[1].Value + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[2].Value;
             }
+            // #03/15/2021 10:30:00# (invariant culture) becomes the text a DATETIME field holds.
+            sql = DateLiteral.Replace(sql, m => m.Groups[1].Success && DateTime.TryParse(m.Groups[1].Value, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)
+                ? "'" + FieldValue.ToDb(date) + "'"
+                : m.Value);
             return DeleteStar.Replace(sql, "DELETE FROM ");
         }
 

@@ -95,6 +95,9 @@ namespace Matrix.Common.Db
         /// <summary>The history database's configured password.</summary>
         public static string HistoryPwd => DecryptConfiguration.Decrypt("historyDbPw");
 
+        /// <summary>SQLite files have no password, so none is encrypted.</summary>
+        public static bool isDatabaseEncrypted(string filePath) => false;
+
         private DaoDatabase Database { get; }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation.History
 {

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Workstation.Resources;
 using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation.History

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Threading;
 using Matrix.Common;
 using Matrix.Common.Db;
 using static Matrix.Common.Db.HistoryDB;
@@ -7,20 +9,46 @@ namespace Matrix.Workstation.History
 {
     /// <summary>
     /// Writes the records to the history database, and makes the records of the workstation's own
-    /// messages: a missing network, node or device shows as "N/A".
+    /// messages: a missing network, node or device shows as "N/A". Records written before
+    /// Initialize (the database may not be there yet) wait and are written by it.
     /// </summary>
-    internal sealed class HistoryWriter
+    internal sealed class HistoryWriter : IDisposable
     {
+        private ConcurrentQueue<HistoryRecord> pending = new ConcurrentQueue<HistoryRecord>();
+
         public HistoryWriter(HistoryDB historyDb)
         {
             HistoryDb = historyDb;
         }
 
+        /// <summary>
+        /// Held while a record is written, and by the backup from copying the file to emptying it.
+        /// </summary>
+        public static Mutex Lock { get; } = new Mutex();
+
         private HistoryDB HistoryDb { get; }
+
+        /// <summary>Writes the records that waited; from now on each is written at once.</summary>
+        public void Initialize()
+        {
+            var waiting = Interlocked.Exchange(ref pending, null);
+            while (waiting != null && waiting.TryDequeue(out var record))
+                Write(record);
+        }
+
+        public void Dispose() => HistoryDb.Dispose();
 
         /// <summary>Appends the record; the database is closed again after it.</summary>
         public void Write(HistoryRecord record)
         {
+            var waiting = pending;
+            if (waiting != null)
+            {
+                waiting.Enqueue(record);
+                return;
+            }
+
+            Lock.WaitOne();
             try
             {
                 using (var recordset = HistoryDb.GetRecordset($"SELECT * FROM [{HistoryTable.TableName}] WHERE 1 = 0"))
@@ -51,6 +79,7 @@ namespace Matrix.Workstation.History
             finally
             {
                 HistoryDb.Close();
+                Lock.ReleaseMutex();
             }
         }
 

@@ -18,6 +18,8 @@ namespace Matrix.Workstation
 
         IEnumerable<User> Users { get; }
 
+        IEnumerable<StatusClass> StatusClasses { get; }
+
         INetwork GetNetwork(int address);
 
         INode GetNode(string key);
@@ -54,6 +56,8 @@ namespace Matrix.Workstation
 
         public IEnumerable<User> Users => UserMap.Values;
 
+        public IEnumerable<StatusClass> StatusClasses { get; private set; } = new List<StatusClass>();
+
         private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
 
         private Dictionary<string, Node> NodeMap { get; } = new Dictionary<string, Node>();
@@ -82,7 +86,7 @@ namespace Matrix.Workstation
 
         /// <summary>
         /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
-        /// and the users. A node or device whose network or node is missing is left out.
+        /// the users and the status classes. A node or device whose network or node is missing is left out.
         /// </summary>
         public void Load(IMatrixDB db)
         {
@@ -135,6 +139,7 @@ namespace Matrix.Workstation
                 }
             }
 
+            StatusClasses = db.GetStatusClassList().Select(sc => new StatusClass(sc)).ToList();
             LoadScreens(db);
             LoadUserCache(db);
         }

@@ -49,6 +49,8 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
+
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Media;
 using Matrix.Common.Db;
-using Matrix.Workstation.Resources;
 
 namespace Matrix.Workstation.History.Database
 {

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Matrix.Workstation
+{
+    /// <summary>
+    /// In the Workstation's namespace, as its callers use them without a using of Matrix.Common
+    /// (whose extensions of the same names a using in an inner scope still finds first).
+    /// </summary>
+    internal static class WorkstationExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source)
+                action(item);
+        }
+
+        public static bool In<T>(this T value, params T[] values) => values.Contains(value);
+
+        /// <summary>The colour of a Win32 colour value (0x00BBGGRR), opaque.</summary>
+        public static System.Windows.Media.Color ToColor(this int value) => Common.ColorExtensions.ToColor(value);
+    }
+}
