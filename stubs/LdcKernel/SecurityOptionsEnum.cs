@@ -15,6 +15,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         Diagnostics = 8,
         StatusClass = 16,
         AudioPage = 32,
+        HasLocalControl = 64,
         FieldAcknowledge = 128,
         Activate = 256,
         Disable = 512,

@@ -49,6 +49,8 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
+
         public bool CanFieldAck => HasPermission((int)SecurityOptionsEnum.FieldAcknowledge);
 
         public bool CanActivate => HasPermission((int)SecurityOptionsEnum.Activate);
