@@ -7,8 +7,10 @@ namespace Matrix.Common.Db
     {
         public HistoryRecord(DateTime actualTimeLocal, DateTime receivedTime, DateTime actualTimeUtc, string eventStatus, string statusClass, string cardInfo,
             string eventDescription, bool acknowledged, string actionDescription, string analogInfo, int networkNumber, string networkAlias,
-            string nodeAddress, string nodeAlias, string nodeType, string deviceAddress, string deviceAlias, string deviceDescription, string deviceType, string screen)
+            string nodeAddress, string nodeAlias, string nodeType, string deviceAddress, string deviceAlias, string deviceDescription, string deviceType, string screen,
+            int sequenceNumber = 0)
         {
+            SequenceNumber = sequenceNumber;
             ActualTimeLocal = actualTimeLocal;
             ReceivedTime = receivedTime;
             ActualTimeUtc = actualTimeUtc;

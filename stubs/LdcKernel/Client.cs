@@ -258,7 +258,7 @@ namespace Matrix.Common
                 return items.ToArray();
         }
 
-        private void Record(string name, params object[] arguments) => sent.Enqueue(new ClientCommand(name, arguments));
+        internal void Record(string name, params object[] arguments) => sent.Enqueue(new ClientCommand(name, arguments));
     }
 
     /// <summary>

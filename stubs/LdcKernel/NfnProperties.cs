@@ -1,10 +1,9 @@
 // Stand-in: the kernel's NFN properties component, which browses the objects of the NFN panels
 // (tree, property pages, commands, walk tests) over a client's connection. No panel is reached:
-// each request is only recorded in Sent, and the replies are what a test hands in through Reply,
-// raised by the next Service.
+// each request is recorded in the client's Sent (named "Nfn." and the call), and the replies are
+// what a test hands in through Reply, raised by the next Service.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Matrix.Common.Interop.LdcClientKernel;
@@ -17,12 +16,13 @@ namespace Matrix.Common
         private static readonly ConcurrentDictionary<IntPtr, NfnProperties> running = new ConcurrentDictionary<IntPtr, NfnProperties>();
 
         private readonly ConcurrentQueue<NfnDataReceivedEventArgs> replies = new ConcurrentQueue<NfnDataReceivedEventArgs>();
-        private readonly List<string> sent = new List<string>();
         private readonly IntPtr clientHandle;
+        private readonly Client client;
 
         public NfnProperties(IntPtr clientHandle)
         {
             this.clientHandle = clientHandle;
+            client = Client.FromHandle(clientHandle);
         }
 
         /// <summary>
@@ -31,14 +31,6 @@ namespace Matrix.Common
         public event EventHandler<NfnDataReceivedEventArgs> DataReceived;
 
         public bool IsRunning { get; private set; }
-
-        /// <summary>
-        /// What was sent to the panels, in order, one line a call (the call's name and its arguments).
-        /// </summary>
-        public IReadOnlyList<string> Sent
-        {
-            get { lock (sent) return sent.ToArray(); }
-        }
 
         /// <summary>
         /// The running instance on the client with this handle, or null.
@@ -95,11 +87,11 @@ namespace Matrix.Common
 
         public void SetPermissions(long permissions, int massNotificationMode) => Send(nameof(SetPermissions), permissions, massNotificationMode);
 
-        public void SendEvent(EvntPlStructEvent panelEvent, bool isActive) => Send(nameof(SendEvent), isActive);
+        public void SendEvent(EvntPlStructEvent panelEvent, bool isActive) => Send(nameof(SendEvent), panelEvent, isActive);
 
-        public void SendConnectionFault(ClientEventDataConnFault fault) => Send(nameof(SendConnectionFault));
+        public void SendConnectionFault(ClientEventDataConnFault fault) => Send(nameof(SendConnectionFault), fault);
 
-        public void SendTransaction(ClientEventDataTrans transaction) => Send(nameof(SendTransaction));
+        public void SendTransaction(ClientEventDataTrans transaction) => Send(nameof(SendTransaction), transaction);
 
         public void GetRoot() => Send(nameof(GetRoot));
 
@@ -113,7 +105,7 @@ namespace Matrix.Common
 
         public void GetWalkTestMode(string treeItemId) => Send(nameof(GetWalkTestMode), treeItemId);
 
-        public void StartLoopWalkTest(string treeItemId, bool advanced, byte[] loops) => Send(nameof(StartLoopWalkTest), treeItemId, advanced, string.Join(",", loops));
+        public void StartLoopWalkTest(string treeItemId, bool advanced, byte[] loops) => Send(nameof(StartLoopWalkTest), treeItemId, advanced, loops);
 
         public void StartZoneWalkTest(string treeItemId, bool advanced, int zone) => Send(nameof(StartZoneWalkTest), treeItemId, advanced, zone);
 
@@ -129,11 +121,7 @@ namespace Matrix.Common
 
         public void GetDeviceLocation(int network, string node, int dsNum) => Send(nameof(GetDeviceLocation), network, node, dsNum);
 
-        private void Send(string call, params object[] arguments)
-        {
-            lock (sent)
-                sent.Add(string.Join(" ", call, string.Join(" ", arguments)).TrimEnd());
-        }
+        private void Send(string call, params object[] arguments) => client?.Record("Nfn." + call, arguments);
     }
 
     public sealed class NfnDataReceivedEventArgs : EventArgs

@@ -1,6 +1,5 @@
 using System;
 using Matrix.Common;
-using Matrix.Workstation.Audit;
 using Matrix.Workstation.DataImport;
 using Matrix.Workstation.History;
 using Matrix.Workstation.Users;
@@ -45,7 +44,7 @@ namespace Matrix.Workstation.AdviseEvents
             AdviseEventsRepository.LogImportResult(AppExecution.Current.Persistence.Get<DataImportResult>());
             Modularization.ContentPaneCatalog.Add(
                 "AdviseEvents",
-                factory: () =>
+                () =>
                 {
                     AdviseEventsPane pane = new AdviseEventsPane(new AdviseEventsPaneViewModel(
                         AdviseEventsRepository,
