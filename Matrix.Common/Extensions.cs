@@ -28,6 +28,11 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The value, or an empty text when it is null.
+        /// </summary>
+        public static string DefaultIfEmpty(this string value) => value.DefaultIfEmpty(string.Empty);
+
+        /// <summary>
         /// The value followed by <paramref name="text"/> put into <paramref name="format"/> (as
         /// " - {0}"), or the value alone when the text is null or empty.
         /// </summary>
@@ -165,6 +170,22 @@ namespace Matrix.Common
         {
             var values = source.Distinct().ToList();
             return values.Count > 1 ? (bool?)null : values.Count == 1 && values[0];
+        }
+
+        /// <summary>
+        /// Inserts the item before the first item whose key sorts after its key, so a list sorted by
+        /// the key stays sorted.
+        /// </summary>
+        public static void InsertSorted<T, TKey>(this IList<T> list, T item, Func<T, TKey> key)
+        {
+            var comparer = Comparer<TKey>.Default;
+            var index = 0;
+            while (index < list.Count && comparer.Compare(key(list[index]), key(item)) <= 0)
+            {
+                index++;
+            }
+
+            list.Insert(index, item);
         }
     }
 

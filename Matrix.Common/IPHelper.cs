@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -29,6 +30,21 @@ namespace Matrix.Common
         public static IPAddress ToIPAddress(this string value)
         {
             return IPAddress.TryParse(value, out var address) ? address : null;
+        }
+
+        /// <summary>
+        /// The first IPv4 address that the host name resolves to, or null when it resolves to none.
+        /// </summary>
+        public static IPAddress GetIPByHost(string hostName)
+        {
+            try
+            {
+                return Dns.GetHostAddresses(hostName).FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>

@@ -87,5 +87,20 @@ namespace Matrix.Common
         // Workstation
         public const string SmokeControlDeviceStatus = "Smoke Control Device Status";
         public const string SmokeControlOperations = "Smoke Control Operations";
+        public const string TestMonitoringFilterText = "Test Monitoring: ";
+        public const string PCAGatewayNotSupportedVersion = "The PCA gateway version is not supported.";
+        public const string LicenseNotAvailableTrouble = "The gateway license is not available.";
+        public const string LicenseNotAvailableTroubleRestored = "The gateway license is available.";
+        public const string PanelLicenseNotAvailableTrouble = "The panel license is not available.";
+        public const string PanelLicenseNotAvailableTroubleRestore = "The panel license is available.";
+        public const string PanelLicenseCountMissmatch = "The panel license count does not match the panels.";
+        public const string PanelLicenseCountMissmatchRestore = "The panel license count matches the panels.";
+        public const string PanelLicenseCountMissmatchActionDesc = "%1 panels are not licensed.";
+        public const string PanelLicenseCountExpired = "Panel licenses have expired.";
+        public const string PanelLicenseCountExpiredRestore = "No panel license has expired.";
+        public const string PanelLicenseCountExpiredActionDesc = "%1 panel licenses have expired.";
+        public const string PanelLicenseMismacthAndExpired = "The panel license count does not match the panels, and panel licenses have expired.";
+        public const string PanelLicenseMismacthAndExpiredRestore = "The panel licenses match the panels and none has expired.";
+        public const string PanelLicenseMismacthAndExpiredActionDesc = "%1 panels are not licensed; %2 panel licenses have expired.";
     }
 }

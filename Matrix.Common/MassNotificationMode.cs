@@ -1,10 +1,14 @@
 namespace Matrix.Common
 {
     /// <summary>
-    /// How a system takes part in mass notification; None when it does not.
+    /// How a system takes part in mass notification; None (also Off, Disabled, Default) when it
+    /// does not.
     /// </summary>
     public enum MassNotificationMode
     {
-        None = 0
+        None = 0,
+        Off = None,
+        Disabled = None,
+        Default = None
     }
 }

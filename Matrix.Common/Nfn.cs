@@ -17,6 +17,9 @@ namespace Matrix.Common
             return "N" + node.ToString("000", CultureInfo.InvariantCulture);
         }
 
+        /// <summary>A node: "N" and its number, as N007.</summary>
+        public static bool IsNode(string address) => address != null && Regex.IsMatch(address, @"^N\d+$");
+
         /// <summary>A software zone of a panel: "Z" and its number, as Z12.</summary>
         public static bool IsZone(string address) => address != null && Regex.IsMatch(address, @"^Z\d+$");
 

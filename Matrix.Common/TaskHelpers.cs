@@ -21,7 +21,12 @@ namespace Matrix.Common
         /// Runs the action on a pool thread at once and then every period in milliseconds, until the
         /// result is disposed. An action that throws ends the polling.
         /// </summary>
-        public static IDisposable Poll(Action action, int period)
+        public static IDisposable Poll(Action action, int period) => Poll(token => action(), period);
+
+        /// <summary>
+        /// As Poll, handing the action the token that disposing the result cancels.
+        /// </summary>
+        public static IDisposable Poll(Action<CancellationToken> action, int period)
         {
             var cancellation = new CancellationTokenSource();
             var token = cancellation.Token;
@@ -29,7 +34,7 @@ namespace Matrix.Common
             {
                 while (!token.IsCancellationRequested)
                 {
-                    action();
+                    action(token);
                     await Task.Delay(period, token);
                 }
             }, token);

@@ -82,6 +82,9 @@ namespace Matrix.Common.Db
     {
         public const int DeviceTypeUnavailable = 0;
 
+        /// <summary>The workstation itself, as the device of the events that it raises.</summary>
+        public const int Workstation = 203;
+
         /// <summary>A smoke-control operation, which the zones drawn on screens are linked to.</summary>
         public const int SmokeControl_Operation = 200;
 
@@ -161,6 +164,25 @@ namespace Matrix.Common.Db
         public const int ControlPointOn = 102;
 
         public const int AddressableInputOn = 103;
+
+        public const int ZoneOn = 104;
+
+        /// <summary>A trouble and a fault of a device; the workstation raises them of its own too.</summary>
+        public const int Trouble = 105;
+
+        public const int Fault = 106;
+
+        /// <summary>A notice about the network (a command not delivered ...): shown, never stored.</summary>
+        public const int Advise = 107;
+
+        /// <summary>The markers that a reset sends an event back to history with (of a panel, of the mass
+        /// notification system).</summary>
+        public const int ResetToHistory = 108;
+
+        public const int MNResetToHistory = 109;
+
+        /// <summary>The statuses that the system uses within itself rather than as events of devices.</summary>
+        public static readonly int[] InternalStatuses = { ResetToHistory, MNResetToHistory };
 
         public int Id { get; set; }
 

@@ -3,7 +3,6 @@ namespace Matrix.Workstation.Client;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using Honeywell.Uoi.Data;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.History;

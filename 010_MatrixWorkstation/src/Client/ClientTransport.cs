@@ -8,6 +8,7 @@ using Matrix.Common.Interop.LdcClientKernel;
 using Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.Common.Interop.PcaBoardCheck;
 using Matrix.Workstation.Users;
+using AppType = Matrix.Common.Interop.LdcSharedKernel.AppType;
 
 namespace Matrix.Workstation.Client
 {

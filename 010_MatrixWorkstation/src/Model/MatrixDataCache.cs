@@ -18,6 +18,16 @@ namespace Matrix.Workstation
 
         IEnumerable<User> Users { get; }
 
+        MassNotificationMode MassNotificationMode { get; }
+
+        /// <summary>Whether the panels' descriptions of nodes and devices take the place of the stored ones.</summary>
+        bool UsePanelDescriptions { get; }
+
+        IEnumerable<MonitoringProfile> MonitoringProfiles { get; }
+
+        /// <summary>The status classes that the system shows.</summary>
+        IEnumerable<StatusClass> VisibleStatusClasses { get; }
+
         INetwork GetNetwork(int address);
 
         INode GetNode(string key);
@@ -47,6 +57,12 @@ namespace Matrix.Workstation
         private MatrixData MatrixData { get; }
 
         public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
+
+        public bool UsePanelDescriptions => MatrixData.UsePanelDescriptions;
+
+        public IEnumerable<MonitoringProfile> MonitoringProfiles => MonitoringProfileMap.Values;
+
+        public IEnumerable<StatusClass> VisibleStatusClasses { get; private set; } = new StatusClass[0];
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
 
@@ -135,6 +151,7 @@ namespace Matrix.Workstation
                 }
             }
 
+            VisibleStatusClasses = db.GetStatusClassList().Where(c => c.IsVisible).Select(c => new StatusClass(c)).ToList();
             LoadScreens(db);
             LoadUserCache(db);
         }

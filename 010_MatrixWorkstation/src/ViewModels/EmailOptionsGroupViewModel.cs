@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Mail;
 using System.Windows.Input;
-using Matrix.Common.Domain;
 using Matrix.Workstation.Email;
 
 namespace Matrix.Workstation.ViewModels

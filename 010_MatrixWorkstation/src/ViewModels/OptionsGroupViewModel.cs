@@ -1,7 +1,5 @@
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Db.Extensions;
-using Matrix.UI.Mvvm;
 using Prism.Mvvm;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -52,6 +50,8 @@ namespace Matrix.Workstation.ViewModels
 
             return hasChanged;
         }
+
+        protected bool Change<T>(ref T storage, T value, System.Linq.Expressions.Expression<System.Func<T>> property) => Change(ref storage, value, ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
 
         public void Load()
         {

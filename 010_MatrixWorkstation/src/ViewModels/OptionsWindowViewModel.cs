@@ -1,6 +1,5 @@
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Uct;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Matrix.Common;
 using Matrix.Common.Db;
+using JetBrains.Annotations;
 
 namespace Matrix.Workstation.ViewModels
 {
