@@ -9,6 +9,9 @@ namespace Matrix.Common
         None = 0,
         Off = None,
         Disabled = None,
-        Default = None
+        Default = None,
+
+        /// <summary>Activations end (reset) on their own when their cause clears.</summary>
+        NonLatching = 1
     }
 }

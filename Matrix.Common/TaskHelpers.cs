@@ -6,6 +6,9 @@ namespace Matrix.Common
 {
     public static class TaskHelpers
     {
+        /// <summary>Runs the action on a pool thread.</summary>
+        public static Task Run(Action action) => Task.Run(action);
+
         /// <summary>
         /// Runs the action once on a pool thread after the delay in milliseconds; disposing the
         /// result before then cancels it.
@@ -23,9 +26,7 @@ namespace Matrix.Common
         /// </summary>
         public static IDisposable Poll(Action action, int period) => Poll(token => action(), period);
 
-        /// <summary>
-        /// As Poll, handing the action the token that disposing the result cancels.
-        /// </summary>
+        /// <summary>As Poll, handing the action the token that disposing cancels.</summary>
         public static IDisposable Poll(Action<CancellationToken> action, int period)
         {
             var cancellation = new CancellationTokenSource();

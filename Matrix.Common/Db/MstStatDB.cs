@@ -25,7 +25,7 @@ namespace Matrix.Common.Db
 
         IEnumerable<PointTypeCategory> GetPointTypeCategories();
 
-        StatusClass GetStatusClass(int id);
+        MstStatusClass GetStatusClass(int id);
 
         IEnumerable<Status> GetStatuses();
 
@@ -69,6 +69,9 @@ namespace Matrix.Common.Db
 
         /// <summary>An AFP400 panel on an NFN network.</summary>
         public const int NT_NFN_AFP400 = 9;
+
+        /// <summary>The fire panels of an NFN network (AFP400 and the NFS family), whose objects the NFN properties browse.</summary>
+        public static readonly int[] NfnClassicNodeTypes = { NT_NFN_AFP400, 20, 21, 22, 23 };
 
         public int Id { get; set; }
 
@@ -146,7 +149,7 @@ namespace Matrix.Common.Db
     }
 
     /// <summary>A status class as the product delivers it.</summary>
-    public sealed class StatusClass
+    public sealed class MstStatusClass
     {
         public int Id { get; set; }
 
@@ -258,8 +261,8 @@ namespace Matrix.Common.Db
         public IEnumerable<PointTypeCategory> GetPointTypeCategories() =>
             Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"], ResourceNumber = (int)rs["ResourceNumber"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
 
-        public StatusClass GetStatusClass(int id) =>
-            Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
+        public MstStatusClass GetStatusClass(int id) =>
+            Read(rs => new MstStatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
 
         public IEnumerable<Status> GetStatuses() => Read(ReadStatus, "SELECT * FROM [Status] ORDER BY [Id]");
 

@@ -12,13 +12,15 @@ namespace Matrix.Workstation
     /// </summary>
     public interface IMatrixDataCache
     {
+        MassNotificationMode MassNotificationMode { get; }
+
         IEnumerable<INetwork> Networks { get; }
 
         IEnumerable<IEvent> Events { get; }
 
         IEnumerable<User> Users { get; }
 
-        MassNotificationMode MassNotificationMode { get; }
+        IEnumerable<StatusClass> StatusClasses { get; }
 
         /// <summary>Whether the panels' descriptions of nodes and devices take the place of the stored ones.</summary>
         bool UsePanelDescriptions { get; }
@@ -62,13 +64,15 @@ namespace Matrix.Workstation
 
         public IEnumerable<MonitoringProfile> MonitoringProfiles => MonitoringProfileMap.Values;
 
-        public IEnumerable<StatusClass> VisibleStatusClasses { get; private set; } = new StatusClass[0];
+        public IEnumerable<StatusClass> VisibleStatusClasses => StatusClasses.Where(c => c.IsVisible);
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
 
         public IEnumerable<IEvent> Events => EventMap.Values;
 
         public IEnumerable<User> Users => UserMap.Values;
+
+        public IEnumerable<StatusClass> StatusClasses { get; private set; } = new List<StatusClass>();
 
         private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
 
@@ -98,7 +102,7 @@ namespace Matrix.Workstation
 
         /// <summary>
         /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
-        /// and the users. A node or device whose network or node is missing is left out.
+        /// the users and the status classes. A node or device whose network or node is missing is left out.
         /// </summary>
         public void Load(IMatrixDB db)
         {
@@ -151,7 +155,7 @@ namespace Matrix.Workstation
                 }
             }
 
-            VisibleStatusClasses = db.GetStatusClassList().Where(c => c.IsVisible).Select(c => new StatusClass(c)).ToList();
+            StatusClasses = db.GetStatusClassList().Select(sc => new StatusClass(sc)).ToList();
             LoadScreens(db);
             LoadUserCache(db);
         }
