@@ -22,6 +22,14 @@ namespace Matrix.Workstation
 
         IEnumerable<StatusClass> StatusClasses { get; }
 
+        /// <summary>Whether the panels' descriptions of nodes and devices take the place of the stored ones.</summary>
+        bool UsePanelDescriptions { get; }
+
+        IEnumerable<MonitoringProfile> MonitoringProfiles { get; }
+
+        /// <summary>The status classes that the system shows.</summary>
+        IEnumerable<StatusClass> VisibleStatusClasses { get; }
+
         INetwork GetNetwork(int address);
 
         INode GetNode(string key);
@@ -51,6 +59,12 @@ namespace Matrix.Workstation
         private MatrixData MatrixData { get; }
 
         public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
+
+        public bool UsePanelDescriptions => MatrixData.UsePanelDescriptions;
+
+        public IEnumerable<MonitoringProfile> MonitoringProfiles => MonitoringProfileMap.Values;
+
+        public IEnumerable<StatusClass> VisibleStatusClasses => StatusClasses.Where(c => c.IsVisible);
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
 

@@ -13,6 +13,7 @@ namespace Matrix.Workstation
             Name = statusClass.Description.Translate(statusClass.ResId);
             Color = statusClass.Color;
             SoundFile = statusClass.SoundFile;
+            IsVisible = statusClass.IsVisible;
         }
 
         public int Id { get; }
@@ -23,5 +24,8 @@ namespace Matrix.Workstation
         public int Color { get; }
 
         public string SoundFile { get; }
+
+        /// <summary>Whether the system shows the class.</summary>
+        public bool IsVisible { get; }
     }
 }
