@@ -12,7 +12,10 @@ namespace Matrix.Common
     {
         NoName = 0,
         NodeNumber = 1,
-        NodeDescription = 2
+        NodeDescription = 2,
+
+        /// <summary>The name the Workstation's code gives NodeDescription.</summary>
+        Description = NodeDescription
     }
 
     /// <summary>How a device icon is named in its label.</summary>

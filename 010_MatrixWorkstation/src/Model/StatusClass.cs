@@ -11,6 +11,7 @@ namespace Matrix.Workstation
         {
             Id = statusClass.StatusClassNum;
             Name = statusClass.Description.Translate(statusClass.ResId);
+            EnglishName = statusClass.Description;
             Color = statusClass.Color;
             SoundFile = statusClass.SoundFile;
         }
@@ -18,6 +19,9 @@ namespace Matrix.Workstation
         public int Id { get; }
 
         public string Name { get; }
+
+        /// <summary>The name untranslated, as the database holds it.</summary>
+        public string EnglishName { get; }
 
         /// <summary>A Win32 colour (0x00BBGGRR).</summary>
         public int Color { get; }

@@ -17,6 +17,15 @@ namespace Infragistics.Collections
 
         public event EventHandler<ItemPropertyChangedEventArgs> ItemPropertyChanged;
 
+        /// <summary>
+        /// The collection's own property changes (Count, the indexer, and those a derived class raises).
+        /// </summary>
+        public new event PropertyChangedEventHandler PropertyChanged
+        {
+            add => base.PropertyChanged += value;
+            remove => base.PropertyChanged -= value;
+        }
+
         public ObservableCollectionExtended()
         {
         }
@@ -45,6 +54,23 @@ namespace Infragistics.Collections
         {
             if (--updateCount == 0)
                 OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
+        /// <summary>
+        /// Adds the items, in one update.
+        /// </summary>
+        public void AddRange(IEnumerable<T> items)
+        {
+            BeginUpdate();
+            try
+            {
+                foreach (var item in items)
+                    Add(item);
+            }
+            finally
+            {
+                EndUpdate();
+            }
         }
 
         /// <summary>

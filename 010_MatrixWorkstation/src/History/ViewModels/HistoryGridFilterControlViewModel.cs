@@ -7,11 +7,7 @@ using System.Text;
 using System.Windows.Input;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Db.HistoryDB;
-using Matrix.Common.Presentation;
-using Matrix.Workstation.Common;
-using Matrix.Workstation.Presenter.Common;
-using Matrix.Workstation.Services;
+using static Matrix.Common.Db.HistoryDB;
 using Prism.Mvvm;
 
 namespace Matrix.Workstation.History.ViewModels

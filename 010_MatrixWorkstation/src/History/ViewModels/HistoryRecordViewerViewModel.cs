@@ -311,7 +311,7 @@ namespace Matrix.Workstation.History.ViewModels
       // window is queried.
       StatisticsRequest = TaskHelpers.Delay(() =>
       {
-        var statistics = HistoryDataAccessor.GetDeviceHistory(historyRecord, Matrix.Common.Db.HistoryDB.HistoryTable.TimeLocal);
+        var statistics = HistoryDataAccessor.GetDeviceHistory(historyRecord, global::Matrix.Common.Db.HistoryDB.HistoryTable.TimeLocal);
         DeviceEventCount = statistics.EventCount;
         // A record with no recent event shows an empty string instead of a date.
         DeviceMostRecentEvent = statistics.MostRecentEvent?.ToString(CultureInfo.CurrentCulture) ?? string.Empty;

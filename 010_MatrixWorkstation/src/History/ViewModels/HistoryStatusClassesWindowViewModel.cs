@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Matrix.Common;
-using Matrix.Common.Ui.Collections;
 
 namespace Matrix.Workstation.History.ViewModels {
 

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows.Input;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Db.HistoryDB;
+using static Matrix.Common.Db.HistoryDB;
 using Prism.Mvvm;
 
 namespace Matrix.Workstation.History.ViewModels {
@@ -20,6 +21,31 @@ namespace Matrix.Workstation.History.ViewModels {
     }
 
     internal sealed class HistoryTimeFilterWindowViewModel : BindableBase, ITimeDateFilter {
+        /// <summary>
+        /// Offers the time columns among the columns, with timeField chosen, and starts on Today
+        /// with today as the range.
+        /// </summary>
+        public HistoryTimeFilterWindowViewModel(IEnumerable<HistoryColumn> columns, string timeField) {
+            TimeFields = new ObservableCollection<TimeFieldViewModel>(columns
+                .Where(c => c.Id.In(HistoryTable.TimeLocal, HistoryTable.TimeUtc, HistoryTable.ReceiveTime))
+                .Select(c => new TimeFieldViewModel(c.Id, c.Name.Translate(c.NameResourceId))));
+            TimeField = TimeFields.FirstOrDefault(f => f.Id == timeField);
+            TimeDateFilterTypes = new List<TimeDateFilterTypeOption> {
+                new TimeDateFilterTypeOption(ViewModels.TimeDateFilterType.Today, "Today".Translate(2911)),
+                new TimeDateFilterTypeOption(ViewModels.TimeDateFilterType.Yesterday, "Yesterday".Translate(2921)),
+                new TimeDateFilterTypeOption(ViewModels.TimeDateFilterType.ThisMonth, "This Month".Translate(9882)),
+                new TimeDateFilterTypeOption(ViewModels.TimeDateFilterType.TimeRange, "Time Range"),
+                new TimeDateFilterTypeOption(ViewModels.TimeDateFilterType.PreviousDays, $"{"Previous".Translate(5537)} {"days".Translate(786)}"),
+            };
+            TimeDateFilterType = TimeDateFilterTypes[0];
+            StartDate = StopDate = DateTime.Today;
+            StartTime = DateTime.Today;
+            StopTime = DateTime.Today.AddDays(1).AddSeconds(-1);
+            PreviousDays = 1;
+            SaveCommand = new DelegateCommand(Save);
+            CancelCommand = new DelegateCommand(() => Exit?.Invoke(this, EventArgs.Empty));
+        }
+
 
         public event EventHandler Exit;
 

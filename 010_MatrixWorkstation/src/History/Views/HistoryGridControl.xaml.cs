@@ -1,4 +1,3 @@
-using Matrix.Common.Ui.Extensions;
 using Matrix.Common.Ui.Views;
 using Matrix.Workstation.History.ViewModels;
 using System;

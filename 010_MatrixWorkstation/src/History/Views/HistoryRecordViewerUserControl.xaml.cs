@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Diagnostics.CodeAnalysis;
 using Matrix.Common;
 using Matrix.Workstation.History.ViewModels;
-using Matrix.Common.Ui.Misc;
 
 namespace Matrix.Workstation.History.Views
 {

@@ -1,4 +1,3 @@
-using Matrix.Common.Ui.Extensions;
 using Matrix.Common.Ui.Views;
 using Matrix.Workstation.History.Database;
 using Matrix.Workstation.History.ViewModels;
@@ -8,9 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
-using Infragistics.Windows.DataPresenter.Events;
 using Matrix.Common;
-using Matrix.Workstation.Events;
 using System.Windows.Controls.Primitives;
 
 namespace Matrix.Workstation.History.Views
