@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Matrix.Common.Ui.Views
 {
@@ -43,7 +44,29 @@ namespace Matrix.Common.Ui.Views
             if (ColumnDefinitions == null)
                 return;
             foreach (var columnInfo in ColumnDefinitions)
-                Columns.Add(columnInfo.CreateColumn(this));
+                Columns.Add(CreateColumn(columnInfo));
+        }
+
+        /// <summary>
+        /// The column for the info: its cells show the row's value at BindingPath as text, or the
+        /// data template of the resources named CellTemplateName. Its width, visibility and sort
+        /// direction follow the info, and a resize by the user comes back to it.
+        /// </summary>
+        private DataGridColumn CreateColumn(MatrixDataGridColumnInfo columnInfo)
+        {
+            DataGridColumn column;
+            if (columnInfo is MatrixDataGridTemplateColumnInfo templateColumnInfo)
+                column = new DataGridTemplateColumn { CellTemplate = (DataTemplate)FindResource(templateColumnInfo.CellTemplateName) };
+            else
+                column = new DataGridTextColumn { Binding = new Binding((columnInfo as MatrixDataGridTextColumnInfo)?.BindingPath) { Mode = BindingMode.OneWay } };
+            column.Header = columnInfo.Header;
+            column.MinWidth = columnInfo.MinWidth;
+            column.MaxWidth = columnInfo.MaxWidth;
+            column.SortMemberPath = columnInfo.SortMemberPath;
+            BindingOperations.SetBinding(column, DataGridColumn.WidthProperty, new Binding(nameof(columnInfo.Width)) { Source = columnInfo, Mode = BindingMode.TwoWay });
+            BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty, new Binding(nameof(columnInfo.Visibility)) { Source = columnInfo });
+            BindingOperations.SetBinding(column, DataGridColumn.SortDirectionProperty, new Binding(nameof(columnInfo.SortDirection)) { Source = columnInfo });
+            return column;
         }
     }
 }

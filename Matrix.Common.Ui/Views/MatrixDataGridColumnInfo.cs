@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using Prism.Mvvm;
 
 namespace Matrix.Common.Ui.Views
@@ -45,24 +44,6 @@ namespace Matrix.Common.Ui.Views
         }
 
         public string SortMemberPath { get; set; }
-
-        /// <summary>
-        /// The grid column for this info, its cells made for the grid.
-        /// </summary>
-        internal DataGridColumn CreateColumn(FrameworkElement grid)
-        {
-            var column = CreateCellColumn(grid);
-            column.Header = Header;
-            column.MinWidth = MinWidth;
-            column.MaxWidth = MaxWidth;
-            column.SortMemberPath = SortMemberPath;
-            BindingOperations.SetBinding(column, DataGridColumn.WidthProperty, new Binding(nameof(Width)) { Source = this, Mode = BindingMode.TwoWay });
-            BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty, new Binding(nameof(Visibility)) { Source = this });
-            BindingOperations.SetBinding(column, DataGridColumn.SortDirectionProperty, new Binding(nameof(SortDirection)) { Source = this });
-            return column;
-        }
-
-        protected virtual DataGridColumn CreateCellColumn(FrameworkElement grid) => new DataGridTextColumn();
     }
 
     /// <summary>
@@ -71,9 +52,6 @@ namespace Matrix.Common.Ui.Views
     public class MatrixDataGridTextColumnInfo : MatrixDataGridColumnInfo
     {
         public string BindingPath { get; set; }
-
-        protected override DataGridColumn CreateCellColumn(FrameworkElement grid) =>
-            new DataGridTextColumn { Binding = new Binding(BindingPath) { Mode = BindingMode.OneWay }, IsReadOnly = true };
     }
 
     /// <summary>
@@ -82,9 +60,6 @@ namespace Matrix.Common.Ui.Views
     public class MatrixDataGridTemplateColumnInfo : MatrixDataGridColumnInfo
     {
         public string CellTemplateName { get; set; }
-
-        protected override DataGridColumn CreateCellColumn(FrameworkElement grid) =>
-            new DataGridTemplateColumn { CellTemplate = (DataTemplate)grid.FindResource(CellTemplateName) };
     }
 
     /// <summary>
