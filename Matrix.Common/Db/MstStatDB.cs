@@ -25,7 +25,7 @@ namespace Matrix.Common.Db
 
         IEnumerable<PointTypeCategory> GetPointTypeCategories();
 
-        StatusClass GetStatusClass(int id);
+        MstStatusClass GetStatusClass(int id);
 
         IEnumerable<Status> GetStatuses();
 
@@ -70,6 +70,9 @@ namespace Matrix.Common.Db
         /// <summary>An AFP400 panel on an NFN network.</summary>
         public const int NT_NFN_AFP400 = 9;
 
+        /// <summary>The fire panels of an NFN network (AFP400 and the NFS family), whose objects the NFN properties browse.</summary>
+        public static readonly int[] NfnClassicNodeTypes = { NT_NFN_AFP400, 20, 21, 22, 23 };
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -81,6 +84,9 @@ namespace Matrix.Common.Db
     public sealed class DeviceType
     {
         public const int DeviceTypeUnavailable = 0;
+
+        /// <summary>The workstation itself, as the device of the events that it raises.</summary>
+        public const int Workstation = 203;
 
         /// <summary>A smoke-control operation, which the zones drawn on screens are linked to.</summary>
         public const int SmokeControl_Operation = 200;
@@ -143,7 +149,7 @@ namespace Matrix.Common.Db
     }
 
     /// <summary>A status class as the product delivers it.</summary>
-    public sealed class StatusClass
+    public sealed class MstStatusClass
     {
         public int Id { get; set; }
 
@@ -161,6 +167,25 @@ namespace Matrix.Common.Db
         public const int ControlPointOn = 102;
 
         public const int AddressableInputOn = 103;
+
+        public const int ZoneOn = 104;
+
+        /// <summary>A trouble and a fault of a device; the workstation raises them of its own too.</summary>
+        public const int Trouble = 105;
+
+        public const int Fault = 106;
+
+        /// <summary>A notice about the network (a command not delivered ...): shown, never stored.</summary>
+        public const int Advise = 107;
+
+        /// <summary>The markers that a reset sends an event back to history with (of a panel, of the mass
+        /// notification system).</summary>
+        public const int ResetToHistory = 108;
+
+        public const int MNResetToHistory = 109;
+
+        /// <summary>The statuses that the system uses within itself rather than as events of devices.</summary>
+        public static readonly int[] InternalStatuses = { ResetToHistory, MNResetToHistory };
 
         public int Id { get; set; }
 
@@ -236,8 +261,8 @@ namespace Matrix.Common.Db
         public IEnumerable<PointTypeCategory> GetPointTypeCategories() =>
             Read(rs => new PointTypeCategory { Id = (int)rs["Id"], Description = (string)rs["Description"], ResourceNumber = (int)rs["ResourceNumber"] }, "SELECT * FROM [PointTypeCategory] ORDER BY [Id]");
 
-        public StatusClass GetStatusClass(int id) =>
-            Read(rs => new StatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
+        public MstStatusClass GetStatusClass(int id) =>
+            Read(rs => new MstStatusClass { Id = (int)rs["Id"], DefaultAudioFile = (string)rs["DefaultAudioFile"] }, "SELECT * FROM [StatusClass] WHERE [Id] = @p0", id).FirstOrDefault();
 
         public IEnumerable<Status> GetStatuses() => Read(ReadStatus, "SELECT * FROM [Status] ORDER BY [Id]");
 

@@ -14,6 +14,7 @@ namespace Matrix.Workstation
             EnglishName = statusClass.Description;
             Color = statusClass.Color;
             SoundFile = statusClass.SoundFile;
+            IsVisible = statusClass.IsVisible;
         }
 
         public int Id { get; }
@@ -27,5 +28,8 @@ namespace Matrix.Workstation
         public int Color { get; }
 
         public string SoundFile { get; }
+
+        /// <summary>Whether the system shows the class.</summary>
+        public bool IsVisible { get; }
     }
 }
