@@ -28,6 +28,11 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The value, or an empty text when it is null.
+        /// </summary>
+        public static string DefaultIfEmpty(this string value) => value.DefaultIfEmpty(string.Empty);
+
+        /// <summary>
         /// The value followed by <paramref name="text"/> put into <paramref name="format"/> (as
         /// " - {0}"), or the value alone when the text is null or empty.
         /// </summary>
@@ -86,6 +91,27 @@ namespace Matrix.Common
         public static void ForEachWithProgress<T>(this IEnumerable<T> source, Action<T> action, IProgressReporter progressReporter)
         {
             source.ForEachWithProgress(action, progressReporter.SetProgress);
+        }
+
+        /// <summary>
+        /// As ForEachWithProgress, taking the items one by one and counting the percentage of the
+        /// total steps given.
+        /// </summary>
+        public static void ForEachWithProgress<T>(this IEnumerable<T> source, Action<T> action, int totalSteps, Action<int> setProgress)
+        {
+            var done = 0;
+            foreach (var item in source)
+            {
+                action(item);
+                if (totalSteps > 0)
+                    setProgress(Math.Min(100, ++done * 100 / totalSteps));
+            }
+        }
+
+        /// <summary>The item and, depth first, all items below it.</summary>
+        public static IEnumerable<T> Flatten<T>(this T root, Func<T, IEnumerable<T>> children)
+        {
+            return new[] { root }.Concat(children(root).SelectMany(child => child.Flatten(children)));
         }
 
         public static HashSet<TKey> ToHashSet<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
@@ -165,6 +191,22 @@ namespace Matrix.Common
         {
             var values = source.Distinct().ToList();
             return values.Count > 1 ? (bool?)null : values.Count == 1 && values[0];
+        }
+
+        /// <summary>
+        /// Inserts the item before the first item whose key sorts after its key, so a list sorted by
+        /// the key stays sorted.
+        /// </summary>
+        public static void InsertSorted<T, TKey>(this IList<T> list, T item, Func<T, TKey> key)
+        {
+            var comparer = Comparer<TKey>.Default;
+            var index = 0;
+            while (index < list.Count && comparer.Compare(key(list[index]), key(item)) <= 0)
+            {
+                index++;
+            }
+
+            list.Insert(index, item);
         }
     }
 

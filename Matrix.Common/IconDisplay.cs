@@ -12,7 +12,10 @@ namespace Matrix.Common
     {
         NoName = 0,
         NodeNumber = 1,
-        NodeDescription = 2
+        NodeDescription = 2,
+
+        /// <summary>The name the Workstation's code gives NodeDescription.</summary>
+        Description = NodeDescription
     }
 
     /// <summary>How a device icon is named in its label.</summary>
@@ -20,7 +23,11 @@ namespace Matrix.Common
     {
         DeviceNumber = 0,
         DeviceDescription = 1,
-        Alias = 2
+        Alias = 2,
+
+        /// <summary>Names the Workstation's code gives DeviceDescription (a label showing the description, else the address).</summary>
+        Description = DeviceDescription,
+        Address = DeviceDescription
     }
 
     /// <summary>How the navigation areas of a floor plan are drawn: as delivered, or with the chosen border colour.</summary>

@@ -5,10 +5,12 @@ namespace Matrix.Common.Db
     /// <summary>A row of the history: an event, command or message as the workstation logged it.</summary>
     public sealed class HistoryRecord
     {
-        public HistoryRecord(DateTime actualTimeLocal, DateTime receivedTime, DateTime actualTimeUtc, string eventStatus, string statusClass, string cardInfo,
-            string eventDescription, bool acknowledged, string actionDescription, string analogInfo, int networkNumber, string networkAlias,
-            string nodeAddress, string nodeAlias, string nodeType, string deviceAddress, string deviceAlias, string deviceDescription, string deviceType, string screen)
+        public HistoryRecord(DateTime actualTimeLocal, DateTime receivedTime, DateTime actualTimeUtc, string eventStatus, string statusClass, string eventDescription,
+            string actionDescription, bool acknowledged, string cardInfo, string analogInfo, int networkNumber, string networkAlias,
+            string nodeAddress, string nodeAlias, string nodeType, string deviceAddress, string deviceAlias, string deviceDescription, string deviceType, string screen,
+            int sequenceNumber = 0)
         {
+            SequenceNumber = sequenceNumber;
             ActualTimeLocal = actualTimeLocal;
             ReceivedTime = receivedTime;
             ActualTimeUtc = actualTimeUtc;
@@ -30,6 +32,9 @@ namespace Matrix.Common.Db
             DeviceType = deviceType;
             Screen = screen;
         }
+
+        /// <summary>The record's number in the table (SeqNum), set when it is read back.</summary>
+        public int SequenceNumber { get; internal set; }
 
         public DateTime ActualTimeLocal { get; }
 

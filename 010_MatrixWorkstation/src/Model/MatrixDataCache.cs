@@ -12,11 +12,23 @@ namespace Matrix.Workstation
     /// </summary>
     public interface IMatrixDataCache
     {
+        MassNotificationMode MassNotificationMode { get; }
+
         IEnumerable<INetwork> Networks { get; }
 
         IEnumerable<IEvent> Events { get; }
 
         IEnumerable<User> Users { get; }
+
+        IEnumerable<StatusClass> StatusClasses { get; }
+
+        /// <summary>Whether the panels' descriptions of nodes and devices take the place of the stored ones.</summary>
+        bool UsePanelDescriptions { get; }
+
+        IEnumerable<MonitoringProfile> MonitoringProfiles { get; }
+
+        /// <summary>The status classes that the system shows.</summary>
+        IEnumerable<StatusClass> VisibleStatusClasses { get; }
 
         INetwork GetNetwork(int address);
 
@@ -48,11 +60,19 @@ namespace Matrix.Workstation
 
         public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
 
+        public bool UsePanelDescriptions => MatrixData.UsePanelDescriptions;
+
+        public IEnumerable<MonitoringProfile> MonitoringProfiles => MonitoringProfileMap.Values;
+
+        public IEnumerable<StatusClass> VisibleStatusClasses => StatusClasses.Where(c => c.IsVisible);
+
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
 
         public IEnumerable<IEvent> Events => EventMap.Values;
 
         public IEnumerable<User> Users => UserMap.Values;
+
+        public IEnumerable<StatusClass> StatusClasses { get; private set; } = new List<StatusClass>();
 
         private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
 
@@ -82,7 +102,7 @@ namespace Matrix.Workstation
 
         /// <summary>
         /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
-        /// and the users. A node or device whose network or node is missing is left out.
+        /// the users and the status classes. A node or device whose network or node is missing is left out.
         /// </summary>
         public void Load(IMatrixDB db)
         {
@@ -135,6 +155,7 @@ namespace Matrix.Workstation
                 }
             }
 
+            StatusClasses = db.GetStatusClassList().Select(sc => new StatusClass(sc)).ToList();
             LoadScreens(db);
             LoadUserCache(db);
         }

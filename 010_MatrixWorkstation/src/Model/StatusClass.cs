@@ -11,17 +11,25 @@ namespace Matrix.Workstation
         {
             Id = statusClass.StatusClassNum;
             Name = statusClass.Description.Translate(statusClass.ResId);
+            EnglishName = statusClass.Description;
             Color = statusClass.Color;
             SoundFile = statusClass.SoundFile;
+            IsVisible = statusClass.IsVisible;
         }
 
         public int Id { get; }
 
         public string Name { get; }
 
+        /// <summary>The name untranslated, as the database holds it.</summary>
+        public string EnglishName { get; }
+
         /// <summary>A Win32 colour (0x00BBGGRR).</summary>
         public int Color { get; }
 
         public string SoundFile { get; }
+
+        /// <summary>Whether the system shows the class.</summary>
+        public bool IsVisible { get; }
     }
 }
