@@ -87,5 +87,6 @@ namespace Matrix.Common
         // Workstation
         public const string SmokeControlDeviceStatus = "Smoke Control Device Status";
         public const string SmokeControlOperations = "Smoke Control Operations";
+        public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
     }
 }

@@ -38,6 +38,9 @@ namespace Matrix.Common
         public DeviceDisplay IconDeviceDisplay { get; set; }
 
         public MassNotificationMode MassNotificationMode { get; set; }
+
+        /// <summary>The user security bits whose commands the operator confirms before they are sent.</summary>
+        public int ConfirmedCommands { get; set; }
     }
 
     public sealed class MatrixDataFile
@@ -69,7 +72,8 @@ namespace Matrix.Common
                     IconNetworkDisplay = (NetworkDisplay)GetInt(file, "IconNetworkDisplay", 0),
                     IconNodeDisplay = (NodeDisplay)GetInt(file, "IconNodeDisplay", 0),
                     IconDeviceDisplay = (DeviceDisplay)GetInt(file, "IconDeviceDisplay", 0),
-                    MassNotificationMode = (MassNotificationMode)GetInt(file, "MassNotificationMode", 0)
+                    MassNotificationMode = (MassNotificationMode)GetInt(file, "MassNotificationMode", 0),
+                    ConfirmedCommands = GetInt(file, "ConfirmedCommands", 0)
                 };
             }
         }
@@ -90,6 +94,7 @@ namespace Matrix.Common
                 file.Set("IconNodeDisplay", ((int)data.IconNodeDisplay).ToString(CultureInfo.InvariantCulture));
                 file.Set("IconDeviceDisplay", ((int)data.IconDeviceDisplay).ToString(CultureInfo.InvariantCulture));
                 file.Set("MassNotificationMode", ((int)data.MassNotificationMode).ToString(CultureInfo.InvariantCulture));
+                file.Set("ConfirmedCommands", data.ConfirmedCommands.ToString(CultureInfo.InvariantCulture));
                 file.Save();
             }
         }

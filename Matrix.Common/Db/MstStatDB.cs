@@ -70,6 +70,9 @@ namespace Matrix.Common.Db
         /// <summary>An AFP400 panel on an NFN network.</summary>
         public const int NT_NFN_AFP400 = 9;
 
+        /// <summary>A gateway of a panel network (the suite's own number); it is never reset or silenced.</summary>
+        public const int Gateway = 30;
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -161,6 +164,13 @@ namespace Matrix.Common.Db
         public const int ControlPointOn = 102;
 
         public const int AddressableInputOn = 103;
+
+        /// <summary>The alarms that are acknowledged one at a time (the suite's own numbers).</summary>
+        public const int FireAlarm = 100;
+
+        public const int MassNotificationAlarmHigh = 110;
+
+        public const int MassNotificationAlarmLow = 111;
 
         public int Id { get; set; }
 

@@ -16,7 +16,7 @@ namespace Matrix.Common
     public sealed class Client : IDisposable
     {
         private readonly ConcurrentQueue<Action> pending = new ConcurrentQueue<Action>();
-        private readonly ConcurrentQueue<ClientCommand> sent = new ConcurrentQueue<ClientCommand>();
+        private readonly ConcurrentQueue<SentCommand> sent = new ConcurrentQueue<SentCommand>();
         private readonly List<EvntPlStructEvent> events = new List<EvntPlStructEvent>();
         private readonly List<ClientStructConn> connections = new List<ClientStructConn>();
         private readonly List<ClientStructTrans> transactions = new List<ClientStructTrans>();
@@ -50,7 +50,7 @@ namespace Matrix.Common
         /// <summary>
         /// The commands given so far, oldest first.
         /// </summary>
-        public IEnumerable<ClientCommand> Sent => sent;
+        public IEnumerable<SentCommand> Sent => sent;
 
         /// <summary>
         /// The minutes between reminders of unacknowledged events of each kind (0: none).
@@ -258,15 +258,15 @@ namespace Matrix.Common
                 return items.ToArray();
         }
 
-        private void Record(string name, params object[] arguments) => sent.Enqueue(new ClientCommand(name, arguments));
+        private void Record(string name, params object[] arguments) => sent.Enqueue(new SentCommand(name, arguments));
     }
 
     /// <summary>
     /// A command given to the client: the name of the call and its arguments, in order.
     /// </summary>
-    public sealed class ClientCommand
+    public sealed class SentCommand
     {
-        public ClientCommand(string name, object[] arguments)
+        public SentCommand(string name, object[] arguments)
         {
             Name = name;
             Arguments = arguments;

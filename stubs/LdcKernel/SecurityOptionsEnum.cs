@@ -14,6 +14,10 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         ConfigureSystem = 4,
         Diagnostics = 8,
         StatusClass = 16,
-        AudioPage = 32
+        AudioPage = 32,
+        HasLocalControl = 64,
+        FieldAck = 128,
+        Reset = 256,
+        Silence = 512
     }
 }

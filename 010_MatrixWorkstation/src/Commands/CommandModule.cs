@@ -2,6 +2,7 @@ using Matrix.Common;
 using Matrix.Common.Db;
 using Prism.Commands;
 using Prism.Mvvm;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

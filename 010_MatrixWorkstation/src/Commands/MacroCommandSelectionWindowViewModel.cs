@@ -3,6 +3,7 @@ using System.Windows.Input;
 using Matrix.Common;
 using Prism.Commands;
 using Prism.Mvvm;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 
 namespace Matrix.Workstation.Commands
 {

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using JetBrains.Annotations;
+using Matrix.Common;
 using Matrix.Workstation.ViewModels;
 
 namespace Matrix.Workstation.Commands

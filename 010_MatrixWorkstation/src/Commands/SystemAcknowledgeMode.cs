@@ -1,5 +1,3 @@
-using Matrix.Common.Interop.BrimelinClientKernel;
-
 namespace Matrix.Workstation.Commands
 {
     
@@ -37,6 +35,9 @@ namespace Matrix.Workstation.Commands
         Nothing = 256,
         NothingSingle = Nothing | Single,
         NothingBlock = Nothing | Block,
-        NothingLocal = Nothing | Local
+        NothingLocal = Nothing | Local,
+        GlobalFieldAck = 16,
+        GlobalField = 32,
+        GlobalAcknowledgable = 64
     }
 }

@@ -1,5 +1,3 @@
-using Matrix.Common.Interop.BrimelinClientKernel;
-
 namespace Matrix.Workstation.Commands
 {
     /// <summary>
@@ -21,6 +19,10 @@ namespace Matrix.Workstation.Commands
         /// MassNotificationPartial is 7 | 11, which gives 15.
         /// </summary>
         Partial = 11,
-        MassNotificationPartial = MassNotification | Partial
+        MassNotificationPartial = MassNotification | Partial,
+        Nothing = 16,
+        Panel = 32,
+        FieldDevices = 64,
+        Nac = 128
     }
 }

@@ -11,6 +11,10 @@ namespace Matrix.Workstation.Commands
         None = 0,
         Available = 1,
         Offnormal = 3,
-        Partial = 7
+        Partial = 7,
+        Nothing = 8,
+        Panel = 16,
+        FieldDevices = 32,
+        Nac = 64
     }
 }

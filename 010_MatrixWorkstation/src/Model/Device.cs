@@ -110,28 +110,43 @@ namespace Matrix.Workstation
     }
 
     /// <summary>
-    /// A file (document, image, sound ...) linked to a device for one status class.
+    /// A file (document, image, sound ...) linked to an icon, or as a DeviceFileLink to a device.
     /// </summary>
-    public sealed class DeviceFileLink
+    public class FileLink
+    {
+        public FileLink(IIcon icon, DbIconLinkTypeEnum linkType, string fileName)
+        {
+            Icon = icon;
+            LinkType = linkType;
+            FileName = fileName;
+        }
+
+        /// <summary>The icon of the link; null for a device's link.</summary>
+        public IIcon Icon { get; }
+
+        public DbIconLinkTypeEnum LinkType { get; }
+
+        public string FileName { get; }
+    }
+
+    /// <summary>
+    /// A file linked to a device for one status class.
+    /// </summary>
+    public sealed class DeviceFileLink : FileLink
     {
         public DeviceFileLink(IDevice device, DbDeviceLink link)
+            : base(null, link.Type, link.FileName)
         {
             Device = device;
             StatusClassId = link.StatusClassNum;
-            Type = link.Type;
-            FileName = link.FileName;
-            PlayOnAlarm = link.PlayOnAlarm;
+            IsAutoActivated = link.PlayOnAlarm;
         }
 
         public IDevice Device { get; }
 
         public int StatusClassId { get; }
 
-        public DbIconLinkTypeEnum Type { get; }
-
-        public string FileName { get; }
-
         /// <summary>The link is opened when the device goes into the status class.</summary>
-        public bool PlayOnAlarm { get; }
+        public bool IsAutoActivated { get; }
     }
 }

@@ -30,8 +30,8 @@ namespace Matrix.Workstation
         /// <summary>Where the icon stands on the screens.</summary>
         IEnumerable<ScreenIcon> Screens { get; }
 
-        /// <summary>The files linked to the icon's device.</summary>
-        IEnumerable<DeviceFileLink> FileLinks { get; }
+        /// <summary>The files linked to the icon.</summary>
+        IEnumerable<FileLink> FileLinks { get; }
     }
 
     public sealed class Icon : IIcon
@@ -61,9 +61,11 @@ namespace Matrix.Workstation
 
         public IEnumerable<ScreenIcon> Screens => ScreenList;
 
-        public IEnumerable<DeviceFileLink> FileLinks => Device?.FileLinks ?? Enumerable.Empty<DeviceFileLink>();
+        public IEnumerable<FileLink> FileLinks => FileLinkList;
 
         internal List<ScreenIcon> ScreenList { get; } = new List<ScreenIcon>();
+
+        internal List<FileLink> FileLinkList { get; } = new List<FileLink>();
     }
 
     /// <summary>
@@ -111,19 +113,49 @@ namespace Matrix.Workstation
     }
 
     /// <summary>
-    /// A macro that a button runs.
+    /// A macro that a button runs: the commands it sends, one option per device.
     /// </summary>
     public sealed class Macro
     {
-        public Macro(DbMacro macro)
+        public Macro(DbMacro macro, IEnumerable<MacroOption> macroOptions)
         {
             Id = macro.MacroKey;
             Name = macro.Description;
+            HasConfirmation = macro.RequireConfirmation;
+            MultiFunctionAction = macro.MultiFunctionAction;
+            Group = macro.MacroGroup;
+            MacroOptions = macroOptions.ToList();
         }
 
         public int Id { get; }
 
         public string Name { get; }
+
+        /// <summary>The operator confirms before the macro runs.</summary>
+        public bool HasConfirmation { get; }
+
+        public DbMacroMultiFunctionActionEnum MultiFunctionAction { get; }
+
+        /// <summary>The group under which the macro is listed, or empty.</summary>
+        public string Group { get; }
+
+        public IEnumerable<MacroOption> MacroOptions { get; }
+    }
+
+    /// <summary>
+    /// A device of a macro and the command (plug-in menu id) sent to it.
+    /// </summary>
+    public sealed class MacroOption
+    {
+        public MacroOption(IDevice device, int action)
+        {
+            Device = device;
+            Action = action;
+        }
+
+        public IDevice Device { get; }
+
+        public int Action { get; }
     }
 
     /// <summary>

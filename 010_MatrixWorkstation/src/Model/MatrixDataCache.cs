@@ -29,6 +29,18 @@ namespace Matrix.Workstation
         User GetUser(int id);
 
         MonitoringProfile GetMonitoringProfile(int id);
+
+        IEnumerable<Macro> Macros { get; }
+
+        Macro GetMacro(int id);
+
+        MassNotificationMode MassNotificationMode { get; }
+
+        /// <summary>The user security bits (SecurityOptionsEnum) whose commands the operator confirms.</summary>
+        int ConfirmedCommands { get; }
+
+        /// <summary>The workstation's test monitoring profile leaves out some nodes.</summary>
+        bool IsTestMonitoringActive { get; }
     }
 
     /// <summary>
@@ -47,6 +59,15 @@ namespace Matrix.Workstation
         private MatrixData MatrixData { get; }
 
         public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
+
+        public int ConfirmedCommands => MatrixData.ConfirmedCommands;
+
+        public bool IsTestMonitoringActive => GetMonitoringProfile(TestMonitoringProfileId) is MonitoringProfile profile &&
+            NodeMap.Values.Any(n => !profile.IsIncluded(n.Network.Address, n.Address));
+
+        public IEnumerable<Macro> Macros => MacroMap.Values;
+
+        private int TestMonitoringProfileId { get; set; }
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
 
@@ -68,6 +89,8 @@ namespace Matrix.Workstation
 
         private Dictionary<int, MonitoringProfile> MonitoringProfileMap { get; set; } = new Dictionary<int, MonitoringProfile>();
 
+        private Dictionary<int, Macro> MacroMap { get; } = new Dictionary<int, Macro>();
+
         public INetwork GetNetwork(int address) => NetworkMap.TryGetValue(address, out var network) ? network : null;
 
         public INode GetNode(string key) => NodeMap.TryGetValue(key, out var node) ? node : null;
@@ -79,6 +102,10 @@ namespace Matrix.Workstation
         public User GetUser(int id) => UserMap.TryGetValue(id, out var user) ? user : null;
 
         public MonitoringProfile GetMonitoringProfile(int id) => MonitoringProfileMap.TryGetValue(id, out var profile) ? profile : null;
+
+        public Macro GetMacro(int id) => MacroMap.TryGetValue(id, out var macro) ? macro : null;
+
+        public void SetTestMonitoringProfileId(int id) => TestMonitoringProfileId = id;
 
         /// <summary>
         /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
@@ -159,18 +186,27 @@ namespace Matrix.Workstation
                 }
             }
 
-            var macros = db.GetMacroList().ToDictionary(m => m.MacroKey, m => new Macro(m));
+            // A macro option whose device is missing is left out.
+            foreach (var dbMacro in db.GetMacroList())
+            {
+                MacroMap[dbMacro.MacroKey] = new Macro(dbMacro, db.GetMacroOptionList(dbMacro.MacroKey)
+                    .Select(o => GetDevice(Device.GetKey(o.NetworkNum, o.NodeAddress, o.PointAddress)) is IDevice device ? new MacroOption(device, o.MacroAction) : null)
+                    .Where(o => o != null).ToList());
+            }
+
             var audioGroups = db.GetAudioGroupList().ToDictionary(a => a.AudioGroupKey, a => new AudioGroup(a));
             var icons = new Dictionary<int, Icon>();
             foreach (var dbIcon in db.GetIconList())
             {
-                icons[dbIcon.IconKey] = new Icon(dbIcon)
+                var icon = new Icon(dbIcon)
                 {
                     NavigationScreen = GetScreen(dbIcon.ScreenKey),
-                    Macro = macros.TryGetValue(dbIcon.MacroKey, out var macro) ? macro : null,
+                    Macro = GetMacro(dbIcon.MacroKey),
                     AudioGroup = audioGroups.TryGetValue(dbIcon.AudioGroupKey, out var audioGroup) ? audioGroup : null,
                     EventIcons = db.GetIconImageList(dbIcon.IconKey).Select(i => new EventIcon(i)).ToList()
                 };
+                icon.FileLinkList.AddRange(db.GetIconLinkList(dbIcon.IconKey).Select(l => new FileLink(icon, l.Type, l.FileName)));
+                icons[dbIcon.IconKey] = icon;
             }
 
             foreach (var deviceIcon in db.GetDeviceIconList())

@@ -49,6 +49,15 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
+
+        /// <summary>Whether the user's acknowledge may also acknowledge the field devices.</summary>
+        public bool CanFieldAck => HasPermission((int)SecurityOptionsEnum.FieldAck);
+
+        public bool CanReset => HasPermission((int)SecurityOptionsEnum.Reset);
+
+        public bool CanSilence => HasPermission((int)SecurityOptionsEnum.Silence);
+
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }

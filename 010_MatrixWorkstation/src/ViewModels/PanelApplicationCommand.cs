@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Matrix.Common;
 using Matrix.Workstation.Commands;
 using Matrix.Workstation.Views;
 

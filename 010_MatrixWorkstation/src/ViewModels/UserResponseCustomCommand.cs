@@ -1,3 +1,4 @@
+using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.History;
 using Matrix.Workstation.Users;
