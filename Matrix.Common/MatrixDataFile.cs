@@ -41,6 +41,9 @@ namespace Matrix.Common
 
         /// <summary>Whether the panels' descriptions of nodes and devices take the place of the stored ones.</summary>
         public bool UsePanelDescriptions { get; set; }
+
+        /// <summary>The user security bits whose commands the operator confirms before they are sent.</summary>
+        public int ConfirmedCommands { get; set; }
     }
 
     public sealed class MatrixDataFile
@@ -73,7 +76,8 @@ namespace Matrix.Common
                     IconNodeDisplay = (NodeDisplay)GetInt(file, "IconNodeDisplay", 0),
                     IconDeviceDisplay = (DeviceDisplay)GetInt(file, "IconDeviceDisplay", 0),
                     MassNotificationMode = (MassNotificationMode)GetInt(file, "MassNotificationMode", 0),
-                    UsePanelDescriptions = GetInt(file, "UsePanelDescriptions", 0) != 0
+                    UsePanelDescriptions = GetInt(file, "UsePanelDescriptions", 0) != 0,
+                    ConfirmedCommands = GetInt(file, "ConfirmedCommands", 0)
                 };
             }
         }
@@ -95,6 +99,7 @@ namespace Matrix.Common
                 file.Set("IconDeviceDisplay", ((int)data.IconDeviceDisplay).ToString(CultureInfo.InvariantCulture));
                 file.Set("MassNotificationMode", ((int)data.MassNotificationMode).ToString(CultureInfo.InvariantCulture));
                 file.Set("UsePanelDescriptions", data.UsePanelDescriptions ? "1" : "0");
+                file.Set("ConfirmedCommands", data.ConfirmedCommands.ToString(CultureInfo.InvariantCulture));
                 file.Save();
             }
         }

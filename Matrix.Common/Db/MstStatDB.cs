@@ -73,6 +73,9 @@ namespace Matrix.Common.Db
         /// <summary>The fire panels of an NFN network (AFP400 and the NFS family), whose objects the NFN properties browse.</summary>
         public static readonly int[] NfnClassicNodeTypes = { NT_NFN_AFP400, 20, 21, 22, 23 };
 
+        /// <summary>A gateway of a panel network (the suite's own number); it is never reset or silenced.</summary>
+        public const int Gateway = 30;
+
         public int Id { get; set; }
 
         public string Name { get; set; }
@@ -186,6 +189,13 @@ namespace Matrix.Common.Db
 
         /// <summary>The statuses that the system uses within itself rather than as events of devices.</summary>
         public static readonly int[] InternalStatuses = { ResetToHistory, MNResetToHistory };
+
+        /// <summary>The alarms that are acknowledged one at a time (the suite's own numbers).</summary>
+        public const int FireAlarm = 100;
+
+        public const int MassNotificationAlarmHigh = 110;
+
+        public const int MassNotificationAlarmLow = 111;
 
         public int Id { get; set; }
 

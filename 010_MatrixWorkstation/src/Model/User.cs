@@ -51,6 +51,7 @@ namespace Matrix.Workstation
 
         public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
 
+        /// <summary>Whether the user's acknowledge may also acknowledge the field devices.</summary>
         public bool CanFieldAck => HasPermission((int)SecurityOptionsEnum.FieldAcknowledge);
 
         public bool CanActivate => HasPermission((int)SecurityOptionsEnum.Activate);
