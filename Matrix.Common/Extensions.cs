@@ -27,6 +27,14 @@ namespace Matrix.Common
             return string.IsNullOrEmpty(value) ? defaultValue : value;
         }
 
+        public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
+
+        /// <summary>
+        /// The text with its placeholders %1, %2 ... filled from the arguments, as a translated text
+        /// has them (the base Translator fills them and changes nothing else).
+        /// </summary>
+        public static string FormatWith(this string text, params string[] args) => new Translator().Translate(text, 0, args);
+
         /// <summary>
         /// The value followed by <paramref name="text"/> put into <paramref name="format"/> (as
         /// " - {0}"), or the value alone when the text is null or empty.

@@ -40,8 +40,8 @@ namespace Matrix.Workstation
             return EventListPaneFactory.Create(
                 new EventListDisplayConfiguration(
                     "Armed/Disarmed Points".Translate(),
-                    displayCount: false,
-                    displayThreatLevelColumn: true,
+                    hasEnableDisableMenu: false,
+                    hasArmedDisarmedFilter: true,
                     viewPermission: ViewPermission),
                 ArmDisarmEventCache);
         }

@@ -2,7 +2,6 @@ namespace Matrix.Workstation
 {
     using System;
     using System.Windows.Threading;
-    using Honeywell.Cab.Client.Matrix.AuditReport;
     using Matrix.Common;
     using Matrix.Common.Ui;
     using Matrix.Common.Ui.ViewModels;
@@ -12,8 +11,6 @@ namespace Matrix.Workstation
     using Matrix.Workstation.Users;
     using Matrix.Workstation.ViewModels;
     using Matrix.Workstation.Views;
-
-    using H = Honeywell.Log.HoneywellLogger;
 
     /// <summary>
     /// Builds the event list services, registers their panes and menu items, and disposes the

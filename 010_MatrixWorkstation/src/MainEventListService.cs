@@ -7,8 +7,6 @@ namespace Matrix.Workstation
     using System.Windows;
     using Matrix.Common;
 
-    using H = Honeywell.Log.HoneywellLogger;
-
     /// <summary>
     /// Keeps the live main event list, sorted by event priority, and raises per-event add and
     /// remove notifications split into unacknowledged and acknowledged lists.

@@ -87,7 +87,7 @@ namespace Matrix.Workstation
                 Modularization.ContentPaneCatalog.Add("SmokeOperations", soPane);
                 Modularization.ViewModelLocator.Register(new SmokeControlOperationMenuItem(Modularization.ModularView, smokeControlViewPermission, Data.KeyPermissions, Modularization.DialogService));
 
-                var dsPane = new Lazy<SmokeControlDeviceStatus>(() => new SmokeControlDeviceStatus(new SmokeControlDeviceStatusViewModel(Data.MatrixDataCache, Modularization.EventAggregator, smokeControlViewPermission, Data.WorkstationData, User)));
+                var dsPane = new Lazy<Views.SmokeControlDeviceStatus>(() => new Views.SmokeControlDeviceStatus(new SmokeControlDeviceStatusViewModel(Data.MatrixDataCache, Modularization.EventAggregator, smokeControlViewPermission, Data.WorkstationData, User)));
                 Modularization.ContentPaneCatalog.Add("SmokeControlDeviceStates", dsPane);
                 Modularization.ViewModelLocator.Register(new SmokeControlDeviceStatusMenuItem(Modularization.ModularView, smokeControlViewPermission, Data.KeyPermissions, Modularization.DialogService));
             }

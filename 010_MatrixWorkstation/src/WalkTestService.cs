@@ -8,8 +8,6 @@ namespace Matrix.Workstation
 
     using Matrix.Common;
 
-    using H = Honeywell.Log.HoneywellLogger;
-
     /// <summary>
     /// Collects offnormal walk test events for the walk test pane and keeps at most 4000 of them,
     /// dropping the oldest first.

@@ -162,6 +162,11 @@ namespace Matrix.Common.Db
 
         public const int AddressableInputOn = 103;
 
+        /// <summary>A security point's armed and disarmed statuses (the suite's own numbers).</summary>
+        public const int Armed = 120;
+
+        public const int Disarmed = 121;
+
         public int Id { get; set; }
 
         public string OffNormalName { get; set; }

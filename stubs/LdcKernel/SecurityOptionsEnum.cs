@@ -14,6 +14,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         ConfigureSystem = 4,
         Diagnostics = 8,
         StatusClass = 16,
-        AudioPage = 32
+        AudioPage = 32,
+        HasLocalControl = 64,
+        Disable = 128
     }
 }

@@ -25,6 +25,61 @@ namespace Matrix.Workstation
         bool IsOffnormal { get; }
 
         DateTime Time { get; }
+
+        /// <summary>The status class of the event's status, also while the event is normal.</summary>
+        StatusClass OffnormalStatusClass { get; }
+
+        /// <summary>The rank among events: the lowest number comes first.</summary>
+        uint Priority { get; }
+
+        /// <summary>The panel's event counter, which wraps around (EventHelper.CompareSequences).</summary>
+        uint SequenceNumber { get; }
+
+        string DeviceDescription { get; }
+
+        string EventDescription { get; }
+
+        string ActionDescription { get; }
+
+        /// <summary>The gateway that reported the event.</summary>
+        IGateway Gateway { get; }
+
+        DateTime ReceivedTime { get; }
+
+        /// <summary>The card of an access event: its number (0 for none), facility code and time.</summary>
+        int CardNumber { get; }
+
+        string CardFacilityCode { get; }
+
+        DateTime CardTime { get; }
+
+        /// <summary>The panel's state of the event (EvntPlEnumState as a number).</summary>
+        int StateId { get; }
+
+        bool IsDeleted { get; }
+
+        bool IsClientAcknowledged { get; }
+
+        bool IsReliable { get; }
+
+        bool IsMonitored { get; }
+
+        bool IsTestMonitored { get; }
+
+        bool IsBackground { get; }
+
+        bool IsSilence { get; }
+
+        bool IsAdvise { get; }
+
+        bool IsArmDisarm { get; }
+
+        bool IsWalkTest { get; }
+
+        /// <summary>Whether the main (new and acknowledged) event lists show the event: a monitored
+        /// event that none of the separate lists (background, advise, armed/disarmed, walk test,
+        /// test monitoring) takes.</summary>
+        bool IsInMainEventList { get; }
     }
 
     public sealed class Event : IEvent
@@ -54,7 +109,60 @@ namespace Matrix.Workstation
 
         public DateTime Time { get; set; }
 
+        public StatusClass OffnormalStatusClass { get; set; }
+
+        public uint Priority { get; set; }
+
+        public uint SequenceNumber { get; set; }
+
+        public string DeviceDescription { get; set; }
+
+        public string EventDescription { get; set; }
+
+        public string ActionDescription { get; set; }
+
+        public IGateway Gateway { get; set; }
+
+        public DateTime ReceivedTime { get; set; }
+
+        public int CardNumber { get; set; }
+
+        public string CardFacilityCode { get; set; }
+
+        public DateTime CardTime { get; set; }
+
+        public int StateId { get; set; }
+
+        public bool IsDeleted { get; set; }
+
+        public bool IsClientAcknowledged { get; set; }
+
+        public bool IsReliable { get; set; } = true;
+
+        public bool IsMonitored { get; set; } = true;
+
+        public bool IsTestMonitored { get; set; }
+
+        public bool IsBackground { get; set; }
+
+        public bool IsSilence { get; set; }
+
+        public bool IsAdvise { get; set; }
+
+        public bool IsArmDisarm { get; set; }
+
+        public bool IsWalkTest { get; set; }
+
+        public bool IsInMainEventList => IsMonitored && !IsBackground && !IsAdvise && !IsArmDisarm && !IsWalkTest && !IsTestMonitored;
+
         /// <summary>The key of an event: one event per device and status.</summary>
         public static string GetKey(string deviceKey, int statusId) => $"{deviceKey}|{statusId}";
+    }
+
+    public static class EventExtensions
+    {
+        /// <summary>The status as the event lists show it, followed by the event's description when it has one.</summary>
+        public static string ToDisplayString(this IEvent e) =>
+            string.IsNullOrEmpty(e.EventDescription) ? e.Status : $"{e.Status} - {e.EventDescription}";
     }
 }

@@ -18,6 +18,8 @@ namespace Matrix.Workstation
 
         IEnumerable<User> Users { get; }
 
+        IEnumerable<StatusClass> VisibleStatusClasses { get; }
+
         INetwork GetNetwork(int address);
 
         INode GetNode(string key);
@@ -29,6 +31,8 @@ namespace Matrix.Workstation
         User GetUser(int id);
 
         MonitoringProfile GetMonitoringProfile(int id);
+
+        StatusClass GetStatusClass(int id);
     }
 
     /// <summary>
@@ -54,6 +58,8 @@ namespace Matrix.Workstation
 
         public IEnumerable<User> Users => UserMap.Values;
 
+        public IEnumerable<StatusClass> VisibleStatusClasses => StatusClassMap.Values.Where(sc => sc.IsVisible);
+
         private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
 
         private Dictionary<string, Node> NodeMap { get; } = new Dictionary<string, Node>();
@@ -63,6 +69,8 @@ namespace Matrix.Workstation
         private Dictionary<int, MatrixScreen> ScreenMap { get; } = new Dictionary<int, MatrixScreen>();
 
         private Dictionary<string, IEvent> EventMap { get; } = new Dictionary<string, IEvent>();
+
+        private Dictionary<int, StatusClass> StatusClassMap { get; } = new Dictionary<int, StatusClass>();
 
         private Dictionary<int, User> UserMap { get; set; } = new Dictionary<int, User>();
 
@@ -80,9 +88,11 @@ namespace Matrix.Workstation
 
         public MonitoringProfile GetMonitoringProfile(int id) => MonitoringProfileMap.TryGetValue(id, out var profile) ? profile : null;
 
+        public StatusClass GetStatusClass(int id) => StatusClassMap.TryGetValue(id, out var statusClass) ? statusClass : null;
+
         /// <summary>
-        /// Loads the networks with their gateways, nodes and devices, the screens and their icons,
-        /// and the users. A node or device whose network or node is missing is left out.
+        /// Loads the networks with their gateways, nodes and devices, the status classes, the screens
+        /// and their icons, and the users. A node or device whose network or node is missing is left out.
         /// </summary>
         public void Load(IMatrixDB db)
         {
@@ -133,6 +143,11 @@ namespace Matrix.Workstation
                 {
                     device.FileLinkList.Add(new DeviceFileLink(device, link));
                 }
+            }
+
+            foreach (var dbStatusClass in db.GetStatusClassList())
+            {
+                StatusClassMap[dbStatusClass.StatusClassNum] = new StatusClass(dbStatusClass);
             }
 
             LoadScreens(db);

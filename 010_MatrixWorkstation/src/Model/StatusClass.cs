@@ -10,18 +10,25 @@ namespace Matrix.Workstation
         public StatusClass(DbStatusClass statusClass)
         {
             Id = statusClass.StatusClassNum;
+            EnglishName = statusClass.Description;
             Name = statusClass.Description.Translate(statusClass.ResId);
             Color = statusClass.Color;
             SoundFile = statusClass.SoundFile;
+            IsVisible = statusClass.IsVisible;
         }
 
         public int Id { get; }
 
         public string Name { get; }
 
+        /// <summary>The untranslated name.</summary>
+        public string EnglishName { get; }
+
         /// <summary>A Win32 colour (0x00BBGGRR).</summary>
         public int Color { get; }
 
         public string SoundFile { get; }
+
+        public bool IsVisible { get; }
     }
 }

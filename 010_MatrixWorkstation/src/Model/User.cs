@@ -49,6 +49,13 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        /// <summary>Whether the user may view events and their panes (monitor).</summary>
+        public bool CanView => HasPermission((int)SecurityOptionsEnum.Monitor);
+
+        public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
+
+        public bool CanDisable => HasPermission((int)SecurityOptionsEnum.Disable);
+
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }

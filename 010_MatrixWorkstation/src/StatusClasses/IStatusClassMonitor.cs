@@ -1,10 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using static Matrix.Workstation.StatusClasses.StatusClassMonitor;
 
 namespace Matrix.Workstation.StatusClasses
 {
+    using static Matrix.Workstation.StatusClasses.StatusClassMonitor;
+
     /// <summary>
     /// Update raises the StatusClass that changed.
     /// </summary>

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using Matrix.Common;
 
 using Matrix.Workstation.AdviseEvents;
 

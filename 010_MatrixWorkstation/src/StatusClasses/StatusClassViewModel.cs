@@ -4,6 +4,8 @@ using System.Windows.Media;
 using Prism.Commands;
 using Prism.Mvvm;
 
+using Matrix.Common;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation.StatusClasses

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
+using Matrix.Common;
 using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation.StatusClasses

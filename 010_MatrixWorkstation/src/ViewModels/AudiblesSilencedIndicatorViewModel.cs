@@ -1,4 +1,5 @@
 using System.Windows;
+using Matrix.Common;
 using Matrix.Workstation.Views;
 
 namespace Matrix.Workstation.ViewModels

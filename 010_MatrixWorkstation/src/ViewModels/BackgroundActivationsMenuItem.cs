@@ -3,10 +3,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Matrix.Common.Repository;
-using Matrix.Repository.Interfaces;
-using Matrix.Workstation.Utility;
-using Matrix.Workstation.Resources;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.Views;
 

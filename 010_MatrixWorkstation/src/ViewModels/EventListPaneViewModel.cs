@@ -8,8 +8,6 @@ using System.Windows.Input;
 using Infragistics.Collections;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Web.Media;
-using Matrix.Web.NfnMediaDriver.AudioSystem;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.History;
 using Matrix.Workstation.Users;
@@ -393,7 +391,7 @@ namespace Matrix.Workstation.ViewModels
 
         private void ShowDeviceDetails(EventListEventViewModel e)
         {
-            EventAggregator.Publish(new DeviceInfoRequestedEvent(device: e.Event.Device, sourceEvent: e.Event));
+            EventAggregator.Publish(new DeviceInfoRequestedEvent(null, false, device: e.Event.Device, @event: e.Event));
         }
     }
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using Matrix.Common.Client.Ui.ViewModelBase;
-
 using Prism.Events;
 
 namespace Matrix.Workstation.ViewModels

@@ -7,7 +7,6 @@ using Matrix.Common;
 using System;
 using System.Windows.Threading;
 using Matrix.Workstation.Client;
-using Matrix.Workstation.Services;
 
 namespace Matrix.Workstation.ViewModels
 {
