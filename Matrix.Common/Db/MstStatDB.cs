@@ -197,6 +197,11 @@ namespace Matrix.Common.Db
 
         public const int MassNotificationAlarmLow = 111;
 
+        /// <summary>A security point's armed and disarmed statuses (the suite's own numbers).</summary>
+        public const int Armed = 120;
+
+        public const int Disarmed = 121;
+
         public int Id { get; set; }
 
         public string OffNormalName { get; set; }

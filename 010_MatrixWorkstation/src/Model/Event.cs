@@ -29,11 +29,15 @@ namespace Matrix.Workstation
         /// <summary>The status class of the off-normal state, whatever the event's state.</summary>
         StatusClass OffnormalStatusClass { get; }
 
-        /// <summary>The panel's sequence number of the event.</summary>
+        /// <summary>The rank among events: the lowest number comes first.</summary>
+        uint Priority { get; }
+
+        /// <summary>The panel's event counter, which wraps around (EventHelper.CompareSequences).</summary>
         uint SequenceNumber { get; }
 
         DateTime ReceivedTime { get; }
 
+        /// <summary>The card of an access event: its number (0 for none), facility code and time.</summary>
         DateTime CardTime { get; }
 
         int CardNumber { get; }
@@ -50,6 +54,12 @@ namespace Matrix.Workstation
         string EventDescription { get; }
 
         string ActionDescription { get; }
+
+        /// <summary>The gateway that reported the event.</summary>
+        IGateway Gateway { get; }
+
+        /// <summary>The panel's state of the event (EvntPlEnumState as a number).</summary>
+        int StateId { get; }
 
         bool IsDeleted { get; }
 
@@ -68,7 +78,18 @@ namespace Matrix.Workstation
 
         bool IsBackground { get; }
 
+        bool IsSilence { get; }
+
         bool IsAdvise { get; }
+
+        bool IsArmDisarm { get; }
+
+        bool IsWalkTest { get; }
+
+        /// <summary>Whether the main (new and acknowledged) event lists show the event: a monitored
+        /// event that none of the separate lists (background, advise, armed/disarmed, walk test,
+        /// test monitoring) takes.</summary>
+        bool IsInMainEventList { get; }
     }
 
     public sealed class Event : IEvent
@@ -100,6 +121,8 @@ namespace Matrix.Workstation
 
         public StatusClass OffnormalStatusClass { get; set; }
 
+        public uint Priority { get; set; }
+
         public uint SequenceNumber { get; set; }
 
         public DateTime ReceivedTime { get; set; }
@@ -120,25 +143,44 @@ namespace Matrix.Workstation
 
         public string ActionDescription { get; set; }
 
+        public IGateway Gateway { get; set; }
+
+        public int StateId { get; set; }
+
         public bool IsDeleted { get; set; }
 
         public bool IsExistingEvent { get; set; }
 
-        public bool IsReliable { get; set; }
+        public bool IsReliable { get; set; } = true;
 
         public bool IsClientAcknowledged { get; set; }
 
         public bool IsNodeAcknowledged { get; set; }
 
-        public bool IsMonitored { get; set; }
+        public bool IsMonitored { get; set; } = true;
 
         public bool IsTestMonitored { get; set; }
 
         public bool IsBackground { get; set; }
 
+        public bool IsSilence { get; set; }
+
         public bool IsAdvise { get; set; }
+
+        public bool IsArmDisarm { get; set; }
+
+        public bool IsWalkTest { get; set; }
+
+        public bool IsInMainEventList => IsMonitored && !IsBackground && !IsAdvise && !IsArmDisarm && !IsWalkTest && !IsTestMonitored;
 
         /// <summary>The key of an event: one event per device and status.</summary>
         public static string GetKey(string deviceKey, int statusId) => $"{deviceKey}|{statusId}";
+    }
+
+    public static class EventExtensions
+    {
+        /// <summary>The status as the event lists show it, followed by the event's description when it has one.</summary>
+        public static string ToDisplayString(this IEvent e) =>
+            string.IsNullOrEmpty(e.EventDescription) ? e.Status : $"{e.Status} - {e.EventDescription}";
     }
 }

@@ -51,6 +51,8 @@ namespace Matrix.Workstation
 
         /// <summary>The workstation's test monitoring profile leaves out some nodes.</summary>
         bool IsTestMonitoringActive { get; }
+
+        StatusClass GetStatusClass(int id);
     }
 
     /// <summary>
@@ -91,7 +93,7 @@ namespace Matrix.Workstation
 
         public IEnumerable<User> Users => UserMap.Values;
 
-        public IEnumerable<StatusClass> StatusClasses { get; private set; } = new List<StatusClass>();
+        public IEnumerable<StatusClass> StatusClasses => StatusClassMap.Values;
 
         private Dictionary<int, Network> NetworkMap { get; } = new Dictionary<int, Network>();
 
@@ -102,6 +104,8 @@ namespace Matrix.Workstation
         private Dictionary<int, MatrixScreen> ScreenMap { get; } = new Dictionary<int, MatrixScreen>();
 
         private Dictionary<string, IEvent> EventMap { get; } = new Dictionary<string, IEvent>();
+
+        private Dictionary<int, StatusClass> StatusClassMap { get; } = new Dictionary<int, StatusClass>();
 
         private Dictionary<int, User> UserMap { get; set; } = new Dictionary<int, User>();
 
@@ -180,7 +184,11 @@ namespace Matrix.Workstation
                 }
             }
 
-            StatusClasses = db.GetStatusClassList().Select(sc => new StatusClass(sc)).ToList();
+            foreach (var dbStatusClass in db.GetStatusClassList())
+            {
+                StatusClassMap[dbStatusClass.StatusClassNum] = new StatusClass(dbStatusClass);
+            }
+
             LoadScreens(db);
             LoadUserCache(db);
         }

@@ -49,6 +49,9 @@ namespace Matrix.Workstation
 
         public bool CanAudioPage => HasPermission((int)SecurityOptionsEnum.AudioPage);
 
+        /// <summary>Whether the user may view events and their panes (monitor).</summary>
+        public bool CanView => HasPermission((int)SecurityOptionsEnum.Monitor);
+
         public bool HasLocalControl => HasPermission((int)SecurityOptionsEnum.HasLocalControl);
 
         /// <summary>Whether the user's acknowledge may also acknowledge the field devices.</summary>
