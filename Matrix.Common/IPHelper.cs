@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -21,6 +22,8 @@ namespace Matrix.Common
             return address != null && (IPAddress.IsLoopback(address) || Dns.GetHostAddresses(Dns.GetHostName()).Contains(address));
         }
 
+        public static bool IsIPLocal(byte[] address) => address != null && IsIPLocal(new IPAddress(address));
+
         /// <summary>
         /// The address of a dotted text ("10.0.0.5"), or null when it is none.
         /// </summary>
@@ -30,11 +33,31 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The first IPv4 address that the host name resolves to, or null when it resolves to none.
+        /// </summary>
+        public static IPAddress GetIPByHost(string hostName)
+        {
+            try
+            {
+                return Dns.GetHostAddresses(hostName).FirstOrDefault(address => address.AddressFamily == AddressFamily.InterNetwork);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The address in dotted form, e.g. "10.0.0.5".
         /// </summary>
         public static string ToString(byte[] address)
         {
             return new IPAddress(address).ToString();
         }
+
+        /// <summary>
+        /// The address in dotted form, or an empty text when there is none.
+        /// </summary>
+        public static string ToIPAddressString(this byte[] address) => address == null ? string.Empty : ToString(address);
     }
 }
