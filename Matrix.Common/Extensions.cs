@@ -178,6 +178,15 @@ namespace Matrix.Common
             return index >= 0 && index < source.Count ? source[index] : default(T);
         }
 
+        /// <summary>
+        /// The item at the index of an untyped list (an items control's items), or null when the
+        /// index is out of range.
+        /// </summary>
+        public static object GetValueAtIndexOrDefault2(this IList source, int index)
+        {
+            return index >= 0 && index < source.Count ? source[index] : null;
+        }
+
         public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> source)
         {
             return new ObservableCollection<T>(source);

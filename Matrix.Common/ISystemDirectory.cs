@@ -12,6 +12,9 @@ namespace Matrix.Common
         /// <summary>The system's database written as XML.</summary>
         string MatrixXmlFile { get; }
 
+        /// <summary>The security log that the workstation shows.</summary>
+        string SecurityLogDbFile { get; }
+
         FileSystemDirectory Backgrounds { get; }
 
         FileSystemDirectory BackgroundObjects { get; }

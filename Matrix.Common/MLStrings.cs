@@ -85,6 +85,8 @@ namespace Matrix.Common
         public const string UniqueNameRequired = "Every building needs a unique name.";
 
         // Workstation
+        public const string SecurityLogMenuString = "Security Log";
+        public const string EnterUserResponse = "Enter User Response";
         public const string SmokeControlDeviceStatus = "Smoke Control Device Status";
         public const string SmokeControlOperations = "Smoke Control Operations";
         public const string TestMonitoringFilterText = "Test Monitoring: ";

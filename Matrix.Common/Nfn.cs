@@ -20,6 +20,21 @@ namespace Matrix.Common
         /// <summary>A node: "N" and its number, as N007.</summary>
         public static bool IsNode(string address) => address != null && Regex.IsMatch(address, @"^N\d+$");
 
+        /// <summary>
+        /// A PAM point of a digital voice command: its input (four digits), "A", its amplifier (two
+        /// digits) and speaker (one), as 1035A032; with <paramref name="input"/>, of that input only.
+        /// </summary>
+        public static bool IsPamPoint(string address, int? input)
+        {
+            return GetPamPointInput(address) is int pamPointInput && (input == null || pamPointInput == input);
+        }
+
+        /// <summary>The input of a PAM point, or null when the address is no PAM point.</summary>
+        public static int? GetPamPointInput(string address)
+        {
+            return address != null && Regex.IsMatch(address, @"^\d{4}A\d{3}$") ? int.Parse(address.Substring(0, 4), CultureInfo.InvariantCulture) : (int?)null;
+        }
+
         /// <summary>A software zone of a panel: "Z" and its number, as Z12.</summary>
         public static bool IsZone(string address) => address != null && Regex.IsMatch(address, @"^Z\d+$");
 

@@ -30,6 +30,11 @@ namespace Matrix.Common
         public string MatrixXmlFile => Directory.CombinePaths("Matrix.xml");
 
         /// <summary>
+        /// The one security log of this PC, which the Configuration Tool writes for every system.
+        /// </summary>
+        public string SecurityLogDbFile => MatrixFileSystem.SecurityLogDbPath;
+
+        /// <summary>
         /// The floor plan images of the screens.
         /// </summary>
         public FileSystemDirectory Backgrounds { get; }

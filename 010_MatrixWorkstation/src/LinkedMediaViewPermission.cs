@@ -1,7 +1,6 @@
 namespace Matrix.Workstation
 {
     using Common.Interop.LdcSharedKernel;
-    using Security;
     using Users;
 
     /// <summary>

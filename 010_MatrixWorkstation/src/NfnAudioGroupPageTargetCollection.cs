@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Matrix.Common;
 using Matrix.Common.Interop.LdcAoaKernel;
+using AoaNetwork = Matrix.Common.Interop.LdcAoaKernel.Network;
 
 namespace Matrix.Workstation
 {
@@ -11,7 +12,7 @@ namespace Matrix.Workstation
     /// </summary>
     internal sealed class NfnAudioGroupPageTargetCollection
     {
-        private readonly Dictionary<int, Network> _networks = new Dictionary<int, Network>();
+        private readonly Dictionary<int, AoaNetwork> _networks = new Dictionary<int, AoaNetwork>();
         private readonly List<PamPoint> _pamPoints = new List<PamPoint>();
         private readonly Dictionary<int, Zone> _zones = new Dictionary<int, Zone>();
         private readonly List<Dvc> _nodes = new List<Dvc>();
@@ -28,7 +29,7 @@ namespace Matrix.Workstation
 
         private int AudioGroupKey { get; }
 
-        public IEnumerable<Network> Networks => _networks.Values;
+        public IEnumerable<AoaNetwork> Networks => _networks.Values;
 
         public IEnumerable<PamPoint> PamPoints => _pamPoints;
 
@@ -103,9 +104,9 @@ namespace Matrix.Workstation
             }
         }
 
-        private Network CreateNetworkList(int networkNumber)
+        private AoaNetwork CreateNetworkList(int networkNumber)
         {
-            Network network = new Network
+            AoaNetwork network = new AoaNetwork
             {
                 Net = networkNumber,
                 PrimaryIP = null,

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
 using Matrix.Common;
-using Matrix.Common.Events;
 using Prism.Events;
 
 namespace Matrix.Workstation

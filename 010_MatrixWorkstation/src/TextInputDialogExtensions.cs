@@ -10,5 +10,11 @@ namespace Matrix.Workstation
         {
             return dialog.OpenTextInputPrompt(title, prompt, string.Empty, string.Empty, 0);
         }
+
+        /// <summary>No length limit; an empty value is refused.</summary>
+        public static string OpenTextInputPrompt(this ITextInputDialog dialog, string title, string prompt, string hintText, string defaultValue)
+        {
+            return dialog.OpenTextInputPrompt(title, prompt, hintText, defaultValue, 0);
+        }
     }
 }

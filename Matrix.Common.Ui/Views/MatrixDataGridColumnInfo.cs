@@ -56,6 +56,7 @@ namespace Matrix.Common.Ui.Views
             column.MinWidth = MinWidth;
             column.MaxWidth = MaxWidth;
             column.SortMemberPath = SortMemberPath;
+            DataGridColumnEx.SetColumnInfo(column, this);
             BindingOperations.SetBinding(column, DataGridColumn.WidthProperty, new Binding(nameof(Width)) { Source = this, Mode = BindingMode.TwoWay });
             BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty, new Binding(nameof(Visibility)) { Source = this });
             BindingOperations.SetBinding(column, DataGridColumn.SortDirectionProperty, new Binding(nameof(SortDirection)) { Source = this });

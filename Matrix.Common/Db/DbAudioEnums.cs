@@ -26,7 +26,13 @@ namespace Matrix.Common
         Emergency = 1,
         MassNotification = 2,
         MassNotificationActiveTone = 3,
-        Discrete = 4
+        Discrete = 4,
+        /// <summary>A general input is no emergency input.</summary>
+        None = General,
+        /// <summary>The live voice inputs of a command center, with and without the bell; these page
+        /// even while fire protection is suppressed.</summary>
+        Cmd20LiveBell = 5,
+        Cmd20LiveNonBell = 6
     }
 
     /// <summary>The status classes that the icon images are kept for (IconStatusClass.StatusClassNum).</summary>

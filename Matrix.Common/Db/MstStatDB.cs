@@ -107,6 +107,12 @@ namespace Matrix.Common.Db
 
         public const int ReleasingZone = (int)DeviceTypes.DT_FORCED_ZONE;
 
+        /// <summary>The audio points as the panel importers give them: a PAM point of a digital voice
+        /// command is a prerecorded-message annunciator.</summary>
+        public const int PamPoint = (int)DeviceTypes.DT_PRERECORD_ANNUNCIATOR;
+
+        public const int Speaker = (int)DeviceTypes.DT_SPEAKER;
+
         public DeviceType()
         {
         }

@@ -21,6 +21,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         Disable = 512,
         Silence = 1024,
         Reset = 2048,
-        Evacuate = 4096
+        Evacuate = 4096,
+        Nfn = 8192,
+        PermRWSecurityLog = 16384
     }
 }

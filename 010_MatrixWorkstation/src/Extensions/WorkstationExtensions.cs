@@ -20,5 +20,7 @@ namespace Matrix.Workstation
 
         /// <summary>The colour of a Win32 colour value (0x00BBGGRR), opaque.</summary>
         public static System.Windows.Media.Color ToColor(this int value) => Common.ColorExtensions.ToColor(value);
+
+        public static string Translate(this string text) => Common.TranslatorExtensions.Translate(text);
     }
 }

@@ -135,10 +135,46 @@ namespace Matrix.Workstation
         {
             Id = audioGroup.AudioGroupKey;
             Name = audioGroup.Description;
+            GroupType = (DbAudioGroupTypeEnum)audioGroup.Type;
+            InputNumber = audioGroup.Input;
         }
 
         public int Id { get; }
 
         public string Name { get; }
+
+        public DbAudioGroupTypeEnum GroupType { get; }
+
+        /// <summary>The input of the digital voice command that the group pages with.</summary>
+        public int InputNumber { get; }
+
+        /// <summary>The audio zones of networks paged.</summary>
+        public IEnumerable<Zone> Zones => ZoneList;
+
+        /// <summary>The nodes paged (of DVC groups).</summary>
+        public IEnumerable<INode> Nodes => NodeList;
+
+        /// <summary>The PAM points paged (of direct and sequence groups).</summary>
+        public IEnumerable<IDevice> Devices => DeviceList;
+
+        internal List<Zone> ZoneList { get; } = new List<Zone>();
+
+        internal List<INode> NodeList { get; } = new List<INode>();
+
+        internal List<IDevice> DeviceList { get; } = new List<IDevice>();
+
+        /// <summary>An audio zone of a network, numbered from 1.</summary>
+        public sealed class Zone
+        {
+            public Zone(int network, int number)
+            {
+                Network = network;
+                Number = number;
+            }
+
+            public int Network { get; }
+
+            public int Number { get; }
+        }
     }
 }

@@ -10,7 +10,7 @@ namespace Matrix.Workstation
     /// The live model of the system in memory: networks, nodes, devices, screens, users, monitoring
     /// profiles and the current events. A lookup that finds nothing gives null.
     /// </summary>
-    public interface IMatrixDataCache
+    public partial interface IMatrixDataCache
     {
         MassNotificationMode MassNotificationMode { get; }
 
@@ -46,7 +46,7 @@ namespace Matrix.Workstation
     /// <summary>
     /// Loaded from a system's Matrix.mdb, with the types of the product's catalog (MstStat.mdb).
     /// </summary>
-    public sealed class MatrixDataCache : IMatrixDataCache
+    public sealed partial class MatrixDataCache : IMatrixDataCache
     {
         public MatrixDataCache(IMstStatDB mstStatDb, MatrixData matrixData)
         {
@@ -158,6 +158,7 @@ namespace Matrix.Workstation
             StatusClasses = db.GetStatusClassList().Select(sc => new StatusClass(sc)).ToList();
             LoadScreens(db);
             LoadUserCache(db);
+            LoadAudio(db);
         }
 
         /// <summary>

@@ -6,13 +6,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Matrix.Common;
-using Matrix.Common.Repository;
-using Matrix.Common.UI;
-using Matrix.Repository.Interfaces;
-using Matrix.Workstation.Html;
-using Matrix.Workstation.Utility;
-using Matrix.Workstation.Resources;
 using Prism.Commands;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 using Prism.Mvvm;
 
 namespace Matrix.Workstation.ViewModels

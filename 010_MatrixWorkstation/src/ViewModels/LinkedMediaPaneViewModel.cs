@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using Matrix.Common;
-using Matrix.Web.NfnMediaDriver.AudioSystem;
 using Prism.Mvvm;
 
 namespace Matrix.Workstation.ViewModels

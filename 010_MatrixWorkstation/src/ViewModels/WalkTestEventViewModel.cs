@@ -1,6 +1,5 @@
 using System;
 using Matrix.Common;
-using Matrix.Web.Service.Interface.V1.Entities;
 
 namespace Matrix.Workstation.ViewModels
 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using Matrix.Common;
 using Matrix.Common.Ui.Views;
-using Matrix.Web.Service.Interface.V1.Entities;
 
 namespace Matrix.Workstation.ViewModels
 {

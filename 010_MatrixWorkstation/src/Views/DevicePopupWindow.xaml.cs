@@ -56,7 +56,7 @@ namespace Matrix.Workstation.Views
 
       // Fall back to placing the window at the cursor position
       var point = default(Matrix.Common.Interop.User32.Point);
-      User32.GetCursorPos(ref point);
+      User32.GetCursorPos(out point);
       // The window flips above or left of the cursor when it would pass the working-area edge.
       // With cursor Y 900, height 200 and bottom 1040, Top becomes 700.
       Top = point.Y + ActualHeight > workingArea.Bottom ? point.Y - ActualHeight : point.Y;

@@ -2,6 +2,7 @@
 // (InfragisticsWPF4.DockManager.v17.1) that the suite handles.
 using System;
 using System.ComponentModel;
+using System.Windows;
 
 namespace Infragistics.Windows.DockManager.Events
 {
@@ -12,7 +13,10 @@ namespace Infragistics.Windows.DockManager.Events
     {
     }
 
-    public class PaneClosedEventArgs : EventArgs
+    /// <summary>
+    /// A pane closed; routed, as the suite's handlers take RoutedEventArgs.
+    /// </summary>
+    public class PaneClosedEventArgs : RoutedEventArgs
     {
     }
 
