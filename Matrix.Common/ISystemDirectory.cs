@@ -12,7 +12,7 @@ namespace Matrix.Common
         /// <summary>The system's database written as XML.</summary>
         string MatrixXmlFile { get; }
 
-        /// <summary>The security log that the workstation shows.</summary>
+        /// <summary>The system's security log, which the workstation shows.</summary>
         string SecurityLogDbFile { get; }
 
         FileSystemDirectory Backgrounds { get; }

@@ -30,9 +30,10 @@ namespace Matrix.Common
         public string MatrixXmlFile => Directory.CombinePaths("Matrix.xml");
 
         /// <summary>
-        /// The one security log of this PC, which the Configuration Tool writes for every system.
+        /// The security log delivered with the system (SecurityLog.mdb, as the Configuration Tool keeps
+        /// it at MatrixFileSystem.SecurityLogDbPath).
         /// </summary>
-        public string SecurityLogDbFile => MatrixFileSystem.SecurityLogDbPath;
+        public string SecurityLogDbFile => Directory.CombinePaths("SecurityLog.mdb");
 
         /// <summary>
         /// The floor plan images of the screens.

@@ -113,6 +113,9 @@ namespace Matrix.Common.Db
 
         public const int Speaker = (int)DeviceTypes.DT_SPEAKER;
 
+        /// <summary>The PointTypeCategory of the smoke-control devices (the suite's own number).</summary>
+        public const int SmokeControl = 200;
+
         public DeviceType()
         {
         }

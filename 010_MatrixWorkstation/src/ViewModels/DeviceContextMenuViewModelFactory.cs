@@ -5,7 +5,6 @@ using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.Commands;
-using Matrix.Workstation.Graphics.Notification;
 using Matrix.Workstation.History;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.Views;
