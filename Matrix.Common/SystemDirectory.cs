@@ -30,6 +30,12 @@ namespace Matrix.Common
         public string MatrixXmlFile => Directory.CombinePaths("Matrix.xml");
 
         /// <summary>
+        /// The security log delivered with the system (SecurityLog.mdb, as the Configuration Tool keeps
+        /// it at MatrixFileSystem.SecurityLogDbPath).
+        /// </summary>
+        public string SecurityLogDbFile => Directory.CombinePaths("SecurityLog.mdb");
+
+        /// <summary>
         /// The floor plan images of the screens.
         /// </summary>
         public FileSystemDirectory Backgrounds { get; }

@@ -63,6 +63,7 @@ namespace Matrix.Common.Ui.Views
             column.MinWidth = columnInfo.MinWidth;
             column.MaxWidth = columnInfo.MaxWidth;
             column.SortMemberPath = columnInfo.SortMemberPath;
+            DataGridColumnEx.SetColumnInfo(column, columnInfo);
             BindingOperations.SetBinding(column, DataGridColumn.WidthProperty, new Binding(nameof(columnInfo.Width)) { Source = columnInfo, Mode = BindingMode.TwoWay });
             BindingOperations.SetBinding(column, DataGridColumn.VisibilityProperty, new Binding(nameof(columnInfo.Visibility)) { Source = columnInfo });
             BindingOperations.SetBinding(column, DataGridColumn.SortDirectionProperty, new Binding(nameof(columnInfo.SortDirection)) { Source = columnInfo });
