@@ -4,7 +4,8 @@ namespace Matrix.Common
     public enum NetworkDisplay
     {
         None = 0,
-        NetworkName = 1
+        NetworkName = 1,
+        Name = NetworkName
     }
 
     /// <summary>How the node of a device icon is named in its label.</summary>
@@ -12,7 +13,9 @@ namespace Matrix.Common
     {
         NoName = 0,
         NodeNumber = 1,
-        NodeDescription = 2
+        NodeDescription = 2,
+        Name = NodeNumber,
+        Description = NodeDescription
     }
 
     /// <summary>How a device icon is named in its label.</summary>
@@ -20,7 +23,9 @@ namespace Matrix.Common
     {
         DeviceNumber = 0,
         DeviceDescription = 1,
-        Alias = 2
+        Alias = 2,
+        Id = DeviceNumber,
+        Description = DeviceDescription
     }
 
     /// <summary>How the navigation areas of a floor plan are drawn: as delivered, or with the chosen border colour.</summary>

@@ -25,6 +25,12 @@ namespace Matrix.Common
                 text = text.Replace("%" + i.ToString(CultureInfo.InvariantCulture), args[i - 1]);
             return text;
         }
+
+        /// <summary>The text through the current translator, its placeholders filled from the arguments.</summary>
+        public static string Translate(string text, params string[] args)
+        {
+            return TranslatorProvider.Current.Translate(text, 0, args);
+        }
     }
 
     /// <summary>

@@ -14,6 +14,8 @@ namespace Matrix.Workstation
     {
         IEnumerable<INetwork> Networks { get; }
 
+        IEnumerable<IDevice> Devices { get; }
+
         IEnumerable<IEvent> Events { get; }
 
         IEnumerable<User> Users { get; }
@@ -49,6 +51,8 @@ namespace Matrix.Workstation
         public MassNotificationMode MassNotificationMode => MatrixData.MassNotificationMode;
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
+
+        public IEnumerable<IDevice> Devices => DeviceMap.Values;
 
         public IEnumerable<IEvent> Events => EventMap.Values;
 

@@ -793,7 +793,7 @@ namespace Matrix.Workstation.ViewModels
                     }
                 }
 
-                this.ContextCommands = new NfnCommandSetViewModel(walkTest, refresh, objectCommands);
+                this.ContextCommands = new NfnCommandSetViewModel(refresh, walkTest, objectCommands);
             }
         }
 

@@ -1,5 +1,4 @@
 using System.Linq;
-using Matrix.Web.Service.Interface.V1.Entities;
 
 namespace Matrix.Workstation.ViewModels
 {

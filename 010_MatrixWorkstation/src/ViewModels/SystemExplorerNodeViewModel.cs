@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using Matrix.Common;
-using Matrix.Web.Service.Interface.V1.Entities;
 namespace Matrix.Workstation.ViewModels
 {
     /// <summary>
