@@ -4,7 +4,6 @@ namespace Matrix.Workstation.ViewModels
     using System.Globalization;
     using System.Linq;
     using Matrix.Common;
-    using Matrix.Common.Extensions;
     using Matrix.Common.Interop.LdcClientKernel;
     using Matrix.Common.Interop.LdcSharedKernel;
     using Matrix.Workstation.Client;

@@ -7,7 +7,6 @@ namespace Matrix.Workstation.ViewModels
     using System.Text;
     using Matrix.Common;
     using Matrix.Common.Db;
-    using Matrix.Common.Extensions;
     using Matrix.Common.Interop.LdcSharedKernel;
     using Matrix.Workstation.Client;
     using Prism.Mvvm;
