@@ -14,6 +14,8 @@ namespace Matrix.Common
         NoName = 0,
         NodeNumber = 1,
         NodeDescription = 2,
+
+        /// <summary>The names the Workstation's code gives NodeNumber and NodeDescription.</summary>
         Name = NodeNumber,
         Description = NodeDescription
     }
@@ -24,8 +26,11 @@ namespace Matrix.Common
         DeviceNumber = 0,
         DeviceDescription = 1,
         Alias = 2,
+
+        /// <summary>Names the Workstation's code gives DeviceNumber and DeviceDescription (a label showing the description, else the address).</summary>
         Id = DeviceNumber,
-        Description = DeviceDescription
+        Description = DeviceDescription,
+        Address = DeviceDescription
     }
 
     /// <summary>How the navigation areas of a floor plan are drawn: as delivered, or with the chosen border colour.</summary>

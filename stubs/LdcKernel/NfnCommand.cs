@@ -1,5 +1,5 @@
 // Stand-in: the commands that the native kernel's NFN property service offers for a tree item of
-// the panel network, and the answer to one sent. With no panel, they are what a test hands in.
+// the panel network. With no panel, they are what a test hands in.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,20 +32,5 @@ namespace Matrix.Common
         public IEnumerator<NfnCommand> GetEnumerator() => commands.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public enum NfnCommandResultType
-    {
-        Success,
-        Failure,
-        Error
-    }
-
-    /// <summary>The panel's answer to a sent command.</summary>
-    public sealed class NfnCommandResult
-    {
-        public NfnCommandResultType ResultType { get; set; }
-
-        public string Message { get; set; }
     }
 }
