@@ -4,7 +4,8 @@ namespace Matrix.Common
     public enum NetworkDisplay
     {
         None = 0,
-        NetworkName = 1
+        NetworkName = 1,
+        Name = NetworkName
     }
 
     /// <summary>How the node of a device icon is named in its label.</summary>
@@ -14,7 +15,8 @@ namespace Matrix.Common
         NodeNumber = 1,
         NodeDescription = 2,
 
-        /// <summary>The name the Workstation's code gives NodeDescription.</summary>
+        /// <summary>The names the Workstation's code gives NodeNumber and NodeDescription.</summary>
+        Name = NodeNumber,
         Description = NodeDescription
     }
 
@@ -25,7 +27,8 @@ namespace Matrix.Common
         DeviceDescription = 1,
         Alias = 2,
 
-        /// <summary>Names the Workstation's code gives DeviceDescription (a label showing the description, else the address).</summary>
+        /// <summary>Names the Workstation's code gives DeviceNumber and DeviceDescription (a label showing the description, else the address).</summary>
+        Id = DeviceNumber,
         Description = DeviceDescription,
         Address = DeviceDescription
     }

@@ -83,6 +83,25 @@ namespace Matrix.Common
                 + int.Parse(match.Groups[3].Value, CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The Matrix node type of an NFN node type; the stand-in knows one numbering for both.
+        /// </summary>
+        public static int GetMatrixNodeType(int nfnNodeType) => nfnNodeType;
+
+        /// <summary>
+        /// The point address of an NFN data-structure number, the reverse of GetNfnDsNum (2015 gives
+        /// L2D15, 2503 gives L2M3); empty when it names no loop point. The stand-in's addresses do
+        /// not depend on the node type.
+        /// </summary>
+        public static string GetMatrixPointAddress(int dsNum, int matrixNodeType)
+        {
+            var loop = dsNum / 1000;
+            var point = dsNum % 1000;
+            if (loop <= 0 || point % 500 == 0)
+                return string.Empty;
+            return point > 500 ? $"L{loop}M{point - 500}" : $"L{loop}D{point}";
+        }
+
         public void AddDevice(int network, string node, string device) => Send(nameof(AddDevice), network, node, device);
 
         public void SetPermissions(long permissions, int massNotificationMode) => Send(nameof(SetPermissions), permissions, massNotificationMode);

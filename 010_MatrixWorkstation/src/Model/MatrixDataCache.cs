@@ -16,6 +16,8 @@ namespace Matrix.Workstation
 
         IEnumerable<INetwork> Networks { get; }
 
+        IEnumerable<IDevice> Devices { get; }
+
         IEnumerable<IEvent> Events { get; }
 
         IEnumerable<User> Users { get; }
@@ -88,6 +90,8 @@ namespace Matrix.Workstation
         private int TestMonitoringProfileId { get; set; }
 
         public IEnumerable<INetwork> Networks => NetworkMap.Values;
+
+        public IEnumerable<IDevice> Devices => DeviceMap.Values;
 
         public IEnumerable<IEvent> Events => EventMap.Values;
 
