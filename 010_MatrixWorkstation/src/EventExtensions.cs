@@ -10,5 +10,8 @@ namespace Matrix.Workstation
         {
             return string.IsNullOrWhiteSpace(e.EventDescription) ? e.Status : e.Status + " - " + e.EventDescription;
         }
+
+        /// <summary>The status as the event lists show it, with the event's description (GetDetailedEventStatus).</summary>
+        public static string ToDisplayString(this IEvent e) => e.GetDetailedEventStatus();
     }
 }

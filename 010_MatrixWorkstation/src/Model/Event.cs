@@ -176,11 +176,4 @@ namespace Matrix.Workstation
         /// <summary>The key of an event: one event per device and status.</summary>
         public static string GetKey(string deviceKey, int statusId) => $"{deviceKey}|{statusId}";
     }
-
-    public static class EventExtensions
-    {
-        /// <summary>The status as the event lists show it, followed by the event's description when it has one.</summary>
-        public static string ToDisplayString(this IEvent e) =>
-            string.IsNullOrEmpty(e.EventDescription) ? e.Status : $"{e.Status} - {e.EventDescription}";
-    }
 }

@@ -131,6 +131,8 @@ namespace Matrix.Workstation
 
         public Macro GetMacro(int id) => MacroMap.TryGetValue(id, out var macro) ? macro : null;
 
+        public StatusClass GetStatusClass(int id) => StatusClassMap.TryGetValue(id, out var statusClass) ? statusClass : null;
+
         public void SetTestMonitoringProfileId(int id) => TestMonitoringProfileId = id;
 
         /// <summary>
