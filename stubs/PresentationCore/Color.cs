@@ -16,4 +16,9 @@ namespace System.Windows.Media
             return new Color { A = a, R = r, G = g, B = b };
         }
     }
+
+    public static class Colors
+    {
+        public static Color White => Color.FromArgb(255, 255, 255, 255);
+    }
 }
