@@ -232,9 +232,9 @@ namespace Matrix.Common.Db
 
         private static HistoryRecord ReadRecord(IRecordset rs)
         {
-            return new HistoryRecord((DateTime?)rs[HistoryTable.TimeLocal] ?? default, (DateTime?)rs[HistoryTable.ReceiveTime] ?? default, (DateTime?)rs[HistoryTable.TimeUtc] ?? default,
-                (string)rs[HistoryTable.EventInfo], (string)rs[HistoryTable.StatusClass], (string)rs[HistoryTable.CardInfo], (string)rs[HistoryTable.EventDesc],
-                (bool?)rs[HistoryTable.Ack] ?? false, (string)rs[HistoryTable.ActionDesc], (string)rs[HistoryTable.AnalogInfo], (int?)rs[HistoryTable.NetNum] ?? 0,
+            return new HistoryRecord((DateTime?)rs[HistoryTable.ReceiveTime] ?? default, (DateTime?)rs[HistoryTable.TimeLocal] ?? default, (DateTime?)rs[HistoryTable.TimeUtc] ?? default,
+                (string)rs[HistoryTable.EventInfo], (string)rs[HistoryTable.StatusClass], (string)rs[HistoryTable.EventDesc], (string)rs[HistoryTable.ActionDesc],
+                (bool?)rs[HistoryTable.Ack] ?? false, (string)rs[HistoryTable.CardInfo], (string)rs[HistoryTable.AnalogInfo], (int?)rs[HistoryTable.NetNum] ?? 0,
                 (string)rs[HistoryTable.NetAlias], (string)rs[HistoryTable.NodeAddr], (string)rs[HistoryTable.NodeAlias], (string)rs[HistoryTable.NodeType],
                 (string)rs[HistoryTable.PointAddr], (string)rs[HistoryTable.PointAlias], (string)rs[HistoryTable.PointDesc], (string)rs[HistoryTable.PointType],
                 (string)rs[HistoryTable.Screen])

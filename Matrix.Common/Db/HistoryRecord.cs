@@ -5,8 +5,8 @@ namespace Matrix.Common.Db
     /// <summary>A row of the history: an event, command or message as the workstation logged it.</summary>
     public sealed class HistoryRecord
     {
-        public HistoryRecord(DateTime actualTimeLocal, DateTime receivedTime, DateTime actualTimeUtc, string eventStatus, string statusClass, string cardInfo,
-            string eventDescription, bool acknowledged, string actionDescription, string analogInfo, int networkNumber, string networkAlias,
+        public HistoryRecord(DateTime receivedTime, DateTime actualTimeLocal, DateTime actualTimeUtc, string eventStatus, string statusClass, string eventDescription,
+            string actionDescription, bool acknowledged, string cardInfo, string analogInfo, int networkNumber, string networkAlias,
             string nodeAddress, string nodeAlias, string nodeType, string deviceAddress, string deviceAlias, string deviceDescription, string deviceType, string screen,
             int sequenceNumber = 0)
         {

@@ -101,8 +101,8 @@ namespace Matrix.Workstation.History
             var deviceType = device?.DeviceType != null
                 ? device.DeviceType.Description.Translate(device.DeviceType.NumDescription)
                 : "Device Type Unavailable".Translate(833);
-            return new HistoryRecord(DateTime.Now, DateTime.Now, DateTime.UtcNow, eventStatus, "Normal".Translate(1229), string.Empty, eventDescription, false,
-                actionDescription, string.Empty, network?.Address ?? 0, network?.Name.DefaultIfEmpty(" ") ?? " ", node?.Address ?? notAvailable,
+            return new HistoryRecord(DateTime.Now, DateTime.Now, DateTime.UtcNow, eventStatus, "Normal".Translate(1229), eventDescription, actionDescription, false,
+                string.Empty, string.Empty, network?.Address ?? 0, network?.Name.DefaultIfEmpty(" ") ?? " ", node?.Address ?? notAvailable,
                 node?.Description ?? notAvailable, node?.NodeType?.Name ?? "Node Not Defined", device?.Address ?? notAvailable,
                 device?.Description ?? string.Empty, device?.Description ?? string.Empty, deviceType, string.Empty);
         }
