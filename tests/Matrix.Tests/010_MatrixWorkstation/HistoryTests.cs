@@ -43,7 +43,7 @@ namespace Matrix.Tests.Workstation
         private static HistoryRecord Record(string time, string statusClass, string description, string node = "N1", string device = "D1", int network = 1)
         {
             var local = DateTime.Parse(time, System.Globalization.CultureInfo.InvariantCulture);
-            return new HistoryRecord(local, local, local.ToUniversalTime(), "Alarm", statusClass, "", description, statusClass == "Trouble", "", "", network, "Site",
+            return new HistoryRecord(local, local, local.ToUniversalTime(), "Alarm", statusClass, description, "", statusClass == "Trouble", "", "", network, "Site",
                 node, "Panel", "NFS", device, "Alias", description, "Smoke", "Home");
         }
 
