@@ -232,7 +232,7 @@ namespace Matrix.Common.Db
 
         private static HistoryRecord ReadRecord(IRecordset rs)
         {
-            return new HistoryRecord((DateTime?)rs[HistoryTable.TimeLocal] ?? default, (DateTime?)rs[HistoryTable.ReceiveTime] ?? default, (DateTime?)rs[HistoryTable.TimeUtc] ?? default,
+            return new HistoryRecord((DateTime?)rs[HistoryTable.ReceiveTime] ?? default, (DateTime?)rs[HistoryTable.TimeLocal] ?? default, (DateTime?)rs[HistoryTable.TimeUtc] ?? default,
                 (string)rs[HistoryTable.EventInfo], (string)rs[HistoryTable.StatusClass], (string)rs[HistoryTable.EventDesc], (string)rs[HistoryTable.ActionDesc],
                 (bool?)rs[HistoryTable.Ack] ?? false, (string)rs[HistoryTable.CardInfo], (string)rs[HistoryTable.AnalogInfo], (int?)rs[HistoryTable.NetNum] ?? 0,
                 (string)rs[HistoryTable.NetAlias], (string)rs[HistoryTable.NodeAddr], (string)rs[HistoryTable.NodeAlias], (string)rs[HistoryTable.NodeType],
