@@ -6,11 +6,11 @@ namespace System.Collections.Generic
     public static class CollectionExtensions
     {
         /// <summary>
-        /// The value of the key, or the type's default when the dictionary has none.
+        /// The value of the key, or the type's default when the dictionary has none (or the key is null).
         /// </summary>
         public static TValue GetValueOrDefault<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key)
         {
-            return dictionary.TryGetValue(key, out var value) ? value : default(TValue);
+            return key != null && dictionary.TryGetValue(key, out var value) ? value : default(TValue);
         }
     }
 }

@@ -93,9 +93,10 @@ namespace Matrix.Common
 
         public List<int> AcknowledgedEventsColumnOrders { get; set; } = new List<int>();
 
-        public List<int> WalkTestColumnWidths { get; set; } = new List<int>();
+        // The walk test pane needs a width and a place for each of its 7 columns: all shown, 150 pixels wide, in their order.
+        public List<int> WalkTestColumnWidths { get; set; } = Enumerable.Repeat(2250, 7).ToList();
 
-        public List<int> WalkTestColumnOrders { get; set; } = new List<int>();
+        public List<int> WalkTestColumnOrders { get; set; } = Enumerable.Range(0, 7).ToList();
 
         public List<string> OperatorResponses { get; set; } = new List<string>();
 

@@ -11,6 +11,11 @@ namespace System.Windows.Media
 
         public byte B { get; set; }
 
+        public static Color FromRgb(byte r, byte g, byte b)
+        {
+            return FromArgb(255, r, g, b);
+        }
+
         public static Color FromArgb(byte a, byte r, byte g, byte b)
         {
             return new Color { A = a, R = r, G = g, B = b };

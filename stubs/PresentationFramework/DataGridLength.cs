@@ -21,6 +21,12 @@ namespace System.Windows.Controls
 
         public static DataGridLength Auto => new DataGridLength(1, DataGridLengthUnitType.Auto);
 
+        public static implicit operator DataGridLength(double value) => new DataGridLength(value, DataGridLengthUnitType.Pixel);
+
+        public static bool operator ==(DataGridLength a, DataGridLength b) => a.UnitType == b.UnitType && a.Value == b.Value;
+
+        public static bool operator !=(DataGridLength a, DataGridLength b) => !(a == b);
+
         public double Value { get; }
 
         public DataGridLengthUnitType UnitType { get; }
