@@ -20,11 +20,6 @@ namespace System.Windows.Media
         {
             return new Color { A = a, R = r, G = g, B = b };
         }
-
-        public static Color FromRgb(byte r, byte g, byte b)
-        {
-            return FromArgb(255, r, g, b);
-        }
     }
 
     public static class Colors

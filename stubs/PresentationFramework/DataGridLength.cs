@@ -30,7 +30,5 @@ namespace System.Windows.Controls
         public double Value { get; }
 
         public DataGridLengthUnitType UnitType { get; }
-
-        public static implicit operator DataGridLength(double value) => new DataGridLength(value, DataGridLengthUnitType.Pixel);
     }
 }
