@@ -29,6 +29,9 @@ namespace Matrix.Common
 
         public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
 
+        /// <summary>The value followed by the text when the condition holds.</summary>
+        public static string AppendIf(this string value, string text, Func<bool> condition) => condition() ? value + text : value;
+
         /// <summary>
         /// The text with its placeholders %1, %2 ... filled from the arguments, as a translated text
         /// has them (the base Translator fills them and changes nothing else).
@@ -208,6 +211,20 @@ namespace Matrix.Common
         {
             var values = source.Distinct().ToList();
             return values.Count > 1 ? (bool?)null : values.Count == 1 && values[0];
+        }
+
+        /// <summary>
+        /// Inserts the item before the first item that sorts after it, so a sorted list stays sorted.
+        /// </summary>
+        public static void InsertSorted<T>(this IList<T> list, T item, IComparer<T> comparer)
+        {
+            var index = 0;
+            while (index < list.Count && comparer.Compare(list[index], item) <= 0)
+            {
+                index++;
+            }
+
+            list.Insert(index, item);
         }
 
         /// <summary>

@@ -20,6 +20,15 @@ namespace Matrix.Common
             return new Cancellation(cancellation);
         }
 
+        /// <summary>As Delay, handing the action the token that disposing cancels.</summary>
+        public static IDisposable Delay(this Action<CancellationToken> action, int delay)
+        {
+            var cancellation = new CancellationTokenSource();
+            var token = cancellation.Token;
+            Task.Delay(delay, token).ContinueWith(t => action(token), token, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Default);
+            return new Cancellation(cancellation);
+        }
+
         /// <summary>
         /// Runs the action on a pool thread at once and then every period in milliseconds, until the
         /// result is disposed. An action that throws ends the polling.

@@ -4,10 +4,7 @@ using System.Reactive.Linq;
 using System.Threading;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.UI;
-using Matrix.Common.Utility;
 using Matrix.Workstation.AdviseEvents;
-using Matrix.Workstation.Native;
 using Matrix.Workstation.ViewModels;
 using System.Globalization;
 

@@ -3,7 +3,6 @@ using Matrix.Common;
 using Matrix.Workstation.AdviseEvents;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.Commands;
-using Matrix.Workstation.NetworkStatus;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.ViewModels;
 using Matrix.Workstation.Views;

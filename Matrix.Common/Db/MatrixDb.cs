@@ -26,6 +26,16 @@ namespace Matrix.Common
         /// <summary>The node that stands for the smoke control system on the site network: node 0, which no panel has.</summary>
         public const string SmokeControlNodeAddress = "N000";
 
+        /// <summary>The description that node is given.</summary>
+        public const string SmokeControlNodeDescription = "Smoke Control";
+
+        /// <summary>
+        /// The status classes (StatusClassNum) of a device in no off-normal state and of a trouble.
+        /// </summary>
+        public const int NormalStatusClassId = 0;
+
+        public const int TroubleStatusClassId = 8;
+
         public MatrixDb(string filePath)
         {
             Database = new DaoDatabase(filePath, MatDBPwd);

@@ -205,9 +205,12 @@ namespace Matrix.Workstation
         /// </summary>
         private void LoadScreens(IMatrixDB db)
         {
+            // As the Configuration Tool reads it, a screen has a linked image only when it has one link.
+            var links = db.GetScreenLinkList().ToLookup(link => link.ScreenKey);
             foreach (var dbScreen in db.GetScreenList())
             {
-                ScreenMap[dbScreen.ScreenKey] = new MatrixScreen(dbScreen);
+                var screenLinks = links[dbScreen.ScreenKey].ToList();
+                ScreenMap[dbScreen.ScreenKey] = new MatrixScreen(dbScreen) { LinkedImage = screenLinks.Count == 1 ? screenLinks[0].FileName : null };
             }
 
             foreach (var dbScreen in db.GetScreenList())

@@ -14,6 +14,9 @@ namespace Matrix.Workstation
 
         string BackgroundImage { get; }
 
+        /// <summary>The file of the screen's one link; null when it has none or several.</summary>
+        string LinkedImage { get; }
+
         /// <summary>The parent screen; null for the home screen.</summary>
         IScreen Parent { get; }
 
@@ -42,6 +45,8 @@ namespace Matrix.Workstation
         public string Name { get; }
 
         public string BackgroundImage { get; }
+
+        public string LinkedImage { get; internal set; }
 
         public IScreen Parent { get; internal set; }
 

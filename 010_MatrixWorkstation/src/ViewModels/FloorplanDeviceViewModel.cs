@@ -41,7 +41,7 @@ namespace Matrix.Workstation.ViewModels
 
         public bool HasLinkedMedia { get; }
 
-        public void UpdateName(DeviceLabelFormat deviceIconLabelFormat)
+        public void UpdateName(Matrix.Common.DeviceLabelFormat deviceIconLabelFormat)
         {
             Name = Model.ToString(deviceIconLabelFormat);
         }

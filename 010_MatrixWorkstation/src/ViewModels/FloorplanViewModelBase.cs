@@ -2,7 +2,6 @@ using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.Commands;
-using Matrix.Workstation.Events;
 using Matrix.Workstation.Views;
 using Prism.Events;
 using Prism.Mvvm;

@@ -888,8 +888,8 @@ namespace Matrix.Workstation.Views
                 {
                     // Without a recorded press point the menu is placed at the current cursor
                     // position in screen pixels.
-                    Matrix.Common.Interop.User32.Point fpos = default(Matrix.Common.Interop.User32.Point);
-                    Matrix.Common.Interop.User32.NativeMethods.GetCursorPos(ref fpos);
+                    global::Matrix.Common.Interop.User32.Point fpos = default(global::Matrix.Common.Interop.User32.Point);
+                    global::Matrix.Common.Interop.User32.NativeMethods.GetCursorPos(out fpos);
                     pos = new Point(fpos.X, fpos.Y);
                 }
 
