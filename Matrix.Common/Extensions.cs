@@ -225,6 +225,9 @@ namespace Matrix.Common
 
             list.Insert(index, item);
         }
+
+        /// <summary>The sequence followed by the items.</summary>
+        public static IEnumerable<T> Concat<T>(this IEnumerable<T> source, params T[] items) => Enumerable.Concat(source, items);
     }
 
     public static class ValueExtensions

@@ -104,6 +104,16 @@ namespace Matrix.Common
         public const string PanelLicenseMismacthAndExpired = "The panel license count does not match the panels, and panel licenses have expired.";
         public const string PanelLicenseMismacthAndExpiredRestore = "The panel licenses match the panels and none has expired.";
         public const string PanelLicenseMismacthAndExpiredActionDesc = "%1 panels are not licensed; %2 panel licenses have expired.";
+        public const string SmokeControlSchematics = "Smoke Control Schematics";
+        public const string SmokeControlStatusChange = "%1 changed to %2";
+        public const string SmokeControlDeviceConfigTroubleText = "Smoke control device not configured: ";
+        public const string ByUser = "by";
+        public const string Restored = " Restored";
+        public const string Off_ = "Off ";
+        public const string Fan = "Fan";
+        public const string Damper = "Damper";
+        public const string Operation = "Operation";
+        public const string Fault = "Fault";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
     }
 }

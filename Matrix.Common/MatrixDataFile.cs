@@ -44,6 +44,11 @@ namespace Matrix.Common
 
         /// <summary>The user security bits whose commands the operator confirms before they are sent.</summary>
         public int ConfirmedCommands { get; set; }
+
+        public SmokeControlMode SmokeControlMode { get; set; }
+
+        /// <summary>The seconds within which a smoke-control command must be verified.</summary>
+        public int SmokeControlTimeout { get; set; }
     }
 
     public sealed class MatrixDataFile
@@ -77,7 +82,9 @@ namespace Matrix.Common
                     IconDeviceDisplay = (DeviceDisplay)GetInt(file, "IconDeviceDisplay", 0),
                     MassNotificationMode = (MassNotificationMode)GetInt(file, "MassNotificationMode", 0),
                     UsePanelDescriptions = GetInt(file, "UsePanelDescriptions", 0) != 0,
-                    ConfirmedCommands = GetInt(file, "ConfirmedCommands", 0)
+                    ConfirmedCommands = GetInt(file, "ConfirmedCommands", 0),
+                    SmokeControlMode = (SmokeControlMode)GetInt(file, "SmokeControlMode", 0),
+                    SmokeControlTimeout = GetInt(file, "SmokeControlTimeout", 60)
                 };
             }
         }
@@ -100,6 +107,8 @@ namespace Matrix.Common
                 file.Set("MassNotificationMode", ((int)data.MassNotificationMode).ToString(CultureInfo.InvariantCulture));
                 file.Set("UsePanelDescriptions", data.UsePanelDescriptions ? "1" : "0");
                 file.Set("ConfirmedCommands", data.ConfirmedCommands.ToString(CultureInfo.InvariantCulture));
+                file.Set("SmokeControlMode", ((int)data.SmokeControlMode).ToString(CultureInfo.InvariantCulture));
+                file.Set("SmokeControlTimeout", data.SmokeControlTimeout.ToString(CultureInfo.InvariantCulture));
                 file.Save();
             }
         }

@@ -98,6 +98,9 @@ namespace Matrix.Common.Db
 
         public const int SmokeControl_Damper = 202;
 
+        /// <summary>The timers of the workstation, as the device of the trouble events they raise (the suite's own number).</summary>
+        public const int Clock = 204;
+
         /// <summary>The zone types as the panel importers give them (DeviceTypes): a special (function)
         /// zone and a trouble zone are general (auto) zones, a releasing zone a forced one.</summary>
         public const int GeneralZone = (int)DeviceTypes.DT_AUTO_ZONE;
@@ -195,6 +198,9 @@ namespace Matrix.Common.Db
         public const int ResetToHistory = 108;
 
         public const int MNResetToHistory = 109;
+
+        /// <summary>A system reset (the cloud gateway's code).</summary>
+        public const int Reset = 180;
 
         /// <summary>The statuses that the system uses within itself rather than as events of devices.</summary>
         public static readonly int[] InternalStatuses = { ResetToHistory, MNResetToHistory };

@@ -13,6 +13,11 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         kEvntPlAckedNorm = 2,
         kEvntPlAckedOffNorm = 127,
         kEvntPlOffNormWait = 128,
+        /// <summary>The states that a workstation gives the trouble events it raises itself.</summary>
+        enumPlStateNormal = 0,
+        EvntPlEnum_At_Normal = 0,
+        enumPlStateTrouble = 128,
+        EvntPlEnum_At_Trouble = 128,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255
     }

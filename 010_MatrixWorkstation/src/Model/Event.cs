@@ -63,6 +63,10 @@ namespace Matrix.Workstation
 
         bool IsDeleted { get; }
 
+        /// <summary>The status is the activation of a point (a monitored input, a control output, an
+        /// addressable input, a zone), whatever the event's state.</summary>
+        bool IsActive { get; }
+
         /// <summary>The panel reported it before the workstation connected.</summary>
         bool IsExistingEvent { get; }
 
@@ -148,6 +152,9 @@ namespace Matrix.Workstation
         public int StateId { get; set; }
 
         public bool IsDeleted { get; set; }
+
+        public bool IsActive => StatusId == Common.Db.Status.PointActive || StatusId == Common.Db.Status.ControlPointOn ||
+            StatusId == Common.Db.Status.AddressableInputOn || StatusId == Common.Db.Status.ZoneOn;
 
         public bool IsExistingEvent { get; set; }
 

@@ -229,7 +229,7 @@ namespace Matrix.Workstation
             }
 
             var audioGroups = db.GetAudioGroupList().ToDictionary(a => a.AudioGroupKey, a => new AudioGroup(a));
-            var icons = new Dictionary<int, Icon>();
+            var icons = IconMap;
             foreach (var dbIcon in db.GetIconList())
             {
                 var icon = new Icon(dbIcon)

@@ -1,4 +1,4 @@
-using Matrix.Common.Interop.BrimelinSharedKernel;
+using Matrix.Common.Interop.LdcSharedKernel;
 
 namespace Matrix.Workstation.SmokeControl
 {
