@@ -29,6 +29,9 @@ namespace Matrix.Common
 
         public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
 
+        /// <summary>The value followed by the text when the condition holds.</summary>
+        public static string AppendIf(this string value, string text, Func<bool> condition) => condition() ? value + text : value;
+
         /// <summary>
         /// The text with its placeholders %1, %2 ... filled from the arguments, as a translated text
         /// has them (the base Translator fills them and changes nothing else).

@@ -114,6 +114,21 @@ namespace Matrix.Common
         public const string Damper = "Damper";
         public const string Operation = "Operation";
         public const string Fault = "Fault";
+        public const string SmokeControlActivate = "Smoke Control Activate";
+        public const string SmokeControlDeactivate = "Smoke Control Deactivate";
+        public const string AccessDenied = "Access Denied";
+        public const string ControlRequired = "Control Required";
+        public const string On = "On";
+        public const string Off = "Off";
+        public const string Open = "Open";
+        public const string Close = "Close";
+        public const string Normal = "Normal";
+        public const string Active = "Active";
+        public const string Trouble = "Trouble";
+        public const string MultiStationSmokeControl = "Multi-Station Smoke Control";
+        public const string LocalControlDeviceValidation = "Select the network, node and device of the local control device.";
+        public const string LockoutDeviceRequiredValidation = "Select the network, node and device of every lockout device.";
+        public const string SmokeControlLockoutMessage = "Smoke control is locked out by";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
     }
 }

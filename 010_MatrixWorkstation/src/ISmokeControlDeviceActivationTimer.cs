@@ -1,8 +1,6 @@
 using System;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Interop.BrimelinClientKernel;
-using Matrix.Common.Interop.BrimelinSharedKernel;
 using Matrix.Workstation.ViewModels;
 
 namespace Matrix.Workstation

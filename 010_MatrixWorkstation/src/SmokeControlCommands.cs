@@ -1,3 +1,4 @@
+using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.Workstation.Users;

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Matrix.Common;
+using Matrix.Common.Db;
 
 namespace Matrix.Workstation
 {
@@ -11,10 +13,24 @@ namespace Matrix.Workstation
         int SmokeControlTimeout { get; }
 
         IIcon GetIcon(int id);
+
+        IEnumerable<IIcon> Icons { get; }
+
+        IEnumerable<SmokeControlDevices> SmokeControlDevices { get; }
+
+        IEnumerable<DbSmokeControlZone> SmokeControlZones { get; }
+
+        IEnumerable<SmokeControlBuilding> SmokeControlBuildings { get; }
+
+        IEnumerable<FloorMapping> FloorMappings { get; }
+
+        IEnumerable<SmokeControlBuildingSchematicsLayout> SmokeControlBuildingSchematicsLayouts { get; }
+
+        IEnumerable<SmokeControlWidgetConfiguration> SmokeControlWidgetConfigurations { get; }
     }
 
     /// <summary>
-    /// The system's smoke-control options, and the icons by their key.
+    /// The system's smoke-control options and schematics, and the icons by their key.
     /// </summary>
     public sealed partial class MatrixDataCache
     {
@@ -24,6 +40,29 @@ namespace Matrix.Workstation
 
         public int SmokeControlTimeout => MatrixData.SmokeControlTimeout;
 
+        public IEnumerable<SmokeControlBuilding> SmokeControlBuildings { get; private set; } = Enumerable.Empty<SmokeControlBuilding>();
+
+        public IEnumerable<FloorMapping> FloorMappings { get; private set; } = Enumerable.Empty<FloorMapping>();
+
+        public IEnumerable<SmokeControlBuildingSchematicsLayout> SmokeControlBuildingSchematicsLayouts { get; private set; } = Enumerable.Empty<SmokeControlBuildingSchematicsLayout>();
+
+        public IEnumerable<SmokeControlWidgetConfiguration> SmokeControlWidgetConfigurations { get; private set; } = Enumerable.Empty<SmokeControlWidgetConfiguration>();
+
+        public IEnumerable<IIcon> Icons => IconMap.Values;
+
+        public IEnumerable<SmokeControlDevices> SmokeControlDevices => Devices.Select(d => d.SmokeControlDevice).Where(d => d != null);
+
+        public IEnumerable<DbSmokeControlZone> SmokeControlZones { get; private set; } = Enumerable.Empty<DbSmokeControlZone>();
+
         public IIcon GetIcon(int id) => IconMap.TryGetValue(id, out var icon) ? icon : null;
+
+        private void LoadSmokeControl(IMatrixDB db)
+        {
+            SmokeControlBuildings = db.BuildingDetailsGetList().Select(b => new SmokeControlBuilding(b)).ToList();
+            FloorMappings = db.FloorMappingGetList().Select(f => new FloorMapping(f)).ToList();
+            SmokeControlBuildingSchematicsLayouts = db.BuildingSchematicsLayoutGetList().Select(c => new SmokeControlBuildingSchematicsLayout(c)).ToList();
+            SmokeControlZones = db.SmokeControlZoneGetList().ToList();
+            SmokeControlWidgetConfigurations = db.GetSmokeControlWidgetConfigurationList().Select(w => new SmokeControlWidgetConfiguration(w)).ToList();
+        }
     }
 }

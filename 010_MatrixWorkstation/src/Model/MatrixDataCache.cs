@@ -198,6 +198,7 @@ namespace Matrix.Workstation
             LoadScreens(db);
             LoadUserCache(db);
             LoadAudio(db);
+            LoadSmokeControl(db);
         }
 
         /// <summary>

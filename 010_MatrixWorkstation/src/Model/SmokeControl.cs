@@ -24,7 +24,11 @@ namespace Matrix.Workstation
 
         public int FloorAreaID { get; set; }
 
-        public int ZoneID { get; set; }
+        /// <summary>The SmokeControlZone that the device operates, 0 for none.</summary>
+        public int ZoneId { get; set; }
+
+        /// <summary>The way a fan blows (SmokeControlDeviceDirectionEnum).</summary>
+        public int Direction { get; set; }
 
         public bool IsControlEnabled { get; set; }
 

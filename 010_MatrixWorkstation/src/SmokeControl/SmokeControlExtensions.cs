@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Threading.Tasks;
+using Matrix.Workstation.ViewModels;
 
 namespace Matrix.Workstation
 {
@@ -9,6 +11,11 @@ namespace Matrix.Workstation
         /// key switch turned.
         /// </summary>
         public static bool IsSmokeControlEvent(this IEvent e) => e.IsOffnormal && e.IsActive;
+    }
+
+    internal static class NamedCommandExtensions
+    {
+        public static Task ExecuteAsync(this INamedCommand command) => command.ExecuteAsync(null);
     }
 
     /// <summary>

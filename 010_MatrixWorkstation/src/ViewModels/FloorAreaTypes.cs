@@ -12,6 +12,7 @@ namespace Matrix.Workstation.ViewModels
         InsideFloorFan ,
         InsideFloorDamper,
         FloorLabels,
-        Shaft
+        Shaft,
+        Label = FloorLabels
     }
 }

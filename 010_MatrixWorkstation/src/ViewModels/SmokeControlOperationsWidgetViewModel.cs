@@ -1,11 +1,7 @@
 using Matrix.Common;
-using Matrix.Common.Configuration.ItemConfigurations;
 using Matrix.Common.Db;
-using Matrix.Workstation.Events;
-using Matrix.Workstation.Helper;
 using Matrix.Workstation.Views;
 using Prism.Mvvm;
-using Prism.Regions;
 using System.Linq;
 using System.Windows.Input;
 

@@ -1,17 +1,12 @@
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Graphics;
 using Matrix.Common.Ui;
-using Matrix.CommonUtility;
-using Matrix.CommonUtility.Smps.Enums;
-using Matrix.CommonUtility.Smps.XML;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.Views;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using UW = Matrix.Common.GraphicsUtilities.UnitWorkaround;
 
 namespace Matrix.Workstation.ViewModels
 {

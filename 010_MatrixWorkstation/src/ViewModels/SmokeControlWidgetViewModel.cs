@@ -1,8 +1,5 @@
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.DomainModel;
-using Matrix.Common.Ui.DataBinding;
-using Matrix.Workstation.CommandProvider.SmokeControl;
 using Prism.Mvvm;
 using System;
 using System.Diagnostics;
