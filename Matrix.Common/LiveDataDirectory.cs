@@ -58,6 +58,11 @@ namespace Matrix.Common
         public string HistoryDbFile => Directory.CombinePaths("Workstation", "History.mdb");
 
         /// <summary>
+        /// The message the operator records to page with.
+        /// </summary>
+        public string WorkstationRecordedAudioFile => Directory.CombinePaths("Workstation", "RecordedMessage.wav");
+
+        /// <summary>
         /// The NetLogic formulas (conditions and equations).
         /// </summary>
         public string FormulasDbFile => Directory.CombinePaths("NetLogic", "Formulas.mdb");

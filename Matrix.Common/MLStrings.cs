@@ -105,5 +105,6 @@ namespace Matrix.Common
         public const string PanelLicenseMismacthAndExpiredRestore = "The panel licenses match the panels and none has expired.";
         public const string PanelLicenseMismacthAndExpiredActionDesc = "%1 panels are not licensed; %2 panel licenses have expired.";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
+        public const string InvalidKey = "The hardware key does not allow this feature.";
     }
 }

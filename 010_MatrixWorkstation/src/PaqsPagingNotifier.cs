@@ -124,7 +124,6 @@ namespace Matrix.Workstation
                 case DbAudioGroupTypeEnum.AllCall:
                 case DbAudioGroupTypeEnum.Evacuate:
                 case DbAudioGroupTypeEnum.Inactive:
-                case null:
                 case DbAudioGroupTypeEnum.Alert:
                 default:
                     {

@@ -32,7 +32,10 @@ namespace Matrix.Common
         /// <summary>The live voice inputs of a command center, with and without the bell; these page
         /// even while fire protection is suppressed.</summary>
         Cmd20LiveBell = 5,
-        Cmd20LiveNonBell = 6
+        Cmd20LiveNonBell = 6,
+        /// <summary>The workstation's page microphone, and a telephone line (a mass notification page).</summary>
+        HotMic = 7,
+        Telephone = 8
     }
 
     /// <summary>The status classes that the icon images are kept for (IconStatusClass.StatusClassNum).</summary>

@@ -91,6 +91,9 @@ namespace Matrix.Common.Db
         /// <summary>The workstation itself, as the device of the events that it raises.</summary>
         public const int Workstation = 203;
 
+        /// <summary>A device of the workstation's client (its page microphone): the workstation's type.</summary>
+        public const int Client = Workstation;
+
         /// <summary>A smoke-control operation, which the zones drawn on screens are linked to.</summary>
         public const int SmokeControl_Operation = 200;
 
@@ -205,6 +208,11 @@ namespace Matrix.Common.Db
         public const int MassNotificationAlarmHigh = 110;
 
         public const int MassNotificationAlarmLow = 111;
+
+        /// <summary>The supervisory statuses of mass notification (the suite's own numbers).</summary>
+        public const int MassNotificationSupervisoryHigh = 112;
+
+        public const int MassNotificationSupervisoryLow = 113;
 
         /// <summary>A security point's armed and disarmed statuses (the suite's own numbers).</summary>
         public const int Armed = 120;

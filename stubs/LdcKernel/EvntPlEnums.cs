@@ -8,11 +8,13 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     public enum EvntPlEnumState
     {
         evntNormal0 = 0,
+        Normal = 0,
         EnumState_PI_EventMarkerState_UNMARKED = 0,
         kEvntPlNormWait = 1,
         kEvntPlAckedNorm = 2,
         kEvntPlAckedOffNorm = 127,
         kEvntPlOffNormWait = 128,
+        AlarmOn = 128,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255
     }

@@ -43,3 +43,44 @@ namespace Matrix.Common.Interop.LdcAoaKernel
         public int Mode { get; set; }
     }
 }
+
+namespace Matrix.Common.Interop.LdcAoaKernel
+{
+    /// <summary>The states an audio page's connection passes through.</summary>
+    public enum ConnectionState
+    {
+        CsIdle,
+        CsConnecting,
+        CsConnected,
+        CsSessionOpening,
+        CsSessionOpen,
+        CsSessionOpened,
+        CsAudioConnected,
+        CsStatusChanged,
+        CsStatusVaries,
+        CsSessionClosing,
+        CsSessionClosed,
+        CsAudioDisconnected,
+        CsDisconnecting,
+        CsDisconnected,
+        CsTerminating,
+        CsTerminate,
+        CsSessionError,
+        CsInsufficientPriority,
+        CsAudioNotActive,
+        CsAllNetworksSessionsClosed,
+        CsPreempted,
+        CsUnavailable,
+        CsSynchronizationFailure,
+        CsSynchronized
+    }
+
+    /// <summary>What pre-empted a page.</summary>
+    public enum PreemptionType
+    {
+        Force,
+        Elapsed,
+        Speak,
+        Announce
+    }
+}

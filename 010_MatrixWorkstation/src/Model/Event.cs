@@ -86,6 +86,9 @@ namespace Matrix.Workstation
 
         bool IsWalkTest { get; }
 
+        /// <summary>An off-normal mass notification alarm (high or low).</summary>
+        bool IsMassNotificationAlarm { get; }
+
         /// <summary>Whether the main (new and acknowledged) event lists show the event: a monitored
         /// event that none of the separate lists (background, advise, armed/disarmed, walk test,
         /// test monitoring) takes.</summary>
@@ -170,6 +173,8 @@ namespace Matrix.Workstation
         public bool IsArmDisarm { get; set; }
 
         public bool IsWalkTest { get; set; }
+
+        public bool IsMassNotificationAlarm => IsOffnormal && (StatusId == Db.Status.MassNotificationAlarmHigh || StatusId == Db.Status.MassNotificationAlarmLow);
 
         public bool IsInMainEventList => IsMonitored && !IsBackground && !IsAdvise && !IsArmDisarm && !IsWalkTest && !IsTestMonitored;
 

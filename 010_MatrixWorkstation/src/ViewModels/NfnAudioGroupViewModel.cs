@@ -79,12 +79,12 @@ namespace Matrix.Workstation.ViewModels
         private void OnStateChange(object sender = null, EventArgs e = null)
         {
             IsSelected = Model == AudioSystem.CurrentAudioGroup;
-            // The Selectable flag follows IsActive, not which group is currently active; Active is
+            // The Active flag follows IsActive, not which group is currently active; Playing is
             // set separately below.
-            State = Model.IsActive ? State|NfnAudioGroupState.Selectable : State & ~NfnAudioGroupState.Selectable;
-            State = Model.IsFullyFunctional ? State & ~NfnAudioGroupState.Faulted : State|NfnAudioGroupState.Faulted;
-            State = (Model == AudioSystem.ActiveAudioGroup) ? State|NfnAudioGroupState.Active : State & ~NfnAudioGroupState.Active;
-            State = Model.IsAvailable ? State & ~NfnAudioGroupState.NotAvailable : State|NfnAudioGroupState.NotAvailable;
+            State = Model.IsActive ? State|NfnAudioGroupState.Active : State & ~NfnAudioGroupState.Active;
+            State = Model.IsFullyFunctional ? State & ~NfnAudioGroupState.Trouble : State|NfnAudioGroupState.Trouble;
+            State = (Model == AudioSystem.ActiveAudioGroup) ? State|NfnAudioGroupState.Playing : State & ~NfnAudioGroupState.Playing;
+            State = Model.IsAvailable ? State & ~NfnAudioGroupState.Unavailable : State|NfnAudioGroupState.Unavailable;
         }
     }
 }
