@@ -1,4 +1,3 @@
-using Infragistics.Controls.Interactions;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
