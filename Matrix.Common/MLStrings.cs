@@ -130,5 +130,6 @@ namespace Matrix.Common
         public const string LockoutDeviceRequiredValidation = "Select the network, node and device of every lockout device.";
         public const string SmokeControlLockoutMessage = "Smoke control is locked out by";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
+        public const string InvalidKey = "The hardware key does not allow this feature.";
     }
 }

@@ -8,6 +8,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     public enum EvntPlEnumState
     {
         evntNormal0 = 0,
+        Normal = 0,
         EnumState_PI_EventMarkerState_UNMARKED = 0,
         kEvntPlNormWait = 1,
         kEvntPlAckedNorm = 2,
@@ -18,6 +19,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         EvntPlEnum_At_Normal = 0,
         enumPlStateTrouble = 128,
         EvntPlEnum_At_Trouble = 128,
+        AlarmOn = 128,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255
     }
