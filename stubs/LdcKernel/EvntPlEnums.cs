@@ -17,9 +17,9 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         /// <summary>The states that a workstation gives the trouble events it raises itself.</summary>
         enumPlStateNormal = 0,
         EvntPlEnum_At_Normal = 0,
-        enumPlStateTrouble = 128,
-        EvntPlEnum_At_Trouble = 128,
-        AlarmOn = 128,
+        enumPlStateTrouble = 129,
+        EvntPlEnum_At_Trouble = 129,
+        AlarmOn = 130,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255
     }
