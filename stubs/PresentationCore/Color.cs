@@ -24,6 +24,8 @@ namespace System.Windows.Media
 
     public static class Colors
     {
+        public static Color Transparent => Color.FromArgb(0, 255, 255, 255);
+
         public static Color White => Color.FromArgb(255, 255, 255, 255);
     }
 }

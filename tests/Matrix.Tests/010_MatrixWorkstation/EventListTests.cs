@@ -5,13 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation;
 using Matrix.Workstation.AdviseEvents;
 using Matrix.Workstation.StatusClasses;
 using Xunit;
+using static Matrix.Tests.Workstation.WithoutUiThread;
 using AppType = Matrix.Common.Interop.LdcSharedKernel.AppType;
 using AdviseList = Matrix.Workstation.AdviseEvents.AdviseEvents;
 using ListType = Matrix.Workstation.MainEventListService.ListType;
@@ -90,19 +90,6 @@ namespace Matrix.Tests.Workstation
         }
 
         private void Publish(params IEvent[] events) => events.ToList().ForEach(e => aggregator.Publish(new EventUpdateEvent(e)));
-
-        // Under Mono a constructor that calls SubscribeUi stops there (Rx's ObserveOnDispatcher needs a WindowsBase constructor
-        // that Mono lacks): it is run on an uninitialized instance, which keeps what it set and subscribed before that call.
-        private static T Create<T>(params object[] args)
-        {
-            var o = FormatterServices.GetUninitializedObject(typeof(T));
-            try { typeof(T).GetConstructors().Single().Invoke(o, args); }
-            catch (TargetInvocationException) { }
-            return (T)o;
-        }
-
-        // A private member as the UI thread's subscription would reach it.
-        private static void Call(object o, string method, object arg) => o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new[] { arg });
 
         // The main list as its constructor would finish it after SubscribeUi.
         private MainEventListService MainList()
