@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reactive.Subjects;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation;
@@ -91,23 +90,13 @@ namespace Matrix.Tests.Workstation
 
         private void Publish(params IEvent[] events) => events.ToList().ForEach(e => aggregator.Publish(new EventUpdateEvent(e)));
 
-        // Under Mono a constructor that calls SubscribeUi stops there (Rx's ObserveOnDispatcher needs a WindowsBase constructor
-        // that Mono lacks): it is run on an uninitialized instance, which keeps what it set and subscribed before that call.
-        private static T Create<T>(params object[] args)
-        {
-            var o = FormatterServices.GetUninitializedObject(typeof(T));
-            try { typeof(T).GetConstructors().Single().Invoke(o, args); }
-            catch (TargetInvocationException) { }
-            return (T)o;
-        }
-
         // A private member as the UI thread's subscription would reach it.
         private static void Call(object o, string method, object arg) => o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new[] { arg });
 
         // The main list as its constructor would finish it after SubscribeUi.
         private MainEventListService MainList()
         {
-            var list = Create<MainEventListService>(aggregator, data);
+            var list = PartlyBuilt.Create<MainEventListService>(aggregator, data);
             typeof(MainEventListService).GetField("<MonitoredEventMap>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(list, new ValueSortedDictionary<string, IEvent>(StringComparer.Ordinal, new EventPriorityComparer()));
             return list;
@@ -208,7 +197,7 @@ namespace Matrix.Tests.Workstation
         [Fact]
         public void TheSilencedListHoldsOffnormalSilenceEventsUntilTheyClear()
         {
-            var monitor = Create<SilenceEventMonitor>(aggregator);
+            var monitor = PartlyBuilt.Create<SilenceEventMonitor>(aggregator);
             var changes = new List<string>();
             monitor.SilencedEventsChanged += (s, e) => changes.Add(string.Join(",", e.Select(x => x.Node.Address)));
             var n1 = Ev("N1", "L1D1", 7, 1, 1, set: e => e.IsSilence = true);
@@ -232,7 +221,7 @@ namespace Matrix.Tests.Workstation
         [Fact]
         public void TheStatusClassTilesCountTheOffnormalEventsOfEachClass()
         {
-            var monitor = Create<StatusClassMonitor>(cache, aggregator, null);
+            var monitor = PartlyBuilt.Create<StatusClassMonitor>(cache, aggregator, null);
             var tiles = new StatusClassesViewModel(monitor, null, null);
             string Counts() => string.Join(" ", tiles.OrderBy(t => t.Id).Select(t => $"{t.EnglishName}:{t.EventCount}{(t.HasUnacknowledgedEvents ? "!" : "")}"));
             Assert.Equal("Fire:0 Advise:0 Trouble:0", Counts());
