@@ -170,7 +170,7 @@ namespace Matrix.Tests.Workstation
                 WaitFor(() => Sent("SendEvent").Length == 4);
             }
 
-            Assert.Equal(new[] { "Damper 1 Verification 0", "Fan 1 Verification 0", "Fan 1 Verification 128", "Fan 1 Verification 0" }, Sent("SendEvent", 0, 3));
+            Assert.Equal(new[] { "Damper 1 Verification 0", "Fan 1 Verification 0", "Fan 1 Verification " + (int)EvntPlEnumState.EvntPlEnum_At_Trouble, "Fan 1 Verification 0" }, Sent("SendEvent", 0, 3));
             Assert.All(client.Sent.Where(c => c.Name == "SendEvent"), c => Assert.Equal(new object[] { DeviceType.Clock, Status.Trouble, "Smoke control verification timer expired" }, new[] { c.Arguments[1], c.Arguments[2], c.Arguments[5] }));
         }
 
