@@ -47,6 +47,11 @@ namespace Matrix.Common
         public FileSystemDirectory DefaultDocuments => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Documents"));
 
         /// <summary>
+        /// A file of an installed program: {its application type}\{file name}.
+        /// </summary>
+        public string GetApplicationFile(Interop.LdcSharedKernel.AppType appType, string fileName) => Path.Combine(Directory, appType.ToString(), fileName);
+
+        /// <summary>
         /// The command menus of the node types, one AppName.cfg file each.
         /// </summary>
         public string PlugInFileDirectory => Path.Combine(Directory, "PlugIns");

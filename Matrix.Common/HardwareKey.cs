@@ -13,6 +13,13 @@ namespace Matrix.Common
 
         string SerialNumber { get; }
 
+        string RegisteredOwner { get; }
+
+        /// <summary>The installation that the key was issued for.</summary>
+        string Installation { get; }
+
+        KernelTime IssueDate { get; }
+
         /// <summary>The months that a trial key runs; 0 for a key that is no trial.</summary>
         int TrialMonths { get; }
 
@@ -39,6 +46,9 @@ namespace Matrix.Common
         bool CanAudioPage { get; }
 
         bool CanUlAudioPage { get; }
+
+        /// <summary>Whether the key licenses the application type.</summary>
+        bool IsValidAppType(AppType appType);
     }
 
     public sealed class HardwareKey : IHardwareKey
@@ -51,6 +61,12 @@ namespace Matrix.Common
         public KeyEnumState State => KeyEnumState.KEYST_MISSING_KEY;
 
         public string SerialNumber => string.Empty;
+
+        public string RegisteredOwner => string.Empty;
+
+        public string Installation => string.Empty;
+
+        public KernelTime IssueDate => default(KernelTime);
 
         public int TrialMonths => 0;
 
@@ -77,5 +93,7 @@ namespace Matrix.Common
         public bool CanAudioPage => false;
 
         public bool CanUlAudioPage => false;
+
+        public bool IsValidAppType(AppType appType) => false;
     }
 }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+
 namespace Matrix.Common
 {
     /// <summary>
@@ -11,6 +14,9 @@ namespace Matrix.Common
 
         PcDirectory Pc { get; }
 
+        /// <summary>The suite's installation.</summary>
+        MatrixDirectory Matrix { get; }
+
         ISystemDirectory LiveSystem { get; }
 
         ISystemDirectory ConfigurationSystem { get; }
@@ -19,6 +25,9 @@ namespace Matrix.Common
         string CreatePath(string directory, params string[] names);
 
         ISystemDirectory GetSystemDirectory(string directory);
+
+        /// <summary>A folder laid out as the live data folder (a backup).</summary>
+        IDataDirectory GetDataDirectory(string directory);
 
         /// <summary>The system whose database this is: the folder that holds the file.</summary>
         ISystemDirectory FromMatrixDbFile(string matrixDbFile);
@@ -37,5 +46,18 @@ namespace Matrix.Common
         void DeleteFile(string file);
 
         void MoveFile(string source, string destination);
+
+        /// <summary>The files that match the pattern, in the subfolders too when recursive.</summary>
+        IEnumerable<string> GetFiles(string directory, string searchPattern, bool recursive);
+
+        /// <summary>Creates or empties the file, and opens it to write.</summary>
+        Stream Create(string file);
+
+        void WriteText(string file, string text);
+
+        void CreateDirectory(string directory);
+
+        /// <summary>Deletes the folder with all it holds; one that does not exist is no error.</summary>
+        void DeleteDirectory(string directory);
     }
 }

@@ -3,7 +3,7 @@ namespace Matrix.Common
     /// <summary>
     /// The live data folder, which holds the systems of this PC, each in a folder of its own.
     /// </summary>
-    public sealed class LiveDataDirectory
+    public sealed class LiveDataDirectory : IDataDirectory
     {
         public LiveDataDirectory(string directory)
         {
@@ -68,6 +68,16 @@ namespace Matrix.Common
         public string FormulasDbFile => Directory.CombinePaths("NetLogic", "Formulas.mdb");
 
         public string PCMonitorFile => Directory.CombinePaths("PCMonitor", "PCMonitor.dat");
+
+        /// <summary>
+        /// The page that the PC monitor's web server gives, linking the configuration tools that run.
+        /// </summary>
+        public string WebConfigurationWebPageFile => Directory.CombinePaths("PCMonitor", "Web", "index.html");
+
+        public string GetFilePath(string fileName)
+        {
+            return Directory.CombinePaths(fileName);
+        }
 
         public string GetDirectoryPath(string name)
         {

@@ -36,6 +36,13 @@ namespace Matrix.Common
         public const string MigrationHint = "The migration code comes with the license file.";
         public const string EnterValidMigrationCode = "Enter a valid migration code.";
 
+        // Workstation: PC monitor
+        public const string Warning = "Warning";
+        public const string BackupProhibitedOnTestMonitoringActive = "System data can't be backed up while test monitoring is active.";
+        public const string RestoreProhibitedOnTestMonitoringActive = "System data can't be restored while test monitoring is active.";
+        public const string ExportToAllWSProhibitedOnTestMonitoringActive = "System data can't be exported to all workstations while test monitoring is active.";
+        public const string ExportToAllWSConfirm = "Export the system data to all workstations?";
+
         // Configuration Tool: smoke control
         public const string AutoHeaderText = "Auto";
         public const string DuplicatePointsNotAllowedMessage = "A point cannot be chosen twice.";

@@ -23,6 +23,17 @@ namespace Matrix.Common
         /// </summary>
         public string ShortName => GetCatalogEntry(AppType)?.ShortName ?? AppType.ToString();
 
+        /// <summary>
+        /// The type's program as the catalog gives it; empty when it has none, null when the catalog
+        /// does not know the type.
+        /// </summary>
+        public string ExeName => GetCatalogEntry(AppType)?.ExecutableName;
+
+        /// <summary>
+        /// Whether the catalog has the workstation start the type's program with the applications.
+        /// </summary>
+        public bool CanRunAtStartup => GetCatalogEntry(AppType)?.CanRunAtStartup == true;
+
         public static string RootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace Matrix.Common
@@ -13,6 +14,7 @@ namespace Matrix.Common
             Applications = new ApplicationsDirectory(Path.Combine(MatrixApplication.RootPath, "Applications"));
             LiveData = new LiveDataDirectory(MatrixApplication.RootDataPath);
             Pc = new PcDirectory();
+            Matrix = new MatrixDirectory(MatrixApplication.RootPath);
         }
 
         /// <summary>
@@ -29,6 +31,8 @@ namespace Matrix.Common
 
         public PcDirectory Pc { get; }
 
+        public MatrixDirectory Matrix { get; }
+
         public ISystemDirectory LiveSystem => LiveData.LiveSystem;
 
         /// <summary>
@@ -44,6 +48,11 @@ namespace Matrix.Common
         public ISystemDirectory GetSystemDirectory(string directory)
         {
             return new SystemDirectory(directory);
+        }
+
+        public IDataDirectory GetDataDirectory(string directory)
+        {
+            return new LiveDataDirectory(directory);
         }
 
         public ISystemDirectory FromMatrixDbFile(string matrixDbFile)
@@ -84,6 +93,32 @@ namespace Matrix.Common
         public void MoveFile(string source, string destination)
         {
             File.Move(source, destination);
+        }
+
+        public IEnumerable<string> GetFiles(string directory, string searchPattern, bool recursive)
+        {
+            return Directory.GetFiles(directory, searchPattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
+        }
+
+        public Stream Create(string file)
+        {
+            return File.Create(file);
+        }
+
+        public void WriteText(string file, string text)
+        {
+            File.WriteAllText(file, text);
+        }
+
+        public void CreateDirectory(string directory)
+        {
+            Directory.CreateDirectory(directory);
+        }
+
+        public void DeleteDirectory(string directory)
+        {
+            if (Directory.Exists(directory))
+                Directory.Delete(directory, true);
         }
     }
 }

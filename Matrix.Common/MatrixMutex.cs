@@ -29,11 +29,17 @@ namespace Matrix.Common
         /// <summary>
         /// Takes the lock when it is free; false at once when another holds it.
         /// </summary>
-        public bool Try()
+        public bool Try() => Try(0);
+
+        /// <summary>
+        /// Takes the lock, waiting for it up to the timeout in milliseconds; false when another
+        /// still holds it then.
+        /// </summary>
+        public bool Try(int timeout)
         {
             try
             {
-                return mutex.WaitOne(0);
+                return mutex.WaitOne(timeout);
             }
             catch (AbandonedMutexException)
             {

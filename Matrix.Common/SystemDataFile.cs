@@ -18,9 +18,14 @@ namespace Matrix.Common
         /// live system without a log-in of its own.
         /// </summary>
         public int UserSecurityLevel { get; set; }
+
+        /// <summary>
+        /// When the Configuration Tool last marked its system updated; null when not marked.
+        /// </summary>
+        public DateTime? LastUpdate { get; set; }
     }
 
-    public sealed class SystemDataFile
+    public sealed class SystemDataFile : ISystemDataFile
     {
         public SystemDataFile(string fileName)
         {
@@ -39,7 +44,8 @@ namespace Matrix.Common
                 return new SystemData
                 {
                     CurrentlyLoggedInUserId = int.TryParse(file.Get("CurrentlyLoggedInUserId", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var id) ? id : 0,
-                    UserSecurityLevel = int.TryParse(file.Get("UserSecurityLevel", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var level) ? level : 0
+                    UserSecurityLevel = int.TryParse(file.Get("UserSecurityLevel", null), NumberStyles.Integer, CultureInfo.InvariantCulture, out var level) ? level : 0,
+                    LastUpdate = DateTime.TryParse(file.Get("LastUpdate", null), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var time) ? time : (DateTime?)null
                 };
             }
         }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Matrix.Common
 {
@@ -56,6 +58,15 @@ namespace Matrix.Common
         public static string Translate(this string text, params string[] args)
         {
             return TranslatorProvider.Current.Translate(text, 0, args);
+        }
+
+        /// <summary>
+        /// The form that files importing this class with `using static` call by its simple name, which
+        /// reaches no extension method: Translate("text", number, new[] { ... }).
+        /// </summary>
+        public static string Translate(string text, int number, IEnumerable<string> args = null)
+        {
+            return TranslatorProvider.Current.Translate(text, number, args?.ToArray());
         }
 
         /// <summary>

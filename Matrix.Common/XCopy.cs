@@ -25,7 +25,7 @@ namespace Matrix.Common
             {
                 var to = Path.Combine(destination, files[i].Substring(source.Length + 1));
                 File.Copy(files[i], to, true);
-                ProgressChanged?.Invoke(this, new XCopyProgressEventArgs((i + 1) * 100 / files.Length));
+                ProgressChanged?.Invoke(this, new XCopyProgressEventArgs((i + 1) * 100 / files.Length, files[i], to));
             }
         }
 
@@ -37,12 +37,19 @@ namespace Matrix.Common
 
     public sealed class XCopyProgressEventArgs : EventArgs
     {
-        public XCopyProgressEventArgs(int percent)
+        public XCopyProgressEventArgs(int percent, string from, string to)
         {
             Percent = percent;
+            From = from;
+            To = to;
         }
 
         /// <summary>The part of the files copied, in percent.</summary>
         public int Percent { get; }
+
+        /// <summary>The file just copied, and its copy.</summary>
+        public string From { get; }
+
+        public string To { get; }
     }
 }

@@ -35,6 +35,8 @@ namespace Matrix.Common.Db
         IEnumerable<StatusOverride> GetStatusOverrides();
 
         IEnumerable<FloorAreas> GetFloorAreas();
+
+        MstBrand GetBrand(int id);
     }
 
     /// <summary>An application type: a kind of network, program or appliance.</summary>
@@ -51,6 +53,20 @@ namespace Matrix.Common.Db
         public string ShortName { get; set; }
 
         public AppClass AppClass { get; set; }
+
+        /// <summary>The program of the type, under its folder of Applications; empty when none.</summary>
+        public string ExecutableName { get; set; }
+
+        /// <summary>Whether the workstation starts the program when it launches the applications.</summary>
+        public bool CanRunAtStartup { get; set; }
+    }
+
+    /// <summary>A brand that a hardware key licenses.</summary>
+    public sealed class MstBrand
+    {
+        public int Id { get; set; }
+
+        public string Description { get; set; }
     }
 
     /// <summary>The class of an application type; class 2 are the panel networks.</summary>
@@ -103,6 +119,9 @@ namespace Matrix.Common.Db
 
         /// <summary>The timers of the workstation, as the device of the trouble events they raise (the suite's own number).</summary>
         public const int Clock = 204;
+
+        /// <summary>The PC's fan and CPU temperature, as the device of the PC monitor's trouble events (the suite's own number).</summary>
+        public const int Fan = 205;
 
         /// <summary>The zone types as the panel importers give them (DeviceTypes): a special (function)
         /// zone and a trouble zone are general (auto) zones, a releasing zone a forced one.</summary>
@@ -272,14 +291,15 @@ namespace Matrix.Common.Db
             {
                 Apply(database, new[]
                 {
-                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName"), Text("ShortName"), Long("AppClass")),
+                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName"), Text("ShortName"), Long("AppClass"), Text("ExecutableName"), YesNo("CanRunAtStartup")),
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description"), Long("ResourceNumber")),
                     Table("StatusClass", Long("Id"), Text("DefaultAudioFile")),
                     Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass"), Long("Priority")),
                     Table("StatusOverride", Long("StatusId"), Long("SystemModeId"), Long("Priority")),
-                    Table("FloorAreas", Long("Id"), Text("Description"))
+                    Table("FloorAreas", Long("Id"), Text("Description")),
+                    Table("Brand", Long("Id"), Text("Description"))
                 });
             }
         }
@@ -312,6 +332,9 @@ namespace Matrix.Common.Db
         public IEnumerable<FloorAreas> GetFloorAreas() =>
             Read(rs => new FloorAreas { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [FloorAreas] ORDER BY [Id]");
 
+        public MstBrand GetBrand(int id) =>
+            Read(rs => new MstBrand { Id = (int)rs["Id"], Description = (string)rs["Description"] }, "SELECT * FROM [Brand] WHERE [Id] = @p0", id).FirstOrDefault();
+
         public void Dispose() => Database.Dispose();
 
         private static NodeType ReadNodeType(IRecordset rs) => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] };
@@ -320,7 +343,8 @@ namespace Matrix.Common.Db
             new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"], Priority = (int)rs["Priority"] };
 
         private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty,
-            ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] } };
+            ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] },
+            ExecutableName = rs["ExecutableName"] as string ?? string.Empty, CanRunAtStartup = (bool)rs["CanRunAtStartup"] };
 
         private static DeviceType ReadDeviceType(IRecordset rs) => new DeviceType
         {

@@ -20,6 +20,11 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         enumPlStateTrouble = 128,
         EvntPlEnum_At_Trouble = 128,
         AlarmOn = 128,
+        /// <summary>The PC monitor's hardware events: the fan or temperature normal, or in trouble.</summary>
+        EPLST_NORMAL = 0,
+        EPLST_ABNORMAL = 128,
+        /// <summary>An event with no normal or off-normal state, which does not latch (the unsupported OS).</summary>
+        kNA = 3,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255
     }
