@@ -11,5 +11,17 @@ namespace Matrix.Common
         {
             return value >= minimum && value <= maximum;
         }
+
+        /// <summary>
+        /// Whether the time of day lies from start (included) to end (excluded), over midnight when
+        /// end is the earlier; a missing start is midnight, a missing end the day's end.
+        /// </summary>
+        public static bool IsTimeInRange(this DateTime value, DateTime? start, DateTime? end)
+        {
+            var time = value.TimeOfDay;
+            var from = start?.TimeOfDay ?? TimeSpan.Zero;
+            var to = end?.TimeOfDay ?? TimeSpan.FromDays(1);
+            return from <= to ? time >= from && time < to : time >= from || time < to;
+        }
     }
 }

@@ -1,12 +1,13 @@
 namespace Matrix.Common
 {
     /// <summary>
-    /// How a system takes part in mass notification; None (also Off, Disabled, Default) when it
+    /// How a system takes part in mass notification; None (also NONE, Off, Disabled, Default) when it
     /// does not.
     /// </summary>
     public enum MassNotificationMode
     {
         None = 0,
+        NONE = None,
         Off = None,
         Disabled = None,
         Default = None,

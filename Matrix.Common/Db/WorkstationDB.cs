@@ -196,7 +196,7 @@ namespace Matrix.Common.Db
         public IEnumerable<Email> GetEmails()
         {
             return Read(rs => new Email((string)rs["Name"], (string)rs["EmailAddress"], (bool?)rs["LinkedText"] ?? false, (bool?)rs["SMS"] ?? false, (bool)rs["Disabled"],
-                (bool)rs["AllDay"], (DateTime?)rs["StartTime"], (DateTime?)rs["StopTime"], (int)rs["MonitoringProfile"], (string)rs["OutputFormat"], (bool?)rs["ScreenShot"] ?? false),
+                (bool)rs["AllDay"], (DateTime?)rs["StartTime"], (DateTime?)rs["StopTime"], (int?)rs["MonitoringProfile"], (string)rs["OutputFormat"], (bool?)rs["ScreenShot"] ?? false),
                 "SELECT * FROM [Email] ORDER BY [Name]");
         }
 
@@ -213,7 +213,7 @@ namespace Matrix.Common.Db
         public IEnumerable<TapPager> GetTapPagers()
         {
             return Read(rs => new TapPager((string)rs["Name"], (string)rs["PhoneNumber"], (string)rs["Pin"], (bool)rs["Disabled"], (bool)rs["AllDay"],
-                (DateTime?)rs["StartTime"], (DateTime?)rs["StopTime"], (int)rs["MonitoringProfile"], (string)rs["OutputFormat"]), "SELECT * FROM [Pager] ORDER BY [Name]");
+                (DateTime?)rs["StartTime"], (DateTime?)rs["StopTime"], (int?)rs["MonitoringProfile"], (string)rs["OutputFormat"]), "SELECT * FROM [Pager] ORDER BY [Name]");
         }
 
         public void Write(TapPager pager)

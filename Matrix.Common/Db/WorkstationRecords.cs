@@ -125,7 +125,7 @@ namespace Matrix.Common.Db
     public sealed class Email
     {
         public Email(string name, string emailAddress, bool linkedText, bool sms, bool disabled, bool allDay, DateTime? startTime, DateTime? endTime,
-            int monitoringProfileKey, string outputFormatName, bool screenShot)
+            int? monitoringProfileKey, string outputFormatName, bool screenShot)
         {
             Name = name;
             EmailAddress = emailAddress;
@@ -158,7 +158,7 @@ namespace Matrix.Common.Db
 
         public DateTime? EndTime { get; }
 
-        public int MonitoringProfileKey { get; }
+        public int? MonitoringProfileKey { get; }
 
         public string OutputFormatName { get; }
 
@@ -168,7 +168,7 @@ namespace Matrix.Common.Db
     /// <summary>A pager that events are sent to through the TAP modem, in the hours as an Email.</summary>
     public sealed class TapPager
     {
-        public TapPager(string name, string phoneNumber, string pin, bool disabled, bool allDay, DateTime? startTime, DateTime? endTime, int monitoringProfileKey, string outputFormatName)
+        public TapPager(string name, string phoneNumber, string pin, bool disabled, bool allDay, DateTime? startTime, DateTime? endTime, int? monitoringProfileKey, string outputFormatName)
         {
             Name = name;
             PhoneNumber = phoneNumber;
@@ -196,7 +196,7 @@ namespace Matrix.Common.Db
 
         public DateTime? EndTime { get; }
 
-        public int MonitoringProfileKey { get; }
+        public int? MonitoringProfileKey { get; }
 
         public string OutputFormatName { get; }
     }

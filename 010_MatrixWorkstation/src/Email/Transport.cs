@@ -18,7 +18,7 @@ namespace Matrix.Workstation.Email
     /// Queues alarm emails and sends them one at a time through a single SmtpClient, polled every
     /// 500 ms while email is enabled.
     /// </summary>
-    internal sealed class Transport : ITransport
+    internal sealed class Transport : ITransport, IDisposable
     {
         private readonly object _lock = new object();
         /// <summary>
