@@ -214,6 +214,15 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The one value that all share, null when they differ; the given value when there are none.
+        /// </summary>
+        public static bool? ToTriState(this IEnumerable<bool?> source, bool? none)
+        {
+            var values = source.Distinct().ToList();
+            return values.Count == 0 ? none : values.Count == 1 ? values[0] : null;
+        }
+
+        /// <summary>
         /// Inserts the item before the first item that sorts after it, so a sorted list stays sorted.
         /// </summary>
         public static void InsertSorted<T>(this IList<T> list, T item, IComparer<T> comparer)

@@ -33,6 +33,16 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The bytes of a dotted IPv4 text of four parts ("10.0.0.5"), or null when it is none.
+        /// </summary>
+        public static byte[] ValidateToByteArray(string value)
+        {
+            return value.Split('.').Length == 4 && IPAddress.TryParse(value, out var address) && address.AddressFamily == AddressFamily.InterNetwork
+                ? address.GetAddressBytes()
+                : null;
+        }
+
+        /// <summary>
         /// The first IPv4 address that the host name resolves to, or null when it resolves to none.
         /// </summary>
         public static IPAddress GetIPByHost(string hostName)

@@ -90,6 +90,10 @@ namespace Matrix.Common
         public const string SmokeControlDeviceStatus = "Smoke Control Device Status";
         public const string SmokeControlOperations = "Smoke Control Operations";
         public const string TestMonitoringFilterText = "Test Monitoring: ";
+        public const string TestMonitoring = "Test Monitoring";
+        public const string TestMonitoringConfiguration = "Test Monitoring Configuration";
+        public const string NodeTroubleMessage = "The node is under test monitoring.";
+        public const string NodeTroubleRestoredMessage = "The node is no longer under test monitoring.";
         public const string PCAGatewayNotSupportedVersion = "The PCA gateway version is not supported.";
         public const string LicenseNotAvailableTrouble = "The gateway license is not available.";
         public const string LicenseNotAvailableTroubleRestored = "The gateway license is available.";

@@ -23,6 +23,17 @@ namespace Matrix.Common
         /// </summary>
         public string ShortName => GetCatalogEntry(AppType)?.ShortName ?? AppType.ToString();
 
+        /// <summary>
+        /// The folder of the type's program (see GetApplicationPath).
+        /// </summary>
+        public string ApplicationPath => GetApplicationPath(AppType);
+
+        /// <summary>
+        /// The file name of the type's program, as the catalog gives it; null when the catalog does
+        /// not know the type.
+        /// </summary>
+        public string ExeName => GetCatalogEntry(AppType)?.ExeName;
+
         public static string RootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
         /// <summary>

@@ -12,5 +12,12 @@ namespace Matrix.Common
         /// The folder of the running program, which holds its Icons and Resources.
         /// </summary>
         public string CurrentAssemblyDirectory => AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+
+        /// <summary>
+        /// The panel programming tools that the workstation starts, installed with the suite.
+        /// </summary>
+        public string VeriFire1020File => Path.Combine(MatrixApplication.RootPath, "Applications", "VeriFire1020", "VeriFire1020.exe");
+
+        public string VeriFireToolsFile => Path.Combine(MatrixApplication.RootPath, "Applications", "VeriFireTools", "VeriFireTools.exe");
     }
 }

@@ -61,9 +61,21 @@ namespace Matrix.Common
         /// <summary>
         /// A text that a control shows, such as a menu item's header with its access key after "_".
         /// </summary>
-        public static string TranslateUi(this string text, int number = 0)
+        public static string TranslateUi(string text, int number = 0)
         {
             return TranslatorProvider.Current.Translate(text, number);
+        }
+    }
+
+    /// <summary>
+    /// TranslateUi as an extension ("text".TranslateUi()); TranslatorExtensions keeps the plain form,
+    /// which files importing it with `using static` call by its simple name.
+    /// </summary>
+    public static class TranslatorUiExtensions
+    {
+        public static string TranslateUi(this string text, int number = 0)
+        {
+            return TranslatorExtensions.TranslateUi(text, number);
         }
     }
 }

@@ -8,7 +8,6 @@ namespace Matrix.Workstation
     using Matrix.Common;
     using Matrix.Common.Db;
     using Matrix.Common.Interop.LdcSharedKernel;
-    using Matrix.Common.Linq;
     using Matrix.Workstation.Client;
 
     using Prism.Events;

@@ -3,8 +3,6 @@ namespace Matrix.Workstation {
     using Matrix.Common.Interop.LdcSharedKernel;
     using Matrix.Workstation.Users;
 
-    using H = Honeywell.Log.HoneywellLogger;
-
     /// <summary>
     /// Menu entry that opens the walk test events pane, and only if the login permission allows it.
     /// </summary>

@@ -8,8 +8,6 @@ namespace Matrix.Workstation
     using Matrix.Common;
     using Matrix.Workstation.Users;
 
-    using H = Honeywell.Log.HoneywellLogger;
-
     /// <summary>
     /// Keeps the workstation's active monitoring profile in step with whoever logs in, and exposes
     /// the data that profile screens read.

@@ -47,6 +47,9 @@ namespace Matrix.Common.Db
         /// <summary>The program that configures an appliance of the type (e.g. gatewayconfigtool.exe); empty when none.</summary>
         public string ConfigToolExeName { get; set; }
 
+        /// <summary>The type's own program (e.g. Matrix.ConfigurationTool.exe); empty when none.</summary>
+        public string ExeName { get; set; }
+
         /// <summary>The type's short name, as lists show it.</summary>
         public string ShortName { get; set; }
 
@@ -272,7 +275,7 @@ namespace Matrix.Common.Db
             {
                 Apply(database, new[]
                 {
-                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName"), Text("ShortName"), Long("AppClass")),
+                    Table("AppType", Long("Id"), Text("Name"), Text("ConfigToolExeName"), Text("ShortName"), Long("AppClass"), Text("ExeName")),
                     Table("NodeType", Long("Id"), Text("Name"), Text("AppName")),
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description"), Long("ResourceNumber")),
@@ -320,7 +323,7 @@ namespace Matrix.Common.Db
             new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"], Priority = (int)rs["Priority"] };
 
         private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty,
-            ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] } };
+            ExeName = rs["ExeName"] as string ?? string.Empty, ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] } };
 
         private static DeviceType ReadDeviceType(IRecordset rs) => new DeviceType
         {

@@ -14,6 +14,10 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         kEvntPlAckedNorm = 2,
         kEvntPlAckedOffNorm = 127,
         kEvntPlOffNormWait = 128,
+        /// <summary>The states of the trouble events that test monitoring raises for a node, normal and
+        /// off-normal; values of their own, as a second name for a value changes the name it prints.</summary>
+        NORMAL = 4,
+        OFNOR = 129,
         /// <summary>The states that a workstation gives the trouble events it raises itself.</summary>
         enumPlStateNormal = 0,
         EvntPlEnum_At_Normal = 0,

@@ -23,6 +23,10 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         Reset = 2048,
         Evacuate = 4096,
         Nfn = 8192,
-        PermRWSecurityLog = 16384
+        PermRWSecurityLog = 16384,
+        // Test monitoring and the walk-test points: high bits, apart from the rest.
+        EnableEventList = 0x10000000,
+        SEC_ACCESS_TESTMON = 0x20000000,
+        PermRWTestMonitoringConfiguration = 0x40000000
     }
 }

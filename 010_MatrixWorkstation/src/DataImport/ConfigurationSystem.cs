@@ -3,6 +3,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using Matrix.Common;
 
 namespace Matrix.Workstation.DataImport
 {

@@ -190,9 +190,10 @@ namespace Matrix.Workstation
                 }
             }
 
+            var statuses = MstStatDb.GetStatuses().ToLookup(s => s.StatusClass);
             foreach (var dbStatusClass in db.GetStatusClassList())
             {
-                StatusClassMap[dbStatusClass.StatusClassNum] = new StatusClass(dbStatusClass);
+                StatusClassMap[dbStatusClass.StatusClassNum] = new StatusClass(dbStatusClass, statuses[dbStatusClass.StatusClassNum]);
             }
 
             LoadScreens(db);
@@ -270,6 +271,7 @@ namespace Matrix.Workstation
         public void LoadUserCache(IMatrixDB db)
         {
             UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u));
+            UpdateUserMonitoringProfiles();
         }
 
         /// <summary>Reloads the monitoring profiles.</summary>
@@ -277,6 +279,16 @@ namespace Matrix.Workstation
         {
             MonitoringProfileMap = db.GetMonitoringProfileList().ToDictionary(p => p.MonitoringProfileKey,
                 p => new MonitoringProfile(p, db.GetMonitoringProfileAssignmentList(p.MonitoringProfileKey), db.GetMonitoringProfileStatusAssignmentList(p.MonitoringProfileKey)));
+            UpdateUserMonitoringProfiles();
+        }
+
+        /// <summary>Gives each user their profile of those loaded; the two load apart, in either order.</summary>
+        private void UpdateUserMonitoringProfiles()
+        {
+            foreach (var user in UserMap.Values)
+            {
+                user.MonitoringProfile = GetMonitoringProfile(user.MonitoringProfileId);
+            }
         }
 
         public void AddNode(Node node)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Matrix.Common;
 
 namespace Matrix.Workstation
@@ -7,8 +9,9 @@ namespace Matrix.Workstation
     /// </summary>
     public sealed class StatusClass
     {
-        public StatusClass(DbStatusClass statusClass)
+        public StatusClass(DbStatusClass statusClass, IEnumerable<Db.Status> statuses = null)
         {
+            Statuses = statuses?.ToList() ?? new List<Db.Status>();
             Id = statusClass.StatusClassNum;
             Name = statusClass.Description.Translate(statusClass.ResId);
             EnglishName = statusClass.Description;
@@ -31,5 +34,8 @@ namespace Matrix.Workstation
 
         /// <summary>Whether the system shows the class.</summary>
         public bool IsVisible { get; }
+
+        /// <summary>The catalog's statuses of the class.</summary>
+        public IReadOnlyList<Db.Status> Statuses { get; }
     }
 }

@@ -15,6 +15,7 @@ namespace Matrix.Workstation
             PasswordAlgorithm = user.PasswordAlgorithm;
             PasswordHash = user.PasswordHash;
             Permissions = new UserPermissions(user.SecurityOptions);
+            MonitoringProfileId = user.MonitoringProfileKey;
         }
 
         public int Id { get; }
@@ -29,6 +30,11 @@ namespace Matrix.Workstation
         public string PasswordHash { get; set; }
 
         public UserPermissions Permissions { get; }
+
+        public int MonitoringProfileId { get; }
+
+        /// <summary>The profile of the events the user monitors; null until the profiles are loaded.</summary>
+        public MonitoringProfile MonitoringProfile { get; internal set; }
     }
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace Matrix.Workstation.ViewModels
     using System.Windows.Media;
     using Matrix.Common;
     using Matrix.Common.Db;
-    using Matrix.Common.Extensions;
     using Prism.Mvvm;
 
     /// <summary>

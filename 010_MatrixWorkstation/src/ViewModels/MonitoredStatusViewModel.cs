@@ -2,7 +2,6 @@ namespace Matrix.Workstation.ViewModels
 {
     using Matrix.Common;
     using Matrix.Common.Db;
-    using Matrix.Common.Extensions;
     using Prism.Mvvm;
 
     /// <summary>
