@@ -34,6 +34,11 @@ namespace Matrix.Common
         /// </summary>
         public bool CanRunAtStartup => GetCatalogEntry(AppType)?.CanRunAtStartup == true;
 
+        /// <summary>
+        /// The folder of the type's program (see GetApplicationPath).
+        /// </summary>
+        public string ApplicationPath => GetApplicationPath(AppType);
+
         public static string RootPath { get; set; } = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
         /// <summary>
