@@ -49,9 +49,6 @@ namespace Matrix.Common.Db
         /// <summary>The program that configures an appliance of the type (e.g. gatewayconfigtool.exe); empty when none.</summary>
         public string ConfigToolExeName { get; set; }
 
-        /// <summary>The type's own program (e.g. Matrix.ConfigurationTool.exe); empty when none.</summary>
-        public string ExeName { get; set; }
-
         /// <summary>The type's short name, as lists show it.</summary>
         public string ShortName { get; set; }
 
