@@ -36,6 +36,11 @@ namespace Matrix.Common
         public string HistoryDbTemplateFile => Path.Combine(Directory, "History.mdb");
 
         /// <summary>
+        /// The empty NetLogic formulas database that a new workstation starts from.
+        /// </summary>
+        public string FormulasDbTemplateFile => Path.Combine(Directory, "Formulas.mdb");
+
+        /// <summary>
         /// The media delivered with the product, which a system's folders may name without holding.
         /// </summary>
         public FileSystemDirectory DefaultImages => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Images"));

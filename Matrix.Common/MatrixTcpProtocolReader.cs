@@ -10,7 +10,8 @@ namespace Matrix.Common
     /// then the fields: a value is an Int32, a byte a Byte, a bit field a UInt32; a Unicode text is a
     /// UInt16 count of UTF-16 code units followed by the units; an array is a UInt16 count followed by
     /// its items; an application address is the four bytes of an IPv4 address, the application type as
-    /// a byte, and the PC's identity as a text. Reading past the end gives 0 or an empty text.
+    /// a byte, and the PC's identity as a text; a node's address is the node and the device as texts; an
+    /// ASCII text of fixed length is its bytes alone. Reading past the end gives 0 or an empty text.
     /// </summary>
     public sealed class MatrixTcpProtocolReader
     {
@@ -69,6 +70,20 @@ namespace Matrix.Common
             var text = Encoding.Unicode.GetString(data, Math.Min(position, data.Length), count * 2);
             position += count * 2;
             return text.Length > maxLength ? text.Substring(0, maxLength) : text;
+        }
+
+        /// <summary>A node's address: the node and the device (empty for the node itself).</summary>
+        public Tuple<String, String> GetAddress() => Tuple.Create(GetUnicode(), GetUnicode());
+
+        /// <summary>
+        /// The next length bytes as ASCII text, or with -1 all that remain (fewer where the message ends).
+        /// </summary>
+        public String GetAsciiFixedLength(Int32 length)
+        {
+            var start = Math.Min(position, data.Length);
+            var count = length < 0 ? data.Length - start : Math.Min(length, data.Length - start);
+            position = start + count;
+            return Encoding.ASCII.GetString(data, start, count);
         }
 
         private UInt32 Read(Int32 offset, Int32 size)

@@ -66,6 +66,20 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// A node's address: the node, then the device (empty for the node itself), as texts.
+        /// </summary>
+        public void AppendAddress(string node, string device)
+        {
+            AppendUnicode(node);
+            AppendUnicode(device);
+        }
+
+        /// <summary>
+        /// The text's ASCII bytes with no count: the reader is told the length.
+        /// </summary>
+        public void AppendAsciiFixedLength(string value) => writer.Write(Encoding.ASCII.GetBytes(value ?? string.Empty));
+
+        /// <summary>
         /// The count of the items as a UInt16, then each item as append writes it.
         /// </summary>
         public void AppendArray<T>(IEnumerable<T> items, Action<MatrixTcpProtocolWriter, T> append)

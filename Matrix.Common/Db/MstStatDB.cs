@@ -251,6 +251,14 @@ namespace Matrix.Common.Db
         /// <summary>The string number of the off-normal name.</summary>
         public int NumOffNormal { get; set; }
 
+        /// <summary>The name of the status's return to normal, and its string number.</summary>
+        public string NormalName { get; set; }
+
+        public int NumNormal { get; set; }
+
+        /// <summary>Whether an event of the status is deleted once acknowledged: it has no return to normal.</summary>
+        public bool DeleteOnAck { get; set; }
+
         public int StatusClass { get; set; }
 
         /// <summary>The status's rank among events; the system mode may override it (StatusOverride).</summary>
@@ -296,7 +304,7 @@ namespace Matrix.Common.Db
                     Table("DeviceType", Long("Id"), Text("Description"), Long("NumDescription"), Text("Icon"), Long("CategoryKey")),
                     Table("PointTypeCategory", Long("Id"), Text("Description"), Long("ResourceNumber")),
                     Table("StatusClass", Long("Id"), Text("DefaultAudioFile")),
-                    Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass"), Long("Priority")),
+                    Table("Status", Long("Id"), Text("OffNormalName"), Long("NumOffNormal"), Long("StatusClass"), Long("Priority"), Text("NormalName"), Long("NumNormal"), YesNo("DeleteOnAck")),
                     Table("StatusOverride", Long("StatusId"), Long("SystemModeId"), Long("Priority")),
                     Table("FloorAreas", Long("Id"), Text("Description")),
                     Table("Brand", Long("Id"), Text("Description"))
@@ -340,7 +348,8 @@ namespace Matrix.Common.Db
         private static NodeType ReadNodeType(IRecordset rs) => new NodeType { Id = (int)rs["Id"], Name = (string)rs["Name"], AppName = (string)rs["AppName"] };
 
         private static Status ReadStatus(IRecordset rs) =>
-            new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"], Priority = (int)rs["Priority"] };
+            new Status { Id = (int)rs["Id"], OffNormalName = (string)rs["OffNormalName"], NumOffNormal = (int)rs["NumOffNormal"], StatusClass = (int)rs["StatusClass"], Priority = (int)rs["Priority"],
+                NormalName = rs["NormalName"] as string ?? string.Empty, NumNormal = (int)rs["NumNormal"], DeleteOnAck = (bool)rs["DeleteOnAck"] };
 
         private static AppType ReadAppType(IRecordset rs) => new AppType { Id = (int)rs["Id"], Name = (string)rs["Name"], ConfigToolExeName = rs["ConfigToolExeName"] as string ?? string.Empty,
             ShortName = rs["ShortName"] as string ?? string.Empty, AppClass = new AppClass { Id = (int)rs["AppClass"] },

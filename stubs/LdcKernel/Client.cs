@@ -185,6 +185,17 @@ namespace Matrix.Common
         /// </summary>
         public EvntPlStructEvent[] GetEvents(EvntPlEnumEventType eventTypes) => Snapshot(events);
 
+        /// <summary>
+        /// The first event held on the address with the point type and status (a null part matches
+        /// any), or null. The states are a mask of event-list states; the stand-in holds only events
+        /// handed in, and matches them in any state.
+        /// </summary>
+        public EvntPlStructEvent? GetAnyEvent(int? network, string node, string device, int? pointType, int? status, EvntPlEnumState states)
+        {
+            return Snapshot(events).Where(e => (network == null || e.Addr.Net == network) && (node == null || e.Addr.Node == node) && (device == null || e.Addr.Point == device)
+                && (pointType == null || e.PointType == pointType) && (status == null || e.Status.Num == status)).Cast<EvntPlStructEvent?>().FirstOrDefault();
+        }
+
         public ClientStructTrans[] GetTransactions() => Snapshot(transactions);
 
         public ClientStructConn[] GetGatewayConnections() => Snapshot(connections);

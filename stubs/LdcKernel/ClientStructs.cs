@@ -56,6 +56,9 @@ namespace Matrix.Common.Interop.LdcClientKernel
         public int RetriesLeft;
         public ProtEnumTransResultEnum ResultCode;
 
+        /// <summary>The user data the command was sent with (Send's userData).</summary>
+        public int UserLong;
+
         /// <summary>The response, as MatrixTcpProtocolReader reads it.</summary>
         public byte[] RespProt;
     }

@@ -30,7 +30,13 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         /// <summary>An event with no normal or off-normal state, which does not latch (the unsupported OS).</summary>
         kNA = 3,
         EnumState_PI_EventMarkerState_MARKED = 255,
-        evntNormal255 = 255
+        evntNormal255 = 255,
+        /// <summary>The event-list states that a query asks for, combined as a mask: returned to
+        /// normal unacknowledged, off-normal silenced, off-normal acknowledged, returned unacknowledged.</summary>
+        RTN_NORM_UNACK = 0x100,
+        OFFNORM_SIL = 0x200,
+        OFFNORM_ACK = 0x400,
+        RTN_UNACK = 0x800
     }
 
     public enum EvntPlEnumAckState

@@ -8,6 +8,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         public EvntPlStructStatus Status;
         public EvntPlEnumState State;
         public EvntPlEnumAckState AckState;
+        /// <summary>The point (device) type of the event's device.</summary>
+        public int PointType;
     }
 
     /// <summary>Where the event is: network, node and point.</summary>

@@ -1,6 +1,6 @@
 // Stand-in: the enums and limits of the kernel's TCP protocol (LdcSharedKernel), with the members
 // the suite names. The kernel is not available, so the numbers are this stand-in's own, except
-// kAddrFormSize (the four bytes of an IPv4 address); 0 is COMM_NORMAL, a transaction that went well.
+// kAddrFormSize (the four bytes of an IPv4 address); 0 is COMM_NORMAL (TransOK), a transaction that went well.
 namespace Matrix.Common.Interop.LdcSharedKernel
 {
     public enum ProtEnumSysActionEnum
@@ -24,6 +24,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     public enum ProtEnumTransResultEnum
     {
         COMM_NORMAL = 0,
+        TransOK = 0,
         kErrInvalidMessage = 1,
         kErrNoDstNode = 2,
         kErrNoResqProt = 3,

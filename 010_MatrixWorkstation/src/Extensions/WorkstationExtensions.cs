@@ -22,5 +22,9 @@ namespace Matrix.Workstation
         public static System.Windows.Media.Color ToColor(this int value) => Common.ColorExtensions.ToColor(value);
 
         public static string Translate(this string text) => Common.TranslatorExtensions.Translate(text);
+
+        public static string DefaultIfEmpty(this string value, string defaultValue) => Common.StringExtensions.DefaultIfEmpty(value, defaultValue);
+
+        public static string ToStringInvariant(this int value) => value.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }

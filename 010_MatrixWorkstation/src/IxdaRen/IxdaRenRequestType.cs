@@ -18,6 +18,7 @@ namespace Matrix.Workstation.IxdaRen
         ActivateOutput = 6,
         Disable = 7,
         ActivateInput = 8,
-        AutoCreateDevices = 9
+        AutoCreateDevices = 9,
+        Library = 10
     }
 }

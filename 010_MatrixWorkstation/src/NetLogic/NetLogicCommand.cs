@@ -1,7 +1,5 @@
 namespace Matrix.Workstation.NetLogic;
 
-using Honeywell.Uoi.Data;
-
 /// <summary>
 /// A network logic command is something that is executed when an equation's outputs are triggered.
 /// </summary>

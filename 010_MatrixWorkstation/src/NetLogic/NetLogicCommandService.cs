@@ -2,8 +2,6 @@ namespace Matrix.Workstation.NetLogic;
 
 using System.Collections.Generic;
 using System.Linq;
-using Honeywell.Ldc.Kernel;
-using Honeywell.Uoi.Data;
 using Matrix.Common;
 using Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.Workstation.Commands;

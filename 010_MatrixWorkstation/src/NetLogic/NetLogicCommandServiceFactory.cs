@@ -1,6 +1,5 @@
 namespace Matrix.Workstation.NetLogic;
 
-using Honeywell.Uoi.Data;
 using Matrix.Common;
 using Matrix.Workstation.Commands;
 
@@ -23,7 +22,7 @@ internal sealed class NetLogicCommandServiceFactory
     /// <summary>
     /// A new service is built for each call, bound to one device and one client handle.
     /// </summary>
-    public NetLogicCommandService Create(IDevice device, Common.Client client)
+    public NetLogicCommandService Create(IDevice device, Common.Client client = null)
     {
         return new NetLogicCommandService(CommandFileLocator, CommandPermissions, client, device);
     }

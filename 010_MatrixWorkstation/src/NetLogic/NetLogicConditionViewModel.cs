@@ -8,6 +8,7 @@ using System.Linq;
 using Infragistics.Collections;
 using Matrix.Common;
 using Prism.Commands;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 
 namespace Matrix.Workstation.NetLogic
 {

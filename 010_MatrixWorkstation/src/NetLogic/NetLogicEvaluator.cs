@@ -2,7 +2,6 @@ namespace Matrix.Workstation.NetLogic;
 
 using System.Collections.Generic;
 using System.Linq;
-using Honeywell.Ldc.Kernel;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.History;

@@ -1,7 +1,6 @@
 namespace Matrix.Workstation.NetLogic;
 
 using System;
-using Honeywell.Uoi.Data;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Workstation.Commands;

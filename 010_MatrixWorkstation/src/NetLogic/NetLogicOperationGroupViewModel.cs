@@ -7,6 +7,7 @@ using Infragistics.Collections;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Prism.Commands;
+using DelegateCommand = Prism.Commands.DelegateCommand;
 
 namespace Matrix.Workstation.NetLogic
 {

@@ -18,7 +18,7 @@ namespace Matrix.Workstation.NetLogic
 
             foreach (var operation in Operations)
             {
-                if (operation.Operator == LogicOperator.Conjunction)
+                if (operation.Operator == LogicOperator.And)
                 {
                     result &= operation.RightCondition.Evaluate();
                 }

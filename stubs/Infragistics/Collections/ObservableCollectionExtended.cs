@@ -144,13 +144,11 @@ namespace Infragistics.Collections
     /// <summary>
     /// Which property of an item of the collection changed.
     /// </summary>
-    public class ItemPropertyChangedEventArgs : EventArgs
+    public class ItemPropertyChangedEventArgs : PropertyChangedEventArgs
     {
         public ItemPropertyChangedEventArgs(string propertyName)
+            : base(propertyName)
         {
-            PropertyName = propertyName;
         }
-
-        public string PropertyName { get; }
     }
 }
