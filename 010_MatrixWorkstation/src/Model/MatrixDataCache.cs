@@ -29,6 +29,8 @@ namespace Matrix.Workstation
 
         IEnumerable<MonitoringProfile> MonitoringProfiles { get; }
 
+        IEnumerable<ControlProfile> ControlProfiles { get; }
+
         /// <summary>The status classes that the system shows.</summary>
         IEnumerable<StatusClass> VisibleStatusClasses { get; }
 
@@ -78,6 +80,8 @@ namespace Matrix.Workstation
 
         public IEnumerable<MonitoringProfile> MonitoringProfiles => MonitoringProfileMap.Values;
 
+        public IEnumerable<ControlProfile> ControlProfiles => ControlProfileMap.Values;
+
         public IEnumerable<StatusClass> VisibleStatusClasses => StatusClasses.Where(c => c.IsVisible);
 
         public int ConfirmedCommands => MatrixData.ConfirmedCommands;
@@ -114,6 +118,8 @@ namespace Matrix.Workstation
         private Dictionary<int, User> UserMap { get; set; } = new Dictionary<int, User>();
 
         private Dictionary<int, MonitoringProfile> MonitoringProfileMap { get; set; } = new Dictionary<int, MonitoringProfile>();
+
+        private Dictionary<int, ControlProfile> ControlProfileMap { get; } = new Dictionary<int, ControlProfile>();
 
         private Dictionary<int, Macro> MacroMap { get; } = new Dictionary<int, Macro>();
 
@@ -196,6 +202,13 @@ namespace Matrix.Workstation
                 StatusClassMap[dbStatusClass.StatusClassNum] = new StatusClass(dbStatusClass, statuses[dbStatusClass.StatusClassNum]);
             }
 
+            // A profile's node that is missing is left out.
+            foreach (var dbProfile in db.GetControlProfileList())
+            {
+                ControlProfileMap[dbProfile.ControlProfileKey] = new ControlProfile(dbProfile,
+                    db.GetControlProfileNodeList(dbProfile.ControlProfileKey).Select(n => GetNode(Node.GetKey(n.NetworkNum, n.NodeAddress))).Where(n => n != null));
+            }
+
             LoadScreens(db);
             LoadUserCache(db);
             LoadAudio(db);
@@ -270,7 +283,7 @@ namespace Matrix.Workstation
         /// <summary>Reloads the users and their permissions.</summary>
         public void LoadUserCache(IMatrixDB db)
         {
-            UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u));
+            UserMap = db.GetUserList().ToDictionary(u => u.UserKey, u => new User(u) { ControlProfile = ControlProfileMap.TryGetValue(u.ControlProfileKey, out var profile) ? profile : null });
             UpdateUserMonitoringProfiles();
         }
 

@@ -35,6 +35,9 @@ namespace Matrix.Workstation
 
         /// <summary>The profile of the events the user monitors; null until the profiles are loaded.</summary>
         public MonitoringProfile MonitoringProfile { get; internal set; }
+
+        /// <summary>The profile of the nodes the user controls; null when it is not loaded.</summary>
+        public ControlProfile ControlProfile { get; internal set; }
     }
 
     /// <summary>

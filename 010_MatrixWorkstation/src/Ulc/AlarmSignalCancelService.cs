@@ -8,7 +8,6 @@ using Matrix.Common.Db;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.History;
-using Matrix.Common.Log;
 
 namespace Matrix.Workstation.Ulc
 {
