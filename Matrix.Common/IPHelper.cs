@@ -43,6 +43,14 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// The bytes of a dotted text ("10.0.0.5"); none when it is no address.
+        /// </summary>
+        public static byte[] ToByteArray(this string value)
+        {
+            return value.ToIPAddress()?.GetAddressBytes() ?? new byte[0];
+        }
+
+        /// <summary>
         /// The first IPv4 address that the host name resolves to, or null when it resolves to none.
         /// </summary>
         public static IPAddress GetIPByHost(string hostName)

@@ -76,6 +76,15 @@ namespace Matrix.Common
         {
             return TranslatorProvider.Current.Translate(text, number);
         }
+
+        /// <summary>
+        /// The extension form for files that import only this class with `using static`
+        /// ("text".TranslateUi()).
+        /// </summary>
+        public static string TranslateUi(this string text)
+        {
+            return TranslateUi(text, 0);
+        }
     }
 
     /// <summary>

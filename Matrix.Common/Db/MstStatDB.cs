@@ -92,6 +92,13 @@ namespace Matrix.Common.Db
         /// <summary>A gateway of a panel network (the suite's own number); it is never reset or silenced.</summary>
         public const int Gateway = 30;
 
+        /// <summary>
+        /// The NFN gateways (GM), the network annunciator (NCA), the network node and the BAT and
+        /// backup nodes: the nodes that DCC shows under network control (the suite's own numbers).
+        /// </summary>
+        public const int Net = 31, Nca = 32, Gm = 33, Gm3 = 34, Gm4 = 35, GmVlan = 36, Bat = 37,
+            Backup = 38, Backup2 = 39, Backup3 = 40, Backup4 = 41, Backup5 = 42, Backup6 = 43, Backup7 = 44, Backup8 = 45;
+
         public int Id { get; set; }
 
         public string Name { get; set; }

@@ -47,6 +47,13 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     /// <summary>The status byte of a DCC request's reply.</summary>
     public enum DccStatusEnum : byte
     {
+        None = 0,
+        Partial = 1,
+        Full = 2,
+        Requesting = 3,
+        GrantAll = 4,
+        GrantOnly = 5,
+        Deny = 6
     }
 
     public static class SharedSystem

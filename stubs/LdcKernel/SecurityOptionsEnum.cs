@@ -24,6 +24,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         Evacuate = 4096,
         Nfn = 8192,
         PermRWSecurityLog = 16384,
+        ChangeControlProfile = 32768,
+        AccessOutputControls = 65536,
         // Test monitoring and the walk-test points: high bits, apart from the rest.
         EnableEventList = 0x10000000,
         SEC_ACCESS_TESTMON = 0x20000000,

@@ -31,6 +31,8 @@ namespace Matrix.Workstation
 
         IEnumerable<ControlProfile> ControlProfiles { get; }
 
+        IEnumerable<OutputAppliance> OutputAppliances { get; }
+
         /// <summary>The status classes that the system shows.</summary>
         IEnumerable<StatusClass> VisibleStatusClasses { get; }
 
@@ -82,6 +84,8 @@ namespace Matrix.Workstation
 
         public IEnumerable<ControlProfile> ControlProfiles => ControlProfileMap.Values;
 
+        public IEnumerable<OutputAppliance> OutputAppliances => OutputApplianceList;
+
         public IEnumerable<StatusClass> VisibleStatusClasses => StatusClasses.Where(c => c.IsVisible);
 
         public int ConfirmedCommands => MatrixData.ConfirmedCommands;
@@ -120,6 +124,8 @@ namespace Matrix.Workstation
         private Dictionary<int, MonitoringProfile> MonitoringProfileMap { get; set; } = new Dictionary<int, MonitoringProfile>();
 
         private Dictionary<int, ControlProfile> ControlProfileMap { get; } = new Dictionary<int, ControlProfile>();
+
+        private List<OutputAppliance> OutputApplianceList { get; } = new List<OutputAppliance>();
 
         private Dictionary<int, Macro> MacroMap { get; } = new Dictionary<int, Macro>();
 
@@ -208,6 +214,8 @@ namespace Matrix.Workstation
                 ControlProfileMap[dbProfile.ControlProfileKey] = new ControlProfile(dbProfile,
                     db.GetControlProfileNodeList(dbProfile.ControlProfileKey).Select(n => GetNode(Node.GetKey(n.NetworkNum, n.NodeAddress))).Where(n => n != null));
             }
+
+            OutputApplianceList.AddRange(db.GetOutputApplianceList().Select(a => new OutputAppliance(a)));
 
             LoadScreens(db);
             LoadUserCache(db);

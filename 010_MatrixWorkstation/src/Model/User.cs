@@ -76,6 +76,8 @@ namespace Matrix.Workstation
 
         public bool CanEvacuate => HasPermission((int)SecurityOptionsEnum.Evacuate);
 
+        public bool CanChangeControlProfile => HasPermission((int)SecurityOptionsEnum.ChangeControlProfile);
+
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
     }

@@ -46,7 +46,7 @@ namespace Matrix.Workstation.Signs
 			// The appliance Id is the transport server id. Events return it as ServerID, and the
 			// handlers use it to find the SignServer.
 			MatrixDataCache.OutputAppliances
-						   .Where(oa => oa.ApplicationType == Common.Interop.LdcSharedKernel.AppType.AnnunciatorLcd)
+						   .Where(oa => oa.ApplicationType == LdcSharedKernel.AppType.AnnunciatorLcd)
 						   .Select(output => new SignServer(output.Id, output.IPAddress, output.Name))
 						   .ForEach(signServer =>
 						   {

@@ -1,4 +1,5 @@
 using System.Windows;
+using Matrix.Common;
 
 namespace Matrix.Workstation.Ulc
 {

@@ -18,5 +18,10 @@ namespace Prism.Mvvm
             changed?.Invoke();
             return true;
         }
+
+        /// <summary>
+        /// The same, called on the owner of the field (this.SetField(ref field, value, changed)).
+        /// </summary>
+        public static bool SetField<T>(this object owner, ref T field, T value, Action changed = null) => SetField(ref field, value, changed);
     }
 }
