@@ -26,6 +26,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         PermRWSecurityLog = 16384,
         /// <summary>The IxdaRen explorer.</summary>
         V5SecIxdaRenExplorer = 32768,
+        ChangeControlProfile = 65536,
+        AccessOutputControls = 131072,
         // Test monitoring and the walk-test points: high bits, apart from the rest.
         EnableEventList = 0x10000000,
         SEC_ACCESS_TESTMON = 0x20000000,

@@ -35,6 +35,9 @@ namespace Matrix.Workstation
 
         /// <summary>The profile of the events the user monitors; null until the profiles are loaded.</summary>
         public MonitoringProfile MonitoringProfile { get; internal set; }
+
+        /// <summary>The profile of the nodes the user controls; null when it is not loaded.</summary>
+        public ControlProfile ControlProfile { get; internal set; }
     }
 
     /// <summary>
@@ -72,6 +75,8 @@ namespace Matrix.Workstation
         public bool CanReset => HasPermission((int)SecurityOptionsEnum.Reset);
 
         public bool CanEvacuate => HasPermission((int)SecurityOptionsEnum.Evacuate);
+
+        public bool CanChangeControlProfile => HasPermission((int)SecurityOptionsEnum.ChangeControlProfile);
 
         /// <summary>Whether every option of the flags is granted; None asks for nothing.</summary>
         public bool HasPermission(int securityOptions) => (SecurityOptions & securityOptions) == securityOptions;
