@@ -115,6 +115,12 @@ namespace Matrix.Common
         public const string PanelLicenseMismacthAndExpired = "The panel license count does not match the panels, and panel licenses have expired.";
         public const string PanelLicenseMismacthAndExpiredRestore = "The panel licenses match the panels and none has expired.";
         public const string PanelLicenseMismacthAndExpiredActionDesc = "%1 panels are not licensed; %2 panel licenses have expired.";
+        public const string OneTimeLicenseRequired = "A one-time software license is required.";
+        public const string SubscriptionLicenseRequired = "A subscription software license is required.";
+        public const string SoftwareLicenseExpired = "The software license has expired.";
+        public const string SoftwareLicenseRenew = "The software license has expired: renew it.";
+        public const string SoftwareLicenseNotValid = "The software license is not valid.";
+        public const string SoftwareLicenseRestored = "The software license is valid.";
         public const string SmokeControlSchematics = "Smoke Control Schematics";
         public const string SmokeControlStatusChange = "%1 changed to %2";
         public const string SmokeControlDeviceConfigTroubleText = "Smoke control device not configured: ";
@@ -140,6 +146,8 @@ namespace Matrix.Common
         public const string LocalControlDeviceValidation = "Select the network, node and device of the local control device.";
         public const string LockoutDeviceRequiredValidation = "Select the network, node and device of every lockout device.";
         public const string SmokeControlLockoutMessage = "Smoke control is locked out by";
+        public const string SmokeControl = "Smoke Control";
+        public const string SaveKeyControlConfigurations = "Save changes to the smoke control key configurations?";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
         public const string InvalidKey = "The hardware key does not allow this feature.";
     }

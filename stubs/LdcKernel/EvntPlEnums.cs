@@ -27,6 +27,11 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         /// <summary>The PC monitor's hardware events: the fan or temperature normal, or in trouble.</summary>
         EPLST_NORMAL = 0,
         EPLST_ABNORMAL = 131,
+        /// <summary>An off-normal state that the operator set by hand at the node (with and without its notice).</summary>
+        MOManual = 132,
+        MOManualNff = 133,
+        /// <summary>The off-normal state of the workstation's software-licence trouble.</summary>
+        Offnormal = 134,
         /// <summary>An event with no normal or off-normal state, which does not latch (the unsupported OS).</summary>
         kNA = 3,
         EnumState_PI_EventMarkerState_MARKED = 255,
@@ -36,14 +41,32 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     public enum EvntPlEnumAckState
     {
         evntOff = 0,
-        kEvntPlAcked = 1
+        kEvntPlAcked = 1,
+        ES_ACKD = 1
     }
 
     [Flags]
     public enum EvntPlEnumEventType
     {
         evntIndicators = 1,
-        evntSilenceState = 2
+        evntSilenceState = 2,
+        /// <summary>The kind of an event's status (GetEventType): background, silence, advise, armed, disarmed.</summary>
+        EM_BACKGROUND = 4,
+        SILENCE = 8,
+        ADVISE = 16,
+        ARM = 32,
+        DISARM = 64
+    }
+
+    /// <summary>The attributes of an event: reported by the client's own node, a critical message, already
+    /// known before the connection, unreliable.</summary>
+    [Flags]
+    public enum EvntPlMskAttribEvFlg
+    {
+        SRC_NODE = 1,
+        CRIT_MSG = 2,
+        REDUNDANT = 4,
+        UNREL = 8
     }
 
     public enum EvntPlEnumClearScope

@@ -8,6 +8,19 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         public EvntPlStructStatus Status;
         public EvntPlEnumState State;
         public EvntPlEnumAckState AckState;
+        /// <summary>The application that reported the event (its gateway).</summary>
+        public AppAddr SrcAddr;
+        public EvntPlMskAttribEvFlg EFlags;
+        public uint Seq;
+        public uint AdjPriority;
+        public double AnalogVal;
+        public string AnalogUnits;
+        /// <summary>When the panel accepted the event, and when the workstation received it.</summary>
+        public KernelTime AccTime;
+        public KernelTime RcvTime;
+        public string ActionDescription;
+        public string Description;
+        public string EventDescription;
     }
 
     /// <summary>Where the event is: network, node and point.</summary>
@@ -16,6 +29,10 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         public int Net;
         public string Node;
         public string Point;
+        /// <summary>The card of an access event.</summary>
+        public string CardFacCode;
+        public uint CardNum;
+        public KernelTime CardTime;
     }
 
     /// <summary>The event's status: its number and its normal and off-normal texts with their text ids.</summary>
@@ -26,5 +43,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         public uint NormID;
         public string EngOff;
         public uint OffId;
+        /// <summary>The status class of the off-normal state.</summary>
+        public int SClass;
     }
 }

@@ -12,6 +12,7 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         Monitor = 1,
         PointControl = 2,
         ConfigureSystem = 4,
+        CanConfigureSystem = ConfigureSystem,
         Diagnostics = 8,
         StatusClass = 16,
         AudioPage = 32,

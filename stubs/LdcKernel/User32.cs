@@ -13,6 +13,14 @@ namespace Matrix.Common.Interop.User32
         public int Y;
     }
 
+    /// <summary>When the user last gave input (GetLastInputInfo): cbSize, then the tick count of the input.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct LastInputInfo
+    {
+        public uint cbSize;
+        public uint dwTime;
+    }
+
     public static class NativeMethods
     {
         /// <summary>The mouse cursor's position in screen coordinates.</summary>
@@ -24,5 +32,9 @@ namespace Matrix.Common.Interop.User32
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool ExitWindowsEx(uint flags, uint reason);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetLastInputInfo(ref LastInputInfo info);
     }
 }

@@ -161,6 +161,11 @@ namespace Matrix.Workstation
 
         public bool IsExistingEvent { get; set; }
 
+        /// <summary>The client's own node reported it; a critical (network class) message.</summary>
+        public bool IsClientEvent { get; set; }
+
+        public bool IsNetworkClassEvent { get; set; }
+
         public bool IsReliable { get; set; } = true;
 
         public bool IsClientAcknowledged { get; set; }

@@ -44,6 +44,11 @@ namespace Matrix.Workstation
 
         MonitoringProfile GetMonitoringProfile(int id);
 
+        /// <summary>The workstation's test monitoring profile; null when it has none.</summary>
+        MonitoringProfile TestMonitoringProfile { get; }
+
+        IGateway GetGateway(string key);
+
         IEnumerable<Macro> Macros { get; }
 
         Macro GetMacro(int id);
@@ -134,6 +139,10 @@ namespace Matrix.Workstation
         public StatusClass GetStatusClass(int id) => StatusClassMap.TryGetValue(id, out var statusClass) ? statusClass : null;
 
         public void SetTestMonitoringProfileId(int id) => TestMonitoringProfileId = id;
+
+        public MonitoringProfile TestMonitoringProfile => GetMonitoringProfile(TestMonitoringProfileId);
+
+        public IGateway GetGateway(string key) => NetworkMap.Values.SelectMany(n => n.Gateways).FirstOrDefault(g => g.Key == key);
 
         /// <summary>
         /// Loads the networks with their gateways, nodes and devices, the screens and their icons,

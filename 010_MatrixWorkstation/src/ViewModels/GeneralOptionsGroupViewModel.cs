@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Matrix.Common;
-using Matrix.Common.Extensions;
 using Prism.Mvvm;
-using Matrix.Common.Enums;
-using Matrix.Common.Db.Extensions;
 using Matrix.Workstation.Client;
 
 namespace Matrix.Workstation.ViewModels
@@ -353,10 +350,10 @@ namespace Matrix.Workstation.ViewModels
             ExcludeHistoryBackgroundEvents = data.HistoryNoBackgroundEvents;
             CanExcludeHistoryBackgroundEvents = KeyPermissions.CanReceiveBackgroundEvents;
             // A stored reminder value that is not defined in the enum falls back to Never.
-            TroubleReminderFrequency = Enum.IsDefined(typeof(TroubleReminderFrequency), Client.TroubleReminderFrequency) ? (TroubleReminderFrequency)Client.TroubleReminderFrequency : TroubleReminderFrequency.Never;
-            SupervisoryReminderFrequency = Enum.IsDefined(typeof(SupervisoryReminderFrequency), Client.SupervisoryReminderFrequency) ? (SupervisoryReminderFrequency)Client.SupervisoryReminderFrequency : SupervisoryReminderFrequency.Never;
-            FireReminderFrequency = Enum.IsDefined(typeof(FireReminderFrequency), Client.FireReminderFrequency) ? (FireReminderFrequency)Client.FireReminderFrequency : FireReminderFrequency.Never;
-            CoAlarmReminderFrequency = Enum.IsDefined(typeof(CoAlarmReminderFrequency), Client.CoAlarmReminderFrequency) ? (CoAlarmReminderFrequency)Client.CoAlarmReminderFrequency : CoAlarmReminderFrequency.Never;
+            TroubleReminderFrequency = Enum.IsDefined(typeof(TroubleReminderFrequency), Client.TroubleReminderFrequency) ? (TroubleReminderFrequency)Client.TroubleReminderFrequency : TroubleReminderFrequency.Disabled;
+            SupervisoryReminderFrequency = Enum.IsDefined(typeof(SupervisoryReminderFrequency), Client.SupervisoryReminderFrequency) ? (SupervisoryReminderFrequency)Client.SupervisoryReminderFrequency : SupervisoryReminderFrequency.Disabled;
+            FireReminderFrequency = Enum.IsDefined(typeof(FireReminderFrequency), Client.FireReminderFrequency) ? (FireReminderFrequency)Client.FireReminderFrequency : FireReminderFrequency.Disabled;
+            CoAlarmReminderFrequency = Enum.IsDefined(typeof(CoAlarmReminderFrequency), Client.CoAlarmReminderFrequency) ? (CoAlarmReminderFrequency)Client.CoAlarmReminderFrequency : CoAlarmReminderFrequency.Disabled;
             // On UK-brand systems the CO and supervisory reminders are hidden, and NetLogic is
             // never offered, whatever the system configuration allows.
             EnableCOandSupervisoryReminder = !KeyPermissions.IsUKBrand;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Infragistics.Collections;
 using Matrix.Common;
 using Matrix.Common.Db;
+using JetBrains.Annotations;
 
 namespace Matrix.Workstation.ViewModels
 {
@@ -108,7 +109,7 @@ namespace Matrix.Workstation.ViewModels
             // setting, falls back to Automatic rather than casting to an undefined enum value.
             PageOrientation = Enum.IsDefined(typeof(PageOrientationForPrinting), WorkstationData.PageOrientation) 
                 ? (PageOrientationForPrinting)WorkstationData.PageOrientation 
-                : PageOrientationForPrinting.Automatic;
+                : PageOrientationForPrinting.Unknown;
         }
     }
 

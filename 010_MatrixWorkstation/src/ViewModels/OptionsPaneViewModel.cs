@@ -1,10 +1,6 @@
 using Infragistics.Windows.DockManager;
 using Matrix.Common;
 using Matrix.Common.Db;
-using Matrix.Common.Enums;
-using Matrix.Common.Extensions;
-using Matrix.UI;
-using Matrix.UI.Mvvm;
 using Matrix.Workstation.Client;
 using Prism.Mvvm;
 using System.Collections.ObjectModel;
@@ -13,8 +9,6 @@ using System.Net.Mail;
 using System.Runtime;
 using System.Windows;
 using System.Windows.Input;
-using Matrix.Common.Db.Enums;
-using Matrix.Common.Db.Extensions;
 
 namespace Matrix.Workstation.ViewModels
 {
