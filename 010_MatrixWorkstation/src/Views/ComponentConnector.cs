@@ -6,7 +6,8 @@ namespace Matrix.Workstation.Views
     /// <summary>
     /// Wires the named parts of markup that has no x:Class into the generated class that loads it,
     /// as the markup compiler does for an x:Class: the n-th name is passed to Connect(n, part) once
-    /// the root is initialized, that is when its markup has loaded.
+    /// the root is initialized, that is when its markup has loaded. A name that is the key of a
+    /// style in the root's resources is passed to the root's IStyleConnector instead.
     /// </summary>
     internal static class ComponentConnector
     {
@@ -31,7 +32,15 @@ namespace Matrix.Workstation.Views
             {
                 for (var i = 0; i < names.Length; i++)
                 {
-                    ((IComponentConnector)root).Connect(i + 1, root.FindName(names[i]));
+                    var part = root.FindName(names[i]);
+                    if (part == null && root.TryFindResource(names[i]) is Style style)
+                    {
+                        ((IStyleConnector)root).Connect(i + 1, style);
+                    }
+                    else
+                    {
+                        ((IComponentConnector)root).Connect(i + 1, part);
+                    }
                 }
             }
 
