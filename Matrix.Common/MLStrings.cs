@@ -150,5 +150,11 @@ namespace Matrix.Common
         public const string SaveKeyControlConfigurations = "Save changes to the smoke control key configurations?";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
         public const string InvalidKey = "The hardware key does not allow this feature.";
+        public const string ApplicationClosureMessage = "The application closes in %1 seconds.";
+        public const string SCSTestStarted = "Smoke control test started on device %1.";
+        public const string SCSTestFailed = "Smoke control test failed on device %1.";
+        public const string SCSTestSuccess = "Smoke control test succeeded on device %1.";
+        public const string UserExitingSoftwareLogMessage = "%1 exited the software.";
+        public const string Logout = "Logout";
     }
 }

@@ -51,6 +51,18 @@ namespace Matrix.Common
         }
 
         /// <summary>
+        /// Records the user logged in on this PC; 0 for nobody.
+        /// </summary>
+        public void WriteLoggedInUser(int userId)
+        {
+            using (var file = new KeyValueFile(FileName))
+            {
+                file.Set("CurrentlyLoggedInUserId", userId.ToString(CultureInfo.InvariantCulture));
+                file.Save();
+            }
+        }
+
+        /// <summary>
         /// Marks the configuration system updated at the given time, for the workstation to import;
         /// null clears the mark.
         /// </summary>

@@ -20,6 +20,8 @@ namespace Matrix.Workstation
 
         IEnumerable<DbSmokeControlZone> SmokeControlZones { get; }
 
+        IEnumerable<SmokeControlTimeOutDevices> GetSmokeControlTimeOutDevices { get; }
+
         IEnumerable<SmokeControlBuilding> SmokeControlBuildings { get; }
 
         IEnumerable<FloorMapping> FloorMappings { get; }
@@ -53,6 +55,8 @@ namespace Matrix.Workstation
         public IEnumerable<SmokeControlDevices> SmokeControlDevices => Devices.Select(d => d.SmokeControlDevice).Where(d => d != null);
 
         public IEnumerable<DbSmokeControlZone> SmokeControlZones { get; private set; } = Enumerable.Empty<DbSmokeControlZone>();
+
+        public IEnumerable<SmokeControlTimeOutDevices> GetSmokeControlTimeOutDevices => Devices.Select(d => d.SmokeControlTimeOutDevice).Where(d => d != null).ToList();
 
         public IIcon GetIcon(int id) => IconMap.TryGetValue(id, out var icon) ? icon : null;
 

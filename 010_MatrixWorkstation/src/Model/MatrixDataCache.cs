@@ -42,6 +42,8 @@ namespace Matrix.Workstation
 
         IDevice GetDevice(string key);
 
+        IEvent GetEvent(string key);
+
         IScreen GetScreen(int id);
 
         User GetUser(int id);
@@ -139,6 +141,8 @@ namespace Matrix.Workstation
         public INode GetNode(string key) => NodeMap.TryGetValue(key, out var node) ? node : null;
 
         public IDevice GetDevice(string key) => DeviceMap.TryGetValue(key, out var device) ? device : null;
+
+        public IEvent GetEvent(string key) => EventMap.TryGetValue(key, out var e) ? e : null;
 
         public IScreen GetScreen(int id) => ScreenMap.TryGetValue(id, out var screen) ? screen : null;
 

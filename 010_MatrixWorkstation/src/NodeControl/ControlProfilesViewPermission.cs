@@ -4,7 +4,7 @@ using Matrix.Common;
 
 namespace Matrix.Workstation.NodeControl
 {
-    internal sealed class ControlProfilesViewPermission : ViewPermission
+    internal sealed class ControlProfilesViewPermission : Users.ViewPermission
     {
         public ControlProfilesViewPermission(SystemConfiguration systemConfiguration, WorkstationData workstationData, Users.IUserLoginService userLoginService, KeyPermissions keyPermissions, IObservable<KeyPermissionsChangedEvent> keyPermissionsChangedEvent)
         {
