@@ -41,6 +41,11 @@ namespace Matrix.Common
         public string FormulasDbTemplateFile => Path.Combine(Directory, "Formulas.mdb");
 
         /// <summary>
+        /// The mass upgrade tool, which the workstation starts after it has upgraded the live system.
+        /// </summary>
+        public string EmbeddedMassUpgradeFile => Path.Combine(Directory, "MassUpgrade", "EmbeddedMassUpgrade.exe");
+
+        /// <summary>
         /// The media delivered with the product, which a system's folders may name without holding.
         /// </summary>
         public FileSystemDirectory DefaultImages => new FileSystemDirectory(Path.Combine(Directory, "Defaults", "Images"));

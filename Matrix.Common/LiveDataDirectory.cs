@@ -13,6 +13,7 @@ namespace Matrix.Common
             ConfigurationTool = new FileSystemDirectory(directory.CombinePaths("ConfigurationTool"));
             Workstation = new FileSystemDirectory(directory.CombinePaths("Workstation"));
             PCMonitor = new FileSystemDirectory(directory.CombinePaths("PCMonitor"));
+            NetLogic = new FileSystemDirectory(directory.CombinePaths("NetLogic"));
         }
 
         public string Directory { get; }
@@ -42,6 +43,11 @@ namespace Matrix.Common
         /// The PC monitor's files.
         /// </summary>
         public FileSystemDirectory PCMonitor { get; }
+
+        /// <summary>
+        /// The NetLogic formulas database's folder.
+        /// </summary>
+        public FileSystemDirectory NetLogic { get; }
 
         /// <summary>
         /// The state that the programs of this PC share: the last update of the configuration

@@ -9,7 +9,7 @@ namespace Matrix.Workstation
         /// IsNew is true when this update introduced the device rather than changing an existing
         /// one.
         /// </summary>
-        public DeviceUpdateEvent(IDevice device, EvntPlStructEvent sourceEvent, bool isNew)
+        public DeviceUpdateEvent(IDevice device, EvntPlStructEvent sourceEvent, bool isNew = false)
         {
             Device = device;
             SourceEvent = sourceEvent;

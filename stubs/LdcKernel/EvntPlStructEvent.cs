@@ -10,6 +10,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         public EvntPlEnumAckState AckState;
         /// <summary>The point (device) type of the event's device.</summary>
         public int PointType;
+        /// <summary>The node type of the event's node; 0 when the panel leaves it out.</summary>
+        public int NodeType;
         /// <summary>The application that reported the event (its gateway).</summary>
         public AppAddr SrcAddr;
         public EvntPlMskAttribEvFlg EFlags;

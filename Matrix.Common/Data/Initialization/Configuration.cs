@@ -39,6 +39,18 @@ namespace Matrix.Common.Data.Initialization
         // procedures show no window to prompt with, the systems hold no system password and no
         // default files, and the floor plans are kept in the infinite canvas's form already.
 
+        /// <summary>The data folder of an older installation is to be upgraded to this version's layout.</summary>
+        public Configuration IncludeDataDirectoryUpgrade()
+        {
+            return this;
+        }
+
+        /// <summary>The system folder is to be backed up before an upgrade changes it.</summary>
+        public Configuration IncludeDataBackup()
+        {
+            return this;
+        }
+
         /// <summary>The floor plans of an older system are to be converted to the infinite canvas.</summary>
         public Configuration IncludeFloorplanToInfiniteCanvasUpgrader()
         {
