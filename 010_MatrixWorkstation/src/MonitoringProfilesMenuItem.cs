@@ -3,7 +3,6 @@ namespace Matrix.Workstation {
     using Matrix.Common.Interop.LdcSharedKernel;
     using Matrix.Workstation.Users;
 
-    using H = Honeywell.Log.HoneywellLogger;
 
     /// <summary>
     /// Menu entry for the monitoring profiles pane, gated by the login permission.

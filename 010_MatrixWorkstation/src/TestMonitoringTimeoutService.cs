@@ -6,7 +6,6 @@ namespace Matrix.Workstation
 
     using Matrix.Common;
     using Matrix.Common.Interop.LdcSharedKernel;
-    using Matrix.Common.Ui.Services.Dialog;
 
     internal sealed class TestMonitoringTimeoutService : IDisposable
     {

@@ -5,7 +5,6 @@ namespace Matrix.Workstation.ViewModels
     using System.Windows.Input;
     using Matrix.Common;
     using Matrix.Common.Db;
-    using Matrix.Common.Extensions;
     using Matrix.Workstation.ViewModels;
     using Prism.Mvvm;
 

@@ -11,7 +11,6 @@ using Matrix.Common.Db;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.History;
 using Matrix.Workstation.Users;
-using Matrix.Workstation.ViewModels.Wrapper;
 
 namespace Matrix.Workstation.ViewModels
 {

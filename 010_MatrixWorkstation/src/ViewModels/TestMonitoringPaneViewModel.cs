@@ -1,6 +1,5 @@
 using Matrix.Common;
 using Matrix.Common.Ui.Views;
-using Matrix.Messages.Workstation.Profiles;
 using Matrix.Workstation.Client;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.Views;
