@@ -36,6 +36,34 @@ namespace Matrix.Common
         public const string MigrationHint = "The migration code comes with the license file.";
         public const string EnterValidMigrationCode = "Enter a valid migration code.";
 
+        // Workstation: test monitoring and monitoring profiles
+        public const string TestMonitoingSessionExpired = "The test monitoring session has expired.";
+        public const string TestMonitoingSessionExpired_PPCU = "The test monitoring session has expired. Restore the PPCU to normal operation.";
+        public const string TestMonitoingSessionExpires = "The test monitoring session expires soon.";
+        public const string TestMonitoingNodeHasActiveEvent = "The node has active events in test monitoring.";
+        public const string OneOrMoreNodesHaveActiveEvents = "One or more nodes have active events in test monitoring.";
+        public const string TestMonitoringConfigurationUpdated = "The test monitoring configuration was updated.";
+        public const string TestMonitoringConfigurationNotExistMessage = "Test monitoring is not active: no test monitoring configuration exists.";
+        public const string TestMonitoringEvents = "Test Monitoring Events";
+        public const string ModifiedByUser = "Modified by %1";
+        public const string NodeRequired = "Select at least one node.";
+        public const string UserNameRequired = "Enter the user name.";
+        public const string PhoneNoRequired = "Enter the phone number.";
+        public const string EmailIdRequired = "Enter the e-mail address.";
+        public const string IncorrcetEmailAddress = "The e-mail address is not valid.";
+        public const string UserName = "User Name";
+        public const string PhoneNumber = "Phone Number";
+        public const string EmailId = "E-mail Address";
+        public const string Description = "Description";
+        public const string SessionTimeLabel = "Session Time";
+        public const string PointLabel = "Point";
+        public const string ClearEvents = "Clear Events";
+        public const string ClearEventsMessage = "Clear all test monitoring events?";
+        public const string MonitorInNewTab = "Monitor in New Tab";
+        public const string CommonTabHeader = "Common";
+        public const string ProfileActivationTitle = "Profile Activation";
+        public const string ProhibitProfileSwitchingErrorMsg = "The monitoring profile cannot be switched now.";
+
         // Workstation: PC monitor
         public const string Warning = "Warning";
         public const string BackupProhibitedOnTestMonitoringActive = "System data can't be backed up while test monitoring is active.";

@@ -137,18 +137,21 @@ namespace Infragistics.Collections
 
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            ItemPropertyChanged?.Invoke(this, new ItemPropertyChangedEventArgs(e.PropertyName));
+            ItemPropertyChanged?.Invoke(this, new ItemPropertyChangedEventArgs(sender, e.PropertyName));
         }
     }
 
     /// <summary>
-    /// Which property of an item of the collection changed.
+    /// Which property of which item of the collection changed.
     /// </summary>
     public class ItemPropertyChangedEventArgs : PropertyChangedEventArgs
     {
-        public ItemPropertyChangedEventArgs(string propertyName)
+        public ItemPropertyChangedEventArgs(object item, string propertyName)
             : base(propertyName)
         {
+            Item = item;
         }
+
+        public object Item { get; }
     }
 }

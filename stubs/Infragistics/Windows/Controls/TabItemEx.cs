@@ -18,5 +18,8 @@ namespace Infragistics.Windows.Controls
         public event EventHandler<TabClosingEventArgs> Closing;
 
         public event RoutedEventHandler Closed;
+
+        /// <summary>Whether the tab may be closed; null leaves it to the tab control.</summary>
+        public bool? AllowClosing { get; set; }
     }
 }

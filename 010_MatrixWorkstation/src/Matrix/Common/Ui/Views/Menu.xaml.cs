@@ -25,7 +25,7 @@ namespace Matrix.Common.Ui.Views
                 viewModel.LoadCommand.Execute(null);
                 viewModel.ItemPropertyChanged += (_, args) => 
                 {
-                    if (args.PropertyName == nameof(MenuItemViewModel.IsSelected))
+                    if (args.PropertyName == nameof(MenuCategoryViewModel.IsSelected))
                     {
                         // Forces re-layout so selection changes are reflected at once.
                         UpdateLayout();
