@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Matrix.Common.Db;
@@ -11,6 +12,35 @@ namespace Matrix.Common
     /// </summary>
     public sealed class FileRevisions
     {
+        private readonly IMatrixDB matrixDb;
+
+        public FileRevisions(IMatrixDB matrixDb)
+        {
+            this.matrixDb = matrixDb;
+        }
+
+        /// <summary>
+        /// Raises the revision of each file (named by its path within the system folder) by one; a
+        /// file not yet recorded is recorded at revision 1.
+        /// </summary>
+        public void AddOrUpdate(IEnumerable<string> fileNames)
+        {
+            var revisions = matrixDb.GetFileRevisionList().GroupBy(r => r.FileName).ToDictionary(g => g.Key, g => g.First());
+            foreach (var fileName in fileNames.Distinct())
+            {
+                var revision = default(DbFileRevision);
+                if (revisions.TryGetValue(fileName, out revision))
+                {
+                    revision.Revision++;
+                    matrixDb.WriteFileRevision(ref revision);
+                }
+                else
+                {
+                    matrixDb.NewFileRevision(ref revision, fileName);
+                }
+            }
+        }
+
         /// <summary>
         /// Records anew every file of the folder that holds the database (the database aside), each
         /// at revision 1.

@@ -47,6 +47,8 @@ namespace Matrix.Common
 
         void MoveFile(string source, string destination);
 
+        void SetAttributes(string file, FileAttributes attributes);
+
         /// <summary>The files that match the pattern, in the subfolders too when recursive.</summary>
         IEnumerable<string> GetFiles(string directory, string searchPattern, bool recursive);
 

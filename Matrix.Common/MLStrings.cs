@@ -177,6 +177,8 @@ namespace Matrix.Common
         public const string SmokeControl = "Smoke Control";
         public const string SaveKeyControlConfigurations = "Save changes to the smoke control key configurations?";
         public const string TestMonitoringInProgressCannotLogoutOnUnackedTimeout = "Test monitoring is in progress: the user is not logged out on the unacknowledged event timeout.";
+        public const string TestMonitoringInProgressCannotExit = "Test monitoring is in progress: the Workstation can't be closed.";
+        public const string TestMonitoringInProgressCannotAutolLogout = "Test monitoring is in progress: the user is not logged out automatically.";
         public const string InvalidKey = "The hardware key does not allow this feature.";
         public const string ApplicationClosureMessage = "The application closes in %1 seconds.";
         public const string SCSTestStarted = "Smoke control test started on device %1.";

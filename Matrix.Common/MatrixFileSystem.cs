@@ -95,6 +95,11 @@ namespace Matrix.Common
             File.Move(source, destination);
         }
 
+        public void SetAttributes(string file, FileAttributes attributes)
+        {
+            File.SetAttributes(file, attributes);
+        }
+
         public IEnumerable<string> GetFiles(string directory, string searchPattern, bool recursive)
         {
             return Directory.GetFiles(directory, searchPattern, recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);

@@ -9,6 +9,27 @@ namespace Matrix.Common
         /// <summary>Runs the action on a pool thread.</summary>
         public static Task Run(Action action) => Task.Run(action);
 
+        /// <summary>Runs the action on a new single-threaded apartment thread (as WPF windows need).</summary>
+        public static Task RunSta(Action action)
+        {
+            var completion = new TaskCompletionSource<object>();
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    action();
+                    completion.SetResult(null);
+                }
+                catch (Exception exception)
+                {
+                    completion.SetException(exception);
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return completion.Task;
+        }
+
         /// <summary>
         /// Runs the action once on a pool thread after the delay in milliseconds; disposing the
         /// result before then cancels it.

@@ -14,6 +14,19 @@ namespace Matrix.Common
     }
 
     /// <summary>
+    /// A row of SmokeControlDeviceCommand: the last command (mode) sent to a smoke-control device and
+    /// when ("dd MMM yyyy hh:mm:ss tt", invariant).
+    /// </summary>
+    public struct DbSmokeControlDeviceCommand
+    {
+        public int DeviceId { get; set; }
+
+        public int LastCommand { get; set; }
+
+        public string LastCommandTime { get; set; }
+    }
+
+    /// <summary>
     /// A row of SmokeControlWidgetConfiguration: the texts and colours (Win32) of the widgets of one
     /// smoke-control device type. Operations keep Pressurize/Exhaust in the On/Off LED fields.
     /// </summary>

@@ -318,6 +318,16 @@ namespace Matrix.Common
 
         bool DeleteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device);
 
+        /// <summary>Leaves the node out of the monitoring profile; an exclusion that exists is kept once.</summary>
+        void AddExclusion(int monitoringProfileId, int network, string node);
+
+        /// <summary>Takes the node back into the monitoring profile.</summary>
+        void DeleteExclusion(int monitoringProfileId, int network, string node);
+
+        bool SmokeControlDeviceCommandNew(ref DbSmokeControlDeviceCommand command, uint deviceId, uint lastCommand, string lastCommandTime);
+
+        bool WriteSmokeControlDeviceCommand(ref DbSmokeControlDeviceCommand command);
+
         MatrixDBList<DbSmokeControlWidgetConfiguration> GetSmokeControlWidgetConfigurationList();
 
         bool WriteSmokeControlWidgetConfiguration(ref DbSmokeControlWidgetConfiguration widget);

@@ -10,6 +10,11 @@ namespace Matrix.Common
 
         bool DeleteFileRevision(ref DbFileRevision fileRevision);
 
+        /// <summary>Records the file at revision 1.</summary>
+        bool NewFileRevision(ref DbFileRevision fileRevision, string fileName);
+
+        bool WriteFileRevision(ref DbFileRevision fileRevision);
+
         /// <summary>The links of every icon.</summary>
         MatrixDBList<DbIconLink> GetIconLinkList();
 
@@ -30,6 +35,19 @@ namespace Matrix.Common
         public bool DeleteFileRevision(ref DbFileRevision fileRevision)
         {
             return Database.ExecuteNonQuery("DELETE FROM [FileRevision] WHERE [FileRevisionKey] = @p0", fileRevision.FileRevisionKey) > 0;
+        }
+
+        public bool NewFileRevision(ref DbFileRevision fileRevision, string fileName)
+        {
+            Apply(Database, new[] { Table("FileRevision", Key("FileRevisionKey"), Text("FileName"), Long("Revision")) });
+            var key = Database.Insert("INSERT INTO [FileRevision] ([FileName], [Revision]) VALUES (@p0, 1)", fileName);
+            fileRevision = new DbFileRevision { FileRevisionKey = key, FileName = fileName, Revision = 1 };
+            return true;
+        }
+
+        public bool WriteFileRevision(ref DbFileRevision fileRevision)
+        {
+            return Database.ExecuteNonQuery("UPDATE [FileRevision] SET [FileName] = @p1, [Revision] = @p2 WHERE [FileRevisionKey] = @p0", fileRevision.FileRevisionKey, fileRevision.FileName, fileRevision.Revision) > 0;
         }
 
         public MatrixDBList<DbIconLink> GetIconLinkList() => ReadList(ReadIconLink, "SELECT * FROM [IconLink] ORDER BY [IconLinkKey]");

@@ -108,6 +108,7 @@ namespace Matrix.Common
             yield return Table("BuildingSchematicsLayout", Key("ID"), Long("BuildingID"), Long("ColumnNumber"), Text("ColumnName"), Long("ColumnType"));
             yield return Table("SmokeControlDevice", Long("DeviceID"), Long("FloorID"), Long("FloorAreaID"), Long("ZoneID"));
             yield return Table("SmokeControlDeviceTimeOut", Long("DeviceID"), Long("SCSTimeOut"), Text("Expiry"));
+            yield return Table("SmokeControlDeviceCommand", Long("DeviceID"), Long("LastCommand"), Text("LastCommandTime"));
             yield return Table("SmokeControlWidgetConfiguration", Key("Id"), Text("Description"), Long("ResId"), Long("DeviceType"),
                 Text("OnLEDText"), Long("OnLEDColor"), Text("OffLEDText"), Long("OffLEDColor"), Text("NormalLEDText"), Long("NormalLEDColor"),
                 Text("FaultLEDText"), Long("FaultLEDColor"), Text("Switch4LEDText"), Long("Switch4LEDColor"),
@@ -1183,6 +1184,19 @@ namespace Matrix.Common
                 && Database.ExecuteNonQuery("DELETE FROM [MonitoringAssignments] WHERE [ProfileKey] = @p0 AND [LocationKey] = @p1", assignment.MonitoringProfileKey, node.NodeKey) > 0;
         }
 
+        public void AddExclusion(int monitoringProfileId, int network, string node)
+        {
+            var assignment = default(DbMonitoringProfileAssignment);
+            if (!GetMonitoringProfileAssignmentList(monitoringProfileId).Any(a => a.NetworkNum == network && a.NodeAddress == node))
+                NewMonitoringProfileAssignment(ref assignment, monitoringProfileId, 0, network, node);
+        }
+
+        public void DeleteExclusion(int monitoringProfileId, int network, string node)
+        {
+            var assignment = new DbMonitoringProfileAssignment { MonitoringProfileKey = monitoringProfileId, NetworkNum = network, NodeAddress = node };
+            DeleteMonitoringProfileAssignment(ref assignment);
+        }
+
         public MatrixDBList<DbUser> GetUserList() => ReadList(ReadUser, "SELECT * FROM [Users] ORDER BY [UserKey]");
 
         public bool GetUser(ref DbUser user, int userKey)
@@ -1411,6 +1425,20 @@ namespace Matrix.Common
         public bool DeleteSmokeControlTimeOutDevice(ref DbSmokeControlDeviceTimeOut device)
         {
             return Database.ExecuteNonQuery("DELETE FROM [SmokeControlDeviceTimeOut] WHERE [DeviceID] = @p0", device.DeviceID) > 0;
+        }
+
+        public bool SmokeControlDeviceCommandNew(ref DbSmokeControlDeviceCommand command, uint deviceId, uint lastCommand, string lastCommandTime)
+        {
+            Database.ExecuteNonQuery("INSERT INTO [SmokeControlDeviceCommand] ([DeviceID], [LastCommand], [LastCommandTime]) VALUES (@p0, @p1, @p2)", (int)deviceId, (int)lastCommand, lastCommandTime);
+            command = new DbSmokeControlDeviceCommand { DeviceId = (int)deviceId, LastCommand = (int)lastCommand, LastCommandTime = lastCommandTime };
+            return true;
+        }
+
+        public bool WriteSmokeControlDeviceCommand(ref DbSmokeControlDeviceCommand command)
+        {
+            return Database.ExecuteNonQuery(
+                "UPDATE [SmokeControlDeviceCommand] SET [LastCommand] = @p1, [LastCommandTime] = @p2 WHERE [DeviceID] = @p0",
+                command.DeviceId, command.LastCommand, command.LastCommandTime) > 0;
         }
 
         public MatrixDBList<DbSmokeControlWidgetConfiguration> GetSmokeControlWidgetConfigurationList()

@@ -58,6 +58,15 @@ namespace Matrix.Workstation
 
         public IEnumerable<SmokeControlTimeOutDevices> GetSmokeControlTimeOutDevices => Devices.Select(d => d.SmokeControlTimeOutDevice).Where(d => d != null).ToList();
 
+        public IEnumerable<SmokeControlDeviceCommand> GetSmokeControlDeviceCommands => Devices.Select(d => d.DeviceCommand).Where(c => c != null).ToList();
+
+        /// <summary>Keeps the command as its device's last; a command of a device not in the cache is dropped.</summary>
+        public void AddSmokeControlDeviceCommand(SmokeControlDeviceCommand command)
+        {
+            if (DeviceMap.Values.FirstOrDefault(d => d.DeviceId == command.DeviceID) is Device device)
+                device.DeviceCommand = command;
+        }
+
         public IIcon GetIcon(int id) => IconMap.TryGetValue(id, out var icon) ? icon : null;
 
         private void LoadSmokeControl(IMatrixDB db)

@@ -316,6 +316,27 @@ namespace Matrix.Workstation
             UpdateUserMonitoringProfiles();
         }
 
+        /// <summary>
+        /// Leaves the nodes newly found on the networks out of the test monitoring profile, if there
+        /// is one, and reloads the monitoring profiles.
+        /// </summary>
+        public void UpdateNetworksAndTestMonitoringProfile(IMatrixDB db, List<INode> newNodes)
+        {
+            if (TestMonitoringProfile != null)
+                newNodes.ForEach(node => db.AddExclusion(TestMonitoringProfileId, node.Network.Address, node.Address));
+            LoadMonitoringProfile(db);
+        }
+
+        /// <summary>The node-type lookup of nodes that the network reports.</summary>
+        public static class NetworkCache
+        {
+            /// <summary>Gives the node the catalog's type of the id, or a nameless type when the catalog lacks it.</summary>
+            public static void SetNodeType(Node node, int nodeType, IMstStatDB mstStatDb)
+            {
+                node.NodeType = mstStatDb.GetNodeTypes().FirstOrDefault(t => t.Id == nodeType) ?? new NodeType { Id = nodeType, Name = string.Empty };
+            }
+        }
+
         /// <summary>Gives each user their profile of those loaded; the two load apart, in either order.</summary>
         private void UpdateUserMonitoringProfiles()
         {

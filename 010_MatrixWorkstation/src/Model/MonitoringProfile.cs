@@ -13,7 +13,8 @@ namespace Matrix.Workstation
         {
             Id = profile.MonitoringProfileKey;
             Name = profile.Description;
-            NodeExclusions = new HashSet<string>(nodeExclusions.Select(a => Node.GetKey(a.NetworkNum, a.NodeAddress)));
+            NodeExclusions = nodeExclusions.Select(a => (INode)new Node(new Network(a.NetworkNum), a.NodeAddress)).ToList();
+            NodeExclusionKeys = new HashSet<string>(NodeExclusions.Select(n => Node.GetKey(n.Network.Address, n.Address)));
             StatusExclusions = new HashSet<int>(statusExclusions.Select(a => a.Status));
         }
 
@@ -21,11 +22,14 @@ namespace Matrix.Workstation
 
         public string Name { get; }
 
-        private HashSet<string> NodeExclusions { get; }
+        /// <summary>The nodes left out, each by its network and address only.</summary>
+        public IReadOnlyList<INode> NodeExclusions { get; }
+
+        private HashSet<string> NodeExclusionKeys { get; }
 
         private HashSet<int> StatusExclusions { get; }
 
-        public bool IsIncluded(int network, string node) => !NodeExclusions.Contains(Node.GetKey(network, node));
+        public bool IsIncluded(int network, string node) => !NodeExclusionKeys.Contains(Node.GetKey(network, node));
 
         public bool IsIncluded(int status) => !StatusExclusions.Contains(status);
 

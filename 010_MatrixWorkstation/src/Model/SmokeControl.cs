@@ -8,6 +8,8 @@ namespace Matrix.Workstation
         public int DeviceID { get; set; }
 
         public int LastCommand { get; set; }
+
+        public System.DateTime LastCommandTime { get; set; }
     }
 
     /// <summary>
