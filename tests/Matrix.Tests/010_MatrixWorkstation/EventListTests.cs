@@ -237,13 +237,5 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Fire:1! Advise:2 Trouble:0", Counts());
         }
 
-        private sealed class Aggregator : IEventAggregator
-        {
-            private readonly ConcurrentDictionary<Type, object> subjects = new ConcurrentDictionary<Type, object>();
-
-            public IObservable<T> GetEvent<T>() => (ISubject<T>)subjects.GetOrAdd(typeof(T), t => Subject.Synchronize(new Subject<T>()));
-
-            public void Publish<T>(T e) => ((ISubject<T>)GetEvent<T>()).OnNext(e);
-        }
     }
 }

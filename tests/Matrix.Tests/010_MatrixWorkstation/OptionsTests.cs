@@ -157,13 +157,5 @@ namespace Matrix.Tests.Workstation
             Assert.Empty(cache.Events);
         }
 
-        private sealed class Aggregator : IEventAggregator
-        {
-            private readonly ConcurrentDictionary<Type, object> subjects = new ConcurrentDictionary<Type, object>();
-
-            public IObservable<T> GetEvent<T>() => (ISubject<T>)subjects.GetOrAdd(typeof(T), t => Subject.Synchronize(new Subject<T>()));
-
-            public void Publish<T>(T e) => ((ISubject<T>)GetEvent<T>()).OnNext(e);
-        }
     }
 }

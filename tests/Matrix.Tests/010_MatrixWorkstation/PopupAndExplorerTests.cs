@@ -407,14 +407,6 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        private sealed class Aggregator : IEventAggregator
-        {
-            private readonly ConcurrentDictionary<Type, object> subjects = new ConcurrentDictionary<Type, object>();
-
-            public IObservable<T> GetEvent<T>() => (ISubject<T>)subjects.GetOrAdd(typeof(T), t => Subject.Synchronize(new Subject<T>()));
-
-            public void Publish<T>(T e) => ((ISubject<T>)GetEvent<T>()).OnNext(e);
-        }
 
         private sealed class Printer : IPrinterLogger
         {

@@ -247,14 +247,6 @@ namespace Matrix.Tests.Workstation
             Assert.All(Records(), r => Assert.Equal(new object[] { north, "N1" }, new object[] { r.NetworkNumber, r.NodeAddress }));
         }
 
-        private sealed class Aggregator : IEventAggregator
-        {
-            private readonly ConcurrentDictionary<Type, object> subjects = new ConcurrentDictionary<Type, object>();
-
-            public IObservable<T> GetEvent<T>() => (ISubject<T>)subjects.GetOrAdd(typeof(T), t => Subject.Synchronize(new Subject<T>()));
-
-            public void Publish<T>(T e) => ((ISubject<T>)GetEvent<T>()).OnNext(e);
-        }
 
         private sealed class Login : IUserLoginService
         {
