@@ -45,6 +45,8 @@ namespace Matrix.Workstation
             Modularization.ViewModelLocator.Register(new MenuViewModel(Modularization.ViewModelLocator));
 
             WorkstationWindow workstationWindow = new WorkstationWindow(new WorkstationWindowViewModel(User.UserLoginService, Modularization.KeyCommandCatalog));
+            // The menu button's popup holds the menu (Menu closes its parent popup on a click).
+            workstationWindow.MenuPopup.Child = new Matrix.Common.Ui.Views.Menu { DataContext = Modularization.ViewModelLocator.Get<MenuViewModel>() };
             // The dock controller must be attached before LayoutManager is created so the layout
             // can act on the dock manager.
             Modularization.ModularView.Attach(new DockController(workstationWindow.DockManager));

@@ -20,7 +20,7 @@ using AoaNetwork = Matrix.Common.Interop.LdcAoaKernel.Network;
 namespace Matrix.Tests.Workstation
 {
     // Issue 16, jobs 4 and 5: NFN audio paging and the audio-group panes as NfnAudioModule wires them, and mass notification
-    // as NfnMassNotificationModule does (the modules are not in the build). The system: network North (type 17, gateway
+    // as NfnMassNotificationModule does (the modules' views don't load under Mono). The system: network North (type 17, gateway
     // 10.0.0.5) with node N001 (PAM points 1035A031 and 1040A041, amplifier 4's A04T615 and A04SPK1, function zones
     // F-Zn0020/21, smoke L1D1) and N002; input 1040 has priority 20, input 1035 no row (priority 1044, no type). Groups: Tour
     // (sequence of both PAM points), Lobby (direct, input 1040: its PAM point and zone 3), Evac (evacuate N002, input 1035,

@@ -22,7 +22,7 @@ using Seam = Matrix.Common.Client;
 
 namespace Matrix.Tests.Workstation
 {
-    // The panel-network client built as ClientModule builds it (the module is not in the build yet), over the seam's stand-in:
+    // The panel-network client built as ClientModule builds it (the module's views don't load under Mono), over the seam's stand-in:
     // what a test hands in (Deliver) ClientTransport services every 50 ms and publishes; what it sends the seam records (Sent).
     // The NFN properties service runs over the NfnProperties stand-in on the same client.
     [Collection("MatrixApplication")]
@@ -122,7 +122,7 @@ namespace Matrix.Tests.Workstation
         }
 
         // Job 3. A gateway connection and a fire alarm handed in through the seam are published by ClientTransport. The step from
-        // the alarm to EventUpdateEvent (MatrixDataCacheUpdater with EventFactory) is not in the build yet, so the test publishes
+        // the alarm to EventUpdateEvent (MatrixDataCacheUpdater with EventFactory) is followed in ModuleCatalogTests, so the test publishes
         // the event that it would; ClientHistoryLogger writes it to History.mdb and ClientPrintLogger prints it in the printer's
         // output format. Local events given to ClientLocalEventCache go out through the seam, the latching ones again on report.
         [Fact]
@@ -315,7 +315,7 @@ namespace Matrix.Tests.Workstation
             public bool OpenPrompt(string message, string caption = "") => answers.Dequeue();
         }
 
-        private sealed class Login : IUserLoginService
+        internal sealed class Login : IUserLoginService
         {
             public IObservable<User> UserChanged => new Subject<User>();
 

@@ -25,7 +25,7 @@ using Seam = Matrix.Common.Client;
 
 namespace Matrix.Tests.Workstation
 {
-    // The operator's commands as CommandModule and AcknowledgeModule wire them (the modules are not in the build yet), over
+    // The operator's commands as CommandModule and AcknowledgeModule wire them (the modules' views don't load under Mono), over
     // ClientTransport and the seam's stand-in, which records what is sent. A key double grants UL control: the stand-in key
     // has none, and every command path stops without it.
     [Collection("MatrixApplication")]
@@ -159,7 +159,7 @@ namespace Matrix.Tests.Workstation
             return list;
         }
 
-        // An off-normal event put in the cache; with publish, handed on as MatrixDataCacheUpdater does (not in the build yet).
+        // An off-normal event put in the cache; with publish, handed on as MatrixDataCacheUpdater does.
         private void Add(string node, string device, int status, uint priority, bool publish = true, Action<Event> set = null)
         {
             var e = new Event((Device)Point(node, device), status) { IsOffnormal = true, StateId = OffNormal, Priority = priority };

@@ -19,8 +19,8 @@ using ListType = Matrix.Workstation.MainEventListService.ListType;
 namespace Matrix.Tests.Workstation
 {
     // The main event list and the lists beside it, as EventListModule, AudibleModule and StatusClassModule wire them (the
-    // modules are not in the build). The step from the client seam to EventUpdateEvent (MatrixDataCacheUpdater) is not in the
-    // build either, so each event is published as it would publish it; a profile change (EventMonitoringUpdateEvent, which
+    // modules' views don't load under Mono). The step from the client seam to EventUpdateEvent (MatrixDataCacheUpdater) is followed in
+    // ModuleCatalogTests, so each event is published as it would publish it; a profile change (EventMonitoringUpdateEvent, which
     // SubscribeUi delivers on the UI thread) is handed to the handler directly.
     [Collection("MatrixApplication")]
     public sealed class EventListTests : IDisposable
@@ -92,7 +92,7 @@ namespace Matrix.Tests.Workstation
         private void Publish(params IEvent[] events) => events.ToList().ForEach(e => aggregator.Publish(new EventUpdateEvent(e)));
 
         // The main list as its constructor would finish it after SubscribeUi.
-        private MainEventListService MainList()
+        internal static MainEventListService MainList(IEventAggregator aggregator, WorkstationData data)
         {
             var list = Create<MainEventListService>(aggregator, data);
             typeof(MainEventListService).GetField("<MonitoredEventMap>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -108,7 +108,7 @@ namespace Matrix.Tests.Workstation
             var tops = new List<HighestPriorityEventUpdateEvent>();
             var updates = new List<MainEventListUpdateEventArgs>();
             aggregator.GetEvent<HighestPriorityEventUpdateEvent>().Subscribe(tops.Add);
-            var list = MainList();
+            var list = MainList(aggregator, data);
             list.Update += (s, e) => updates.Add(e);
             var trouble = Ev("N1", "L1D1", 4, 5, 10, Trouble);
             var fire = Ev("N1", "L1D2", 1, 1, 12);
@@ -133,7 +133,7 @@ namespace Matrix.Tests.Workstation
             var tops = new List<HighestPriorityEventUpdateEvent>();
             var updates = new List<string>();
             aggregator.GetEvent<HighestPriorityEventUpdateEvent>().Subscribe(tops.Add);
-            var list = MainList();
+            var list = MainList(aggregator, data);
             list.Update += (s, e) => updates.Add($"{e.Action} {e.ListType} {e.Event.Device.Address}");
             var wrapped = Ev("N1", "L1D1", 1, 1, 2);
             var first = Ev("N1", "L1D2", 1, 1, uint.MaxValue);
@@ -171,7 +171,7 @@ namespace Matrix.Tests.Workstation
             var tops = new List<HighestPriorityEventUpdateEvent>();
             var updates = new List<string>();
             aggregator.GetEvent<HighestPriorityEventUpdateEvent>().Subscribe(tops.Add);
-            var list = MainList();
+            var list = MainList(aggregator, data);
             list.Load += (s, e) => updates.Add("Load");
             list.Update += (s, e) => updates.Add($"{e.Action} {e.ListType} {e.Event.Device.Address}");
             Publish(Ev("N2", "L1D2", 1, 1, 1));

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Matrix.Tests.Workstation
 {
-    // Issue 17, jobs 3 and 4 as EmailModule and TextPagingModule wire them (the modules are not in the build): e-mails go to an
+    // Issue 17, jobs 3 and 4 as EmailModule and TextPagingModule wire them (the modules' views don't load under Mono): e-mails go to an
     // SMTP listener opened here on 127.0.0.1, pages to the TAP modem stand-in. One address (a@site) and two pagers (P1; P2
     // disabled) print the format "Short": node, then description.
     [Collection("MatrixApplication")]

@@ -24,7 +24,7 @@ using Seam = Matrix.Common.Client;
 namespace Matrix.Tests.Workstation
 {
     // NetLogic (equations, their evaluation and Formulas.mdb) and the IxdaRen explorer, as NetLogicModule and the explorer's
-    // pane factory wire them (the modules are not in the build). Network North has node N1 (node type 9, whose menu NFS.cfg
+    // pane factory wire them (the modules' views don't load under Mono). Network North has node N1 (node type 9, whose menu NFS.cfg
     // offers Activate, 7) with devices L1D1 and L1D2.
     [Collection("MatrixApplication")]
     public sealed class NetLogicAndIxdaRenTests : IDisposable

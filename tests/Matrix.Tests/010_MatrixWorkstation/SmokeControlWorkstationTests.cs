@@ -21,7 +21,7 @@ using Seam = Matrix.Common.Client;
 
 namespace Matrix.Tests.Workstation
 {
-    // Smoke control as SmokeControlModule and FloorplanModule wire it (the modules are not in the build yet), over ClientTransport
+    // Smoke control as SmokeControlModule and FloorplanModule wire it (the modules' views don't load under Mono), over ClientTransport
     // and the seam's stand-in, which records what is sent; history goes to a live History.mdb. No table holds a device's
     // smoke-control points or its assigned devices: the tests set them, as the cache would.
     [Collection("MatrixApplication")]
