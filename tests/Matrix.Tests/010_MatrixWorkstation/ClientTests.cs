@@ -65,7 +65,7 @@ namespace Matrix.Tests.Workstation
                 db.NewDevice(ref device, north, "N1", "L1D1", "Lobby smoke", 5, 0, "");
                 cache.Load(db);
             }
-            login.Set("Ann", SecurityOptionsEnum.FieldAcknowledge | SecurityOptionsEnum.Silence);
+            login.Set(SecurityOptionsEnum.FieldAcknowledge | SecurityOptionsEnum.Silence);
             transport = new ClientTransport(cache, aggregator, new SystemConfiguration(permissions, fs.LiveSystem.MatrixDataFile), permissions, data, login);
             client = Seam.FromHandle(transport.GetHandle());
         }
@@ -313,23 +313,6 @@ namespace Matrix.Tests.Workstation
             public Prompt(Queue<bool> answers) => this.answers = answers;
 
             public bool OpenPrompt(string message, string caption = "") => answers.Dequeue();
-        }
-
-        internal sealed class Login : IUserLoginService
-        {
-            public IObservable<User> UserChanged => new Subject<User>();
-
-            public User User { get; private set; }
-
-            public string MonitoringProfileName => null;
-
-            public void Set(string name, SecurityOptionsEnum options) => User = new User(new DbUser { UserKey = 5, FirstName = name, SecurityOptions = (int)options });
-
-            public void LogIn() { }
-
-            public void LogOut() { }
-
-            public void LogOutAutomactically() { }
         }
     }
 }

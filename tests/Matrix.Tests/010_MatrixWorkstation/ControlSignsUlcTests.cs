@@ -178,28 +178,5 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(2, exits);
         }
 
-
-        private sealed class Login : IUserLoginService
-        {
-            private readonly Subject<User> changed = new Subject<User>();
-
-            public IObservable<User> UserChanged => changed;
-
-            public User User { get; private set; }
-
-            public string MonitoringProfileName => null;
-
-            public void Set(SecurityOptionsEnum options)
-            {
-                User = new User(new DbUser { UserKey = 5, FirstName = "Ann", SecurityOptions = (int)options });
-                changed.OnNext(User);
-            }
-
-            public void LogIn() { }
-
-            public void LogOut() { }
-
-            public void LogOutAutomactically() { }
-        }
     }
 }

@@ -96,8 +96,8 @@ namespace Matrix.Tests.Workstation
             var permissions = new KeyPermissions(new HardwareKey());
             var data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), permissions);
             var configuration = new SystemConfiguration(permissions, fs.LiveSystem.MatrixDataFile);
-            var login = new ClientTests.Login();
-            login.Set("Ann", SecurityOptionsEnum.FieldAcknowledge);
+            var login = new Login();
+            login.Set(SecurityOptionsEnum.FieldAcknowledge);
             int north;
             Directory.CreateDirectory(fs.LiveSystem.Directory);
             MatrixDb.Create(fs.LiveSystem.MatrixDbFile);

@@ -105,13 +105,13 @@ namespace Matrix.Tests.Workstation
         [Fact]
         public void TheMenuItemsFollowTheUser()
         {
-            login.Set(DbUser.DefaultUserID, SecurityOptionsEnum.Monitor);
+            login.Set(SecurityOptionsEnum.Monitor, DbUser.DefaultUserID);
             var reset = new ResetLayoutMenuItem(login, null, null);
             var about = new AboutMenuItem(null);
             var explorer = new SystemExplorerMenuItem(null, new SystemExplorerViewPermission(login));
             Assert.Equal(new[] { false, true, false }, new[] { reset.IsVisible, about.IsVisible, explorer.IsVisible });
 
-            login.Set(5, SecurityOptionsEnum.ConfigureSystem);
+            login.Set(SecurityOptionsEnum.ConfigureSystem);
             Assert.Equal(new[] { true, true, true }, new[] { reset.IsVisible, about.IsVisible, explorer.IsVisible });
         }
 
@@ -124,14 +124,14 @@ namespace Matrix.Tests.Workstation
             var window = new WorkstationWindowViewModel(login, catalog);
             void KeyUp(Key key) => window.KeyCommands.Where(c => c.Key == key && c.Command.CanExecute(null)).ToList().ForEach(c => c.Command.Execute(null));
 
-            login.Set(DbUser.DefaultUserID, SecurityOptionsEnum.Monitor);
+            login.Set(SecurityOptionsEnum.Monitor, DbUser.DefaultUserID);
             KeyUp(Key.F2);
-            login.Set(5, SecurityOptionsEnum.Monitor);
+            login.Set(SecurityOptionsEnum.Monitor);
             KeyUp(Key.F3);
             Assert.Equal(0, login.LogOuts);
             KeyUp(Key.F2);
             Assert.Equal(1, login.LogOuts);
-            Assert.Equal("5", window.UserName);
+            Assert.Equal("Ann", window.UserName);
             window.CloseCommand.Execute(null);
         }
 
@@ -164,7 +164,7 @@ namespace Matrix.Tests.Workstation
         [Fact]
         public void PanePermissionsFollowTheUser()
         {
-            login.Set(DbUser.DefaultUserID, SecurityOptionsEnum.None);
+            login.Set(SecurityOptionsEnum.None, DbUser.DefaultUserID);
             var events = new NewEventsViewPermission(login);
             var nfn = new NfnExplorerViewPermission(login);
             var layout = new LayoutMoveResizePermisson(login, false);
@@ -174,38 +174,11 @@ namespace Matrix.Tests.Workstation
             bool[] State() => new[] { events.CanOpen, events.CanClose, events.CanView, nfn.CanOpen, nfn.CanClose, nfn.CanView, layout.CanMoveResize };
             Assert.Equal(new[] { false, false, true, false, false, false, false }, State());
 
-            login.Set(5, SecurityOptionsEnum.Monitor | SecurityOptionsEnum.Diagnostics);
+            login.Set(SecurityOptionsEnum.Monitor | SecurityOptionsEnum.Diagnostics);
             Assert.Equal(new[] { true, true, true, true, true, true, false }, State());
-            login.Set(6, SecurityOptionsEnum.ConfigureSystem);
+            login.Set(SecurityOptionsEnum.ConfigureSystem, 6);
             Assert.Equal(new[] { false, true, true, false, true, false, true }, State());
             Assert.Equal(3, changes);
-        }
-
-        private sealed class Login : IUserLoginService
-        {
-            private readonly Subject<User> changed = new Subject<User>();
-
-            public int LogOuts { get; private set; }
-
-            public int AutoLogOuts;
-
-            public IObservable<User> UserChanged => changed;
-
-            public User User { get; private set; }
-
-            public string MonitoringProfileName => null;
-
-            public void Set(int id, SecurityOptionsEnum options)
-            {
-                User = new User(new DbUser { UserKey = id, FirstName = id.ToString(), SecurityOptions = (int)options });
-                changed.OnNext(User);
-            }
-
-            public void LogIn() { }
-
-            public void LogOut() => LogOuts++;
-
-            public void LogOutAutomactically() => Interlocked.Increment(ref AutoLogOuts);
         }
     }
 }

@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Matrix.Tests.Workstation
 {
-    // The Workstation's start: the licence gate, and what AppExecution holds for the modules behind it.
+    // The Workstation's start: the licence gate, and what AppExecution holds for the modules behind it. In the collection of
+    // the other tests that make an AppExecution, since the newest one is Current.
+    [Collection("MatrixApplication")]
     public sealed class StartTests
     {
         [Fact]
