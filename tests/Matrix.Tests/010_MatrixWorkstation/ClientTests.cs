@@ -43,12 +43,7 @@ namespace Matrix.Tests.Workstation
         // A system with network North (a gateway network), node N1 and its device L1D1; a user with field acknowledge and silence.
         public ClientTests()
         {
-            MatrixApplication.RootPath = root;
-            var fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            var fs = Installation.Create(root);
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), permissions);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData());

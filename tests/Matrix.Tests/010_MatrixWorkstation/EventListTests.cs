@@ -37,12 +37,7 @@ namespace Matrix.Tests.Workstation
         // a hidden class, advise and trouble.
         public EventListTests()
         {
-            MatrixApplication.RootPath = root;
-            var fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            var fs = Installation.Create(root);
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), null);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData());

@@ -32,12 +32,7 @@ namespace Matrix.Tests.Workstation
 
         public ForwardingTests()
         {
-            MatrixApplication.RootPath = root;
-            fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            fs = Installation.Create(root);
             var db = new WorkstationDB(fs.LiveData.WorkstationDbFile);
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), db, null);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);

@@ -32,11 +32,7 @@ namespace Matrix.Tests.Workstation
 
         public ModuleCatalogTests()
         {
-            MatrixApplication.RootPath = root;
-            fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
+            fs = Installation.Create(root);
             container.RegisterInstance(execution);
         }
 
@@ -92,7 +88,6 @@ namespace Matrix.Tests.Workstation
             ((ISubject<bool>)typeof(AppExecution).GetField("_isLoaded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(execution)).OnNext(true);
 
             HistoryDB.Create(fs.Applications.HistoryDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
             var permissions = new KeyPermissions(new HardwareKey());
             var data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), permissions);
             var configuration = new SystemConfiguration(permissions, fs.LiveSystem.MatrixDataFile);

@@ -38,12 +38,7 @@ namespace Matrix.Tests.Workstation
         // A system with network North, node N1, device L1D1 and the monitor-all profile.
         public OptionsTests()
         {
-            MatrixApplication.RootPath = root;
-            fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            fs = Installation.Create(root);
             data = Data();
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData());

@@ -38,12 +38,7 @@ namespace Matrix.Tests.Workstation
 
         public PCMonitorTests()
         {
-            MatrixApplication.RootPath = root;
-            fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            fs = Installation.Create(root);
             Directory.CreateDirectory(fs.LiveSystem.Directory);
             MatrixDb.Create(fs.LiveSystem.MatrixDbFile);
             var key = new KeyPermissions(new HardwareKey());

@@ -47,12 +47,7 @@ namespace Matrix.Tests.Workstation
 
         public PopupAndExplorerTests()
         {
-            MatrixApplication.RootPath = root;
-            fs = new MatrixFileSystem();
-            Directory.CreateDirectory(fs.Applications.Directory);
-            MstStatDB.Create(fs.Applications.MstStatDbFile);
-            WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
-            WorkstationDataInitializer.Run(fs);
+            fs = Installation.Create(root);
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), permissions);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData());
