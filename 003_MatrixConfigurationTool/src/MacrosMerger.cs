@@ -18,8 +18,9 @@ namespace Matrix.ConfigurationTool
         private DeviceConversionLookup DeviceConversions { get; }
 
         /// <summary>
-        /// Adds every source macro under a new key. A stored macro is its key and description
-        /// only, so no device of it is left to map.
+        /// Adds every source macro under a new key, with its settings and its options; an option's
+        /// device is mapped through the device conversions, and an option whose device was not
+        /// converted is left out.
         /// </summary>
         public IEnumerable<MacroConversion> Run()
         {
@@ -29,6 +30,20 @@ namespace Matrix.ConfigurationTool
             {
                 var @new = new DbMacro();
                 DestinationDb.NewMacro(ref @new, old.Description);
+                @new.RequireConfirmation = old.RequireConfirmation;
+                @new.MultiFunctionAction = old.MultiFunctionAction;
+                @new.MacroGroup = old.MacroGroup;
+                DestinationDb.WriteMacro(ref @new);
+
+                foreach (var option in SourceDb.GetMacroOptionList(old.MacroKey).ToList())
+                {
+                    var device = DeviceConversions.GetValueOrDefault(option.NetworkNum, option.NodeAddress, option.PointAddress);
+                    if (device != null)
+                    {
+                        var newOption = new DbMacroOption();
+                        DestinationDb.NewMacroOption(ref newOption, @new.MacroKey, device.New.NetworkNum, device.New.NodeAddress, device.New.Address, option.MacroAction);
+                    }
+                }
 
                 conversions.Add(new MacroConversion(old, @new));
             }, ProgressReporter);

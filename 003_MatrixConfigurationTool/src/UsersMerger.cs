@@ -38,6 +38,8 @@ namespace Matrix.ConfigurationTool
 
                     var @new = new DbUser();
                     DestinationDb.NewUser(ref @new, old.FirstName, old.PasswordAlgorithm, old.PasswordHash, monitoringProfileKey, controlProfileKey);
+                    @new.SecurityOptions = old.SecurityOptions;
+                    DestinationDb.WriteUser(ref @new);
                 }, ProgressReporter);
         }
     }

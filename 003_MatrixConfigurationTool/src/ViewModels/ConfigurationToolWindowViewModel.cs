@@ -733,6 +733,7 @@ namespace Matrix.ConfigurationTool.ViewModels
                 return;
             }
 
+            file.VerifyExistence();
             var dbScreen = GetDbScreen(screen);
             dbScreen.BackgroundImage = file.Name;
             DataStore.MatrixDb.WriteScreen(ref dbScreen);

@@ -2,14 +2,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Matrix.Common;
+using Matrix.Common.Db;
 using Prism.Mvvm;
 
 namespace Matrix.ConfigurationTool.ViewModels
 {
     /// <summary>
-    /// Places a smoke-control device on the building schematics: the building, floor and floor
-    /// area (a layout column) where it stands, and the icon and caption it shows. Id is the icon,
-    /// 0 until it is stored; a new icon (isNew) is stored under a new key.
+    /// Places a smoke-control device on the building schematics: the device (the one given, else
+    /// the icon's), the building, floor and floor area (a layout column) where it stands, and the
+    /// icon and caption it shows. Id is the icon, 0 until it is stored; a new icon (isNew) is
+    /// stored under a new key.
     /// </summary>
     internal sealed class SmokeControlIconWindowViewModel : BindableBase
     {
@@ -20,9 +22,15 @@ namespace Matrix.ConfigurationTool.ViewModels
             PromptDialog = promptDialog;
             Id = isNew ? 0 : icon?.IconKey ?? 0;
 
-            var device = new DbDevice();
-            MatrixDb.GetDeviceByKey(ref device, deviceId.ToString(CultureInfo.InvariantCulture));
-            Device = device;
+            if (deviceId == 0 && icon != null)
+            {
+                deviceId = MatrixDb.GetDeviceIconListByIcon(icon.Value.IconKey).ToList().Select(d => d.DeviceKey).FirstOrDefault();
+            }
+
+            var device = GetDevice(deviceId);
+            var smokeControlDevices = MatrixDb.GetDeviceList().Where(d => d.DeviceType.In(DeviceType.SmokeControl_Fan, DeviceType.SmokeControl_Damper, DeviceType.SmokeControl_Operation))
+                .Select(d => new NamedValueViewModel(d.DeviceKey, $"{d.NodeAddress} {d.Address} {d.Description}")).ToList();
+            Device = new SingleSelectionViewModel<NamedValueViewModel>(smokeControlDevices.FirstOrDefault(d => d.Value == deviceId), smokeControlDevices);
             var placement = MatrixDb.SmokeControlDeviceGetList().FirstOrDefault(d => d.DeviceID == deviceId);
 
             var buildings = MatrixDb.BuildingDetailsGetList().Select(b => new NamedValueViewModel(b.ID, b.Description)).OrderBy(b => b.Name).ToList();
@@ -47,11 +55,11 @@ namespace Matrix.ConfigurationTool.ViewModels
 
         private IPromptDialog PromptDialog { get; }
 
-        private DbDevice Device { get; }
-
         public int Id { get; private set; }
 
         public bool IsSaved { get; private set; }
+
+        public SingleSelectionViewModel<NamedValueViewModel> Device { get; }
 
         public SingleSelectionViewModel<NamedValueViewModel> Building { get; }
 
@@ -68,11 +76,12 @@ namespace Matrix.ConfigurationTool.ViewModels
         public ICancelCommand CancelCommand { get; }
 
         /// <summary>
-        /// Writes the icon with its device link, then the device's place on the schematics.
+        /// Writes the icon with its link to the chosen device, then the device's place on the
+        /// schematics.
         /// </summary>
         private bool Save()
         {
-            if (Floor.Value == null || FloorArea.Value == null)
+            if (Device.Value == null || Floor.Value == null || FloorArea.Value == null)
             {
                 PromptDialog.OpenMessage("Please select items for all fields.".Translate());
                 return false;
@@ -84,13 +93,14 @@ namespace Matrix.ConfigurationTool.ViewModels
                 return false;
             }
 
+            var device = GetDevice(Device.Value.Value);
             Id = Database.Write(Id, Icon.FileName, Caption.Value);
-            Database.UpdateDeviceIcon(Id, Device.NetworkNum, Device.NodeAddress, Device.Address);
+            Database.UpdateDeviceIcon(Id, device.NetworkNum, device.NodeAddress, device.Address);
 
-            var placement = MatrixDb.SmokeControlDeviceGetList().FirstOrDefault(d => d.DeviceID == Device.DeviceKey);
+            var placement = MatrixDb.SmokeControlDeviceGetList().FirstOrDefault(d => d.DeviceID == device.DeviceKey);
             if (placement.DeviceID == 0)
             {
-                MatrixDb.SmokeControlDeviceNew(ref placement, Device.DeviceKey, Floor.Value.Value, FloorArea.Value.Value);
+                MatrixDb.SmokeControlDeviceNew(ref placement, device.DeviceKey, Floor.Value.Value, FloorArea.Value.Value);
             }
             else
             {
@@ -100,6 +110,13 @@ namespace Matrix.ConfigurationTool.ViewModels
             }
 
             return true;
+        }
+
+        private DbDevice GetDevice(int deviceId)
+        {
+            var device = new DbDevice();
+            MatrixDb.GetDeviceByKey(ref device, deviceId.ToString(CultureInfo.InvariantCulture));
+            return device;
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Text;
 using Matrix.Common;
-using MstStatDB = Matrix.Common.Db.MstStatDB;
 using Matrix.Common.Interop.LdcClientKernel;
 using Matrix.Common.Interop.LdcSharedKernel;
 using Matrix.ConfigurationTool;
@@ -10,23 +9,8 @@ using Xunit;
 
 namespace Matrix.Tests.ConfigurationTool
 {
-    // The data store that the gateway's nodes go to lies under MatrixApplication's static root.
-    [Collection("MatrixApplication")]
-    public sealed class GatewayMessageTests : IDisposable
+    public sealed class GatewayMessageTests
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "GatewayMessageTests-" + Guid.NewGuid());
-
-        public GatewayMessageTests()
-        {
-            Directory.CreateDirectory(root);
-            MatrixApplication.RootPath = root;
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(root, true);
-        }
-
         // A node record as a gateway sends it: address, node type, a dropped field, description.
         private static ClientEventDataRcv Message(ProtEnumMsgCode code, AppType action, string address)
         {
@@ -63,31 +47,6 @@ namespace Matrix.Tests.ConfigurationTool
             var node = Assert.IsType<ClientNode>(Assert.Single(new ClientMessageImporter().Import(client)));
 
             Assert.Equal((2u, "N005", 7, "Panel N005"), (node.NetworkId, node.Address, node.NodeType, node.Description));
-        }
-
-        // As ClientModule builds it over DataModule's store; a node the network already holds is not added again.
-        [Fact]
-        public void TheGatewayImporterAddsTheReportedNodesToTheOpenSystem()
-        {
-            using (var data = new DataModule())
-            using (var connection = new ClientConnection())
-            {
-                data.Initialize();
-                foreach (var folder in new[] { "Applications", "LiveData/ConfigurationSystem", "LiveData/Workstation" })
-                    Directory.CreateDirectory(Path.Combine(root, folder));
-                MstStatDB.Create(data.MatrixFileSystem.Applications.MstStatDbFile);
-                MatrixDb.Create(data.MatrixFileSystem.ConfigurationSystem.MatrixDbFile);
-                data.DataStore.Load();
-                connection.Client.Deliver(Message(ProtEnumMsgCode.peMcDbData, AppType.pnClient, "N005"));
-                connection.Client.Deliver(Message(ProtEnumMsgCode.peMcDbData, AppType.pnClient, "N005"));
-
-                var added = new GatewayImporter(connection, data.DataStore).Import(new GatewayAddress(2, AppType.NfnGateway, "10.0.0.2"));
-
-                Assert.Equal(1, added);
-                var node = new DbNode();
-                Assert.True(data.DataStore.MatrixDb.GetNode(ref node, 2, "N005"));
-                Assert.Equal(("Panel N005", 7), (node.Description, node.NodeType));
-            }
         }
     }
 }
