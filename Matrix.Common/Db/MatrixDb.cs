@@ -376,11 +376,11 @@ namespace Matrix.Common
             return Read(ref device, ReadDevice, DeviceQuery + " WHERE [DeviceKey] = @p0", key);
         }
 
-        /// <summary>The key of the device with the record's network, node and address in this database, or null.</summary>
+        /// <summary>The key of the device with the record's network, node and address in this database, else the record's own (0 for none).</summary>
         public string GetDeviceKey(ref DbDevice device)
         {
             var row = default(DbDevice);
-            return GetDevice(ref row, device.NetworkNum, device.NodeAddress, device.Address) ? ToKey(row.DeviceKey) : null;
+            return GetDevice(ref row, device.NetworkNum, device.NodeAddress, device.Address) ? ToKey(row.DeviceKey) : ToKey(device.DeviceKey);
         }
 
         /// <summary>The device's node must exist; without it nothing is added.</summary>

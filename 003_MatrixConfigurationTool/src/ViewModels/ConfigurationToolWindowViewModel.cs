@@ -89,6 +89,7 @@ namespace Matrix.ConfigurationTool.ViewModels
 
             ScreenTree.SelectedScreenChanging += (_, _) => SaveDrawing();
             ScreenTree.SelectedScreenChanged += (_, _) => LoadDrawing();
+            ScreenTree.ScreenUpdated += (_, e) => ImportBackgroundDevices(e);
             savingService.PreviewDataSaveRequested += (_, _) => SaveDrawing();
             eventAggregator.GetEvent<DataReloadingEvent>().Subscribe(Unload);
             eventAggregator.GetEvent<DataReadyEvent>().Subscribe(Load);
@@ -738,6 +739,29 @@ namespace Matrix.ConfigurationTool.ViewModels
             dbScreen.BackgroundImage = file.Name;
             DataStore.MatrixDb.WriteScreen(ref dbScreen);
             screen.BackgroundImage = GetBackgroundFilePath(file.Name);
+        }
+
+        /// <summary>
+        /// Offers the devices found on a screen's new background for import and shows the icons of
+        /// those imported (placed or moved onto the screen); the matches are released afterwards.
+        /// </summary>
+        private void ImportBackgroundDevices(FloorplanScreenUpdatedEventArgs e)
+        {
+            var matches = e.Icons?.ToList() ?? new List<ExtractMatch>();
+            var result = matches.Count == 0 ? null : DialogService.ImportBackgroundDevices(DataStore, matches.Select(BackgroundPoint.FromMatch).ToList(), GetDbScreen(e.Screen));
+
+            if (result?.Saved == true)
+            {
+                foreach (var point in result.ImportedPoints)
+                {
+                    using (var deviceIcons = DataStore.MatrixDb.GetDeviceIconListByDevice(point.Network.Value.Value, point.Node.Value.Address, point.DeviceAddress))
+                    {
+                        deviceIcons.Select(d => d.IconKey).ToList().ForEach(ReloadIcon);
+                    }
+                }
+            }
+
+            matches.ForEach(m => m.Dispose());
         }
 
         /// <summary>

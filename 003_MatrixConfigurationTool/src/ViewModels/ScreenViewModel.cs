@@ -108,8 +108,31 @@ namespace Matrix.ConfigurationTool.ViewModels
             storedProperties.Except(Properties.Select(p => p.Id)).ToList().ForEach(Database.DeleteScreenProperty);
             Properties.ForEach(p => Database.UpdateScreenProperty(p.Id, Id, p.Name, p.Value));
 
-            Result = new ScreenPropertiesEditorResult(Id, Name.Value.Trim(), Background.FileName, new List<ExtractMatch>(), IsAddingMultiple && AddAnother);
+            Result = new ScreenPropertiesEditorResult(Id, Name.Value.Trim(), Background.FileName, ExtractBackgroundPoints(), IsAddingMultiple && AddAnother);
             return true;
+        }
+
+        /// <summary>
+        /// The texts of a background set in this editor that read as device addresses, extracted
+        /// through the drawing library; none when the background is unchanged or removed.
+        /// </summary>
+        private List<ExtractMatch> ExtractBackgroundPoints()
+        {
+            var matches = new List<ExtractMatch>();
+
+            if (Background.IsDirty && !string.IsNullOrEmpty(Background.Value))
+            {
+                var criteria = BackgroundPoint.Expressions.Select(e => new ExtractCriteria { Id = (int)e.Key, RegEx = e.Value }).ToList();
+
+                using (var draw = new Honeywell.Ldc.Ui.Draw())
+                {
+                    draw.Extract(matches, Background.Value, criteria);
+                }
+
+                criteria.ForEach(c => c.Dispose());
+            }
+
+            return matches;
         }
 
         private void AddProperty()
