@@ -5,8 +5,9 @@ using Matrix.Common;
 namespace Matrix.ConfigurationTool
 {
     /// <summary>
-    /// Copies the users whose name the destination does not have yet, with their profiles mapped
-    /// to the converted ones. The default user, which every system has, is not copied.
+    /// Copies the users whose name the destination does not have yet, with their permissions and
+    /// their profiles mapped to the converted ones. The default user, which every system has, is
+    /// not copied.
     /// </summary>
     internal sealed class UsersMerger : DatabaseMergeStep
     {
