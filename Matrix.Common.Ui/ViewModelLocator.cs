@@ -17,10 +17,10 @@ namespace Matrix.Common.Ui
             viewModels[typeof(T)] = viewModel;
         }
 
-        /// <summary>The view model registered under T; throws KeyNotFoundException when none is.</summary>
+        /// <summary>The view model registered under T; null (the default) when none is.</summary>
         public T Get<T>()
         {
-            return (T)viewModels[typeof(T)];
+            return viewModels.TryGetValue(typeof(T), out var viewModel) ? (T)viewModel : default(T);
         }
     }
 }

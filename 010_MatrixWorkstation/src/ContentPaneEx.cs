@@ -128,10 +128,19 @@ namespace Matrix.Workstation.Views
         }
 
         /// <summary>
-        /// Defaults to true, so a pane with no permission behavior counts as viewable.
+        /// Defaults to true, so a pane with no permission behavior counts as viewable. A pane's
+        /// content is hidden while it is false.
         /// </summary>
         public static readonly DependencyProperty IsContentViewAllowedProperty = DependencyProperty.RegisterAttached(
-            "IsContentViewAllowed", typeof(bool), typeof(ContentPaneEx), new PropertyMetadata(true));
+            "IsContentViewAllowed", typeof(bool), typeof(ContentPaneEx), new PropertyMetadata(true, OnIsContentViewAllowedChanged));
+
+        private static void OnIsContentViewAllowedChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+        {
+            if ((element as ContentPane)?.Content is UIElement content)
+            {
+                content.Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
 
         public static void SetIsContentViewAllowed(UIElement element, bool value)
         {

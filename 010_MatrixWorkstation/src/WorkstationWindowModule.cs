@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using Matrix.Common;
 using Matrix.Workstation.PCMonitor;
@@ -47,6 +48,18 @@ namespace Matrix.Workstation
             WorkstationWindow workstationWindow = new WorkstationWindow(new WorkstationWindowViewModel(User.UserLoginService, Modularization.KeyCommandCatalog));
             // The menu button's popup holds the menu (Menu closes its parent popup on a click).
             workstationWindow.MenuPopup.Child = new Matrix.Common.Ui.Views.Menu { DataContext = Modularization.ViewModelLocator.Get<MenuViewModel>() };
+            // Under it the left area shows each view model that a module registered and that is no menu
+            // item (the window's templates draw them); what no module registered is left out.
+            var locator = Modularization.ViewModelLocator;
+            workstationWindow.LeftArea.DataContext = new object[]
+            {
+                locator.Get<TopEventViewModel>(), locator.Get<StatusClasses.StatusClassesViewModel>(),
+                locator.Get<Commands.AcknowledgeCommandViewModel>(), locator.Get<Commands.SilenceCommandViewModel>(), locator.Get<Commands.ResetCommandViewModel>(),
+                locator.Get<AudiblesSilencedIndicatorViewModel>(), locator.Get<FireSuppressedIndicatorViewModel>(),
+                locator.Get<Ulc.AlarmSignalsCanceledIndicatorViewModel>(), locator.Get<Ulc.AudiblesAutomaticSilenceIndicatorViewModel>(),
+                locator.Get<Ulc.AlarmSignalCancelCommandViewModel>(), locator.Get<Ulc.AlarmSignalCommandViewModel>(),
+                locator.Get<Ulc.DccControlIndicatorViewModel>(), locator.Get<Ulc.DccRequestCommandViewModel>()
+            }.Where(viewModel => viewModel != null).ToList();
             // The dock controller must be attached before LayoutManager is created so the layout
             // can act on the dock manager.
             Modularization.ModularView.Attach(new DockController(workstationWindow.DockManager));

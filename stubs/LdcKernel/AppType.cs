@@ -5,11 +5,14 @@ namespace Matrix.Common.Interop.LdcSharedKernel
 {
     public enum AppType
     {
+        // The Workstation's other name: a second start sends its command line on CommandPanel's name and the
+        // running Workstation listens on Workstation's, so both are one value. Declared first, so that the
+        // value's name (ToString) is Workstation.
+        CommandPanel = Workstation,
         Workstation = 1,
         SystemService = 2,
         ConfigurationTool = 3,
         SysLdrCfg = 4,
-        CommandPanel = 5,
         NetLogic = 6,
         idWSMsgMngr = 7,
         Ipm = 8,
