@@ -66,12 +66,17 @@ namespace Matrix.Workstation
 
             LayoutManager = new LayoutManager(Modularization.EventAggregator, Data.WorkstationData, Data.KeyPermissions, defaultLayoutFactory, Modularization.ModularView);
 
-            // The layout is saved only when the window is actually allowed to close.
+            // The layout is saved only when the window is actually allowed to close; otherwise it stays
+            // open (the program runs until Shutdown, which closes it through ForceClose).
             workstationWindow.Closing += (sender, e) =>
             {
                 if (workstationWindow.CanClose)
                 {
                     LayoutManager.SaveFinal();
+                }
+                else
+                {
+                    e.Cancel = true;
                 }
             };
 
