@@ -1,5 +1,5 @@
 // Stand-in for the kernel's NFN audio client and the PC's audio devices (a device): it pages no panel
-// and plays no sound. Start succeeds with no audio driver; a file given to the speaker counts as
+// and plays no sound. Start succeeds and an audio driver is reported; a file given to the speaker counts as
 // played and is reported done on the next Service; the page microphone reports no trouble and records
 // silence. A page is recorded in Sent and starts connecting to gateways that never answer; stopping it
 // terminates it. Connection states, pre-emptions and DVC states handed in through Deliver (a test does
@@ -157,7 +157,7 @@ namespace Matrix.Common.SystemAudio
             Speaker = speaker;
         }
 
-        public bool HasAudioDriver => false;
+        public bool HasAudioDriver => true;
 
         public SystemSpeaker Speaker { get; }
 
