@@ -137,5 +137,37 @@ namespace Matrix.Tests.Workstation
                 return $"{r.Action} {c.Arguments[0]} {r.GetUnicode()} {r.GetValue()} {r.GetUnicode()}";
             }));
         }
+
+        // Job 2. Lobby, paged from the general audio pane: the launcher finds the driver the stand-in reports, takes the group
+        // and opens the paging window (WPF, which fails to open under Mono); the window's Start Paging then reaches the audio
+        // stand-in, which records the page of N1 through North's gateway.
+        [Fact]
+        public void AnAudioGroupPagedFromItsPaneReachesTheAudioStandIn()
+        {
+            var configuration = new SystemConfiguration(key, fs.LiveSystem.MatrixDataFile);
+            var system = WithoutUiThread.Create<NfnAudioSystem>(cache, configuration, new Aggregator(), key);
+            T Get<T>(string name) => (T)(typeof(NfnAudioSystem).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(system)
+                ?? typeof(NfnAudioSystem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system));
+            Get<Dictionary<int, NfnAudioNetwork>>("Networks").Add(north, Get<NfnAudioNetworkFactory>("NetworkFactory").Create(north));
+            Get<ICollection<NfnAudioGroup>>("_audioGroups").Add(new NfnEvacuateAudioGroup(cache, cache.AudioGroups.Single(), system));
+            var messages = new List<string>();
+            var dialog = new DataInitializationTests.Double<IMessageDialog>((n, a) => { messages.Add((string)a[0]); return null; }).Object;
+            using (var audio = new NfnAudioClient())
+            using (var client = new NfnAudioClientService(audio, key))
+            {
+                var paging = new NfnAudioPagingServiceFactory(cache, system, fs, null, null);
+                var launcher = new NfnAudioPagingDialogLauncher(dialog, system, client, login, new NfnAudioPagingWindowFactory(system, audio, paging), key);
+                var pane = new NfnGeneralAudioGroupsViewModel(system, launcher, null);
+                pane.LoadCommand.Execute(null);
+
+                Assert.ThrowsAny<Exception>(() => pane.AudioGroups.Single().LaunchCommand.Execute(null));
+                Assert.Empty(messages);
+                Assert.Equal("Lobby", system.CurrentAudioGroup.Name);
+                new NfnAudioPagingWindowViewModel(audio, paging, system, system.CurrentAudioGroup).StartPagingCommand.Execute(null);
+                var page = audio.Sent.Single();
+                Assert.Equal("StartSelectivePage", page.Name);
+                Assert.Equal(north, ((Matrix.Common.Interop.LdcAoaKernel.Network[])page.Arguments[3]).Single().Net);
+            }
+        }
     }
 }
