@@ -159,10 +159,19 @@ namespace System.Windows.Interactivity
             set => SetValue(CommandProperty, value);
         }
 
+        public static readonly DependencyProperty CommandParameterProperty =
+            DependencyProperty.Register("CommandParameter", typeof(object), typeof(InvokeCommandAction));
+
+        public object CommandParameter
+        {
+            get => GetValue(CommandParameterProperty);
+            set => SetValue(CommandParameterProperty, value);
+        }
+
         protected internal override void Invoke(object parameter)
         {
-            if (Command?.CanExecute(null) == true)
-                Command.Execute(null);
+            if (Command?.CanExecute(CommandParameter) == true)
+                Command.Execute(CommandParameter);
         }
 
         protected override Freezable CreateInstanceCore() => new InvokeCommandAction();
