@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Matrix.Common;
 using Matrix.Common.Ui.Views;
+using Matrix.ConfigurationTool.Modularization.SmokeControl;
 using Matrix.ConfigurationTool.ViewModels;
 using Matrix.ConfigurationTool.Views;
 using Honeywell.Ldc.Ui;
@@ -24,6 +25,11 @@ namespace Matrix.ConfigurationTool
             DataContext = viewModel;
 
             InitializeComponent();
+
+            // The schematics views have internal constructors, so the window makes them where it
+            // shows them: the buildings beside the screen tree, a building's schematic over the plan.
+            SchematicsTree.Content = new SmokeControlSchematicsControl();
+            BuildingSchematic.Content = new SmokeControlBuildingSchematic(viewModel.SmokeControlSchematics.BuildingSchematic);
 
             // The resize window wraps the view model's own resize view model, so both windows
             // share one resize state.

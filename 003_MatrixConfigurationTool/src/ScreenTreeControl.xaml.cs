@@ -163,6 +163,9 @@ namespace Matrix.ConfigurationTool
             if (PreSelectItem != null)
             {
                 PreSelectItem.IsSelected = true;
+                // Choosing the selected screen again sets it once more, which gives the view back
+                // to the floor plan from a building schematic.
+                ((FloorplanScreenTreeViewModel)DataContext).SelectedScreen = (FloorplanScreenViewModel)PreSelectItem.DataContext;
                 PreSelectItem = null;
             }
         }

@@ -58,6 +58,17 @@ namespace Matrix.ConfigurationTool.ViewModels
             LoadCommand = new DelegateCommand(Load);
             ResizeCommand = new DelegateCommand(ShowResizeWindow);
             EditScreenCommand = new DelegateCommand<FloorplanScreenViewModel>(s => ScreenTree.EditScreen(s));
+            // The home screen has no parent and is never deleted.
+            DeleteScreenCommand = new DelegateCommand<FloorplanScreenViewModel>(s => ScreenTree.DeleteScreen(s), s => s?.Parent != null);
+            // A building chosen in the schematics tree shows its schematic in place of the plan; choosing
+            // a screen brings the plan back (FloorplanScreenTreeViewModel.SelectedScreen).
+            SmokeControlSchematics.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(SmokeControlSchematics.SelectedBuilding) && SmokeControlSchematics.SelectedBuilding != null)
+                {
+                    FloorPlanVisibility = "Collapsed";
+                }
+            };
             EditIconCommand = new DelegateCommand<FloorplanIconViewModel>(EditIcon);
             EditDeviceCommand = new DelegateCommand<FloorplanDeviceViewModel>(EditDevice);
             NavigateCommand = new DelegateCommand<int>(key => SelectScreen(ScreenTree.GetScreen(key)));
@@ -193,6 +204,7 @@ namespace Matrix.ConfigurationTool.ViewModels
         public ICommand LoadCommand { get; }
         public ICommand ResizeCommand { get; }
         public ICommand EditScreenCommand { get; }
+        public ICommand DeleteScreenCommand { get; }
         public ICommand EditIconCommand { get; }
         public ICommand EditDeviceCommand { get; }
         public ICommand NavigateCommand { get; }
