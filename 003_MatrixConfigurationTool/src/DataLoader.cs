@@ -84,12 +84,43 @@ namespace Matrix.ConfigurationTool
                 config.IncludeSystemDescriptionPrompt();
             }
                         
-            Initializer.GetProcedure(config).Execute();
+            // The procedure shows no window: its progress and the description prompt are taken here.
+            // The administrator's password is asked by the login that follows (InitializeSystem).
+            var procedure = Initializer.GetProcedure(config);
+            if (config.IsProgressIncluded)
+            {
+                DialogService.ShowProgress(_ => procedure.Execute(), "Currently Loading...".Translate());
+            }
+            else
+            {
+                procedure.Execute();
+            }
+
+            if (config.IsSystemDescriptionPromptIncluded)
+            {
+                PromptSystemDescription(config.SystemDirectory.MatrixDataFile);
+            }
 
             // Must follow the procedure so the locator reflects the system that was just prepared.
             FileLocator.Reset(isSystemFile || isIpAddress, isSystemFile);
 
             InitializeSystem();
+        }
+
+        /// <summary>
+        /// The user may rename the opened system; a cancelled or empty answer keeps its description.
+        /// </summary>
+        private void PromptSystemDescription(string matrixDataFile)
+        {
+            var dataFile = new MatrixDataFile(matrixDataFile);
+            var data = dataFile.Read();
+            var description = DialogService.OpenTextInputPrompt("System Description".Translate(), "Description".Translate(2169), string.Empty, data.SystemDescription, 0);
+
+            if (!string.IsNullOrWhiteSpace(description))
+            {
+                data.SystemDescription = description;
+                dataFile.Write(data);
+            }
         }
 
         private void InitializeSystem()

@@ -35,9 +35,14 @@ namespace Matrix.Common.Data.Initialization
             return this;
         }
 
-        // The steps below are asked for by the programs but taken by no procedure here: the
-        // procedures show no window to prompt with, the systems hold no system password and no
-        // default files, and the floor plans are kept in the infinite canvas's form already.
+        public bool IsProgressIncluded { get; private set; }
+
+        public bool IsSystemDescriptionPromptIncluded { get; private set; }
+
+        // The procedures here show no window: a program that asks for progress or a description
+        // takes that step with its own windows (the Configuration Tool's DataLoader). The steps
+        // that only return are taken by nothing (README): the systems hold no system password and
+        // no default files, and the floor plans are kept in the infinite canvas's form already.
 
         /// <summary>The data folder of an older installation is to be upgraded to this version's layout.</summary>
         public Configuration IncludeDataDirectoryUpgrade()
@@ -60,6 +65,7 @@ namespace Matrix.Common.Data.Initialization
         /// <summary>The procedure is to show its progress; <paramref name="directory"/> is the program's data folder.</summary>
         public Configuration IncludeProgress(string directory)
         {
+            IsProgressIncluded = true;
             return this;
         }
 
@@ -72,6 +78,7 @@ namespace Matrix.Common.Data.Initialization
         /// <summary>The user is to be asked for the system's description.</summary>
         public Configuration IncludeSystemDescriptionPrompt()
         {
+            IsSystemDescriptionPromptIncluded = true;
             return this;
         }
 
