@@ -229,6 +229,12 @@ namespace Matrix.Common
             {
                 Database.ExecuteNonQuery($"DELETE FROM [{table}] WHERE [ScreenKey] = @p0", screen.ScreenKey);
             }
+            // The navigation icons that open the screen go with it: no link is left to a missing screen.
+            foreach (var iconKey in ReadList(rs => (int)rs["IconKey"], "SELECT [IconKey] FROM [Icon] WHERE [ScreenKey] = @p0", screen.ScreenKey).ToList())
+            {
+                var icon = new DbIcon { IconKey = iconKey };
+                DeleteIcon(ref icon);
+            }
             return Database.ExecuteNonQuery("DELETE FROM [BaseScreen] WHERE [ScreenKey] = @p0", screen.ScreenKey) > 0;
         }
 
