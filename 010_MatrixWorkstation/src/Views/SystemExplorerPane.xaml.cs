@@ -16,5 +16,13 @@ namespace Matrix.Workstation.Views
             DataContext = viewModel;
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A double-click on a device row focuses the device, as the pane's show command does.
+        /// </summary>
+        private void OnDeviceRowMouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as SystemExplorerPaneViewModel)?.ShowDeviceCommand.Execute(((DataGridRow)sender).DataContext as SystemExplorerDeviceViewModel);
+        }
     }
 }
