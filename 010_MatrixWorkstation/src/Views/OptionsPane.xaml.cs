@@ -25,5 +25,23 @@ namespace Matrix.Workstation.Views
                 viewModel.HasChanges = true;
             }
         }
+
+        /// <summary>
+        /// A password box has no bindable password: it shows the stored one when loaded and hands
+        /// each edit to the e-mail options.
+        /// </summary>
+        private void OnEmailPasswordBoxLoaded(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (DataContext as OptionsPaneViewModel)?.CurrentOptions as EmailOptionsGroupViewModel;
+            ((System.Windows.Controls.PasswordBox)sender).Password = viewModel?.Password ?? string.Empty;
+        }
+
+        private void OnEmailPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if ((DataContext as OptionsPaneViewModel)?.CurrentOptions is EmailOptionsGroupViewModel viewModel)
+            {
+                viewModel.Password = ((System.Windows.Controls.PasswordBox)sender).Password;
+            }
+        }
     }
 }
