@@ -85,13 +85,15 @@ namespace Matrix.Common
     {
         public int Version { get; set; }
 
-        public List<int> NewEventsColumnWidths { get; set; } = new List<int>();
+        // The new and acknowledged events panes need a width and a place for each of their 7 data columns: all shown, 150
+        // pixels wide, in their order.
+        public List<int> NewEventsColumnWidths { get; set; } = Enumerable.Repeat(150, 7).ToList();
 
-        public List<int> NewEventsColumnOrders { get; set; } = new List<int>();
+        public List<int> NewEventsColumnOrders { get; set; } = Enumerable.Range(0, 7).ToList();
 
-        public List<int> AcknowledgedEventsColumnWidths { get; set; } = new List<int>();
+        public List<int> AcknowledgedEventsColumnWidths { get; set; } = Enumerable.Repeat(150, 7).ToList();
 
-        public List<int> AcknowledgedEventsColumnOrders { get; set; } = new List<int>();
+        public List<int> AcknowledgedEventsColumnOrders { get; set; } = Enumerable.Range(0, 7).ToList();
 
         // The walk test pane needs a width and a place for each of its 7 columns: all shown, 150 pixels wide, in their order.
         public List<int> WalkTestColumnWidths { get; set; } = Enumerable.Repeat(2250, 7).ToList();
