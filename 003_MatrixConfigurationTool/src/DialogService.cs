@@ -410,7 +410,8 @@ namespace Matrix.ConfigurationTool
             textInputViewModel.AllowEmptyValue = allowEmptyValue;
 
             var wnd = new TextInputWindow(textInputViewModel);
-            wnd.Owner = System.Windows.Application.Current.MainWindow;
+            // Before the main window is shown (the description prompt of DataLoader) there is no owner.
+            wnd.Owner = System.Windows.Application.Current.MainWindow?.IsVisible == true ? System.Windows.Application.Current.MainWindow : null;
             wnd.ShowDialog();
 
             return textInputViewModel.Text;
