@@ -108,7 +108,7 @@ namespace Matrix.ConfigurationTool
         }
 
         /// <summary>
-        /// The user may rename the opened system; a cancelled or empty answer keeps its description.
+        /// The user may rename the opened system; an empty answer keeps its description.
         /// </summary>
         private void PromptSystemDescription(string matrixDataFile)
         {
