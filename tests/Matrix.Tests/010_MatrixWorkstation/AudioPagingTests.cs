@@ -218,6 +218,29 @@ namespace Matrix.Tests.Workstation
             Assert.Empty(general.AudioGroups);
         }
 
+        // Issue 28, job 2. Lobby, paged from the general audio pane: the launcher finds the driver the stand-in reports, takes
+        // the group and opens the paging window (WPF, which fails to open under Mono); the window's Start Paging then reaches
+        // the audio stand-in, which records the page of Lobby through North's gateway.
+        [Fact]
+        public void AnAudioGroupPagedFromItsPaneReachesTheAudioStandIn()
+        {
+            var system = AudioSystem();
+            var messages = new List<string>();
+            var dialog = new DataInitializationTests.Double<IMessageDialog>((n, a) => { messages.Add((string)a[0]); return null; }).Object;
+            var login = new Login();
+            login.Set(SecurityOptionsEnum.AudioPage);
+            var paging = new NfnAudioPagingServiceFactory(cache, system, fs, null, null);
+            var launcher = new NfnAudioPagingDialogLauncher(dialog, system, new NfnAudioClientService(audio, key), login, new NfnAudioPagingWindowFactory(system, audio, paging), key);
+            var pane = new NfnGeneralAudioGroupsViewModel(system, launcher, null);
+            pane.LoadCommand.Execute(null);
+
+            Assert.ThrowsAny<Exception>(() => pane.AudioGroups.Single(g => g.Name == "Lobby").LaunchCommand.Execute(null));
+            Assert.Empty(messages);
+            Assert.Equal("Lobby", system.CurrentAudioGroup.Name);
+            new NfnAudioPagingWindowViewModel(audio, paging, system, system.CurrentAudioGroup).StartPagingCommand.Execute(null);
+            Assert.Equal(new[] { $"StartDirectPage 1040 20 7 [net{north}@10.0.0.5] [pam{north}.1.1040041] [zones{north}:3]" }, Sent());
+        }
+
         // Job 5. With notification appliances, an active function zone 20 requires the mass notification reset, and the reset
         // modifier adds it (Changed raised) to Partial when the workstation lacks audio control; zone 20 clearing ends it.
         [Fact]

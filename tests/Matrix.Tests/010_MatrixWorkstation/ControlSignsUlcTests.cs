@@ -133,6 +133,34 @@ namespace Matrix.Tests.Workstation
             }
         }
 
+        // Issue 28, job 4. With Override ticked (the UL warning accepted) and the sign checked, Send overrides it with the typed
+        // text and Release releases it, at the sign controller's stand-in.
+        [Fact]
+        public void TheSignsPaneOverridesAndReleasesTheCheckedSign()
+        {
+            using (var signs = new SignService(cache, data, login, logger))
+            {
+                var id = (uint)signs.Servers.Single().Id;
+                var output = LdcOutputKernel.OutputClient.Current;
+                var updated = new System.Threading.ManualResetEventSlim();
+                signs.SignUpdate += (s, e) => updated.Set();
+                output.Deliver(new LdcOutputKernel.OutputClientEventDataSignUpdate(id, "S1", new LdcOutputKernel.OutputClientStructSignStatus { Online = true, MsgLn1 = "Welcome" }));
+                Assert.True(updated.Wait(5000));
+
+                var pane = new SignsPaneViewModel(signs, new DataInitializationTests.Double<IPromptDialog>((n, a) => true).Object, null, true);
+                pane.LoadCommand.Execute(null);
+                Assert.Equal(new[] { "Welcome" }, pane.SignServers.Single().Signs.Single().Lines.Select(l => l.Text));
+                pane.IsOverrideEnabled = true;
+                pane.SignServers.Single().Signs.Single().Override = true;
+                pane.OverrideText = "Evacuate";
+                pane.OverrideCommand.Execute(null);
+                pane.ReleaseCommand.Execute(null);
+
+                Assert.Equal(new[] { $"Activate {id} S1 Evacuate", $"Release {id} S1" },
+                    output.Sent.Where(c => c.Name == "Activate" || c.Name == "Release").Select(c => c.Name + " " + string.Join(" ", c.Arguments)));
+            }
+        }
+
         // Job 4. A first-stage alarm (F-Zn0037) is cancelled by activating F-Zn0039 on its node; an automatic silence (F-Zn0040)
         // shows until its event returns to normal.
         [Fact]

@@ -10,6 +10,7 @@ using Matrix.Common.Db;
 using Matrix.Workstation;
 using Matrix.Workstation.AdviseEvents;
 using Matrix.Workstation.StatusClasses;
+using Matrix.Workstation.ViewModels;
 using Xunit;
 using static Matrix.Tests.Workstation.WithoutUiThread;
 using AppType = Matrix.Common.Interop.LdcSharedKernel.AppType;
@@ -28,6 +29,7 @@ namespace Matrix.Tests.Workstation
         private const int Fire = 1, Hidden = 3, Trouble = 8;
         private readonly string root = Path.Combine(Path.GetTempPath(), "EventListTests-" + Guid.NewGuid());
         private readonly Aggregator aggregator = new Aggregator();
+        private readonly MatrixFileSystem fs;
         private readonly MstStatDB mstStat;
         private readonly MatrixDataCache cache;
         private readonly WorkstationData data;
@@ -37,7 +39,7 @@ namespace Matrix.Tests.Workstation
         // a hidden class, advise and trouble.
         public EventListTests()
         {
-            var fs = Installation.Create(root);
+            fs = Installation.Create(root);
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), null);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData());
@@ -232,5 +234,60 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Fire:1! Advise:2 Trouble:0", Counts());
         }
 
+        // Issue 27, job 1. Loaded as their panes load them on a new installation, the New and Acknowledged panes have the
+        // indicator and the 7 data columns; an alarm from the main list shows in New, and its acknowledged copy moves it to
+        // Acknowledged. The status class's pane is not followed: its Load subscribes on the UI thread first, and its filter is
+        // made with its WPF pane.
+        [Fact]
+        public void AnAlarmShowsInTheNewEventsPaneAndMovesToTheAcknowledgedPane()
+        {
+            var list = MainList(aggregator, data);
+            var newEvents = new NewEventsPaneViewModel(list, null, aggregator, data, cache, null);
+            var acknowledged = new AcknowledgedEventsPaneViewModel(list, null, aggregator, data, cache, null);
+            newEvents.LoadCommand.Execute(null);
+            acknowledged.LoadCommand.Execute(null);
+            Assert.Equal(new[] { null, "Point", "Reported Time", "Status", "Network", "Node", "Point Type", "Description" }, newEvents.ColumnDefinitions.Select(c => c.Header));
+            Assert.Equal(8, acknowledged.ColumnDefinitions.Count);
+
+            Publish(Ev("N1", "L1D1", 1, 1, 1));
+            Assert.Equal("L1D1", newEvents.Single().DeviceAddress);
+            Assert.Empty(acknowledged);
+
+            Publish(Ev("N1", "L1D1", 1, 1, 1, set: e => e.IsClientAcknowledged = true));
+            Assert.Empty(newEvents);
+            Assert.Equal("L1D1", acknowledged.Single().DeviceAddress);
+        }
+
+        // Issue 28, job 5. Activate on a profile of the monitoring profiles pane makes it the active profile; the cache updater
+        // then marks each event by it and the main event list keeps the monitored ones only. Profile Night leaves N2 out.
+        [Fact]
+        public void AMonitoringProfileActivatedFromThePaneFiltersTheMainList()
+        {
+            var night = new DbMonitoringProfile();
+            using (var db = new MatrixDb(Path.Combine(root, "Matrix.mdb")))
+            {
+                db.NewMonitoringProfile(ref night, "Night");
+                db.AddExclusion(night.MonitoringProfileKey, north, "N2");
+                cache.LoadMonitoringProfile(db);
+            }
+            var key = new KeyPermissions(new HardwareKey());
+            var module = new DataModule();
+            typeof(DataModule).GetProperty(nameof(DataModule.MatrixDataCache)).SetValue(module, cache);
+            var updater = Create<MatrixDataCacheUpdater>(cache, new SystemConfiguration(key, fs.LiveSystem.MatrixDataFile), aggregator, mstStat, data, null, key);
+            var list = MainList(aggregator, data);
+            aggregator.GetEvent<EventMonitoringUpdateEvent>().Subscribe(e => Call(list, "OnEventMonitoringUpdate", e));
+            var service = new UserMonitoringProfileService(aggregator, data, cache);
+            var kept = Ev("N1", "L1D1", Status.PointActive, 1, 1);
+            var other = Ev("N2", "L1D1", Status.PointActive, 1, 2);
+            cache.AddEvent(kept);
+            cache.AddEvent(other);
+
+            var profile = service.GetMonitoringProfiles().Single(p => p.Id == night.MonitoringProfileKey);
+            new MonitoringProfileViewModel(profile, service, module, null).ActivateCommand.Execute(null);
+
+            Assert.Equal(night.MonitoringProfileKey, data.ActiveMonitoringProfile);
+            Assert.Equal(new[] { false }, new[] { other.IsMonitored });
+            Assert.Equal(new IEvent[] { kept }, list.MonitoredEvents);
+        }
     }
 }

@@ -176,6 +176,55 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"7 {north} N1 9 L1D2 1", $"7 {north} N1 9 L1D2 0" }, Commands(seam));
         }
 
+        // Issue 28, job 1. An equation added in the NetLogic pane (named through the prompt, its condition any off-normal state
+        // of L1D1, its action Activate on L1D2) is saved into Formulas.mdb, shown by the pane when it loads again, and, read back
+        // as NetLogicService reads the cache, evaluated: L1D1 going off-normal activates L1D2 through the client seam.
+        [Fact]
+        public void AnEquationAddedInTheNetLogicPaneIsSavedAndEvaluated()
+        {
+            NetLogicDB.Create(formulas);
+            var factory = new NetLogicCommandServiceFactory(locator, new CommandPermissions(cache, login, key));
+            var dialog = new DataInitializationTests.Double<IDialogService>((n, a) => n == "OpenTextInputPrompt" ? "Doors" : (object)null).Object;
+            // The module's NetLogicService loads the equation cache that the pane shares.
+            NetLogicEquationCache Equations()
+            {
+                var equations = new NetLogicEquationCache(new NetLogicDB(formulas));
+                equations.Load();
+                return equations;
+            }
+            NetLogicPaneViewModel Pane() => new NetLogicPaneViewModel(dialog, Equations(), new NetLogicEditorOptionCache(cache, factory, mstStat), data, null);
+
+            var pane = Pane();
+            pane.LoadCommand.Execute(null);
+            pane.AddEquationCommand.Execute(null);
+            var condition = pane.CurrentEquation.Conditions.Single();
+            condition.Network = condition.Networks.Single(n => n.Id == north);
+            condition.Node = condition.Network.Nodes.Single(n => n.Address == "N1");
+            condition.Device = condition.Node.Devices.Single(d => d.Address == "L1D1");
+            condition.OffnormalStatus = condition.OffnormalStatuses.Single(s => s.IsAny);
+            pane.CurrentEquation.AddOutputCommand.Execute(null);
+            var output = pane.CurrentEquation.Outputs.Single();
+            output.Device = output.Devices.Single(d => d.Address == "L1D2");
+            Assert.Equal("Activate", output.Action.Name);
+            pane.SaveCommand.Execute(null);
+
+            var reloaded = Pane();
+            reloaded.LoadCommand.Execute(null);
+            Assert.Equal("Doors", reloaded.Equations.Single().Name);
+            var saved = Equations();
+            var configuration = new NetLogicConfiguration(new SystemConfiguration(key, fs.LiveSystem.MatrixDataFile), cache, data);
+            var client = new NetLogicClient(cache, configuration);
+            var seam = new Seam();
+            typeof(NetLogicClient).GetField("<Client>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, seam);
+            var evaluator = new NetLogicEvaluator(client, factory, logger, configuration);
+            evaluator.EvaluateEquations(saved.ToList());
+            seam.Deliver(new EvntPlStructEvent { Addr = new EvntPlStructAddr { Net = north, Node = "N1", Point = "L1D1" }, Status = new EvntPlStructStatus { Num = 3 } });
+            seam.Service();
+            evaluator.EvaluateEquations(saved.ToList());
+
+            Assert.Equal(new[] { $"7 {north} N1 9 L1D2 0" }, Commands(seam));
+        }
+
         // Job 5. Loading the explorer sends the root tree request that IxdaRenMessageWriter writes (marker, the root id, packet 1,
         // type tree) to the node; the reply read by IxdaRenMessageReader lists its objects, named with the node at the root, a
         // sub-tree object waiting to load.

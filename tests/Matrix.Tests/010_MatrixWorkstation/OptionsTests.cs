@@ -152,5 +152,27 @@ namespace Matrix.Tests.Workstation
             Assert.Empty(cache.Events);
         }
 
+        // Issue 27, job 4. The user-feature and automatic-printing groups save to WsConfig and a new load reads the values back.
+        [Fact]
+        public void EachOptionsGroupSavesAndReadsBack()
+        {
+            var user = new UserFeatureOptionsGroupViewModel(Dialog(), cache, Data(), key);
+            user.Load();
+            user.UserResponse1 = "Checked";
+            user.InactivityTimeout = 7;
+            Assert.True(user.Save());
+            var print = new AutomaticPrintingOptionsGroupViewModel(Dialog(), cache, Data());
+            print.Load();
+            print.IsFloorplanPrinted = true;
+            print.PageOrientation = PageOrientationForPrinting.Portrait;
+            Assert.True(print.Save());
+
+            var userBack = new UserFeatureOptionsGroupViewModel(Dialog(), cache, Data(), key);
+            userBack.Load();
+            Assert.Equal(("Checked", 7), (userBack.UserResponse1, userBack.InactivityTimeout));
+            var printBack = new AutomaticPrintingOptionsGroupViewModel(Dialog(), cache, Data());
+            printBack.Load();
+            Assert.Equal((true, PageOrientationForPrinting.Portrait), (printBack.IsFloorplanPrinted, printBack.PageOrientation));
+        }
     }
 }

@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows;
 using Matrix.Common;
@@ -17,9 +18,12 @@ using Matrix.Common.Ui.Views;
 using Matrix.Tests.ConfigurationTool;
 using Matrix.Workstation;
 using Matrix.Workstation.Client;
+using Matrix.Workstation.Commands;
 using Matrix.Workstation.History;
+using Matrix.Workstation.History.ViewModels;
 using Matrix.Workstation.Users;
 using Matrix.Workstation.ViewModels;
+using Matrix.Workstation.Views;
 using Xunit;
 using AppType = Matrix.Common.Interop.LdcSharedKernel.AppType;
 using Seam = Matrix.Common.Client;
@@ -29,7 +33,8 @@ namespace Matrix.Tests.Workstation
     // Issue 15, jobs 4 and 5 below the WPF windows and panes (which can't load under Mono): walk test, linked media, the device
     // popup and context menu, the security log; the system and NFN explorer lists and event audio. The system: network 1 (Site)
     // and 2 (North, an NFN gateway network at 10.0.0.5) with node N001 and its device L1D1, which links a picture and a message
-    // for the fire status class.
+    // for the fire status class; the screen Lobby with the background picture lobby.png. Issue 27's device menu and floor plan
+    // are followed here too.
     [Collection("MatrixApplication")]
     public sealed class PopupAndExplorerTests : IDisposable
     {
@@ -42,6 +47,7 @@ namespace Matrix.Tests.Workstation
         private readonly MatrixDataCache cache;
         private readonly WorkstationData data;
         private readonly Device device;
+        private readonly int lobby;
         private readonly StatusClass fire = new StatusClass(new DbStatusClass { StatusClassNum = 1, Description = "Fire", Color = 255, SoundFile = "fire.wav" });
         private ClientTransport transport;
 
@@ -66,6 +72,9 @@ namespace Matrix.Tests.Workstation
                 var link = new DbDeviceLink();
                 db.NewDeviceLink(ref link, 2, "N001", "L1D1", 1, DbIconLinkTypeEnum.Image, "lobby.png", false);
                 db.NewDeviceLink(ref link, 2, "N001", "L1D1", 1, DbIconLinkTypeEnum.AudibleMessage, "evacuate.wav", true);
+                var screen = new DbScreen();
+                db.NewScreen(ref screen, DbScreen.HomeScreenId, 0, "Lobby", "lobby.png", "");
+                lobby = screen.ScreenKey;
                 cache.Load(db);
             }
             device = (Device)cache.GetDevice(Device.GetKey(2, "N001", "L1D1"));
@@ -253,6 +262,39 @@ namespace Matrix.Tests.Workstation
             }
         }
 
+        // Issue 27, job 2. The menu of an event row (its Context, from the factory with the parts EventListModule gives it) offers
+        // L1D1's plug-in commands (node type 9's NFN.cfg) beside its linked media: Activate needs the control licence, which the
+        // test's key lacks; the NFN explorer item is an application. Panes open through the dock, whose WPF types Mono lacks:
+        // the device history hands the history pane's view model (before its Load, which needs no other part for this) L1D1 as
+        // its filter, then stops at the dock, and the explorer item, enabled, goes to the dock.
+        [Fact]
+        public void TheDeviceMenuOffersItsCommandsTheDevicesHistoryAndTheNfnExplorer()
+        {
+            using (var mst = new DaoDatabase(fs.Applications.MstStatDbFile))
+                mst.ExecuteNonQuery("INSERT INTO [NodeType] ([Id], [Name], [AppName]) VALUES (9, 'Panel', 'NFN')");
+            Directory.CreateDirectory(fs.Applications.PlugInFileDirectory);
+            File.WriteAllLines(Path.Combine(fs.Applications.PlugInFileDirectory, "NFN.cfg"),
+                new[] { "ApplicationName=NFNEX", "[1]", "Name=Activate", "CommandId=7", "[2]", "Name=NFN Explorer", "Application=1" });
+            var dock = new ModularView(new ContentPaneCatalog());
+            var history = (HistoryPaneViewModel)FormatterServices.GetUninitializedObject(typeof(HistoryPaneViewModel));
+            var audio = new NfnAudioSystem(cache, new SystemConfiguration(permissions, fs.LiveSystem.MatrixDataFile), aggregator, permissions);
+            var factory = new DeviceContextMenuViewModelFactory(data, login, cache, fs, new DeviceCommandAccessor(new CommandFileLocator(fs, mstStat), new CommandPermissions(cache, login, permissions)),
+                audio, permissions, null, null, dock, null, null, new DeviceHistoryRequest(dock, new Lazy<HistoryPaneViewModel>(() => history)), null,
+                new Lazy<NfnExplorerPaneViewModel>(() => new NfnExplorerPaneViewModel(null, null, login, null, aggregator, cache, null, null, permissions)), null, null);
+            var pane = new NewEventsPaneViewModel(EventListTests.MainList(aggregator, data), factory, aggregator, data, cache, null);
+            pane.LoadCommand.Execute(null);
+            aggregator.Publish(new EventUpdateEvent(FireEvent()));
+            var menu = pane.Single().Context;
+
+            Assert.Equal(new[] { "Activate (Not Available)", "NFN Explorer" }, menu.PanelCommands.Select(c => c.Name));
+            Assert.IsType<TypeLoadException>(Record.Exception(() => menu.DeviceHistoryCommand.Execute(null)));
+            var filter = (DeviceAddress)typeof(HistoryPaneViewModel).GetProperty("DeviceFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(history);
+            Assert.Equal((2, "N001", "L1D1"), (filter.Network, filter.Node, filter.Device));
+            var explorer = Assert.IsType<PanelApplicationCommand>(menu.PanelCommands.Last());
+            Assert.True(explorer.CanExecute(null));
+            Assert.IsType<TypeLoadException>(Record.Exception(() => explorer.Execute(null)));
+        }
+
         // Job 4, security log. The Configuration Tool's log (SecurityLogDB writes it) delivered with the system is read into the
         // pane's rows by a user with the security-log right; a user without it, or a system without the file, gets no rows.
         [Fact]
@@ -402,6 +444,18 @@ namespace Matrix.Tests.Workstation
             }
         }
 
+        // Issue 27, job 3. A screen loads into the floor plan as its UI subscription to the selected screen does it: the picture
+        // the screen names and its drawing (Screen<id>.draw), found under the live system folder, are the files
+        // FloorplanPane.xaml binds to the control's BackgroundSource and DrawingSource.
+        [Fact]
+        public void AScreensBackgroundPictureAndDrawingGoToTheFloorPlan()
+        {
+            var picture = Touch(fs.LiveSystem.Backgrounds.GetFile("lobby.png"));
+            var drawing = Touch(fs.LiveSystem.BackgroundObjects.GetFile($"Screen{lobby}.draw"));
+            var floorplan = new FloorplanViewModel(cache, fs, null, aggregator, data, null, null, null, null, null, null, null, null);
+            WithoutUiThread.Call(floorplan, "OnScreenSelectionChanged", lobby);
+            Assert.Equal((picture, drawing), (floorplan.Screen.BackgroundFile, floorplan.Screen.BackgroundElementsFile));
+        }
 
         private sealed class Printer : IPrinterLogger
         {

@@ -30,6 +30,8 @@ namespace Matrix.Tests.Workstation
         private readonly string root = Path.Combine(Path.GetTempPath(), "SmokeControlWorkstationTests-" + Guid.NewGuid());
         private readonly Aggregator aggregator = new Aggregator();
         private readonly Login login = new Login();
+        private readonly KeyPermissions key = new KeyPermissions(new HardwareKey());
+        private readonly MatrixFileSystem fs;
         private readonly MstStatDB mstStat;
         private readonly MatrixDataCache cache;
         private readonly WorkstationData data;
@@ -46,14 +48,13 @@ namespace Matrix.Tests.Workstation
         public SmokeControlWorkstationTests()
         {
             MatrixApplication.RootPath = root;
-            var fs = new MatrixFileSystem();
+            fs = new MatrixFileSystem();
             Directory.CreateDirectory(fs.Applications.Directory);
             Directory.CreateDirectory(Path.GetDirectoryName(fs.LiveSystem.MatrixDbFile));
             MatrixDb.Create(fs.LiveSystem.MatrixDbFile);
             MstStatDB.Create(fs.Applications.MstStatDbFile);
             WorkstationDB.Create(fs.Applications.WorkstationDbTemplateFile);
             WorkstationDataInitializer.Run(fs);
-            var key = new KeyPermissions(new HardwareKey());
             data = new WorkstationData(new WsConfigFile(fs.LiveData.WsConfigFile), new WorkstationDB(fs.LiveData.WorkstationDbFile), key);
             mstStat = new MstStatDB(fs.Applications.MstStatDbFile);
             cache = new MatrixDataCache(mstStat, new MatrixData { SmokeControlTimeout = 1 });
@@ -119,6 +120,16 @@ namespace Matrix.Tests.Workstation
             Point("M3").AssignedSCSIDevices.Add(Point("O1"));
         }
 
+        // Runs what an async-void command posts, keeping what it throws: the step after the panel commands publishes through
+        // Application.Current.Dispatcher, which no WPF application provides under the tests.
+        private sealed class PostedInline : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try { d(state); } catch (Exception) { }
+            }
+        }
+
         private void Publish(string device, int status, bool offnormal = true, bool deleted = false) =>
             aggregator.Publish(new EventUpdateEvent(new Event((Device)Point(device), status) { IsOffnormal = offnormal, IsDeleted = deleted }));
 
@@ -148,6 +159,29 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"{north} N1 K1 255", $"{north} N1 K1 0" }, Sent("Activate", 0, 1, 2, 3));
             Assert.Equal(new[] { "Command 'Smoke Control Activate' sent by user Ann", "Command 'Smoke Control Deactivate' sent by user Ann" },
                 Records().Select(r => r.ActionDescription));
+        }
+
+        // Issue 28, job 3. The On radio button of the fan's widget (schematic and operations panes) runs the widget's command
+        // with Switch2Command: the commander's manual-on command releases C3 and activates C2 through the seam.
+        [Fact]
+        public void TheWidgetsOnButtonSwitchesTheFanThroughTheSeam()
+        {
+            Point("F1").SmokeControlDevice = new SmokeControlDevices { Switch2ControlDevice = Point("C2"), Switch3ControlDevice = Point("C3"), Switch2Text = "On", Switch3Text = "Off" };
+            var module = new DataModule();
+            typeof(DataModule).GetProperty(nameof(DataModule.MatrixDataCache)).SetValue(module, cache);
+            typeof(DataModule).GetProperty(nameof(DataModule.WorkstationData)).SetValue(module, data);
+            typeof(DataModule).GetProperty(nameof(DataModule.MatrixFileSystem)).SetValue(module, fs);
+            var state = new SmokeControlControlState(cache, data, aggregator);
+            var commander = new SmokeControlCommander(module, new LogClientController(transport, new CommandLogger(logger, cache), login), key, login, aggregator, state);
+            var widget = new SmokeControlWidgetViewModel(fs, cache, new LogClientController(transport, new CommandLogger(logger, cache), login), aggregator, Point("F1"), true, commander);
+
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new PostedInline());
+            try { widget.SmokeControlOperationCommand.Execute(SmokeControlDeviceMode.Switch2Command); }
+            finally { SynchronizationContext.SetSynchronizationContext(context); }
+
+            WaitFor(() => Sent("Activate").Length == 2);
+            Assert.Equal(new[] { $"{north} N1 C3 0", $"{north} N1 C2 255" }, Sent("Activate", 0, 1, 2, 3));
         }
 
         // Job 3. A command left unverified past the timeout raises one trouble event of the icon's verification timer (the

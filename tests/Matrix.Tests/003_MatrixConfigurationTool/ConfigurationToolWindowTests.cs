@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using Matrix.Common;
 using Matrix.Common.Db;
 using Matrix.Common.Interop.LdcSharedKernel;
@@ -12,21 +13,24 @@ using Xunit;
 
 namespace Matrix.Tests.ConfigurationTool
 {
-    // The main window's view model over a system of Home, node 001 with points L1D1, L1D2 and fan L1D3, and
-    // building Tower (floor F1, column Fans); the dialogs are played as a user would through their view models.
+    // The main window's view model and its trees (issues 24 and 25) over a system of Home > Floor 1 > Room, node 001 with
+    // points L1D1, L1D2 and fan L1D3, and building Tower (floor F1, column Fans); the dialogs are played as a user would
+    // through their view models, answer Yes and give Floor 1 where a screen is asked for.
     [Collection("MatrixApplication")]
-    public sealed class BackgroundImportAndMergeTests : IDisposable
+    public sealed class ConfigurationToolWindowTests : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "BackgroundImportAndMergeTests-" + Guid.NewGuid());
+        private readonly string root = Path.Combine(Path.GetTempPath(), "ConfigurationToolWindowTests-" + Guid.NewGuid());
         private readonly MatrixFileSystem fs;
         private readonly DataStore store;
         private readonly ConfigurationToolWindowViewModel vm;
         private readonly List<string> missing = new List<string>();
         private readonly IDialogService dialogs;
+        private readonly int floor1;
+        private readonly int room;
         private string background;
         private IFile picked;
 
-        public BackgroundImportAndMergeTests()
+        public ConfigurationToolWindowTests()
         {
             MatrixApplication.RootPath = root;
             fs = new MatrixFileSystem();
@@ -45,6 +49,8 @@ namespace Matrix.Tests.ConfigurationTool
             Db.NewDevice(ref device, net.NetworkNum, "001", "L1D1", "Smoke", 5, 0, "");
             Db.NewDevice(ref device, net.NetworkNum, "001", "L1D2", "Smoke", 5, 0, "");
             Db.NewDevice(ref device, net.NetworkNum, "001", "L1D3", "Fan 1", DeviceType.SmokeControl_Fan, 0, "");
+            floor1 = NewScreen(DbScreen.HomeScreenId, "Floor 1");
+            room = NewScreen(floor1, "Room");
             var building = new DbBuildingDetails();
             Db.BuildingDetailsNew(ref building, 1, 0, "Tower");
             var floor = new DbFloorMapping();
@@ -57,6 +63,11 @@ namespace Matrix.Tests.ConfigurationTool
             {
                 switch (name)
                 {
+                    case nameof(IDialogService.YesNo):
+                        return true;
+                    case nameof(IDialogService.GetScreen):
+                        Db.GetScreen(out DbScreen chosen, floor1);
+                        return chosen;
                     case nameof(IDialogService.AddScreen):
                         var screen = new ScreenViewModel(null, store, dialogs, locator, KeyEnumBrand.Default, (int)args[3], (int)args[4], (string)args[5]);
                         screen.Name.Value = "Floor 2";
@@ -103,7 +114,29 @@ namespace Matrix.Tests.ConfigurationTool
 
         private FloorplanScreenViewModel Home => vm.ScreenTree.Screens[0];
 
-        // Job 1: a screen added with a drawing whose texts name L1D1, 001.L1D2 and the unknown L1D9.
+        private int NewScreen(int parent, string name)
+        {
+            var screen = new DbScreen();
+            Db.NewScreen(ref screen, parent, 0, name, "", "");
+            return screen.ScreenKey;
+        }
+
+        private int Place(int screenKey, string caption, int navigationScreenKey)
+        {
+            var icon = new DbIcon();
+            Db.NewIcon(ref icon, "", caption, 0, navigationScreenKey, 0, 0, 0, 0);
+            var iconScreen = new DbIconScreen();
+            Db.NewIconScreen(ref iconScreen, icon.IconKey, screenKey, 20, 20, 5, 5);
+            return icon.IconKey;
+        }
+
+        private bool IconExists(int iconKey)
+        {
+            var icon = new DbIcon();
+            return Db.GetIcon(ref icon, iconKey);
+        }
+
+        // Issue 25, job 1: a screen added with a drawing whose texts name L1D1, 001.L1D2 and the unknown L1D9.
         [Fact]
         public void DevicesNamedOnABackgroundDrawingArePlacedOnTheNewScreenAndTheUnknownReportedMissing()
         {
@@ -127,7 +160,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal(new[] { "L1D9" }, missing);
         }
 
-        // Job 2
+        // Issue 25, job 2
         [Fact]
         public void ABackgroundPickedOutsideTheSystemIsCopiedIntoIt()
         {
@@ -144,7 +177,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal("outside.png", home.BackgroundImage);
         }
 
-        // Job 3
+        // Issue 25, job 3
         [Fact]
         public void TheToolbarsSmokeControlIconIsLinkedToTheChosenDeviceAndPlacedOnTheSchematics()
         {
@@ -157,7 +190,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal((fan.DeviceKey, Db.FloorMappingGetList().Single().ID), (placement.DeviceID, placement.FloorID));
         }
 
-        // Job 4: the source's network comes in under a new number, so the macro's device must be mapped.
+        // Issue 25, job 4: the source's network comes in under a new number, so the macro's device must be mapped.
         [Fact]
         public void AMergedMacroKeepsItsOptionsConfirmationAndGroupAndAMergedUserItsPermissions()
         {
@@ -199,6 +232,76 @@ namespace Matrix.Tests.ConfigurationTool
                 Assert.Equal((north.NetworkNum, "N1", "L1M1", 3), (option.NetworkNum, option.NodeAddress, option.PointAddress, option.MacroAction));
                 Assert.Equal(0x15, db.GetUserList().ToList().Single(u => u.FirstName == "Ann").SecurityOptions);
             }
+        }
+
+        // Issue 24, job 2: the tree's menu deletes Floor 1 with Room, their labels and Home's link to Floor 1;
+        // the home screen is not offered for deletion.
+        [Fact]
+        public void AScreenDeletedFromTheTreesMenuTakesItsSubtreeIconsAndTheLinksToIt()
+        {
+            var label = Place(room, "Exit", 0);
+            var link = Place(DbScreen.HomeScreenId, "To Floor 1", floor1);
+            vm.LoadCommand.Execute(null);
+            Assert.False(vm.DeleteScreenCommand.CanExecute(Home));
+
+            vm.DeleteScreenCommand.Execute(Home.Screens.Single());
+
+            Assert.Empty(Home.Screens);
+            Assert.Empty(Home.Icons);
+            Assert.False(Db.GetScreen(out DbScreen _, floor1) || Db.GetScreen(out DbScreen _, room));
+            Assert.False(IconExists(label) || IconExists(link));
+            vm.LoadCommand.Execute(null);
+            Assert.Empty(Home.Icons);
+        }
+
+        // Issue 24, job 3: a point as the system tree shows it, dropped on the selected screen, is placed there
+        // and then hidden while placed points are not shown.
+        [Fact]
+        public void APointOfTheSystemTreeIsPlacedOnTheSelectedScreen()
+        {
+            var point = vm.SystemTree.VisibleNetworks.SelectMany(n => n.VisibleNodes).SelectMany(n => n.VisibleDevices).Single(d => d.Address == "L1D1");
+
+            vm.IconCreatedCommand.Execute(new IconCreationParameters("", new Rect(10, 5, 20, 20), "", userData: point.Serialize()), false);
+
+            Assert.Same(point, Assert.IsType<FloorplanDeviceIconViewModel>(Assert.Single(Home.Icons)).Device);
+            Assert.True(point.IsPlaced);
+            vm.SystemTree.IsPlacedVisible = false;
+            vm.SystemTree.UpdateDeviceIsVisible(point);
+            Assert.False(point.IsVisible);
+        }
+
+        // Issue 24, job 4: choosing Tower shows its schematic in place of the plan; choosing the screen again
+        // brings the plan back.
+        [Fact]
+        public void ChoosingABuildingShowsItsSchematicAndChoosingAScreenThePlan()
+        {
+            var schematics = vm.SmokeControlSchematics;
+
+            schematics.SelectedBuilding = Assert.Single(schematics.Buildings);
+            Assert.Equal(("Collapsed", "Visible"), (vm.FloorPlanVisibility, schematics.BuildingSchematic.BuildingVisibility));
+            Assert.Equal("F1", Assert.Single(schematics.BuildingSchematic.FloorCollection).Description);
+
+            vm.ScreenTree.SelectedScreen = Home;
+            Assert.Equal(("Visible", "Collapsed"), (vm.FloorPlanVisibility, schematics.BuildingSchematic.BuildingVisibility));
+        }
+
+        // Issue 24, job 5: a label linked to Floor 1 and to a document keeps both when it is opened again.
+        [Fact]
+        public void AnInformationLabelKeepsItsScreenAndDocumentLinks()
+        {
+            var locator = new SystemFileLocator(fs);
+            var label = new InformationLabelViewModel(null, DbScreen.HomeScreenId, Db, dialogs, locator);
+            label.SetLinkedScreenCommand.Execute(null);
+            label.Icon.Value = fs.ConfigurationSystem.Labels.GetFilePath("Caution.png");
+            label.Document.Value = fs.ConfigurationSystem.Documents.GetFilePath("plan.pdf");
+            File.WriteAllText(label.Document.Value, "plan");
+            Assert.True(label.Save());
+
+            var icon = new DbIcon();
+            Db.GetIcon(ref icon, label.Id);
+            var reopened = new InformationLabelViewModel(icon, DbScreen.HomeScreenId, Db, dialogs, locator);
+
+            Assert.Equal((floor1, "plan.pdf"), (reopened.LinkedScreen?.Value, reopened.Document.FileName));
         }
     }
 }
