@@ -286,7 +286,7 @@ namespace Matrix.Tests.Workstation
             new MonitoringProfileViewModel(profile, service, module, null).ActivateCommand.Execute(null);
 
             Assert.Equal(night.MonitoringProfileKey, data.ActiveMonitoringProfile);
-            Assert.Equal(new[] { false }, new[] { other.IsMonitored });
+            Assert.False(other.IsMonitored);
             Assert.Equal(new IEvent[] { kept }, list.MonitoredEvents);
         }
     }
