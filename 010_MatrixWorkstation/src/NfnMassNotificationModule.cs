@@ -42,7 +42,8 @@ namespace Matrix.Workstation
             }
 
             MassNotification = new NfnMassNotificationService(Modularization.EventAggregator, Data.MatrixDataCache, Data.SystemConfiguration, Data.MstStatDb);
-            Command.SystemResetCommander.AddModifier(new MassNotificationSystemResetModifier(Client.ClientTransport, MassNotification, Modularization.EventAggregator));
+            // The reset commander exists only when acknowledge follows the panel (CommandModule).
+            Command.SystemResetCommander?.AddModifier(new MassNotificationSystemResetModifier(Client.ClientTransport, MassNotification, Modularization.EventAggregator));
             MassNotification.IsFireProtectionSuppressedChange += OnIsFireProtectionSuppressedChange;
             // Copy the current value once, because the change handler only reports later changes.
             NfnAudio.NfnAudioSystem.IsFireProtectionSuppressed = MassNotification.IsFireProtectionSuppressed;

@@ -60,13 +60,13 @@ namespace Matrix.ConfigurationTool.ViewModels
             EditScreenCommand = new DelegateCommand<FloorplanScreenViewModel>(s => ScreenTree.EditScreen(s));
             // The home screen has no parent and is never deleted.
             DeleteScreenCommand = new DelegateCommand<FloorplanScreenViewModel>(s => ScreenTree.DeleteScreen(s), s => s?.Parent != null);
-            // A building chosen in the schematics tree shows its schematic in place of the plan; choosing
-            // a screen brings the plan back (FloorplanScreenTreeViewModel.SelectedScreen).
+            // A building chosen in the schematics tree shows its schematic in place of the plan; with no
+            // building chosen (a screen chosen, or the building configured) the plan is back.
             SmokeControlSchematics.PropertyChanged += (_, e) =>
             {
-                if (e.PropertyName == nameof(SmokeControlSchematics.SelectedBuilding) && SmokeControlSchematics.SelectedBuilding != null)
+                if (e.PropertyName == nameof(SmokeControlSchematics.SelectedBuilding))
                 {
-                    FloorPlanVisibility = "Collapsed";
+                    FloorPlanVisibility = SmokeControlSchematics.SelectedBuilding != null ? "Collapsed" : "Visible";
                 }
             };
             EditIconCommand = new DelegateCommand<FloorplanIconViewModel>(EditIcon);

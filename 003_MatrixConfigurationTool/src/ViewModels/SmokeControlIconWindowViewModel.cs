@@ -28,7 +28,9 @@ namespace Matrix.ConfigurationTool.ViewModels
             }
 
             var device = GetDevice(deviceId);
+            // An icon already linked keeps its device; only a new icon from the toolbar chooses one.
             var smokeControlDevices = MatrixDb.GetDeviceList().Where(d => d.DeviceType.In(DeviceType.SmokeControl_Fan, DeviceType.SmokeControl_Damper, DeviceType.SmokeControl_Operation))
+                .Where(d => deviceId == 0 || d.DeviceKey == deviceId)
                 .Select(d => new NamedValueViewModel(d.DeviceKey, $"{d.NodeAddress} {d.Address} {d.Description}")).ToList();
             Device = new SingleSelectionViewModel<NamedValueViewModel>(smokeControlDevices.FirstOrDefault(d => d.Value == deviceId), smokeControlDevices);
             var placement = MatrixDb.SmokeControlDeviceGetList().FirstOrDefault(d => d.DeviceID == deviceId);

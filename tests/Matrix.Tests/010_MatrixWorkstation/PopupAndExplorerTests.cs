@@ -329,24 +329,21 @@ namespace Matrix.Tests.Workstation
             Assert.True(DateTime.TryParse(pane.SecurityLogsCollection[0].TimeStamp, out _));
         }
 
-        // Job 5, system explorer. The lists as the explorer pane (a cycle file) builds them: networks above 1 by name, each with
-        // its gateway list; a gateway, when selected, shows its address and the connections that the client has to it (same
-        // network and address), read anew at each selection.
+        // Job 5, system explorer (issue 27, job 5: its pane's Load). Networks above 1 by name, each with its gateway and node
+        // lists, then the clients; a gateway, when selected, shows its address and the connections that the client has to it
+        // (same network and address), read anew at each selection.
         [Fact]
         public void TheSystemExplorerListsTheNetworksGatewaysAndTheirConnections()
         {
             var client = Seam.FromHandle(Transport().GetHandle());
-            var networks = new SystemExplorerNetworkListViewModel();
-            foreach (var n in cache.Networks.Where(n => n.Address > 1).OrderBy(n => n.Name))
-            {
-                var network = new SystemExplorerNetworkViewModel(n);
-                var gateways = new SystemExplorerGatewayListViewModel();
-                gateways.Children.AddRange(n.Gateways.Select(g => new SystemExplorerGatewayViewModel(g, transport)));
-                network.Children.Add(gateways);
-                networks.Children.Add(network);
-            }
-            var north = (SystemExplorerNetworkViewModel)networks.Children.Single();
-            var gateway = (SystemExplorerGatewayViewModel)north.Children.Single().Children.Single();
+            var pane = new SystemExplorerPaneViewModel(cache, transport, mstStat, data, aggregator, null, new SystemExplorerViewPermission(login));
+            pane.LoadCommand.Execute(null);
+            Assert.IsType<SystemExplorerClientListViewModel>(pane.SystemExplorerObjects.Last());
+            var north = (SystemExplorerNetworkViewModel)pane.SystemExplorerObjects.First().Children.Single();
+            var node = (SystemExplorerNodeViewModel)north.Children.Last().Children.Single();
+            node.IsSelected = true;
+            Assert.Equal("Lobby smoke", node.Devices.Single().Description);
+            var gateway = (SystemExplorerGatewayViewModel)north.Children.First().Children.Single();
             north.IsSelected = true;
             Assert.Equal(new[] { "North", "North" }, north.Properties.Select(p => p.Value).Take(1).Concat(new[] { north.Name }));
 
