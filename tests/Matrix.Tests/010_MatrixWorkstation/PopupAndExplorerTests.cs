@@ -75,6 +75,12 @@ namespace Matrix.Tests.Workstation
                 var screen = new DbScreen();
                 db.NewScreen(ref screen, DbScreen.HomeScreenId, 0, "Lobby", "lobby.png", "");
                 lobby = screen.ScreenKey;
+                var icon = new DbIcon();
+                db.NewIcon(ref icon, "", "L1D1", 0, 0, 0, 0, 0, 0);
+                var deviceIcon = new DbDeviceIcon();
+                db.NewDeviceIcon(ref deviceIcon, icon.IconKey, 2, "N001", "L1D1");
+                var placed = new DbIconScreen();
+                db.NewIconScreen(ref placed, icon.IconKey, lobby, 10, 10, 5, 5);
                 cache.Load(db);
             }
             device = (Device)cache.GetDevice(Device.GetKey(2, "N001", "L1D1"));
@@ -262,9 +268,9 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Issue 27, job 2. The menu of an event row (its Context, from the factory with the parts EventListModule gives it) offers
-        // L1D1's plug-in commands (node type 9's NFN.cfg) beside its linked media: Activate needs the control licence, which the
-        // test's key lacks; the NFN explorer item is an application. Panes open through the dock, whose WPF types Mono lacks:
+        // Issue 27, job 2. The menu of an event row and of the device's icon on the floor plan (their Context, from the factory
+        // with the parts EventListModule gives it) offers L1D1's plug-in commands (node type 9's NFN.cfg) beside its linked
+        // media: Activate needs the control licence, which the test's key lacks; the NFN explorer item is an application. Panes open through the dock, whose WPF types Mono lacks:
         // the device history hands the history pane's view model (before its Load, which needs no other part for this) L1D1 as
         // its filter, then stops at the dock, and the explorer item, enabled, goes to the dock.
         [Fact]
@@ -285,8 +291,12 @@ namespace Matrix.Tests.Workstation
             pane.LoadCommand.Execute(null);
             aggregator.Publish(new EventUpdateEvent(FireEvent()));
             var menu = pane.Single().Context;
+            var floorplan = new FloorplanViewModel(cache, fs, null, aggregator, data, null, null, factory, null, null, null, null, null);
+            WithoutUiThread.Call(floorplan, "OnScreenSelectionChanged", lobby);
+            floorplan.IconContextCommand.Execute(floorplan.Screen.Icons.Single());
 
             Assert.Equal(new[] { "Activate (Not Available)", "NFN Explorer" }, menu.PanelCommands.Select(c => c.Name));
+            Assert.Equal(menu.PanelCommands.Select(c => c.Name), floorplan.Context.PanelCommands.Select(c => c.Name));
             Assert.IsType<TypeLoadException>(Record.Exception(() => menu.DeviceHistoryCommand.Execute(null)));
             var filter = (DeviceAddress)typeof(HistoryPaneViewModel).GetProperty("DeviceFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(history);
             Assert.Equal((2, "N001", "L1D1"), (filter.Network, filter.Node, filter.Device));

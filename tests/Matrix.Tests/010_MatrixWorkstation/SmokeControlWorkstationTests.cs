@@ -161,27 +161,31 @@ namespace Matrix.Tests.Workstation
                 Records().Select(r => r.ActionDescription));
         }
 
-        // Issue 28, job 3. The On radio button of the fan's widget (schematic and operations panes) runs the widget's command
-        // with Switch2Command: the commander's manual-on command releases C3 and activates C2 through the seam.
+        // Issue 28, job 3. A switch button of the operation's widget (the operations pane) runs the widget's command with
+        // Switch2Command: the commander's operation command releases the other switches' points (C3, C4) and activates C2
+        // through the seam.
         [Fact]
-        public void TheWidgetsOnButtonSwitchesTheFanThroughTheSeam()
+        public void TheOperationWidgetsSwitchButtonCommandsTheOperationThroughTheSeam()
         {
-            Point("F1").SmokeControlDevice = new SmokeControlDevices { Switch2ControlDevice = Point("C2"), Switch3ControlDevice = Point("C3"), Switch2Text = "On", Switch3Text = "Off" };
+            Point("O1").SmokeControlDevice = new SmokeControlDevices
+            {
+                Switch2ControlDevice = Point("C2"), Switch3ControlDevice = Point("C3"), Switch4ControlDevice = Point("C4"), Switch2Text = "Purge", Switch3Text = "Exhaust", Switch4Text = "Off"
+            };
             var module = new DataModule();
             typeof(DataModule).GetProperty(nameof(DataModule.MatrixDataCache)).SetValue(module, cache);
             typeof(DataModule).GetProperty(nameof(DataModule.WorkstationData)).SetValue(module, data);
             typeof(DataModule).GetProperty(nameof(DataModule.MatrixFileSystem)).SetValue(module, fs);
             var state = new SmokeControlControlState(cache, data, aggregator);
             var commander = new SmokeControlCommander(module, new LogClientController(transport, new CommandLogger(logger, cache), login), key, login, aggregator, state);
-            var widget = new SmokeControlWidgetViewModel(fs, cache, new LogClientController(transport, new CommandLogger(logger, cache), login), aggregator, Point("F1"), true, commander);
+            var widget = new SmokeControlWidgetViewModel(fs, cache, new LogClientController(transport, new CommandLogger(logger, cache), login), aggregator, Point("O1"), true, commander);
 
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new PostedInline());
             try { widget.SmokeControlOperationCommand.Execute(SmokeControlDeviceMode.Switch2Command); }
             finally { SynchronizationContext.SetSynchronizationContext(context); }
 
-            WaitFor(() => Sent("Activate").Length == 2);
-            Assert.Equal(new[] { $"{north} N1 C3 0", $"{north} N1 C2 255" }, Sent("Activate", 0, 1, 2, 3));
+            WaitFor(() => Sent("Activate").Length == 3);
+            Assert.Equal(new[] { $"{north} N1 C3 0", $"{north} N1 C4 0", $"{north} N1 C2 255" }, Sent("Activate", 0, 1, 2, 3));
         }
 
         // Job 3. A command left unverified past the timeout raises one trouble event of the icon's verification timer (the
