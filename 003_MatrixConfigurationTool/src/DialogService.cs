@@ -414,7 +414,7 @@ namespace Matrix.ConfigurationTool
             wnd.Owner = System.Windows.Application.Current.MainWindow?.IsVisible == true ? System.Windows.Application.Current.MainWindow : null;
             wnd.ShowDialog();
 
-            return textInputViewModel.Text;
+            return textInputViewModel.IsSaved ? textInputViewModel.Text : null;
         }
 
         public string GetMatrixDatabase()

@@ -39,6 +39,14 @@ namespace Matrix.ConfigurationTool
             }
         }
 
+        /// <summary>
+        /// The point's menu edits it, placed or not.
+        /// </summary>
+        private void OnDevicePropertiesClick(object sender, RoutedEventArgs e)
+        {
+            (DataContext as FloorplanSystemViewModel)?.EditDevice(((FrameworkElement)sender).DataContext as FloorplanDeviceViewModel);
+        }
+
         private void OnTreePreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             DragStartPosition = null;

@@ -14,12 +14,13 @@ namespace Matrix.ConfigurationTool.DatabaseEditor {
 			// The window is owned by the main window, so it stays above it.
 			Owner = Application.Current.MainWindow;
 			DataContext = viewModel;
-			InitializeComponent();
 
+			// Made before the window's bindings read them.
 			CopyCommand = new DelegateCommand( Copy, CanCopy );
 			PasteCommand = new DelegateCommand( () => UpdateSelectionCommand( viewModel.PasteCommand ), CanPaste );
 			FilterByCommand = new DelegateCommand( () => UpdateSelectionCommand( ViewModel.FilterByCommand ) );
 			FilterExcludingCommand = new DelegateCommand( () => UpdateSelectionCommand( ViewModel.FilterExcludingCommand ) );
+			InitializeComponent();
 		}
 
 		private DatabaseEditorViewModel ViewModel

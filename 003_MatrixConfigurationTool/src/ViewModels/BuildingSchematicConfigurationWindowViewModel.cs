@@ -298,9 +298,8 @@ namespace Matrix.ConfigurationTool.ViewModels
             {
                 ObservableCollection<BuildingSchematic> bsList = new ObservableCollection<BuildingSchematic>();
                 int selectedBuildingSchematicID = BuildingSchematics.Value.ID;
-                // This cast assumes Values is an ObservableCollection. It throws if Values holds
-                // some other list type.
-                bsList = (ObservableCollection<BuildingSchematic>)BuildingSchematics.Values;
+                // The buildings themselves, which the label is written to.
+                bsList = new ObservableCollection<BuildingSchematic>(BuildingSchematics.Values);
 
                 // Stored buildings are found by ID. New buildings all share ID 0, so they are
                 // found by their position in the list instead.

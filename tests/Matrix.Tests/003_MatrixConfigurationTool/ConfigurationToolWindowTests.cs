@@ -270,8 +270,8 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.False(point.IsVisible);
         }
 
-        // Issue 24, job 4: choosing Tower shows its schematic in place of the plan; choosing the screen again
-        // brings the plan back.
+        // Issue 24, job 4: choosing Tower shows its schematic in place of the plan; no building chosen (as configuring it
+        // leaves it) or choosing the screen again brings the plan back.
         [Fact]
         public void ChoosingABuildingShowsItsSchematicAndChoosingAScreenThePlan()
         {
@@ -280,7 +280,10 @@ namespace Matrix.Tests.ConfigurationTool
             schematics.SelectedBuilding = Assert.Single(schematics.Buildings);
             Assert.Equal(("Collapsed", "Visible"), (vm.FloorPlanVisibility, schematics.BuildingSchematic.BuildingVisibility));
             Assert.Equal("F1", Assert.Single(schematics.BuildingSchematic.FloorCollection).Description);
+            schematics.SelectedBuilding = null;
+            Assert.Equal("Visible", vm.FloorPlanVisibility);
 
+            schematics.SelectedBuilding = schematics.Buildings.Single();
             vm.ScreenTree.SelectedScreen = Home;
             Assert.Equal(("Visible", "Collapsed"), (vm.FloorPlanVisibility, schematics.BuildingSchematic.BuildingVisibility));
         }
