@@ -270,9 +270,10 @@ namespace Matrix.Tests.Workstation
 
         // Issue 27, job 2. The menu of an event row and of the device's icon on the floor plan (their Context, from the factory
         // with the parts EventListModule gives it) offers L1D1's plug-in commands (node type 9's NFN.cfg) beside its linked
-        // media: Activate needs the control licence, which the test's key lacks; the NFN explorer item is an application. Panes open through the dock, whose WPF types Mono lacks:
-        // the device history hands the history pane's view model (before its Load, which needs no other part for this) L1D1 as
-        // its filter, then stops at the dock, and the explorer item, enabled, goes to the dock.
+        // media: Activate needs the control licence, which the test's key lacks; the NFN explorer item is an application.
+        // Panes open through the dock, whose WPF types Mono lacks: the device history hands the history pane's view model
+        // (before its Load, which needs no other part for this) L1D1 as its filter, then stops at the dock, and the explorer
+        // item, enabled, goes to the dock.
         [Fact]
         public void TheDeviceMenuOffersItsCommandsTheDevicesHistoryAndTheNfnExplorer()
         {
