@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Matrix.Common.Ui.Helpers;
-using Matrix.ConfigurationTool.Modularization.SmokeControl;
 using Matrix.ConfigurationTool.ViewModels;
 using Matrix.ConfigurationTool.Views;
 using Point = System.Windows.Point;
@@ -116,11 +115,6 @@ namespace Matrix.ConfigurationTool {
         }
 
         private void SchematicsTree_ContextMenuOpening( object sender, ContextMenuEventArgs e ) {
-        }
-
-        // The buildings and the floors of the chosen one, in a window over the main window.
-        private void OnSchematicConfigurationClick( object sender, RoutedEventArgs e ) {
-            new SmokeControlSchematicConfiguration( (SmokeControlSchematicsControlViewModel) DataContext ) { Owner = Window.GetWindow( this ) }.ShowDialog();
         }
     }
 }

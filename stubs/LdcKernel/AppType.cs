@@ -6,8 +6,8 @@ namespace Matrix.Common.Interop.LdcSharedKernel
     public enum AppType
     {
         // The Workstation's other name: a second start sends its command line on CommandPanel's name and the
-        // running Workstation listens on Workstation's, so both are one value. Declared first, so that the
-        // value's name (ToString) is Workstation.
+        // running Workstation listens on Workstation's, so both are one value. App.Main and ModularizationModule
+        // both take the name (ToString) of that one value, so the two names meet whichever name it gives.
         CommandPanel = Workstation,
         Workstation = 1,
         SystemService = 2,

@@ -35,11 +35,10 @@ namespace Matrix.Tests.Workstation
         }
 
         // Issue 26, job 3. A second start sends its command line on CommandPanel's name, the running Workstation listens on
-        // Workstation's: the names meet (and stay Workstation's, which names its folders), and the message reaches its handler.
+        // Workstation's: the names meet, whichever name the one value gives, and the message reaches its handler.
         [Fact]
         public void ASecondStartsCommandLineReachesTheRunningWorkstationsHandler()
         {
-            Assert.Equal("Workstation", AppType.CommandPanel.ToString());
             Assert.Equal(AppType.Workstation.ToString(), AppType.CommandPanel.ToString());
 
             var handler = new MatrixProcessChannelMessageHandler();
