@@ -508,6 +508,8 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
 
           updater.MoveNext();
         }
+
+        updater.EndUpdate();
       }
     }
   }
