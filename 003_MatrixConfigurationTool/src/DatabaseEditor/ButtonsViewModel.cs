@@ -56,6 +56,7 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
 
                     updater.MoveNext();
                 }
+                updater.EndUpdate();
 
                 updater.BeginUpdate("IconScreen");
                 while (!updater.IsEndOfFile)
@@ -75,6 +76,7 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
 
                     updater.MoveNext();
                 }
+                updater.EndUpdate();
             }
         }
     }

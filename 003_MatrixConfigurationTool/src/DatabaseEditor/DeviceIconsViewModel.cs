@@ -216,6 +216,7 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
                     }
                     operation.MoveNext();
                 }
+                operation.EndUpdate();
 
                 // Keyed by device Id; a device appearing on more than one icon row would make
                 // ToDictionary throw.

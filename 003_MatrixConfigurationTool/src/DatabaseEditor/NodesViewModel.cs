@@ -97,6 +97,7 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
 
                     updater.MoveNext();
                 }
+                updater.EndUpdate();
             }
         }
     }
