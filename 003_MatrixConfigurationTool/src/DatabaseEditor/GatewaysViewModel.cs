@@ -23,9 +23,9 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
 
             using (var recordset = Database.GetRecordset("SELECT * FROM [BaseGateway]"))
             {
-                // Sorting reads Network.Value.Name, so a gateway whose network is not in the list
-                // would fail here.
-                AddRange(recordset.Select(x => new GatewayViewModel(x, networks)).OrderBy(n => n.Network.Value.Name));
+                // Sorting reads Network.Value.Name; a gateway whose network is not in the list
+                // has no selection and sorts first.
+                AddRange(recordset.Select(x => new GatewayViewModel(x, networks)).OrderBy(n => n.Network.Value?.Name));
             }
         }
 
@@ -50,13 +50,17 @@ namespace Matrix.ConfigurationTool.DatabaseEditor
                     if (item?.IsDirty == true)
                     {
                         operation.BeginEditRecord();
-                        // Assumes a network is selected; a null selection throws here.
-                        operation.SetValue("NetworkKey", item.Network.Value.Id);
+                        // A gateway whose network is not in the list keeps its network.
+                        if (item.Network.Value != null)
+                        {
+                            operation.SetValue("NetworkKey", item.Network.Value.Id);
+                        }
                         operation.SetValue("IPAddress", item.IpAddress.Value);
                         operation.EndRecord();
                     }
                     operation.MoveNext();
-                }                
+                }
+                operation.EndUpdate();
             }
         }
     }

@@ -68,5 +68,30 @@ namespace Matrix.Tests.ConfigurationTool
             using (var db = new MatrixDb(fs.ConfigurationSystem.MatrixDbFile))
                 Assert.Equal(new[] { "Site/0", "Main/14", "NetB/20" }, db.GetNetworkList().Select(n => n.Description + "/" + n.NetworkType));
         }
+
+        // Gateways on the site network, which the grid's network list leaves out, are listed, and an edited address is saved
+        // with the network kept.
+        [Fact]
+        public void GatewaysOnTheSiteNetworkAreListedAndSaved()
+        {
+            using (var db = new MatrixDb(fs.ConfigurationSystem.MatrixDbFile))
+            {
+                var gateway = new DbGateway();
+                db.NewGateway(ref gateway, 1, "10.0.0.1");
+                db.NewGateway(ref gateway, 1, "10.0.0.2");
+            }
+            var vm = new DatabaseEditorViewModel(fs, mst, new SystemFileLocator(fs), null);
+            vm.LoadCommand.Execute(null);
+
+            vm.ItemCollection = vm.ItemCollections.OfType<GatewaysViewModel>().Single();
+            var rows = vm.ItemCollection.Items.Cast<GatewayViewModel>().ToList();
+            Assert.Equal(2, rows.Count);
+            rows[0].IpAddress.Value = "10.0.0.9";
+            vm.UnloadCommand.Execute(null);
+
+            using (var db = new DaoDatabase(fs.ConfigurationSystem.MatrixDbFile))
+            using (var stored = db.GetRecordset("SELECT [NetworkKey], [IPAddress] FROM [BaseGateway] ORDER BY [GatewayKey]"))
+                Assert.Equal(new[] { "1/10.0.0.9", "1/10.0.0.2" }, stored.Select(r => r["NetworkKey"] + "/" + r["IPAddress"]));
+        }
     }
 }
