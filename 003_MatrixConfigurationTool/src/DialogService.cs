@@ -292,8 +292,9 @@ namespace Matrix.ConfigurationTool
                 return null;
             }
 
-            // Throws if the chosen path has no dot, because LastIndexOf returns -1.
-            var ext = path.Substring(path.LastIndexOf(".", System.StringComparison.InvariantCulture));
+            // A chosen path with no dot has no extension, so it matches no pattern below.
+            var dotIndex = path.LastIndexOf(".", System.StringComparison.InvariantCulture);
+            var ext = dotIndex < 0 ? null : path.Substring(dotIndex);
             // Only the part after the last '|' is checked, so a filter must end with its pattern
             // list. For "Images |*.png;*.bmp", the extensions checked are ".png" and ".bmp",
             // compared without regard to case.
