@@ -71,12 +71,16 @@ namespace Matrix.ConfigurationTool
                 FileSystem.ConfigurationSystem.CreateSubDirectories();
                 // Plain string comparison; the same folder spelled differently counts as a remote
                 // source.
-                var localSourceDir = (source == FileSystem.ConfigurationSystem.Directory || source == FileSystem.LiveSystem.Directory);
+                var isConfigSource = (source.TrimEnd('\\') == FileSystem.ConfigurationSystem.Directory);
+                var localSourceDir = (isConfigSource || source == FileSystem.LiveSystem.Directory);
                 var isLiveSource = (source == FileSystem.LiveSystem.Directory);
 
-                // The configuration workspace is cleared before anything is copied, so a failed
-                // copy leaves it partly filled or empty.
-                FileSystem.ConfigurationSystem.Clear();
+                // The configuration workspace is cleared before anything is copied, unless it is the
+                // source itself, so a failed copy leaves it partly filled or empty.
+                if (!isConfigSource)
+                {
+                    FileSystem.ConfigurationSystem.Clear();
+                }
                 ISystemDirectory sourceDir = FileSystem.GetSystemDirectory(source);
 
                 progressMonitor.SetStatus(TranslatorExtensions.Translate("Root Folder", 6321 /* Root Folder */));
@@ -89,8 +93,11 @@ namespace Matrix.ConfigurationTool
                 }
                 try
                 {
-                    CopyToLocalConfig(progressMonitor, sourceDir, FileSystem.ConfigurationSystem);
-                    CopyToLocalConfig(progressMonitor, sourceDir.BackgroundObjects, FileSystem.ConfigurationSystem.BackgroundObjects);
+                    if (!isConfigSource)
+                    {
+                        CopyToLocalConfig(progressMonitor, sourceDir, FileSystem.ConfigurationSystem);
+                        CopyToLocalConfig(progressMonitor, sourceDir.BackgroundObjects, FileSystem.ConfigurationSystem.BackgroundObjects);
+                    }
                 }
                 finally
                 {

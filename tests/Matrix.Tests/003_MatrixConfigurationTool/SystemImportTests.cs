@@ -64,6 +64,20 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.False(ConfigurationSystem.Images.Contains("old.png"));
         }
 
+        // The configuration system chosen as its own source keeps its files.
+        [Fact]
+        public void ASystemImportedFromTheConfigurationSystemItselfKeepsItsFiles()
+        {
+            ConfigurationSystem.CreateSubDirectories();
+            MatrixDb.Create(ConfigurationSystem.MatrixDbFile);
+            File.WriteAllText(ConfigurationSystem.DeviceIcons.GetFilePath("smoke.bmp"), "icon");
+
+            var result = new LocalSystemImporter(new MatrixFileSystem()).Import(new Progress(), ConfigurationSystem.MatrixDbFile);
+
+            Assert.Equal(DataLoadResult.Loaded, result);
+            Assert.True(ConfigurationSystem.DeviceIcons.Contains("smoke.bmp"));
+        }
+
         [Fact]
         public void AFolderWithoutASystemDatabaseEndsInVersionError()
         {
