@@ -65,7 +65,7 @@ namespace Cloud.Common
       get
       {
         DateTime result;
-        DateTime.TryParseExact(this.IFOMMessage.GetPropertyValue("GatewayTimestamp", DateTime.Now.ToString(IFOMEtensions.DateFormat)), IFOMEtensions.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
+        DateTime.TryParseExact(this.IFOMMessage.GetPropertyValue("GatewayTimestamp", DateTime.Now.ToString(IFOMEtensions.DateFormat, CultureInfo.InvariantCulture)), IFOMEtensions.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
         return result;
       }
     }
@@ -75,7 +75,7 @@ namespace Cloud.Common
       get
       {
         DateTime result;
-        DateTime.TryParseExact(this.IFOMMessage.GetPropertyValue("PanelTimestamp", DateTime.Now.ToString(IFOMEtensions.DateFormat)), IFOMEtensions.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
+        DateTime.TryParseExact(this.IFOMMessage.GetPropertyValue("PanelTimestamp", DateTime.Now.ToString(IFOMEtensions.DateFormat, CultureInfo.InvariantCulture)), IFOMEtensions.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out result);
         return result;
       }
     }

@@ -147,7 +147,7 @@ namespace Matrix.ConfigurationTool
             var timestampNode = XmlDoc.CreateElement(TagTimstamp);
             // Uses local time with a fixed month-first pattern, for example 03/07/2024 14:05:09;
             // the format does not depend on the current culture.
-            this.AddAttribute(timestampNode, AttTime, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
+            this.AddAttribute(timestampNode, AttTime, DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             return timestampNode;
         }
 
