@@ -26,8 +26,8 @@ namespace Matrix.ConfigurationTool.Modularization.SmokeControl
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            // Converts the window's position to screen coordinates to find how far down it opens.
-            var pnt = this.PointToScreen(new Point(this.Left, Top));
+            // Takes the window's position, already in screen coordinates, to find how far down it opens.
+            var pnt = new Point(this.Left, Top);
             // Caps the window at 90% of the main window height minus its screen top; for example,
             // a 1000 high main window with a top at 100 gives 800.
             this.MaxHeight = (System.Windows.Application.Current.MainWindow.Height *.9) - pnt.Y;
