@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Threading;
@@ -532,7 +533,7 @@ namespace Matrix.ConfigurationTool
                     productName = productName.Remove(0, "VeriFire Tools ".Length);
                     // When the Globals table has no rows, Version stays 0, so the database fails
                     // the minimum version check.
-                    this.Version = double.Parse(productName.Trim());
+                    this.Version = double.Parse(productName.Trim(), CultureInfo.InvariantCulture);
                 }
 
                 rs.Close();
