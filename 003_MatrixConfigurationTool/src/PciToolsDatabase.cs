@@ -209,8 +209,8 @@ namespace Matrix.ConfigurationTool
         }
 
         /// <summary>
-        /// Drops a version line directly after the first line, and drops any line starting with
-        /// NOTES together with the line after it, so the XML reader never sees them.
+        /// Drops the first line when it is a version line, and drops any line starting with NOTES
+        /// together with the line after it, so the XML reader never sees them.
         /// </summary>
         private void RemoveVersionAndNotes()
         {
@@ -222,7 +222,7 @@ namespace Matrix.ConfigurationTool
                 // The check is case-insensitive and applies only to the first line.
                 if (line != null && line.ToUpperInvariant().StartsWith("<VERSION"))
                 {
-                    reader.ReadLine();
+                    line = reader.ReadLine();
                 }
 
                 while (line != null)
