@@ -56,8 +56,8 @@ namespace Matrix.ConfigurationTool.Validations
         public void DisposeReader() => fileReader.Dispose();
 
         /// <summary>
-        /// If opening or the first read fails, the error is swallowed and the current pair keeps
-        /// its default values, group 0 and an empty value.
+        /// If opening or the first read fails, any opened reader is closed and the error is
+        /// passed on to the caller.
         /// </summary>
         private void LoadFile(string filePath)
         {
@@ -72,6 +72,7 @@ namespace Matrix.ConfigurationTool.Validations
                 {
                     fileReader.Close();
                 }
+                throw;
             }
         }
 
@@ -192,13 +193,13 @@ namespace Matrix.ConfigurationTool.Validations
                             value = pObj.value;
                             break;
                         case 210:
-                            point.SetX(System.Convert.ToDouble(pObj.value));
+                            point.SetX(System.Convert.ToDouble(pObj.value, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                         case 220:
-                            point.SetY(System.Convert.ToDouble(pObj.value));
+                            point.SetY(System.Convert.ToDouble(pObj.value, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                         case 230:
-                            point.SetZ(System.Convert.ToDouble(pObj.value));
+                            point.SetZ(System.Convert.ToDouble(pObj.value, System.Globalization.CultureInfo.InvariantCulture));
                             break;
                     }
                     // Validation runs after every pair. The flag is cleared after a non-3D result,
@@ -435,8 +436,8 @@ namespace Matrix.ConfigurationTool.Validations
         }
 
         /// <summary>
-        /// True when flag 70 equals exactly 8 or 16, or when the extrusion vector has a nonzero X
-        /// or Y. Combined bit values such as 9 do not match.
+        /// True when flag 70 has bit 8 or bit 16 set, or when the extrusion vector has a nonzero X
+        /// or Y. Combined bit values such as 9 also match.
         /// </summary>
         public bool ValidateDXF()
         {
@@ -445,7 +446,7 @@ namespace Matrix.ConfigurationTool.Validations
             if (!(string.IsNullOrEmpty(_poly3dFlag)) &&
                 (_poly3dFlag != null) && (_poly3dFlag != "0"))
             {
-                if ((System.Convert.ToInt32(_poly3dFlag) == 8) || (System.Convert.ToInt32(_poly3dFlag) == 16))
+                if (((System.Convert.ToInt32(_poly3dFlag) & 8) != 0) || ((System.Convert.ToInt32(_poly3dFlag) & 16) != 0))
                 {
                     polyline3d = true;
                 }
