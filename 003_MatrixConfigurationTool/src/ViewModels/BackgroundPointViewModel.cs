@@ -28,8 +28,8 @@ namespace Matrix.ConfigurationTool.ViewModels
             // A point whose device already has an icon is not imported by default.
             this.Import = !this.HasPlacement;
             this.Height = model.ExtractedObject.Height;
-            // Width is taken from the extracted height.
-            this.Width = model.ExtractedObject.Height;
+            // Width is taken from the extracted width.
+            this.Width = model.ExtractedObject.Width;
             this.Top = model.ExtractedObject.Y;
             this.Left = model.ExtractedObject.X;
             this.NodeAddress = device.NodeAddress;
