@@ -88,11 +88,12 @@ namespace Matrix.ConfigurationTool.ViewModels
         /// </summary>
         public void SetDefaultIcon(string iconFilePath)
         {
-            if (string.IsNullOrWhiteSpace(iconFilePath) || string.Compare(_defaultIcon, this.Icon.Value, StringComparison.OrdinalIgnoreCase) == 0)
+            var previousDefault = _defaultIcon;
+            _defaultIcon = iconFilePath;
+            if (string.IsNullOrWhiteSpace(iconFilePath) || string.Compare(previousDefault, this.Icon.Value, StringComparison.OrdinalIgnoreCase) == 0)
             {
                 this.Icon.Value = iconFilePath;
             }
-            _defaultIcon = iconFilePath;
         }
 
 
