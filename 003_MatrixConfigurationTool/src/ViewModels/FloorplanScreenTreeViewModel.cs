@@ -118,8 +118,8 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
             if (this.Screens != null && this.Screens.Count > 0)
             {
-                // Searches only the top-level screens, not the whole tree.
-                FloorplanScreenViewModel screen = this.Screens.Where(x => x.Id == screenId).FirstOrDefault();
+                // Searches the whole tree, not only the top-level screens.
+                FloorplanScreenViewModel screen = this.AllScreens.Where(x => x.Id == screenId).FirstOrDefault();
 
                 if (screen != null)
                 {
