@@ -49,9 +49,9 @@ namespace Matrix.ConfigurationTool.ViewModels
 				PromptDialog.OpenMessage(validationError, "");
 			}
 
-			// The option is remembered only when ValidationError is non-empty, so an option that
-			// saved without errors is not stored here.
-			if (!string.IsNullOrEmpty(MacroOption.ValidationError))
+			// The option is remembered only when it saved without errors, so an invalid option is
+			// not stored here.
+			if (validationError == null)
 			{
 				StoredMacroOption = MacroOption;
 			}
