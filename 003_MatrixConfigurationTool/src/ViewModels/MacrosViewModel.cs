@@ -182,11 +182,11 @@ namespace Matrix.ConfigurationTool.ViewModels
                     return error;
                     }
 
-                // A duplicate name (case-sensitive) opens a dialog but still returns null, so
-                // validation passes and the save or switch proceeds.
+                // A duplicate name (case-sensitive) is returned as an error, so validation fails
+                // and the save or switch is refused.
                 if ((this.Macros.Where(s => s != macro).Any(m => m.Name.Value == macro.Name.Value)))
                     {
-                    this.DialogService.OpenMessage("Please choose a unique name.".Translate(9607), "");
+                    return "Please choose a unique name.".Translate(9607);
                     }
                 }
 

@@ -107,7 +107,7 @@ namespace Matrix.Tests.ConfigurationTool
                 Db.GetOutputApplianceList().Select(s => (s.Description, s.IPAddress, s.AType)).OrderBy(s => s.Description));
         }
 
-        // A copy takes the macro's settings under a new name; closing the window tells the others.
+        // A copy takes the macro's settings under a new name, and a name used twice is refused; closing the window tells the others.
         [Fact]
         public void MacrosAreSavedWithTheirCopyAndAnEmptyNameIsRefused()
         {
@@ -125,6 +125,11 @@ namespace Matrix.Tests.ConfigurationTool
             macro.Name.Value = "Evacuate";
             vm.CopyCommand.Execute(null);
             Assert.True(vm.SaveCommand.Execute(true));
+            // A second macro of the same name is refused.
+            var name = vm.Macros.Current.Name.Value;
+            vm.Macros.Current.Name.Value = "Evacuate";
+            Assert.False(vm.SaveCommand.Execute(true));
+            vm.Macros.Current.Name.Value = name;
             vm.UnloadCommand.Execute(null);
 
             var saved = Db.GetMacroList().ToList();
