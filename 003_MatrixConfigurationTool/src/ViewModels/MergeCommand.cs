@@ -124,11 +124,15 @@ namespace Matrix.ConfigurationTool.ViewModels
                         return;
                     }
                 }
+                catch
+                {
+                    FileSystem.CopyFile(mergeBackupMatrixFile, mergeFile, true);
+                    throw;
+                }
                 finally
                 {
                     // The backup is removed whether the upgrade succeeded, failed or threw; an
-                    // exception skips the restore, so the source file is left as the upgrader left
-                    // it.
+                    // exception restores the source file from it first.
                     FileSystem.DeleteFile(mergeBackupMatrixFile);
                 }
             }
@@ -141,31 +145,46 @@ namespace Matrix.ConfigurationTool.ViewModels
 
             // This backup is the only way back if the merge fails, so it is taken after the
             // database is closed and before anything is merged.
-            FileSystem.CopyFile(currentMatrixDatabase, currentBackupMatrixFile, false);
-
-            //
-            // Merge the databases.
-            //
-            DatabaseMerger merger = new DatabaseMerger();
-            SystemDirectoryMerger directoryMerger = new SystemDirectoryMerger(FileSystem.FromMatrixDbFile(mergeFile), FileLocator);
-
-            // success is assigned inside the progress callback, so the check below assumes
-            // ShowProgress returns only after the merge has finished.
-            DialogService.ShowProgress(progressReporter =>
-            { success = merger.Run(directoryMerger, progressReporter); }, "Merging Databases".Translate(10751), true);
-
-            if (!success)
+            bool backupTaken = false;
+            try
             {
-                FileSystem.CopyFile(currentBackupMatrixFile, currentMatrixDatabase, true);
-                DialogService.OpenMessage("Database merge failed.".Translate(10755), string.Empty);
-            }
+                FileSystem.CopyFile(currentMatrixDatabase, currentBackupMatrixFile, false);
+                backupTaken = true;
 
-            // The backup is deleted on both paths, after any restore, so it does not linger for
-            // the next merge.
-            FileSystem.DeleteFile(currentBackupMatrixFile);
-            // DataReadyEvent is published even after a failed merge, so listeners reload from the
-            // restored file.
-            EventAggregator.GetEvent<DataReadyEvent>().Publish();
+                //
+                // Merge the databases.
+                //
+                DatabaseMerger merger = new DatabaseMerger();
+                SystemDirectoryMerger directoryMerger = new SystemDirectoryMerger(FileSystem.FromMatrixDbFile(mergeFile), FileLocator);
+
+                // success is assigned inside the progress callback, so the check below assumes
+                // ShowProgress returns only after the merge has finished.
+                DialogService.ShowProgress(progressReporter =>
+                { success = merger.Run(directoryMerger, progressReporter); }, "Merging Databases".Translate(10751), true);
+
+                if (!success)
+                {
+                    FileSystem.CopyFile(currentBackupMatrixFile, currentMatrixDatabase, true);
+                    DialogService.OpenMessage("Database merge failed.".Translate(10755), string.Empty);
+                }
+            }
+            catch
+            {
+                if (backupTaken)
+                {
+                    FileSystem.CopyFile(currentBackupMatrixFile, currentMatrixDatabase, true);
+                }
+                throw;
+            }
+            finally
+            {
+                // The backup is deleted on both paths, after any restore, so it does not linger for
+                // the next merge.
+                FileSystem.DeleteFile(currentBackupMatrixFile);
+                // DataReadyEvent is published even after a failed merge, so listeners reload from the
+                // restored file.
+                EventAggregator.GetEvent<DataReadyEvent>().Publish();
+            }
         }
         #endregion
     }
