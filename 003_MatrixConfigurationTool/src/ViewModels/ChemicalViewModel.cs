@@ -39,8 +39,8 @@ namespace Matrix.ConfigurationTool.ViewModels
 
 		public ChemicalViewModel(ChemicalDatabase database, FileViewModelFactory dataSheetFileFactory, string name) : this(database, dataSheetFileFactory)
 		{
-			// Replaces the name from the chained constructor with one that has no change callback.
-			Name = new RequiredTextViewModel(name);
+			// Replaces the name from the chained constructor with one of the given name.
+			Name = new RequiredTextViewModel(name, OnChange);
 		}
 
 		private ChemicalDatabase Database { get; }

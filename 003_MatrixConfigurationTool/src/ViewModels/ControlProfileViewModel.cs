@@ -29,9 +29,8 @@ namespace Matrix.ConfigurationTool.ViewModels
 
 		public ControlProfileViewModel(ControlProfileDatabase database, string name) : this(database, (DbControlProfile?) null)
 		{
-			// Replaces the name built by the chained constructor with one that has no change
-			// callback.
-			Name = new RequiredTextViewModel(name);
+			// Replaces the name built by the chained constructor with one of the given name.
+			Name = new RequiredTextViewModel(name, OnChange);
 		}
 
 		private ControlProfileViewModel(ControlProfileViewModel clone, string name)

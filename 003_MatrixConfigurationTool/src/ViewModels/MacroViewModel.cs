@@ -17,7 +17,7 @@ namespace Matrix.ConfigurationTool.ViewModels
 		public MacroViewModel(MacroDatabase database, IDialogService dialogService, string name)
 			: this(database, dialogService, default(DbMacro?))
 		{
-			Name = new RequiredTextViewModel(name);
+			Name = new RequiredTextViewModel(name, OnChange);
 		}
 
 		/// <summary>

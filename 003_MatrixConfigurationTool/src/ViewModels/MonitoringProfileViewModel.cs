@@ -538,12 +538,12 @@ namespace Matrix.ConfigurationTool.ViewModels
 
         /// <summary>
         /// Creates a new, unsaved profile with the given name. The chained constructor's Name is
-        /// replaced here by one built without the OnChange callback.
+        /// replaced here by one built with the given name and the OnChange callback.
         /// </summary>
         public MonitoringProfileViewModel(MonitoringProfileDatabase database, string name)
         : this(database, default(DbMonitoringProfile?))
         {
-            Name = new RequiredTextViewModel(name, null);
+            Name = new RequiredTextViewModel(name, OnChange);
         }
 
         /// <summary>

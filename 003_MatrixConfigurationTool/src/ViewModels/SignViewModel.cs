@@ -18,12 +18,12 @@ namespace Matrix.ConfigurationTool.ViewModels
         }
 
         /// <summary>
-        /// The name is set without the change callback, so later edits to it do not raise OnChange.
+        /// The name is set with the change callback, so later edits to it raise OnChange.
         /// </summary>
         public SignViewModel(SignDatabase database, string name)
             : this(database)
         {
-            Name = new RequiredTextViewModel(name, null);
+            Name = new RequiredTextViewModel(name, OnChange);
         }
 
         private SignDatabase Database { get; }
