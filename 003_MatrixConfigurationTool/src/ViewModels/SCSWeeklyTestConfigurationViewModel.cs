@@ -41,6 +41,7 @@ namespace Matrix.ConfigurationTool.ViewModels
 
         private void Load()
         {
+            StartPoints.Clear();
             Networks.Clear();
             // Network 1 is left out of the selectable networks; all rows share this one list, so
             // clearing it here is seen by every row.
