@@ -53,9 +53,12 @@ namespace Matrix.ConfigurationTool.ViewModels
                 }
             }
 
-            // First throws if there are no top-level screens; otherwise only the first root starts
+            // Nothing is expanded if there are no top-level screens; otherwise only the first root starts
             // expanded.
-            Screens.First().IsExpanded = true;
+            if (Screens.Count > 0)
+            {
+                Screens.First().IsExpanded = true;
+            }
         }
 
         /// <summary>
