@@ -300,7 +300,9 @@ namespace Matrix.ConfigurationTool.ViewModels
                 // keeps its floors.
                 if (FloorCollection.Count().Equals(0))
                 {
+                    CreateBuildingSchematicsLayout();
                     CreateFloors(buildingID);
+                    LoadSmokeControlDevicesOnFloors();
                 }
 
                 var floor = new ObservableCollection<SchematicFloor>(FloorCollection.ToList());
@@ -311,7 +313,10 @@ namespace Matrix.ConfigurationTool.ViewModels
                     selectFloorArea.Widgets = new ObservableCollection<SmokeDevice>();
                 }
                 var smokeDevice = new SmokeDevice(dbSmokeDevice, device, FileSystem);
-                selectFloorArea.Widgets.Add(smokeDevice);
+                if (!selectFloorArea.Widgets.Any(w => w.DeviceId == dbSmokeDevice.DeviceID))
+                {
+                    selectFloorArea.Widgets.Add(smokeDevice);
+                }
                 // VisibleWidgets on the floor is recomputed after the add so the new device shows.
                 selectedFloor.UpdateVisibleWidgets();
                 // Assigning the copy raises a change notification so the view picks up the new
@@ -337,7 +342,7 @@ namespace Matrix.ConfigurationTool.ViewModels
             FloorCollection.LastOrDefault().IsFirst = true;
 
             // Special case for Roof
-            if (FloorCollection.FirstOrDefault().FloorNmuber == 9999)
+            if (FloorCollection.FirstOrDefault().FloorNmuber == 9999 && FloorCollection.Count > 1)
             {
                 FloorCollection[1].IsLast = true;
             }
