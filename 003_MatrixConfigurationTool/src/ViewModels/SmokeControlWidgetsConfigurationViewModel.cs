@@ -243,6 +243,10 @@ namespace Matrix.ConfigurationTool.ViewModels
         {
             //Restore default
             SmokeControlWidgetsConfiguration widgetConfig = WidgetsConfiguration.Values.FirstOrDefault(x => x.IsSelected);
+            if (widgetConfig == null)
+            {
+                return;
+            }
             DbSmokeControlWidgetConfiguration widget =
                 new DbSmokeControlWidgetConfiguration
                 {
