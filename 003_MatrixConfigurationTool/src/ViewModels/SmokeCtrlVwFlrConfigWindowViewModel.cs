@@ -195,9 +195,10 @@ namespace Matrix.ConfigurationTool.ViewModels
                 floorList.Remove(roof);
             }
 
-            // With zero floors the list keeps whatever stored non-roof rows exist, and no roof is
-            // added.
-            if (numberOfFloors > 0)
+            // Stored floors above the requested count are dropped; with zero floors only basement
+            // and roof remain.
+            floorList.RemoveAll(f => int.TryParse(f.FloorNumber, out int level) && level > numberOfFloors);
+            if (numberOfFloors >= 0)
             {
                 int indx = 0;
                 if (floorList.Count == 0)
