@@ -44,7 +44,9 @@ namespace Matrix.ConfigurationTool {
             this.MoveIconCommand = new DelegateCommand<IconMoveEventArgs>(e => this.MoveIcon(e.DataContext, e.Rectangle));
             this.SelectIconCommand = new DelegateCommand<object>(e => {
                 // Selecting an icon from outside switches the host to the Select tool first.
-                this.CreatedHost.Tool = ToolEnum.Select;
+                if (this.CreatedHost != null) {
+                    this.CreatedHost.Tool = ToolEnum.Select;
+                }
                 this.Icons.GetIcon(e)?.Select();
             });
             this.SetSelectIconWidthComand = new DelegateCommand<double>(width => CreatedHost?.SetSelectIconWidth(width));
@@ -157,9 +159,9 @@ namespace Matrix.ConfigurationTool {
             var newValue = e.NewValue?.ToString();
             floorplanControl.CreatedHost?.ClearBackground();
 
-            // Before the host is created the null-conditional result is also null, so a source set
-            // that early is cleared too.
-            if (!string.IsNullOrEmpty(newValue) && floorplanControl.CreatedHost?.CreateBackground(newValue) == null) {
+            // Before the host is created nothing is reset; LoadHost applies the source once the
+            // host is available.
+            if (!string.IsNullOrEmpty(newValue) && floorplanControl.CreatedHost != null && floorplanControl.CreatedHost.CreateBackground(newValue) == null) {
                 floorplanControl.BackgroundSource = null;
             }
         }
@@ -1331,6 +1333,11 @@ namespace Matrix.ConfigurationTool {
             private void OnIconsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
                 if (this.FloorplanControl.CreatedHost == null) {
                     return;
+                }
+
+                if (e.Action == NotifyCollectionChangedAction.Reset) {
+                    this.Clear();
+                    this.Load();
                 }
 
                 var oldItems = e.OldItems;
