@@ -35,11 +35,12 @@ namespace Honeywell.Ldc.Ui
         #endregion
         #region Properties
         /// <summary>
-        /// Requires both overview_ and draw_host_ to be non-null, otherwise this throws
-        /// NullReferenceException.
+        /// Does nothing while overview_ is null; otherwise requires draw_host_ to be non-null,
+        /// or this throws NullReferenceException.
         /// </summary>
         private void SetOverviewParent()
         {
+            if (overview_ == null) return;
             overview_.Parent = draw_host_.native_handle;
         }
         public DrawHost Draw
