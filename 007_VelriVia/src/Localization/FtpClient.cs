@@ -468,8 +468,10 @@ namespace Localization
             {
                 post = (RequestContext)result.AsyncState;
                 HttpWebRequest webRequest = post.newWebRequest;
-                Stream stream = webRequest.EndGetRequestStream(result);
-                stream.Write(post.request, 0, post.request.Length);
+                using (Stream stream = webRequest.EndGetRequestStream(result))
+                {
+                    stream.Write(post.request, 0, post.request.Length);
+                }
                 IAsyncResult responseResult = webRequest.BeginGetResponse(new AsyncCallback(OnResponseReceived), post);
                 // The request body is fully written before the response is requested. The response
                 // callback then sets the event, not this method.
