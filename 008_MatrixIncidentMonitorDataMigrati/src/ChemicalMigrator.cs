@@ -75,9 +75,9 @@ namespace Matrix.IncidentMonitorDataMigration
 
                 if (!string.IsNullOrEmpty(chemical.DatasheetFilePath))
                 {
-                    // The datasheet is looked up relative to the database file path; a missing
+                    // The datasheet is looked up relative to the directory of the database file; a missing
                     // file is skipped without an error.
-                    string chemDatasheetLegacyPath = FileSystem.CombinePaths(IncidentMonitorDataDirectory.DatabaseFilePath, chemical.DatasheetFilePath);
+                    string chemDatasheetLegacyPath = FileSystem.CombinePaths(System.IO.Path.GetDirectoryName(IncidentMonitorDataDirectory.DatabaseFilePath), chemical.DatasheetFilePath);
 
                     if (MatrixSystemDirectory.FileExists(chemDatasheetLegacyPath))
                     {
