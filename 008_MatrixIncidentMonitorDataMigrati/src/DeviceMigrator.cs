@@ -276,10 +276,10 @@ namespace Matrix.IncidentMonitorDataMigration {
                 foreach ( string buildingUseString in buildingUses ) {
                     // Uses are 1-based indexes into the legacy building's contacts. With 3
                     // contacts, "3" picks Contacts[2] and "4" is skipped.
-                    if ( int.TryParse(buildingUseString, out int buildingUse) == false || buildingConversion.Legacy.Contacts.Count < buildingUse ) {
+                    if ( int.TryParse(buildingUseString, out int buildingUse) == false || buildingUse < 1 || buildingConversion.Legacy.Contacts.Count < buildingUse ) {
                         continue;
                     }
-                    // A use of 0 or below passes the check above and makes this index throw.
+                    // A use of 0 or below is also skipped by the check above.
                     IncidentMonitorBuilding.Contact legacyContact = buildingConversion.Legacy.Contacts[buildingUse - 1];
                     // When no imported contact matches, the default pair gives key 0, and the
                     // guard below drops it.

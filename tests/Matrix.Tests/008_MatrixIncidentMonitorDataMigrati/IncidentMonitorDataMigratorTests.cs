@@ -114,6 +114,25 @@ namespace Matrix.Tests.IncidentMonitorDataMigration
                 return rs.Select(r => Enumerable.Range(0, r.FieldCount).Select(i => r[i]).ToArray()).ToList();
         }
 
+        // A shutoff whose use is 0 is imported without that use, and a second legacy chemical of a name already migrated
+        // joins the first.
+        [Fact]
+        public void AShutoffUseOfZeroAndARepeatedChemicalNameDoNotStopTheImport()
+        {
+            var legacy = LegacyDataFolder.Create(Path.Combine(root, "Legacy", "North"));
+            using (var db = new DaoDatabase(Path.Combine(legacy, "data", "North", "fit.mdb")))
+            {
+                db.Execute("INSERT INTO [Object] VALUES ('G1', 2, NULL, 'Gas', 'Gas valve', 800, 800, 300, 300, 'GasShutoff', '3', 'Shutoff.BuildingID|Main Hall|Shutoff.Uses|0')");
+                db.Execute("INSERT INTO [Hazardous Chemical] VALUES ('C2', 'Acetone', '2', '3', '0', '', 0, NULL, NULL)");
+            }
+
+            var result = Import(legacy);
+
+            Assert.True(result.IsSuccess, result.ErrorMessage);
+            using (var db = new MatrixDb(new SystemDirectory(Path.Combine(LiveData, "System-North Campus")).MatrixDbFile))
+                Assert.Single(db.GetChemicalList().Where(c => c.Name == "Acetone"));
+        }
+
         [Fact]
         public void AFolderWithoutFloorplansIsRefusedBeforeAnySystemIsMade()
         {
