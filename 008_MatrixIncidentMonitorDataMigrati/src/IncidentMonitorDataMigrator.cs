@@ -35,8 +35,6 @@ namespace Matrix.IncidentMonitorDataMigration
         return new ImportResult(false, "Invalid data source.".Translate());
       }
 
-      var incidentMonitorDb = new IncidentMonitorDb(incidentMonitorDataDirectory.DatabaseFilePath);
-
       // The GUID in "N" format has no hyphens, so every run gets a distinct directory name and
       // never reuses an existing live-data folder.
       var systemName = $"System-{Guid.NewGuid():N}";
@@ -70,6 +68,8 @@ namespace Matrix.IncidentMonitorDataMigration
 
       try
       {
+        var incidentMonitorDb = new IncidentMonitorDb(incidentMonitorDataDirectory.DatabaseFilePath);
+
         new SystemOptionsMigrator(incidentMonitorDb, matrixData).Import();
 
         // ToList forces the lazy import to run once, here. Later migrators get a fixed list

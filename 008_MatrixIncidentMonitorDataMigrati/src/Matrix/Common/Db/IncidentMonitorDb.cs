@@ -293,6 +293,7 @@ namespace Matrix.Common.Db
             {
                 // Dispose the connection to avoid database file locking issues.
                 Db.Dispose();
+                throw;
             }
         }
 
