@@ -174,7 +174,7 @@ namespace Matrix.IncidentMonitorDataMigration {
                 dbChemical.IsOxidizer = isOxidizer;
                 MatrixDb.WriteChemical(ref dbChemical);
             }
-            else
+            else {
                 MatrixDb.NewChemical(ref dbChemical, name, healthHazard, flammability, reactivity,
                     file,
                     customSpecialHazard,
@@ -188,6 +188,8 @@ namespace Matrix.IncidentMonitorDataMigration {
                     isAcid,
                     isAlkaline,
                     isCombustionToxic);
+                ChemicalNameMap[name] = dbChemical.ChemicalKey;
+            }
 
             return dbChemical;
         }
