@@ -261,6 +261,7 @@ namespace Matrix.Workstation
         private IEventAggregator EventAggregator { get; set; }
         private IEnumerable<SmokeControlTimeOutDevices> ConfiguredDevices { get; set; }
         private CancellationTokenSource CancellationTokenSource { get; set; }
+        private Dictionary<IDevice, CancellationTokenSource> DeviceTestTokenSources { get; } = new Dictionary<IDevice, CancellationTokenSource>();
         private IMatrixDataCache MatrixDataCache { get; set; }
         private Task EventCreatorTask { get; set; }
         private Stopwatch Watch { get; set; }
@@ -312,9 +313,12 @@ namespace Matrix.Workstation
 
         public void CreateSmokeControlDeviceTroubleEvent(DateTime expiryTime, IDevice device)
         {
-            // Each call creates a new token source, replacing the one held by an earlier test
-            // without cancelling it.
+            // Each call creates a new token source; an earlier test still held for the same
+            // device is cancelled first.
+            if (DeviceTestTokenSources.TryGetValue(device, out var previousTokenSource))
+                previousTokenSource.Cancel();
             CancellationTokenSource = new CancellationTokenSource();
+            DeviceTestTokenSources[device] = CancellationTokenSource;
             var cancellationToken = CancellationTokenSource.Token;
 
             EventCreatorTask = Task.Factory.StartNew(() =>
