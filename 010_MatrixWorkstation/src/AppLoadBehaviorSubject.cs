@@ -22,6 +22,7 @@ namespace Matrix.Workstation
         public AppLoadBehaviorSubject(T intitialValue)
         {
             Value = intitialValue;
+            HasValue = true;
             _base = new Subject<T>();
 
             AppExecution.Current.IsLoaded.Where(loaded => loaded).Take(1).Subscribe(_ =>
