@@ -181,9 +181,8 @@ namespace Matrix.Workstation
 
 
                     this.AddPage(document, page);
-                    // The file name is the event's sequence number. Because the stream below uses
-                    // FileMode.CreateNew, saving a second time for the same sequence number throws
-                    // IOException.
+                    // The file name is the event's sequence number. Saving a second time for the
+                    // same sequence number replaces the existing file.
                     string fileName = "C:/Facilities Monitoring/" + report.Event.SequenceNumber + ".jpg";
                     SaveDocumentPagesToImages(document, fileName);
                     //http://stackoverflow.com/questions/21074662/how-to-render-fixeddocument-to-image
@@ -219,7 +218,7 @@ namespace Matrix.Workstation
                     jpegBitmapEncoder.QualityLevel = 100;
                     jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(rendertargetBitmap));
                     jpegBitmapEncoder.Save(imageStreams[i]);
-                    FileStream file = new FileStream(filename, FileMode.CreateNew);
+                    FileStream file = new FileStream(filename, FileMode.Create);
                     // GetBuffer can be longer than the stream's data, so only Length bytes are
                     // written.
                     file.Write(imageStreams[i].GetBuffer(), 0, (int)imageStreams[i].Length);
