@@ -63,11 +63,11 @@ namespace Matrix.Workstation.Behaviors
             if (tabItem.GetVisiblyClosingCommand() is ICancelCommand cancelCommand)
             {
                 bool forceClose = tabItem.GetForceClose();
-                // Without force close, the command runs with query true and its result does not
-                // stop the close; with force close, query is false and a false result cancels it.
+                // Without force close, the command runs with query true and a false result cancels
+                // the close; with force close, query is false and its result does not stop it.
                 bool cancel = cancelCommand.Execute(query: !forceClose) == false;
 
-                if (forceClose)
+                if (!forceClose)
                 {
                     e.Cancel = cancel;
                 }
