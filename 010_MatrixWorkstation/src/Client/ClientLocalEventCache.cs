@@ -31,8 +31,7 @@ namespace Matrix.Workstation.Client
         /// <param name="e">An instance of a <see cref="ClientLocalEvent"/> object representing a unique local event to add to the cache.</param>
         public void Add(ClientLocalEvent e)
         {
-            // Cache is locked here, but both IsEventExistInCache overloads read it without the
-            // lock.
+            // Cache is locked here, as in every other method that reads or changes it.
             lock (Cache)
             {
                 // A non-advisory event replaces any cached event for the same device and status;
@@ -80,7 +79,10 @@ namespace Matrix.Workstation.Client
         /// <returns>True if a match by device and description is found, otherwise false.</returns>
         public bool IsEventExistInCache(string device, string description)
         {
-            return Cache.Any(e => e.Device == device && e.Description == description);
+            lock (Cache)
+            {
+                return Cache.Any(e => e.Device == device && e.Description == description);
+            }
         }
 
         /// <summary>
@@ -94,7 +96,10 @@ namespace Matrix.Workstation.Client
         {
             // Matches on device and event description; deviceDescription is not used in the
             // comparison.
-            return this.Cache.Any(e => e.Device == device && e.EventDescription == eventDescription);
+            lock (this.Cache)
+            {
+                return this.Cache.Any(e => e.Device == device && e.EventDescription == eventDescription);
+            }
         }
 
         /// <summary>
