@@ -62,9 +62,10 @@ namespace Matrix.Workstation.DataImport
                     {
                         // The destination keeps the source's path relative to the configuration
                         // directory; the substring keeps the leading separator.
-                        ImportFile(file,
+                        if (!ImportFile(file,
                             FileSystem.CreatePath(
-                                FileSystem.LiveSystem.Directory, file.Substring(configurationSystem.Directory.Length)));
+                                FileSystem.LiveSystem.Directory, file.Substring(configurationSystem.Directory.Length))))
+                            throw new IOException();
                     },
                     (Percentage) => importStatusReporter.Report(Percentage)
                     );
