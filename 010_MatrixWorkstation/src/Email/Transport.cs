@@ -66,7 +66,7 @@ namespace Matrix.Workstation.Email
 
         /// <summary>
         /// Renders the floor-plan picture before queuing, so it exists by the time the poller
-        /// builds the message. Any exception drops the message silently.
+        /// builds the message. Any exception is logged and drops the message.
         /// </summary>
         public void Send(EmailMessage message)
         {
@@ -81,7 +81,10 @@ namespace Matrix.Workstation.Email
 
                 EmailMessages.Enqueue(message);
             }
-            catch (System.Exception) { }
+            catch (System.Exception e)
+            {
+                Logger.Log(GetErrorMessage(e));
+            }
         }
 
         private void CreateImage(IEvent e, IScreen screen)
