@@ -49,7 +49,7 @@ namespace Matrix.Workstation.History
                 DateTime nextBackupTime;
                 if (this.WorkstationData.HistoryBackupUnit == HistoryBackupUnit.Month)
                 {
-                    var newInterval = this.WorkstationData.LastHistoryBackup;
+                    var newInterval = this.WorkstationData.LastHistoryBackup.ToLocalTime();
                     // When the interval divides 12, the last backup is snapped back to the start
                     // of its period in the year. Example: interval 3, last backup in August: (8 -
                     // 1) / 3 = 2, so the period starts in July and the next backup is October 1.
@@ -65,9 +65,9 @@ namespace Matrix.Workstation.History
                 }
                 else
                 {
-                    nextBackupTime = this.WorkstationData.LastHistoryBackup.AddDays(this.WorkstationData.HistoryBackupInterval).Date;
+                    nextBackupTime = this.WorkstationData.LastHistoryBackup.ToLocalTime().AddDays(this.WorkstationData.HistoryBackupInterval).Date;
                 }
-                // LastHistoryBackup is stored as UTC but compared here with the local date.
+                // LastHistoryBackup is stored as UTC and converted to local time before comparing with the local date.
                 if (DateTime.Now.Date >= nextBackupTime)
                 {
                     this.BackupHistoryFile(GetBackupFilePath(this.FileSystem));
