@@ -32,6 +32,7 @@ namespace Matrix.Workstation.History {
             }
             catch {
                 // It is assumed that the history database is corrupt
+                Database.Close();
                 string dest = HistoryBackup.GetBackupFilePath(FileSystem);
                 FileSystem.CopyFile(FileSystem.LiveData.HistoryDbFile, dest, false);
                 FileSystem.DeleteFile(FileSystem.LiveData.HistoryDbFile); // delete the corrupt history database
