@@ -33,10 +33,10 @@ namespace Matrix.Workstation.History
 
             // Row and column indexes start at zero, and the first page is numbered page 1, part 1.
             // The loop stops when cancelled, when GeneratePage returns null after the last record,
-            // or once the page number reaches maxPageCount, so no page numbered maxPageCount or
-            // higher is ever built.
+            // or once the page number passes maxPageCount, so no page numbered higher than
+            // maxPageCount is ever built.
             var nextPageSettings = new PageSettings(1, 1, 0, 0);
-            while (!token.IsCancellationRequested && nextPageSettings.PageNumber < maxPageCount)
+            while (!token.IsCancellationRequested && nextPageSettings.PageNumber <= maxPageCount)
             {
                 // The page is built on the UI thread when it goes idle, while this thread blocks
                 // until the handle is set. Building one page per dispatch lets the UI keep
