@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 namespace Matrix.Workstation.History
@@ -270,10 +271,9 @@ namespace Matrix.Workstation.History
         return true;
       if (token.ToUpperInvariant() == "FALSE")
         return false;
-      // Reads the date back in the current culture, although ToSqlValue writes it in invariant
-      // format.
+      // Reads the date back in invariant format, as ToSqlValue writes it.
       if (token.StartsWith("#", StringComparison.Ordinal))
-        return DateTime.Parse(token.Substring(1, token.Length - 2));
+        return DateTime.Parse(token.Substring(1, token.Length - 2), CultureInfo.InvariantCulture);
       if (token.StartsWith("'", StringComparison.Ordinal))
       {
         token = token.Substring(1, token.Length - 2);
