@@ -120,6 +120,7 @@ namespace Matrix.Workstation.History.ViewModels
                         // 0, so the nested call never reaches the database. If no blank entry
                         // exists it becomes null.
                         CurrentQuery = Queries.FirstOrDefault(q => q.Id <= 0);
+                        Queries.Remove(value);
                         return;
                     }
 
