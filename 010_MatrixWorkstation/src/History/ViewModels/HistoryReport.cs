@@ -56,6 +56,7 @@ namespace Matrix.Workstation.History.ViewModels
 			StartDate = model.StartDate;
 			EndDate = model.EndDate;
 			TreeMode = model.Tree;
+			ShowAllDevices = model.ShowAllDevices;
 		}
 
 		public event EventHandler Exit;
