@@ -78,9 +78,9 @@ namespace Matrix.Workstation
                 // the close is forced.
                 var cancel = !cancelCommand.Execute(!forceClose);
 
-                // Only a forced close takes the veto; a normal close goes ahead whatever the
+                // Only a normal close takes the veto; a forced close goes ahead whatever the
                 // command returns.
-                if (forceClose)
+                if (!forceClose)
                 {
                     e.Cancel = cancel;
                 }
