@@ -264,7 +264,7 @@ namespace Matrix.Workstation
 		{
 			var node = new Node((Network) network, address)
 			{
-				HasControl = KeyPermissions.CanUlControl && IsNodeControlUsed() == false,
+				HasControl = KeyPermissions.CanUlControl && (IsNodeControlUsed() == false || appKey == SystemConfiguration.LocalId),
 				Description = description.DefaultIfEmpty($"{TranslatorExtensions.Translate("Node", 2195)} {address}"),
 				ControlledIpAddress = ipAddress,
 				ControlledAppKey = appKey
