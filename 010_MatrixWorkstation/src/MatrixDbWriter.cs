@@ -30,7 +30,8 @@ namespace Matrix.Workstation
 					}
 					else if ((dbNode.NodeType != node.NodeType.Id && node.NodeType.Id != 0) || dbNode.Description != node.Description)
 					{
-						dbNode.NodeType = node.NodeType.Id;
+						if (node.NodeType.Id != 0)
+							dbNode.NodeType = node.NodeType.Id;
 						dbNode.Description = node.Description;
 						source.WriteNode(ref dbNode);
 					}
@@ -54,7 +55,8 @@ namespace Matrix.Workstation
 				}
 				else if ((device.DeviceType.Id != 0 && dbDevice.DeviceType != device.DeviceType.Id) || dbDevice.Description != device.Description)
 				{
-					dbDevice.DeviceType = device.DeviceType.Id;
+					if (device.DeviceType.Id != 0)
+						dbDevice.DeviceType = device.DeviceType.Id;
 					// An empty description never overwrites the stored one.
 					dbDevice.Description = !string.IsNullOrEmpty(device.Description) ? device.Description : dbDevice.Description;
 					source.WriteDevice(ref dbDevice);
@@ -220,7 +222,7 @@ namespace Matrix.Workstation
 				{
 					Data.MatrixDataCache.UpdateNetworksAndTestMonitoringProfile(Db, newNodes);
 					// Raised on the UI thread so handlers may touch WPF objects.
-					global::System.Windows.Application.Current.Dispatcher.Invoke(() => NewNodeUpdateEvent?.Invoke(this, null));
+					global::System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => NewNodeUpdateEvent?.Invoke(this, null)));
 				}
 			}
 			catch (Exception ex)
