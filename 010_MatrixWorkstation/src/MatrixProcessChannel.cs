@@ -66,8 +66,15 @@ namespace Matrix.Workstation
 
         public void Dispose()
         {
-            RemotingServices.Disconnect(this.Proxy);
-            ChannelServices.UnregisterChannel(this.ServerChannel);
+            if (this.Proxy != null)
+            {
+                RemotingServices.Disconnect(this.Proxy);
+            }
+
+            if (this.ServerChannel != null)
+            {
+                ChannelServices.UnregisterChannel(this.ServerChannel);
+            }
         }
 
         private sealed class RemotingProxy : MarshalByRefObject
