@@ -82,9 +82,23 @@ namespace Matrix.Workstation.NetLogic
             // operands are added.
             AddOperationCondition(operationCollection.First().LeftCondition, group, operationCollection.First().Operator);
 
-            foreach (var operation in operationCollection)
+            var operations = operationCollection.ToList();
+
+            for (int i = 0; i < operations.Count; i++)
             {
-                AddOperationCondition(operation.RightCondition, group, operation.Operator);
+                var operation = operations[i];
+                var nextOperator = i + 1 < operations.Count ? operations[i + 1].Operator : group.OperatorType;
+
+                if (operation.Operator == group.OperatorType && nextOperator != group.OperatorType)
+                {
+                    // This operand begins a run of the other operator, so it opens a new sub-group.
+                    group.Children.Add(new NetLogicOperationGroupViewModel(Equation, Cache) { IsInverted = false, OperatorType = nextOperator });
+                    AddOperationCondition(operation.RightCondition, group, nextOperator);
+                }
+                else
+                {
+                    AddOperationCondition(operation.RightCondition, group, operation.Operator);
+                }
             }
 
             return group;
