@@ -274,7 +274,9 @@ namespace Matrix.Workstation.NetLogic
                 }
                 else
                 {
-                    _normalStatus = Cache.GetOffnormalStatus(model.Status ?? -1);
+                    // The normal list has no "any" entry nor the statuses deleted on acknowledge;
+                    // those are taken from the offnormal list, so they are saved back unchanged.
+                    _normalStatus = Cache.GetNormalStatus(model.Status ?? -1) ?? Cache.GetOffnormalStatus(model.Status ?? -1);
                     UpdateNormalStatus();
                 }
             }
