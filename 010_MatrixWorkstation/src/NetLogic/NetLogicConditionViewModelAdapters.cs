@@ -23,9 +23,8 @@ namespace Matrix.Workstation.NetLogic
 
         private ILogicCondition ConvertOperator(NetLogicOperationGroupViewModel vmParent)
         {
-            // A group with one child is flattened into that child, and its inversion is not
-            // carried over.
-            if (vmParent.Children.Count == 1)
+            // A group with one child that is not inverted is flattened into that child.
+            if (vmParent.Children.Count == 1 && !vmParent.IsInverted)
             {
                 return vmParent.Children[0] is NetLogicOperationGroupViewModel group
                            ? ConvertOperator(group)
@@ -51,6 +50,13 @@ namespace Matrix.Workstation.NetLogic
                 });
             }
 
+            // An inverted group with one child holds that child alone, so the group keeps its
+            // inversion.
+            if (vmParent.Children.Count == 1)
+            {
+                computableGroup.Content = ConvertItem(vmParent.Children[0]);
+            }
+
             return computableGroup;
         }
 
@@ -66,7 +72,7 @@ namespace Matrix.Workstation.NetLogic
             {
                 status = viewModel.OffnormalStatus.Id;
             }
-            else if (!isOffnormal && viewModel.NormalStatus != null && !viewModel.OffnormalStatus.IsAny)
+            else if (!isOffnormal && viewModel.NormalStatus != null && !viewModel.NormalStatus.IsAny)
             {
                 status = viewModel.NormalStatus.Id;
             }
