@@ -99,10 +99,11 @@ internal sealed class NetLogicEquationCache : IEnumerable<NetLogicEquation>
             // The delete runs before the write, so an edited equation replaces the stored row with
             // the same name instead of adding a second one.
             Database.DeleteEquation(equation.Name);
+            Equations.RemoveAll(e => e.Name == equation.Name);
             databaseEquation = Database.Write(databaseEquation);
             // The result of the database write is reloaded so the cached object carries whatever
-            // the write returned, such as its Id. The in-memory list is not cleared of an older
-            // entry with the same name.
+            // the write returned, such as its Id. An older in-memory entry with the same name is
+            // dropped together with the stored row.
             equation = LoadEquation(databaseEquation);
         }
 
