@@ -106,7 +106,7 @@ namespace Matrix.Workstation.NetLogic
             // group is inverted when '~' sits directly before it.
             bool isInverted;
             if (index > 1)
-                isInverted = value[index - 1].In(AndToken, OrToken) && value[index - 2] == NotToken;
+                isInverted = value[index - 1] == NotToken || (value[index - 1].In(AndToken, OrToken) && value[index - 2] == NotToken);
             else
                 isInverted = index > 0 && value[index - 1] == NotToken;
 
@@ -146,11 +146,13 @@ namespace Matrix.Workstation.NetLogic
         /// </summary>
         private static NetLogicCondition ParseCondition(string condition, ref int index)
         {
-            // Steps back two characters so a '~' is found whether it is directly before the '('
-            // ("~(X") or after an operator ("+~(X"). The value is clamped at 0 at the start of the
-            // string.
+            // A '~' directly before the '(' ("~(X", "+~(X") inverts the condition, and so does one
+            // two characters back ("~+(X") unless a '(' lies between: that '~' inverts the group
+            // that opens there ("~((X"). The search for 'X' starts two characters back, clamped at 0.
+            var start = index;
             index = Math.Max(0, index - 2);
-            var isInverted = condition[index] == NotToken || condition[index + 1] == NotToken;
+            var isInverted = (start > 0 && condition[start - 1] == NotToken)
+                || (start > 1 && condition[start - 2] == NotToken && condition[start - 1] != GroupStartToken);
 
             index = condition.IndexOf(ConditionContentStartToken, index) + 1;
             var network = ParseInt(ParseConditionProperty(condition, ".N", ref index));

@@ -225,6 +225,25 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"7 {north} N1 9 L1D2 0" }, Commands(seam));
         }
 
+        // A stored equation whose NOT covers a group, shown in the pane and converted back to be saved unchanged, keeps that NOT
+        // and leaves its conditions as they are.
+        [Fact]
+        public void AnInvertedGroupKeepsItsNotWhenShownAndSavedAgain()
+        {
+            var text = $"~((X{north}.NN1.DL1D1.T*.E255*)+(X{north}.NN1.DL1D2.T*.E255*))";
+            NetLogicDB.Create(formulas);
+            new NetLogicDB(formulas).Write(new Matrix.Common.Db.NetLogicEquation("Doors", text, true, ""));
+            var equations = new NetLogicEquationCache(new NetLogicDB(formulas));
+            equations.Load();
+            var factory = new NetLogicCommandServiceFactory(locator, new CommandPermissions(cache, login, key));
+            var pane = new NetLogicPaneViewModel(null, equations, new NetLogicEditorOptionCache(cache, factory, mstStat), data, null);
+            pane.LoadCommand.Execute(null);
+
+            Assert.DoesNotContain(pane.CurrentEquation.Conditions, c => c.IsInverted);
+            var logic = new NetLogicConditionViewModelToLogicEquationConverter().Convert(pane.CurrentEquation.EquationTree.Single());
+            Assert.Equal(text, new NetLogicEquationSerializer().Convert(logic));
+        }
+
         // Job 5. Loading the explorer sends the root tree request that IxdaRenMessageWriter writes (marker, the root id, packet 1,
         // type tree) to the node; the reply read by IxdaRenMessageReader lists its objects, named with the node at the root, a
         // sub-tree object waiting to load.
