@@ -198,7 +198,7 @@ namespace Matrix.Workstation.NetLogic
                         // A normal status that is set shows its own name. Otherwise any,
                         // not-applicable or missing off-normal status prints as "Any Off-Normal
                         // Event", and so does an off-normal name that is empty.
-                        string status = (condition.NormalStatus != null && condition.OffnormalStatus.IsNotApplicable)
+                        string status = (condition.NormalStatus != null && (condition.OffnormalStatus?.IsNotApplicable ?? false))
                                             ? condition.NormalStatus?.Name ?? string.Empty
                                             : (condition.OffnormalStatus?.IsAny ?? true)
                                                 || (condition.OffnormalStatus?.IsNotApplicable ?? false)
