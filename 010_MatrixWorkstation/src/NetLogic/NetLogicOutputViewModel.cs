@@ -77,8 +77,6 @@ namespace Matrix.Workstation.NetLogic
                         {
                             return true;
                         }
-
-                        break;
                     }
                 }
 
