@@ -36,8 +36,10 @@ namespace Matrix.Common.Interop.LdcSharedKernel
         kNA = 3,
         EnumState_PI_EventMarkerState_MARKED = 255,
         evntNormal255 = 255,
-        /// <summary>The event-list states that a query asks for, combined as a mask: returned to
-        /// normal unacknowledged, off-normal silenced, off-normal acknowledged, returned unacknowledged.</summary>
+        /// <summary>The event-list states that a query asks for, combined as a mask: off-normal
+        /// unacknowledged, returned to normal unacknowledged, off-normal silenced, off-normal acknowledged,
+        /// returned unacknowledged.</summary>
+        OFFNORM_UNACK = 0x1000,
         RTN_NORM_UNACK = 0x100,
         OFFNORM_SIL = 0x200,
         OFFNORM_ACK = 0x400,

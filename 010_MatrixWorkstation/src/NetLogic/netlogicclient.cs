@@ -66,9 +66,9 @@ namespace Matrix.Workstation.NetLogic
             // A device type filter is used only when no specific device is given; a named device
             // overrides it.
             deviceType = device == null ? deviceType : null;
-            // Any of the four listed event states counts as offnormal, including returned to
+            // Any of the listed event states counts as offnormal, including returned to
             // normal but not yet acknowledged.
-            return Client?.GetAnyEvent(network, node, device, deviceType, status, Common.Interop.LdcSharedKernel.EvntPlEnumState.RTN_NORM_UNACK | Common.Interop.LdcSharedKernel.EvntPlEnumState.OFFNORM_SIL | Common.Interop.LdcSharedKernel.EvntPlEnumState.OFFNORM_ACK | Common.Interop.LdcSharedKernel.EvntPlEnumState.RTN_UNACK) != null;
+            return Client?.GetAnyEvent(network, node, device, deviceType, status, Common.Interop.LdcSharedKernel.EvntPlEnumState.OFFNORM_UNACK | Common.Interop.LdcSharedKernel.EvntPlEnumState.RTN_NORM_UNACK | Common.Interop.LdcSharedKernel.EvntPlEnumState.OFFNORM_SIL | Common.Interop.LdcSharedKernel.EvntPlEnumState.OFFNORM_ACK | Common.Interop.LdcSharedKernel.EvntPlEnumState.RTN_UNACK) != null;
         }
 
         /// <summary>Releases allocated resources.</summary>
