@@ -22,7 +22,7 @@ namespace Matrix.Workstation.NetLogic
                 // Level 0 gets a fixed top-level margin; deeper levels indent by 9 plus 18 per
                 // extra level, so level 1 is 9, level 2 is 36 and level 3 is 63.
                 return hierarchicalLevel == 0
-                    ? new Thickness(0.0, -2.0, 0.0, -50) 
+                    ? new Thickness(0.0, -2.0, 0.0, -2.0)
                     : new Thickness((9.0 * hierarchicalLevel) + (2 * 9.0 * (hierarchicalLevel - 1)), -2.0, 0.0, -2.0);
             }
 
