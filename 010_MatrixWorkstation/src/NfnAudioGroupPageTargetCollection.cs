@@ -75,7 +75,7 @@ namespace Matrix.Workstation
                 }
 
                 // Node addresses are a one-character prefix and a number. Nodes that do not parse
-                // are skipped here, but the Nodes loop below throws on them.
+                // are skipped here and in the Nodes loop below.
                 if (!string.IsNullOrEmpty(connection.Node.Address) &&
                     int.TryParse(connection.Node.Address.Substring(1), out int nodeNumber))
                 {
@@ -95,12 +95,16 @@ namespace Matrix.Workstation
                     _networks.Add(node.Network.Address, CreateNetworkList(node.Network.Address));
                 }
 
-                _nodes.Add(new Dvc
+                if (!string.IsNullOrEmpty(node.Address) &&
+                    int.TryParse(node.Address.Substring(1), out int nodeNumber))
                 {
-                    Net = node.Network.Address,
-                    Node = int.Parse(node.Address.Substring(1)),
-                    Mode = (int)audioGroup.GroupType
-                });
+                    _nodes.Add(new Dvc
+                    {
+                        Net = node.Network.Address,
+                        Node = nodeNumber,
+                        Mode = (int)audioGroup.GroupType
+                    });
+                }
             }
         }
 
