@@ -112,7 +112,7 @@ namespace Matrix.Workstation
                         // reset. Zone 21 only counts while the top event is at or above the
                         // supervisory low priority.
                         return HighestPriorityEvent.StatusId != Status.FireAlarm && ActiveFunctionZone20DeviceKeys.Count > 0 ||
-                            HighestPriorityEvent.StatusId != Status.FireAlarm && HighestPriorityEvent.Priority >= MassNotificationSupervisoryLowPriority && ActiveFunctionZone21DeviceKeys.Count > 0;
+                            HighestPriorityEvent.StatusId != Status.FireAlarm && HighestPriorityEvent.Priority <= MassNotificationSupervisoryLowPriority && ActiveFunctionZone21DeviceKeys.Count > 0;
 
                     case MassNotificationMode.FunctionZone:
                         // Zone 20 always requires a reset here, even under a fire alarm; zone 21

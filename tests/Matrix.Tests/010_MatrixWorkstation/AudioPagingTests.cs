@@ -265,7 +265,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Zone 21 requires the reset only while the top event is at or past the priority of status 113; a fire alarm on top (it
+        // Zone 21 requires the reset only while the top event is at or above the priority of status 113; a fire alarm on top (it
         // outranks the acknowledged zone events) lifts the requirement with notification appliances, but with function zones
         // zone 20 still requires it and suppresses fire protection; a mass notification alarm on top always requires it.
         [Fact]
@@ -274,7 +274,7 @@ namespace Matrix.Tests.Workstation
             matrixData.MassNotificationMode = MassNotificationMode.NotificationAppliance;
             using (var service = new NfnMassNotificationService(aggregator, cache, configuration, mstStat))
             {
-                var zone21 = Raise("F-Zn0021", Status.ZoneOn, e => { e.IsClientAcknowledged = true; e.Priority = 40; });
+                var zone21 = Raise("F-Zn0021", Status.ZoneOn, e => { e.IsClientAcknowledged = true; e.Priority = 60; });
                 Assert.False(service.IsMassNotificationResetRequired);
                 zone21.Priority = 50;
                 Assert.True(service.IsMassNotificationResetRequired);
