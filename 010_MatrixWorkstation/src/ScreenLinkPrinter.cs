@@ -121,6 +121,8 @@ namespace Matrix.Workstation
 				Source = System.Drawing.ImageExtensions.ToBitmapImage(image),
 			});
 
+			image.Dispose();
+
 			AddPage(doc, panel);
 		}
 
