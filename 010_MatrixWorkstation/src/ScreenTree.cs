@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Matrix.Workstation
 {
@@ -29,8 +30,13 @@ namespace Matrix.Workstation
             EventAggregator = eventAggregator;
             WorkstationData = workstationData;
 
+            // Screens are loaded before the subscriptions are made, so an event that arrives
+            // early always finds a complete ScreenMap.
+            LoadScreens();
+
             // Event updates are observed on the publishing thread, while full monitoring refreshes
-            // are marshalled to the UI thread.
+            // are marshalled to the UI thread; the handlers that change the screens' sets run one
+            // at a time.
             Subscriptions = new List<IDisposable>
             {
                 EventAggregator
@@ -42,10 +48,6 @@ namespace Matrix.Workstation
                     .GetEvent<EventMonitoringUpdateEvent>()
                     .SubscribeUi(OnEventMonitoringUpdate)
             };
-
-            // Screens are loaded after the subscriptions are made, so an event that arrives before
-            // loading finishes would find ScreenMap null.
-            LoadScreens();
 
             // Removing the handler before adding it keeps it from being attached twice.
             WorkstationData.ShowBackgroundEventsOnNavigationIconValueChanged -= ShowBackgroundEventsOnNavigationIcon;
@@ -79,6 +81,7 @@ namespace Matrix.Workstation
         /// so that screen totals follow the new setting. With the option off, an active background
         /// event is removed and not re-added.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void ShowBackgroundEventsOnNavigationIcon(Object sender, EventArgs args)
         {
             foreach (var backgroundEvent in MatrixDataCache.Events.Where(x => x.IsBackground).ToList())
@@ -215,6 +218,7 @@ namespace Matrix.Workstation
         /// Only events in the main event list count, plus background events when the workstation
         /// shows them on navigation icons. All other events leave the tree untouched.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void OnEventUpdate(IEvent e)
         {
             if (!e.IsInMainEventList && !(WorkstationData.ShowBackgroundEventsOnNavigationIcon && e.IsBackground))
@@ -290,6 +294,7 @@ namespace Matrix.Workstation
         /// event list. It then raises an update for every screen, whether or not its event changed,
         /// including a null one for screens with no events.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void OnEventMonitoringUpdate(EventMonitoringUpdateEvent arg)
         {
             foreach (var screen in ScreenMap.Values)
@@ -299,9 +304,8 @@ namespace Matrix.Workstation
 
             var screenAncestry = new List<Screen>();
 
-            // This filter does not admit background events, so the rebuild drops background events
-            // even when they are shown on navigation icons.
-            foreach (var e in arg.Events.Where(ee => ee.IsOffnormal && !ee.IsDeleted && ee.IsInMainEventList))
+            // This filter admits background events when they are shown on navigation icons.
+            foreach (var e in arg.Events.Where(ee => ee.IsOffnormal && !ee.IsDeleted && (ee.IsInMainEventList || (WorkstationData.ShowBackgroundEventsOnNavigationIcon && ee.IsBackground))))
             {
                 foreach (var icon in e.Device.Icons.SelectMany(icon => icon.Screens).Select(si => si.Screen))
                 {

@@ -106,13 +106,8 @@ namespace Matrix.Tests.Workstation
 
         private void Publish(params Event[] events) => events.ToList().ForEach(e => aggregator.Publish(new EventUpdateEvent(e)));
 
-        // The tree as ScreenModule builds it; its constructor stops at SubscribeUi, before loading the screens.
-        private ScreenTree Tree()
-        {
-            var tree = Create<ScreenTree>(cache, aggregator, data);
-            Call(tree, "LoadScreens");
-            return tree;
-        }
+        // The tree as ScreenModule builds it; its constructor loads the screens, follows event updates and stops at SubscribeUi.
+        private ScreenTree Tree() => Create<ScreenTree>(cache, aggregator, data);
 
         private ScreenTreeViewModel Navigation(ScreenTree tree)
         {
@@ -153,7 +148,7 @@ namespace Matrix.Tests.Workstation
         }
 
         // A screen shows its highest-priority event; a background or normal event leaves the tree alone. A monitoring refresh
-        // rebuilds every screen from the events it brings.
+        // rebuilds every screen from the events it brings, background events too when they are shown on navigation icons.
         [Fact]
         public void EachScreenShowsItsTopEventAndARefreshRebuildsThem()
         {
@@ -165,6 +160,10 @@ namespace Matrix.Tests.Workstation
 
             Call(tree, "OnEventMonitoringUpdate", new EventMonitoringUpdateEvent(null, new IEvent[] { alarm }));
             Assert.Equal("Home:fire Building:fire Floor:fire Annex:-", Colours(navigation));
+
+            data.ShowBackgroundEventsOnNavigationIcon = true;
+            Call(tree, "OnEventMonitoringUpdate", new EventMonitoringUpdateEvent(null, new IEvent[] { Alarm("D2", 2, trouble, set: e => e.IsBackground = true) }));
+            Assert.Equal("Home:trouble Building:- Floor:- Annex:trouble", Colours(navigation));
         }
 
         // Job 1. F3 (HomeScreenCommand, as ScreenModule binds it) selects Home and publishes it; the ancestry of the selected
