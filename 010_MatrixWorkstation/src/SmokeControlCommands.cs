@@ -326,7 +326,7 @@ namespace Matrix.Workstation
 
     /// <summary>
     /// Base for commands applied to a list of devices of one type. It checks only user permissions
-    /// and control state; each device's own checks are not evaluated.
+    /// and control state; each device's own checks are evaluated per device when executing.
     /// </summary>
     abstract class SmokeControlBulkNamedCommand : NamedCommand
     {
@@ -437,7 +437,10 @@ namespace Matrix.Workstation
             {
                 var command = new SmokeControlManualOnCommand(DataModule, LogClientController, smokeControlDevice,
                     EventAggregator, UserLoginService, ControlState);
-                command.Execute(null);
+                if (command.CanExecute(null))
+                {
+                    command.Execute(null);
+                }
             }
         }
     }
@@ -459,7 +462,10 @@ namespace Matrix.Workstation
             {
                 var command = new SmokeControlManualOffCommand(DataModule, LogClientController, smokeControlDevice,
                     EventAggregator, UserLoginService, ControlState);
-                command.Execute(null);
+                if (command.CanExecute(null))
+                {
+                    command.Execute(null);
+                }
             }
         }
     }
@@ -482,7 +488,10 @@ namespace Matrix.Workstation
             {
                 var command = new SmokeControlAutoCommand(DataModule, LogClientController, smokeControlDevice,
                     EventAggregator, UserLoginService, ControlState);
-                command.Execute(null);
+                if (command.CanExecute(null))
+                {
+                    command.Execute(null);
+                }
             }
         }
     }
