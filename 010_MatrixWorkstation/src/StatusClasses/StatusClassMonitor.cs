@@ -115,7 +115,8 @@ namespace Matrix.Workstation.StatusClasses
                 statusClass.Events.Clear();
             });
 
-            foreach (var @event in arg.Events.Where(ee => ee.IsMonitored && !ee.IsAdvise && !ee.IsWalkTest && ee.IsOffnormal && !ee.IsTestMonitored))
+            foreach (var @event in arg.Events.Where(ee => ee.IsMonitored && !ee.IsAdvise && !ee.IsWalkTest && ee.IsOffnormal && !ee.IsTestMonitored &&
+                                                          !ee.StatusId.In(Matrix.Common.Db.Status.InternalStatuses)))
             {
                 var statusClass = StatusClassMap.GetValueOrDefault(MatrixDataCache.GetStatusClassForList(@event.OffnormalStatusClass).Id);
                 statusClass?.Events.Add(@event.Key, @event);
