@@ -53,22 +53,31 @@ namespace Matrix.Workstation
 
         public void Clear()
         {
-            this.ClearClientEvents(this.Events);
-            this.Events.Clear();
+            lock (this.Events)
+            {
+                this.ClearClientEvents(this.Events);
+                this.Events.Clear();
+            }
         }
 
         public void Clear(int networkAddress, string nodeAddress)
         {
             Predicate<IEvent> eventsToClear = e => e.Network.Address.Equals(networkAddress) && e.Node.Address.Equals(nodeAddress);
-            this.ClearClientEvents(this.Events.Where(e => eventsToClear(e)).ToList());
-            this.Events.RemoveAll(eventsToClear);
+            lock (this.Events)
+            {
+                this.ClearClientEvents(this.Events.Where(e => eventsToClear(e)).ToList());
+                this.Events.RemoveAll(eventsToClear);
+            }
         }
 
         public void ClearRemovedNodesEvents(List<string> testMonitoringNodes)
         {
             Predicate<IEvent> eventsToClear = e => !testMonitoringNodes.Any(n => n == e.Network.Address + "|" + e.Node.Address);
-            this.ClearClientEvents(this.Events.Where(e => eventsToClear(e)).ToList());
-            this.Events.RemoveAll(eventsToClear);
+            lock (this.Events)
+            {
+                this.ClearClientEvents(this.Events.Where(e => eventsToClear(e)).ToList());
+                this.Events.RemoveAll(eventsToClear);
+            }
         }
 
         private void ClearClientEvents(List<IEvent> events)
