@@ -44,7 +44,7 @@ namespace Matrix.Workstation.Ulc
 			NativeMethods.GetLastInputInfo(ref lastInputInfo);
 			// The result is the milliseconds since the last input. For example, 10000 - 9200 =
 			// 800, which is less than a frequency of 1000, so the user counts as active.
-			long diff = Environment.TickCount - lastInputInfo.dwTime;
+			long diff = unchecked((uint)Environment.TickCount - lastInputInfo.dwTime);
 			// The event is raised only when activity falls within the last interval, so it always
 			// carries true.
 			if (diff < this.ActivityFrequency) this.Activity?.Invoke(this, diff < this.ActivityFrequency);
