@@ -52,7 +52,7 @@ namespace Matrix.Workstation.Ulc
                         // Removing A then B fires once, at B.
                         hadAlarmCanceled = AlarmCanceledEvents.Count == 0;
                     }
-                    else if (!e.IsDeleted && e.IsOffnormal && !AlarmCanceledEvents.Contains(e.Key))
+                    else if (!e.IsDeleted && e.IsOffnormal && e.IsReliable && !AlarmCanceledEvents.Contains(e.Key))
                     {
                         AlarmCanceledEvents.Add(e.Key);
                         hadAlarmCanceled = AlarmCanceledEvents.Count == 1;
