@@ -30,6 +30,7 @@ namespace Matrix.Workstation.Ulc
             ClientTransport = clientTransport;
             UserLoginService = userLoginService;
             CommandLogger = commandLogger;
+            CanAbortSecondStageAlarm = UserLoginService.User?.Permissions.CanSilence == true;
 
             // The permission flag is re-read on every user change, and the event fires only when
             // its value actually flips.
