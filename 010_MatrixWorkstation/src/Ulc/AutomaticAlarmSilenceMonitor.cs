@@ -52,7 +52,7 @@ namespace Matrix.Workstation.Ulc
                         // Removing A then B fires once, at B.
                         hadAutoSilencedEvents = AutoSilencedEvents.Count == 0;
                     }
-                    else if (!e.IsDeleted && e.IsOffnormal && !AutoSilencedEvents.Contains(e.Key))
+                    else if (!e.IsDeleted && e.IsOffnormal && e.IsReliable && !AutoSilencedEvents.Contains(e.Key))
                     {
                         AutoSilencedEvents.Add(e.Key);
                         hadAutoSilencedEvents = AutoSilencedEvents.Count == 1;
