@@ -135,6 +135,10 @@ namespace Matrix.Workstation.ViewModels
         private void PreviousEvent()
         {
             // Wraps from the first event to the last.
+            if (Events.Count == 0)
+            {
+                return;
+            }
             var index = Events.IndexOf(SelectedEvent) - 1;
             if (index < 0)
             {
@@ -147,6 +151,10 @@ namespace Matrix.Workstation.ViewModels
         private void NextEvent()
         {
             // Wraps from the last event to the first.
+            if (Events.Count == 0)
+            {
+                return;
+            }
             var index = Events.IndexOf(SelectedEvent) + 1;
             if (index >= Events.Count)
             {
