@@ -37,7 +37,7 @@ namespace Matrix.Workstation
                 foreach (DeviceFileLink link in e.Event.Device.FileLinks.Where(fl => fl.IsAutoActivated))
                 {
                     // Only links for the event's own status class that name a file are activated.
-                    if (link.StatusClassId != e.Event.StatusClass.Id || string.IsNullOrWhiteSpace(link.FileName))
+                    if (link.StatusClassId != e.Event.StatusClass?.Id || string.IsNullOrWhiteSpace(link.FileName))
                     {
                         continue;
                     }

@@ -41,7 +41,7 @@ namespace Matrix.Workstation.Email
         /// </summary>
         private String GetDeviceTextLink(IEvent e)
         {
-            var deviceLink = e.Device?.FileLinks.FirstOrDefault(i => i.LinkType == Common.DbIconLinkTypeEnum.Document && i.StatusClassId == e.StatusClass.Id);
+            var deviceLink = e.Device?.FileLinks.FirstOrDefault(i => i.LinkType == Common.DbIconLinkTypeEnum.Document && i.StatusClassId == e.StatusClass?.Id);
 
             if (!String.IsNullOrWhiteSpace(deviceLink?.FileName))
             {

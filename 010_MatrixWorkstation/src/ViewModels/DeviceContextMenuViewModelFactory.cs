@@ -96,7 +96,7 @@ namespace Matrix.Workstation.ViewModels
             {
                 // Device links are filtered by the status class of the chosen event. When there is
                 // no event, only links with status class 0 are shown.
-                var statusClassId = e?.StatusClass.Id ?? 0;
+                var statusClassId = e?.StatusClass?.Id ?? 0;
                 foreach (var f in device.FileLinks)
                 {
                     // Links with a blank file name are skipped, so no menu item points at nothing.

@@ -38,7 +38,7 @@ namespace Matrix.Workstation.ViewModels
             DeviceDescription = string.IsNullOrEmpty(e.DeviceDescription) ? "None".Translate(2454) : e.DeviceDescription;
             HasControl = e.Device.Node.HasControl;
             // Only file links tied to this event's status class count as linked media.
-            HasLinkedMedia = e.Device.FileLinks.Any(i => i.StatusClassId == e.StatusClass.Id);
+            HasLinkedMedia = e.StatusClass != null && e.Device.FileLinks.Any(i => i.StatusClassId == e.StatusClass.Id);
             Status = e.ToDisplayString();
             // An event with no status class gets the colour for value 0.
             EventColor = (e.StatusClass?.Color ?? 0).ToColor();
