@@ -27,10 +27,11 @@ namespace Matrix.Workstation.ViewModels
 
 			// ScreenTree raises ScreenSelectedEvent whenever the selection changes, so this keeps
 			// the displayed floor plan in step with the tree and with published selections.
-			EventAggregator.GetEvent<ScreenSelectedEvent>().Select(e => e.ScreenId).Subscribe(OnScreenSelectionChanged);
+			IDisposable screenSelectedSubscription = EventAggregator.GetEvent<ScreenSelectedEvent>().Select(e => e.ScreenId).Subscribe(OnScreenSelectionChanged);
 
 			Subscriptions = new List<IDisposable>
 			{
+				screenSelectedSubscription,
 				EventAggregator.GetEvent<DeviceInfoRequestedEvent>().Subscribe(OnDeviceInfoRequested),
 				EventAggregator.GetEvent<DeviceFocusChangedEvent>().Select(e => e.Device).Subscribe(OnDeviceFocusChangedEvent)
 			};
@@ -51,8 +52,7 @@ namespace Matrix.Workstation.ViewModels
 		{
 			base.Close();
 
-			// Only the device subscriptions are disposed here; the ScreenSelectedEvent
-			// subscription is outside this list.
+			// The ScreenSelectedEvent and device subscriptions are all disposed here.
 			Subscriptions?.ForEach(s => s.Dispose());
 		}
 
