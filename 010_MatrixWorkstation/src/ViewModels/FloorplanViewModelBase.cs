@@ -494,7 +494,7 @@ namespace Matrix.Workstation.ViewModels
       {
         foreach (var device in Screen.Devices)
         {
-          var ev = device.Events.FirstOrDefault(x => x.IsHighestPriority);
+          var ev = device.Events.FirstOrDefault(x => x.Key == e.Event.Key);
           if (ev != null)
           {
             if (ev.IsHighestPriority)
@@ -741,10 +741,10 @@ namespace Matrix.Workstation.ViewModels
     private void UpdateSmokeControlDeviceIconImage(
       FloorplanIconViewModel vm, SmokeControlDeviceType deviceType, bool isOpen, bool isOnEventUpdate)
     {
-      // The indexer throws KeyNotFoundException when the device id is not in the map, so this
-      // relies on LoadIcons having filled the map from MatrixDataCache.SmokeControlDevices first.
-      // The null check below only skips an entry whose value is null.
-      var smokeDevice = smokeControlDeviceMap[vm.Device.Model.DeviceId];
+      // A device id that is not in the map leaves smokeDevice null, so the image is set only once
+      // LoadIcons has filled the map from MatrixDataCache.SmokeControlDevices.
+      // The null check below skips a missing entry and an entry whose value is null.
+      smokeControlDeviceMap.TryGetValue(vm.Device.Model.DeviceId, out var smokeDevice);
       void UpdateIconsForDevices()
       {
         var fileExtension = ".png";
