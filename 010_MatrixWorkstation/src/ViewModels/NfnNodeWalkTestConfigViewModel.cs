@@ -21,6 +21,8 @@ namespace Matrix.Workstation.ViewModels
 
         private bool _isRunning;
 
+        private bool _isDisposed;
+
         private string _testStatus;
 
         /// <summary>
@@ -91,6 +93,11 @@ namespace Matrix.Workstation.ViewModels
                           IsEnabled = true;
 
                           // Start refresh timer.
+                          if (_isDisposed)
+                          {
+                              return;
+                          }
+
                           ModeRequestTimer?.Dispose();
                           ModeRequestTimer = TaskHelpers.Poll(RequestWalkTestMode, 4000);
                       });
@@ -310,6 +317,7 @@ namespace Matrix.Workstation.ViewModels
         /// </summary>
         public void Dispose()
         {
+            _isDisposed = true;
             ModeRequestTimer?.Dispose();
         }
 
