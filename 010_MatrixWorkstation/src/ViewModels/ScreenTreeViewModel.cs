@@ -332,8 +332,8 @@ namespace Matrix.Workstation.ViewModels
 		{
 			GC.Collect();
 
-			// While unloaded with cached screens, only the id is stored for Load to restore.
-			if (!IsLoaded && Screens.Count > 0)
+			// While unloaded with no cached screens, only the id is stored for Load to restore.
+			if (!IsLoaded && FloorScreens.Count == 0)
 			{
 				SelectedScreenId = screenId;
 				return;
