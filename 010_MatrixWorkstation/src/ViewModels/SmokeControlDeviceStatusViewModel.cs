@@ -449,9 +449,9 @@ namespace Matrix.Workstation.ViewModels
                             if (closeMonitorDevice != null)
                             { smokeDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == closeMonitorDevice.DeviceId).State = UpdateDeviceState(closeMonitorDevice); }
 
-                            if (switch4ControlDevice != null)
+                            if (switch4ControlDevice != null && device.DeviceType.Id == DeviceType.SmokeControl_Operation)
                             { smokeDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == switch4ControlDevice.DeviceId).State = UpdateDeviceState(switch4ControlDevice); }
-                            if (switch4MonitorDevice != null)
+                            if (switch4MonitorDevice != null && device.DeviceType.Id == DeviceType.SmokeControl_Operation)
                             { smokeDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == switch4MonitorDevice.DeviceId).State = UpdateDeviceState(switch4MonitorDevice); }
                         });
                     }
