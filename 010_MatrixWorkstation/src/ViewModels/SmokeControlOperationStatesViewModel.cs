@@ -299,12 +299,12 @@ namespace Matrix.Workstation.ViewModels
 							existingDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == closeMonitorDevice.DeviceId).State = UpdateDeviceState(closeMonitorDevice);
 						}
 
-						if (switch4ControlDevice != null)
+						if (switch4ControlDevice != null && device.DeviceType.Id == DeviceType.SmokeControl_Operation)
 						{
 							existingDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == switch4ControlDevice.DeviceId).State = UpdateDeviceState(switch4ControlDevice);
 						}
 
-						if (switch4MonitorDevice != null)
+						if (switch4MonitorDevice != null && device.DeviceType.Id == DeviceType.SmokeControl_Operation)
                         {
 							existingDevice.DeviceDetails.FirstOrDefault(x => x.DeviceID == switch4MonitorDevice.DeviceId).State = UpdateDeviceState(switch4MonitorDevice);
 						}
