@@ -436,7 +436,13 @@ namespace Matrix.Workstation.ViewModels
                         // and CurrentBuildingWidgets inside it is marshalled back through the
                         // dispatcher, so those collections are only touched on the UI thread.
                         BuildingTask = Task.Run(() => { CreateFloorsAndLoadSmokeControlDevices(cancellationToken); }, cancellationToken);
-                        await BuildingTask;
+                        try
+                        {
+                            await BuildingTask;
+                        }
+                        catch (OperationCanceledException)
+                        {
+                        }
                         // The static source is cleared so a later selection does not cancel a load
                         // that has already finished.
                         CancellationTokenSource = null;
@@ -447,15 +453,14 @@ namespace Matrix.Workstation.ViewModels
                         // grouped from CurrentBuildingWidgets; building them earlier would give
                         // empty lookups and events would match no widget.
                         PopulateAllMaps();
-                        // Queued command-execution events are replayed before the gate opens so
-                        // widget modes are set before runtime status events arrive. The gate is
-                        // still closed here, so the replay's WaitOne check returns at once and
-                        // those events are left queued.
-                        await ProcessPendingEventsFromSmokeCtrlCmdExecutionEventsQueueAsync();
                         // Opening the gate lets UpdateSmokeControlDeviceStatus accept live events
                         // again; it was reset at the start of the load so no event is matched
                         // against half-built maps.
                         processRunTimeEvents.Set();
+                        // Queued command-execution events are replayed before queued status events
+                        // so widget modes are set first. Live events are still queued while
+                        // IsLoadingBuilding is set.
+                        await ProcessPendingEventsFromSmokeCtrlCmdExecutionEventsQueueAsync();
                         await ProcessPendingEventsFromQueueAsync();
                     }
                     else
@@ -782,15 +787,8 @@ namespace Matrix.Workstation.ViewModels
         //Updates widgets based on events
         private async Task UpdateSmokeControlDeviceStatus(IEvent e)
         {
-            //Only process whem LoadBuilding is not under progress.
-            if (!processRunTimeEvents.WaitOne(timeout: TimeSpan.Zero))
-                return;
-
-            if (FloorCollection == null || FloorCollection.Count == 0)
-                return;
-
-            // Events with device id 0 are ignored. A null device passes this check.
-            if (e.Device?.DeviceId == 0) return;
+            // Events without a device or with device id 0 are ignored.
+            if (e.Device == null || e.Device.DeviceId == 0) return;
             //Check if Key Switch control status changed
             if (KeyConfigDeviceID > 0 && e.Device?.DeviceId == KeyConfigDeviceID)
                 UpdateKeyControl();
@@ -805,6 +803,13 @@ namespace Matrix.Workstation.ViewModels
 
                 return;
             }
+
+            //Only process whem LoadBuilding is not under progress.
+            if (!processRunTimeEvents.WaitOne(timeout: TimeSpan.Zero))
+                return;
+
+            if (FloorCollection == null || FloorCollection.Count == 0)
+                return;
 
             // Matching runs on a worker thread. Widget property changes are posted back to the
             // dispatcher at ContextIdle priority.
