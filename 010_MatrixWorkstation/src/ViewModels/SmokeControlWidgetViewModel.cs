@@ -875,7 +875,11 @@ namespace Matrix.Workstation.ViewModels
 		/// </summary>
 		private async Task SmokeControlOperation(SmokeControlDeviceMode smokeControlDeviceMode)
         {
-            await SmokeControlCommander.GetCommand(WidgetDevice!, smokeControlDeviceMode)?.ExecuteAsync();
+            var command = SmokeControlCommander.GetCommand(WidgetDevice!, smokeControlDeviceMode);
+            if (command != null)
+            {
+                await command.ExecuteAsync();
+            }
             EventAggregator.Publish(new WidgetClickEvent(WidgetDevice!.DeviceId, WidgetDevice!.DeviceType.Id, true));
         }
 
