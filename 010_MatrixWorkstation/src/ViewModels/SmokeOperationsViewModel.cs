@@ -151,8 +151,9 @@ namespace Matrix.Workstation.ViewModels
 						var device = deviceKey != null ? MatrixDataCache.GetDevice(deviceKey) : null;
 						IsKeyControlActive = device != null ? device.Events.Any(x => x.IsSmokeControlEvent()) : true;
 
-						// Only the active flag is refreshed here. KeyConfigDeviceID keeps the
-						// value from the last load.
+						// The key device id is refreshed too, so a changed key configuration
+						// is tracked.
+						KeyConfigDeviceID = device != null ? device.DeviceId : 0;
 						UpdateControl(IsKeyControlActive && ControlState.HasControl, DeviceType.SmokeControl_Operation);
 				}
 
