@@ -109,8 +109,9 @@ namespace Matrix.Workstation.ViewModels
 
         /// <summary>
         /// Runs on LoadCommand; the profile event and the node-tab-close event are kept in
-        /// Subscriptions and disposed in Close, but the handlers attached to NewNodeUpdateEvent,
-        /// the session timeout and TestMonitoringTimeoutChanged are never detached here.
+        /// Subscriptions and disposed in Close, the NewNodeUpdateEvent handler is detached in Close,
+        /// but the handlers attached to the session timeout and TestMonitoringTimeoutChanged are
+        /// never detached here.
         /// </summary>
         private void Load()
         {
@@ -128,10 +129,8 @@ namespace Matrix.Workstation.ViewModels
 
             // Any node update from the database writer is handled like a profile update, so the
             // tree and tabs are rebuilt from the cache.
-            Data.MatrixDbWriter.NewNodeUpdateEvent += (sender, e) =>
-            {
-                OnTestMonitoringProileUpdate(null);
-            };
+            Data.MatrixDbWriter.NewNodeUpdateEvent -= OnNewNodeUpdate;
+            Data.MatrixDbWriter.NewNodeUpdateEvent += OnNewNodeUpdate;
 
             try
             {
@@ -160,6 +159,11 @@ namespace Matrix.Workstation.ViewModels
             {
                 IsContextMenuVisible = true;
             };
+        }
+
+        private void OnNewNodeUpdate(object sender, object e)
+        {
+            OnTestMonitoringProileUpdate(null);
         }
 
         /// <summary>
@@ -394,6 +398,7 @@ namespace Matrix.Workstation.ViewModels
         {
             TestMonitoringTabItems?.ToList().ForEach(tab => (tab.DataContext as TestMonitoringEventsPaneViewModel).CloseCommand.Execute(null));
             Subscriptions?.ForEach(s => s.Dispose());
+            Data.MatrixDbWriter.NewNodeUpdateEvent -= OnNewNodeUpdate;
         }
     }
 }
