@@ -784,9 +784,17 @@ namespace Matrix.Workstation.Views
                     return;
                 }
 
+                // A Reset notification carries no item lists, so all icons are rebuilt from the
+                // source.
+                if (e.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    this.Clear();
+                    this.Load();
+                    return;
+                }
+
                 IList oldItems = e.OldItems;
-                // Old items without a tracked icon are skipped; a Reset notification carries no
-                // item lists, so nothing is added or removed for it.
+                // Old items without a tracked icon are skipped.
                 oldItems?.Cast<object>().Select(p => this.Items.GetValueByKey2(p)).Where(p => p != null).ForEach(this.RemoveIcon);
 
                 IList newItems = e.NewItems;
