@@ -277,7 +277,7 @@ namespace Matrix.Workstation
         public bool ShowBackgroundEventsOnNavigationIcon
         {
             get { return WsConfig.ShowBackgroundEventsOnNavigationIcon; }
-            set { SetWsConfigValue(value, ShowBackgroundEventsOnNavigationIcon, () => WsConfig.ShowBackgroundEventsOnNavigationIcon = value, () => ShowBackgroundEventsOnNavigationIconValueChanged.Invoke(this, EventArgs.Empty)); }
+            set { SetWsConfigValue(value, ShowBackgroundEventsOnNavigationIcon, () => WsConfig.ShowBackgroundEventsOnNavigationIcon = value, () => ShowBackgroundEventsOnNavigationIconValueChanged?.Invoke(this, EventArgs.Empty)); }
         }
 
         public bool ShowToolbarOnSchematic
