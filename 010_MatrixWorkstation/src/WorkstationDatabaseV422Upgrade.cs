@@ -28,7 +28,7 @@ namespace Matrix.Workstation
                 {
                     var tableDefinition = new TableDefinition(@"SmokeControlLockOut");
                     tableDefinition.Fields.Add(new FieldDefinition(@"ID", FieldTypeDefinition.AUTOINCREMENT, true));
-                    tableDefinition.Fields.Add(new FieldDefinition(@"Network", FieldTypeDefinition.AUTOINCREMENT, false));
+                    tableDefinition.Fields.Add(new FieldDefinition(@"Network", FieldTypeDefinition.LONGINTEGER, false));
                     tableDefinition.Fields.Add(new FieldDefinition(@"Node", FieldTypeDefinition.TEXT, false));
                     tableDefinition.Fields.Add(new FieldDefinition(@"Device", FieldTypeDefinition.TEXT, false));
                     tableDefinition.Fields.Add(new FieldDefinition(@"LocalControl", FieldTypeDefinition.YESNO, false) { DefaultValue = false });
