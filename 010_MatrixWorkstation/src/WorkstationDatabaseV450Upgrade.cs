@@ -40,7 +40,7 @@ namespace Matrix.Workstation
                         {
                             var tableDefinition = new TableDefinition(@"SmokeControLKeyConfiguration");
                             tableDefinition.Fields.Add(new FieldDefinition(@"ID", FieldTypeDefinition.AUTOINCREMENT, true));
-                            tableDefinition.Fields.Add(new FieldDefinition(@"Network", FieldTypeDefinition.AUTOINCREMENT, false));
+                            tableDefinition.Fields.Add(new FieldDefinition(@"Network", FieldTypeDefinition.LONGINTEGER, false));
                             tableDefinition.Fields.Add(new FieldDefinition(@"Node", FieldTypeDefinition.TEXT, false));
                             tableDefinition.Fields.Add(new FieldDefinition(@"Module", FieldTypeDefinition.TEXT, false));
                             this.DatabaseDefinition.AddTable(tableDefinition);
