@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Matrix.Tests.ConfigurationTool
 {
-    // The main window's view model and its trees (issues 24 and 25) over a system of Home > Floor 1 > Room, node 001 with
+    // The main window's view model and its trees over a system of Home > Floor 1 > Room, node 001 with
     // points L1D1, L1D2 and fan L1D3, and building Tower (floor F1, column Fans); the dialogs are played as a user would
     // through their view models, answer Yes and give Floor 1 where a screen is asked for.
     [Collection("MatrixApplication")]
@@ -136,7 +136,7 @@ namespace Matrix.Tests.ConfigurationTool
             return Db.GetIcon(ref icon, iconKey);
         }
 
-        // Issue 25, job 1: a screen added with a drawing whose texts name L1D1, 001.L1D2 and the unknown L1D9.
+        // A screen added with a drawing whose texts name L1D1, 001.L1D2 and the unknown L1D9.
         [Fact]
         public void DevicesNamedOnABackgroundDrawingArePlacedOnTheNewScreenAndTheUnknownReportedMissing()
         {
@@ -160,7 +160,6 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal(new[] { "L1D9" }, missing);
         }
 
-        // Issue 25, job 2
         [Fact]
         public void ABackgroundPickedOutsideTheSystemIsCopiedIntoIt()
         {
@@ -177,7 +176,6 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal("outside.png", home.BackgroundImage);
         }
 
-        // Issue 25, job 3
         [Fact]
         public void TheToolbarsSmokeControlIconIsLinkedToTheChosenDeviceAndPlacedOnTheSchematics()
         {
@@ -190,7 +188,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal((fan.DeviceKey, Db.FloorMappingGetList().Single().ID), (placement.DeviceID, placement.FloorID));
         }
 
-        // Issue 25, job 4: the source's network comes in under a new number, so the macro's device must be mapped.
+        // The source's network comes in under a new number, so the macro's device must be mapped.
         [Fact]
         public void AMergedMacroKeepsItsOptionsConfirmationAndGroupAndAMergedUserItsPermissions()
         {
@@ -234,7 +232,7 @@ namespace Matrix.Tests.ConfigurationTool
             }
         }
 
-        // Issue 24, job 2: the tree's menu deletes Floor 1 with Room, their labels and Home's link to Floor 1;
+        // The tree's menu deletes Floor 1 with Room, their labels and Home's link to Floor 1;
         // the home screen is not offered for deletion.
         [Fact]
         public void AScreenDeletedFromTheTreesMenuTakesItsSubtreeIconsAndTheLinksToIt()
@@ -254,7 +252,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Empty(Home.Icons);
         }
 
-        // Issue 24, job 3: a point as the system tree shows it, dropped on the selected screen, is placed there
+        // A point as the system tree shows it, dropped on the selected screen, is placed there
         // and then hidden while placed points are not shown.
         [Fact]
         public void APointOfTheSystemTreeIsPlacedOnTheSelectedScreen()
@@ -270,7 +268,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.False(point.IsVisible);
         }
 
-        // Issue 24, job 4: choosing Tower shows its schematic in place of the plan; no building chosen (as configuring it
+        // Choosing Tower shows its schematic in place of the plan; no building chosen (as configuring it
         // leaves it) or choosing the screen again brings the plan back.
         [Fact]
         public void ChoosingABuildingShowsItsSchematicAndChoosingAScreenThePlan()
@@ -288,7 +286,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Equal(("Visible", "Collapsed"), (vm.FloorPlanVisibility, schematics.BuildingSchematic.BuildingVisibility));
         }
 
-        // Issue 24, job 5: a label linked to Floor 1 and to a document keeps both when it is opened again.
+        // A label linked to Floor 1 and to a document keeps both when it is opened again.
         [Fact]
         public void AnInformationLabelKeepsItsScreenAndDocumentLinks()
         {

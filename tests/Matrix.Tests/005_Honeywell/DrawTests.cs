@@ -26,7 +26,7 @@ namespace Matrix.Tests.Honeywell
             return path;
         }
 
-        // Job 1: headless drawing as 008 does it, then the saved file loaded back.
+        // Headless drawing as 008 does it, then the saved file loaded back.
         [Fact]
         public void HeadlessDrawingSavesAndLoadsBack()
         {
@@ -55,7 +55,7 @@ namespace Matrix.Tests.Honeywell
             }
         }
 
-        // Job 2: 003's background-point import: text in a drawing matched against criteria.
+        // 003's background-point import: text in a drawing matched against criteria.
         [Fact]
         public void ExtractFindsMatchingText()
         {
@@ -79,7 +79,7 @@ namespace Matrix.Tests.Honeywell
             }
         }
 
-        // Job 3: the WinForms controls in a Form (Xvfb): an icon is taken, icon and mouse events come through.
+        // The WinForms controls in a Form (Xvfb): an icon is taken, icon and mouse events come through.
         [Fact]
         public void WinFormsControlsRaiseIconAndMouseEvents()
         {

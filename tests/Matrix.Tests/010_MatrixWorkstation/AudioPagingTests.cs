@@ -19,7 +19,7 @@ using AoaNetwork = Matrix.Common.Interop.LdcAoaKernel.Network;
 
 namespace Matrix.Tests.Workstation
 {
-    // Issue 16, jobs 4 and 5: NFN audio paging and the audio-group panes as NfnAudioModule wires them, and mass notification
+    // NFN audio paging and the audio-group panes as NfnAudioModule wires them, and mass notification
     // as NfnMassNotificationModule does (the modules' views don't load under Mono). The system: network North (type 17, gateway
     // 10.0.0.5) with node N001 (PAM points 1035A031 and 1040A041, amplifier 4's A04T615 and A04SPK1, function zones
     // F-Zn0020/21, smoke L1D1) and N002; input 1040 has priority 20, input 1035 no row (priority 1044, no type). Groups: Tour
@@ -140,7 +140,7 @@ namespace Matrix.Tests.Workstation
             return e;
         }
 
-        // Job 4. A live page of the direct group Lobby goes to the stand-in with its input, priority, hot-mic input type, network
+        // A live page of the direct group Lobby goes to the stand-in with its input, priority, hot-mic input type, network
         // (through its gateway), PAM point and zone; StopPaging ends it; a recorded page first sets the recording as page file.
         [Fact]
         public void APageOfTheGroupStartsOnItsTargetsAndStops()
@@ -179,7 +179,7 @@ namespace Matrix.Tests.Workstation
                 $"StartDirectPage 1040 20 0 {net} [pam{north}.1.1040041] [zones{north}:3]", evac }, Sent());
         }
 
-        // Job 4. The emergency pane lists the emergency groups (input 1035) on a UL audio key only; the general pane the others
+        // The emergency pane lists the emergency groups (input 1035) on a UL audio key only; the general pane the others
         // by name. A row follows its group: Active and Trouble from the amplifier's events, Playing while it is the active
         // group, selected as the current one; an input taking the network's channel makes every other group of equal or
         // weaker priority Unavailable, but not the current group that owns the input.
@@ -218,7 +218,7 @@ namespace Matrix.Tests.Workstation
             Assert.Empty(general.AudioGroups);
         }
 
-        // Issue 28, job 2. Lobby, paged from the general audio pane: the launcher finds the driver the stand-in reports, takes
+        // Lobby, paged from the general audio pane: the launcher finds the driver the stand-in reports, takes
         // the group and opens the paging window (WPF, which fails to open under Mono); the window's Start Paging then reaches
         // the audio stand-in, which records the page of Lobby through North's gateway.
         [Fact]
@@ -241,7 +241,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"StartDirectPage 1040 20 7 [net{north}@10.0.0.5] [pam{north}.1.1040041] [zones{north}:3]" }, Sent());
         }
 
-        // Job 5. With notification appliances, an active function zone 20 requires the mass notification reset, and the reset
+        // With notification appliances, an active function zone 20 requires the mass notification reset, and the reset
         // modifier adds it (Changed raised) to Partial when the workstation lacks audio control; zone 20 clearing ends it.
         [Fact]
         public void FunctionZone20RequiresTheMassNotificationReset()

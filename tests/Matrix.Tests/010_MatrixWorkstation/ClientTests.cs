@@ -116,7 +116,7 @@ namespace Matrix.Tests.Workstation
             return writer;
         }
 
-        // Job 3. A gateway connection and a fire alarm handed in through the seam are published by ClientTransport. The step from
+        // A gateway connection and a fire alarm handed in through the seam are published by ClientTransport. The step from
         // the alarm to EventUpdateEvent (MatrixDataCacheUpdater with EventFactory) is followed in ModuleCatalogTests, so the test publishes
         // the event that it would; ClientHistoryLogger writes it to History.mdb and ClientPrintLogger prints it in the printer's
         // output format. Local events given to ClientLocalEventCache go out through the seam, the latching ones again on report.
@@ -158,7 +158,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { "Printer offline", "Disk full", "Printer offline", "Printer offline" }, client.Sent.Where(c => c.Name == "SendEvent").Select(c => c.Arguments[5]));
         }
 
-        // Job 3. What the loggers leave out: history skips events the panel held before the connection, a reset-to-history
+        // What the loggers leave out: history skips events the panel held before the connection, a reset-to-history
         // delete and, when the workstation asks, background statuses; the printer skips those too but prints reset-to-history,
         // skips advise, background and test-monitored events, and prints nothing while it is not running.
         [Fact]
@@ -184,7 +184,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 3. Clear All Events shows only in diagnostics mode, asks first, and clears every event through the seam in the
+        // Clear All Events shows only in diagnostics mode, asks first, and clears every event through the seam in the
         // user's name; with no key (no UL control) the clear is local.
         [Fact]
         public void ClearAllEventsAsksThenClearsThroughTheSeam()
@@ -203,7 +203,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new object[] { EvntPlEnumClearScope.clrAll, 1, "", "", 0, "", 0, "User Ann cleared all events", true }, clear.Arguments);
         }
 
-        // Job 3. The debugger pane lists the seam's gateway connections under their network ("2 - North"; a connection of a
+        // The debugger pane lists the seam's gateway connections under their network ("2 - North"; a connection of a
         // network the system lacks is left out), its transactions and its events; a transaction's end refreshes the list, and
         // closing the pane empties it.
         [Fact]
@@ -235,7 +235,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 5. The NFN explorer's service: its requests go out through the seam (after the user's permissions, field acknowledge
+        // The NFN explorer's service: its requests go out through the seam (after the user's permissions, field acknowledge
         // and silence = 35), and the panels' replies answer them in order: the root, a panel's sub-tree, then a command.
         [Fact]
         public void NfnPropertiesBrowsesTheTreeAndRunsACommand()
@@ -258,7 +258,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new object[] { "D1", "TEST" }, sent[3].Arguments);
         }
 
-        // Job 5. A panel that can't answer fails its request; a tree update the panels send unasked goes to TreeUpdatedAsync and
+        // A panel that can't answer fails its request; a tree update the panels send unasked goes to TreeUpdatedAsync and
         // answers no request.
         [Fact]
         public void AnNfnErrorFailsItsRequestAndAnUnaskedUpdateAnswersNone()

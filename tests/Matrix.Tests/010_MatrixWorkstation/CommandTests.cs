@@ -169,7 +169,7 @@ namespace Matrix.Tests.Workstation
                 aggregator.Publish(new EventUpdateEvent(e));
         }
 
-        // Job 1. A device command goes to the seam as a user message for the device, with the status and state of its first
+        // A device command goes to the seam as a user message for the device, with the status and state of its first
         // monitored off-normal event (none: zeros), inverted on request; an action that its node type's menu lacks sends nothing.
         [Fact]
         public void ADeviceCommandReachesTheSeamForTheChosenDevice()
@@ -182,7 +182,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"Activate 7 {north} N1 9 L1D2 0 0 0", $"Activate 7 {north} N1 9 L1D1 {Status.Trouble} {OffNormal} 1" }, Sent());
         }
 
-        // Job 1. A macro sends each option's command to its device; after a declined confirmation nothing is sent.
+        // A macro sends each option's command to its device; after a declined confirmation nothing is sent.
         [Fact]
         public void AMacroSendsEachOptionsCommandAfterItsConfirmation()
         {
@@ -195,7 +195,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { nameof(IDialogService.OpenPrompt) }, dialogs);
         }
 
-        // Job 1. A macro is refused whole, with a message and an advise event, when a node of it is not controlled or a command
+        // A macro is refused whole, with a message and an advise event, when a node of it is not controlled or a command
         // needs a right the user lacks; a user without point control is refused silently, unless the run overrides it.
         [Fact]
         public void AMacroIsRefusedWholeWithoutNodeControlOrTheUsersRights()
@@ -215,7 +215,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"Disable 8 {north} N1 9 L1D1 0 0 0" }, Sent());
         }
 
-        // Job 2. F4 acknowledges the top unacknowledged event of the main list, as required with field acknowledge (mode 3); a
+        // F4 acknowledges the top unacknowledged event of the main list, as required with field acknowledge (mode 3); a
         // second press on the same top event does nothing. With block acknowledge, a new top event acknowledges every
         // unacknowledged event, field acknowledging only the first of each node (mode 1 for the rest); a fire alarm on top is
         // acknowledged alone.
@@ -248,7 +248,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 2. Silence and reset go once to each node with a monitored off-normal event of the cache that is no advise event;
+        // Silence and reset go once to each node with a monitored off-normal event of the cache that is no advise event;
         // both offer no mode to a user without the right.
         [Fact]
         public void SilenceAndResetGoOncePerNodeOfTheCachedOffnormalEvents()
@@ -271,7 +271,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new object[] { SystemSilenceMode.None, SystemResetMode.None }, new object[] { silence.Mode, reset.Mode });
         }
 
-        // Job 2. An event left unacknowledged past the timeout (minutes; the first sighting is moved back past it) reports an
+        // An event left unacknowledged past the timeout (minutes; the first sighting is moved back past it) reports an
         // advise event, logs the user out and runs the configured macro, overriding the user's missing point control.
         [Fact]
         public void TheUnacknowledgedEventTimerLogsOutAndRunsTheMacro()

@@ -100,7 +100,7 @@ namespace Matrix.Tests.Workstation
         private void ZoneOn(string device, bool offnormal = true) =>
             aggregator.Publish(new EventUpdateEvent(new Event((Device)cache.GetDevice(Device.GetKey(north, "N1", device)), Status.ZoneOn) { IsOffnormal = offnormal }));
 
-        // Job 2. The pane lists North's nodes, marks those of the first profile, and the profile asks control of its nodes.
+        // The pane lists North's nodes, marks those of the first profile, and the profile asks control of its nodes.
         [Fact]
         public void AControlProfileRequestsControlOfItsNodes()
         {
@@ -113,7 +113,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"sysACTION_NODE_CONTROL_REQUEST {north} N2" }, Sent());
         }
 
-        // Job 3. The service connects each sign controller, sends an override message to a sign and keeps the signs reported.
+        // The service connects each sign controller, sends an override message to a sign and keeps the signs reported.
         [Fact]
         public void TheSignServiceSendsAMessageToTheSign()
         {
@@ -133,7 +133,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Issue 28, job 4. With Override ticked (the UL warning accepted) and the sign checked, Send overrides it with the typed
+        // With Override ticked (the UL warning accepted) and the sign checked, Send overrides it with the typed
         // text and Release releases it, at the sign controller's stand-in.
         [Fact]
         public void TheSignsPaneOverridesAndReleasesTheCheckedSign()
@@ -161,7 +161,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 4. A first-stage alarm (F-Zn0037) is cancelled by activating F-Zn0039 on its node; an automatic silence (F-Zn0040)
+        // A first-stage alarm (F-Zn0037) is cancelled by activating F-Zn0039 on its node; an automatic silence (F-Zn0040)
         // shows until its event returns to normal.
         [Fact]
         public void AlarmSignalCancelAndAutomaticSilenceFollowTheUlcPoints()
@@ -182,7 +182,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 4. The DCC pane lists a node while its control point (F-Zn0036) is on; the DCC window grants or denies its nodes.
+        // The DCC pane lists a node while its control point (F-Zn0036) is on; the DCC window grants or denies its nodes.
         [Fact]
         public void TheDccPaneListsControllingNodesAndTheWindowGrantsOrDenies()
         {

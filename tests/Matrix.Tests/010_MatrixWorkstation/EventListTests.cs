@@ -97,7 +97,7 @@ namespace Matrix.Tests.Workstation
             return list;
         }
 
-        // Job 3. Injected events are listed by priority (lowest number first), then by sequence; the top unacknowledged event is
+        // Injected events are listed by priority (lowest number first), then by sequence; the top unacknowledged event is
         // published each time it changes, with focus when the update itself became the top.
         [Fact]
         public void TheMainListOrdersInjectedEventsByPriorityThenSequenceAndPublishesTheTopEvent()
@@ -120,7 +120,7 @@ namespace Matrix.Tests.Workstation
             Assert.True(updates.All(u => u.Action == MainEventListService.Action.Add && u.ListType == ListType.Unacknowledged));
         }
 
-        // Job 3. An update replaces the listed copy: an acknowledged copy moves the event to the acknowledged list and the top to
+        // An update replaces the listed copy: an acknowledged copy moves the event to the acknowledged list and the top to
         // the next unacknowledged one (none left: the top acknowledged one), a deleted copy only removes it; events outside the
         // main list (background, advise, arm/disarm, walk test, test monitored, unmonitored) are ignored. The panels' sequence
         // numbers wrap around: 2 follows uint.MaxValue.
@@ -160,7 +160,7 @@ namespace Matrix.Tests.Workstation
             Assert.Same(wrappedAcknowledged, tops.Last().Event);
         }
 
-        // Job 3. A change of monitoring profile (delivered on the UI thread) replaces the list: Load, then an add per listed
+        // A change of monitoring profile (delivered on the UI thread) replaces the list: Load, then an add per listed
         // event; its top is the top unacknowledged event, or none, and never takes focus.
         [Fact]
         public void AProfileChangeReloadsTheListAndItsTop()
@@ -187,7 +187,7 @@ namespace Matrix.Tests.Workstation
             Assert.Null(tops.Last().Event);
         }
 
-        // Job 3. The silenced list (behind the silenced panels pane) holds each main-list silence event while it is off-normal,
+        // The silenced list (behind the silenced panels pane) holds each main-list silence event while it is off-normal,
         // the first copy seen, and tells each change; other events and repeats do not touch it.
         [Fact]
         public void TheSilencedListHoldsOffnormalSilenceEventsUntilTheyClear()
@@ -210,7 +210,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("N1", changes.Last());
         }
 
-        // Job 3. The status-class tiles count the off-normal monitored events of each visible class; a hidden class counts under
+        // The status-class tiles count the off-normal monitored events of each visible class; a hidden class counts under
         // trouble, advise counts what the advise repository holds; advise, walk-test, test-monitored and unmonitored events count
         // nowhere; a tile shows unacknowledged events while one of its events is. A profile change recounts every class.
         [Fact]
@@ -234,7 +234,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Fire:1! Advise:2 Trouble:0", Counts());
         }
 
-        // Issue 27, job 1. Loaded as their panes load them on a new installation, the New and Acknowledged panes have the
+        // Loaded as their panes load them on a new installation, the New and Acknowledged panes have the
         // indicator and the 7 data columns; an alarm from the main list shows in New, and its acknowledged copy moves it to
         // Acknowledged. The status class's pane is not followed: its Load subscribes on the UI thread first, and its filter is
         // made with its WPF pane.
@@ -258,7 +258,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("L1D1", acknowledged.Single().DeviceAddress);
         }
 
-        // Issue 28, job 5. Activate on a profile of the monitoring profiles pane makes it the active profile; the cache updater
+        // Activate on a profile of the monitoring profiles pane makes it the active profile; the cache updater
         // then marks each event by it and the main event list keeps the monitored ones only. Profile Night leaves N2 out.
         [Fact]
         public void AMonitoringProfileActivatedFromThePaneFiltersTheMainList()

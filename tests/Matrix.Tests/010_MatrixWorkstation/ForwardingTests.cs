@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Matrix.Tests.Workstation
 {
-    // Issue 17, jobs 3 and 4 as EmailModule and TextPagingModule wire them (the modules' views don't load under Mono): e-mails go to an
+    // E-mail and pager forwarding as EmailModule and TextPagingModule wire them (the modules' views don't load under Mono): e-mails go to an
     // SMTP listener opened here on 127.0.0.1, pages to the TAP modem stand-in. One address (a@site) and two pagers (P1; P2
     // disabled) print the format "Short": node, then description.
     [Collection("MatrixApplication")]
@@ -106,7 +106,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 3: an alarm is e-mailed to the enabled address, from the return address, with the subject line and the format's
+        // An alarm is e-mailed to the enabled address, from the return address, with the subject line and the format's
         // fields, each with its label.
         [Fact]
         public void AnAlarmIsEmailedThroughTheSmtpServer()
@@ -131,7 +131,7 @@ namespace Matrix.Tests.Workstation
             Assert.Null(Email());
         }
 
-        // Job 4: only the off-normal event is paged, to the enabled pager only, in the pager's abbreviated format; the
+        // Only the off-normal event is paged, to the enabled pager only, in the pager's abbreviated format; the
         // modem's every answer is busy, so it dials 1 + RetryCount (2) times and the failure is logged once under the
         // page's id.
         [Fact]

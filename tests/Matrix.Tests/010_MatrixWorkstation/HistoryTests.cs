@@ -92,7 +92,7 @@ namespace Matrix.Tests.Workstation
                 Record("2024-03-11 05:00", "Fire", "IT'S CAPS", device: "D3"));
         }
 
-        // Job 1: HistoryModule's start on a fresh folder makes the live history from the template at version 3 (saved
+        // HistoryModule's start on a fresh folder makes the live history from the template at version 3 (saved
         // queries, parameters); a later start keeps its records and backs nothing up.
         [Fact]
         public void AFreshFolderGetsTheHistoryAtVersion3AndALaterStartKeepsItsRecords()
@@ -173,7 +173,7 @@ namespace Matrix.Tests.Workstation
             Assert.False(HistoryDbValidator.Validate(backup));
         }
 
-        // Job 2: a query written by SqlQueryCommand (equality, LIKE with an apostrophe, NOT BETWEEN dates, <>) is read
+        // A query written by SqlQueryCommand (equality, LIKE with an apostrophe, NOT BETWEEN dates, <>) is read
         // back by SqlQueryCommandParser and returns its rows through HistoryDataAccessor, in the page loader's order;
         // text the parser can't read gives no query.
         [Fact]

@@ -81,7 +81,7 @@ namespace Matrix.Tests.Workstation
             return words.ElementAtOrDefault(1) ?? "";
         }
 
-        // Job 5. Another workstation's file server offers its live system; the importer that DataImportModule's factory makes copies
+        // Another workstation's file server offers its live system; the importer that DataImportModule's factory makes copies
         // it, subfolders too, into this live system under SystemImporter, and the reporter hears the start, progress and success.
         [Fact]
         public void TheLiveSystemOfAnotherWorkstationIsImported()
@@ -109,7 +109,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("icon", File.ReadAllText(Path.Combine(fs.LiveSystem.Directory, "Devices", "smoke.bmp")));
         }
 
-        // Job 5. With no workstation serving, the import reports its failure; while another thread holds the system, no import starts.
+        // With no workstation serving, the import reports its failure; while another thread holds the system, no import starts.
         [Fact]
         public void AnUnreachableSourceFailsAndABusySystemRefusesTheImport()
         {
@@ -139,7 +139,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 6. The Configuration Tool's launcher starts the catalog's program for the Configuration Tool in its own folder with the
+        // The Configuration Tool's launcher starts the catalog's program for the Configuration Tool in its own folder with the
         // live system's database; the VeriFire 1020 launcher starts the installed VeriFire 1020.
         [Fact]
         public void TheLaunchersStartTheConfiguredPrograms()
@@ -158,7 +158,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("", Started(fs.Pc.VeriFire1020File));
         }
 
-        // Job 6. A VeriFire tool that isn't installed is not offered; an installed one only to a user who may configure the system,
+        // A VeriFire tool that isn't installed is not offered; an installed one only to a user who may configure the system,
         // following log-ins; a Configuration Tool that isn't there is not started (and no error is shown).
         [Fact]
         public void MissingToolsAreNotOfferedNorStarted()
@@ -176,7 +176,7 @@ namespace Matrix.Tests.Workstation
             Assert.True(veriFire.IsVisible);
         }
 
-        // Job 7. With no key the service's gate stays shut: a test-monitored trouble published to it is not taken up. Behind the gate,
+        // With no key the service's gate stays shut: a test-monitored trouble published to it is not taken up. Behind the gate,
         // the configuration pane hands the changed nodes to TestMonitoringTroubleEventsGenerator: a node put under test monitoring
         // sends its trouble through the seam; a node taken out whose trouble the cache holds sends the restore.
         [Fact]

@@ -12,7 +12,7 @@ namespace Matrix.Tests.Workstation
     // The main window's menu and the process channel (the windows themselves don't load under Mono).
     public sealed class MainWindowAndMenuTests
     {
-        // Issue 26, job 1. The menu asks the locator for every item; the modules register some only in some modes (DccNodesMenuItem in
+        // The menu asks the locator for every item; the modules register some only in some modes (DccNodesMenuItem in
         // View mode, ...): what nothing registered is left out and every category loads.
         [Fact]
         public void TheMenuLoadsEveryCategoryLeavingOutWhatNoModuleRegistered()
@@ -34,7 +34,7 @@ namespace Matrix.Tests.Workstation
             Assert.All(menu.Where(category => category != menu[1]), category => Assert.Empty(category.Items.OfType<MenuItemViewModel>()));
         }
 
-        // Issue 26, job 3. A second start sends its command line on CommandPanel's name, the running Workstation listens on
+        // A second start sends its command line on CommandPanel's name, the running Workstation listens on
         // Workstation's: the names meet, whichever name the one value gives, and the message reaches its handler.
         [Fact]
         public void ASecondStartsCommandLineReachesTheRunningWorkstationsHandler()

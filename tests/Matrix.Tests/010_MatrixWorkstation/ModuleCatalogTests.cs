@@ -52,7 +52,7 @@ namespace Matrix.Tests.Workstation
 
         internal sealed class Second : Probe { }
 
-        // Job 2 behind the licence gate: Unity builds all 32 modules, once each, in the factory's order; Load initialises them
+        // Behind the licence gate: Unity builds all 32 modules, once each, in the factory's order; Load initialises them
         // in that order and Dispose goes back the other way (shown on two probe modules: the real ones' panes and windows don't
         // load under Mono). Under Mono the load stops in the first module, ModularizationModule (its IPC channel is not
         // securable), so no module after it is initialised.
@@ -77,7 +77,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { "initialize First", "initialize Second", "dispose Second", "dispose First" }, Log);
         }
 
-        // Job 4. After the start (IsLoaded), a fire alarm handed in through the client seam reaches the main event list and the
+        // After the start (IsLoaded), a fire alarm handed in through the client seam reaches the main event list and the
         // history, over the aggregator that ModularizationModule makes (its channel stops it under Mono), joined as ClientModule, HistoryModule, LiveDataModule and
         // EventListModule join them. Their panes keep the modules from initialising under Mono, and the cache updater's
         // subscription is the UI thread's (SubscribeUi), so the test hands it each client event.

@@ -94,7 +94,7 @@ namespace Matrix.Tests.Workstation
             return $"{r.Action} {c.Arguments[0]} {r.GetUnicode()} {r.GetValue()} {r.GetUnicode()} {message[4]}";
         }).ToArray();
 
-        // Job 1. An equation (inverted conditions and group, any-fields) serialises back to its own text; one cut short is refused
+        // An equation (inverted conditions and group, any-fields) serialises back to its own text; one cut short is refused
         // (no equation, no conditions). Saved through the equation cache into Formulas.mdb, it reads back with its outputs.
         [Fact]
         public void AnEquationRoundTripsThroughTheParserAndFormulasDatabase()
@@ -119,7 +119,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal($"{north} N1 L1D2 True 7 1", string.Join(" ", equation.Outputs.Select(o => $"{o.Network} {o.Node} {o.Device} {o.IsTracking} {o.Action} {o.SequenceNumber}")));
         }
 
-        // Job 1. The V332 upgrade drops the old item list, the old indexed and unmapped fields of both tables, and keeps the
+        // The V332 upgrade drops the old item list, the old indexed and unmapped fields of both tables, and keeps the
         // equations; run again it does nothing.
         [Fact]
         public void TheV332UpgradeDropsTheOldLayoutAndKeepsTheEquations()
@@ -152,7 +152,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Doors", new NetLogicDB(file).GetEquations().Single().Name);
         }
 
-        // Job 1. The evaluator sets an equation's outputs from the device states: the first pass finds L1D1 normal and reverses
+        // The evaluator sets an equation's outputs from the device states: the first pass finds L1D1 normal and reverses
         // the tracking output; L1D1 going off-normal activates it; an output on a device not configured is skipped.
         [Fact]
         public void TheEvaluatorSetsTheOutputsFromTheDeviceStates()
@@ -176,7 +176,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"7 {north} N1 9 L1D2 1", $"7 {north} N1 9 L1D2 0" }, Commands(seam));
         }
 
-        // Issue 28, job 1. An equation added in the NetLogic pane (named through the prompt, its condition any off-normal state
+        // An equation added in the NetLogic pane (named through the prompt, its condition any off-normal state
         // of L1D1, its action Activate on L1D2) is saved into Formulas.mdb, shown by the pane when it loads again, and, read back
         // as NetLogicService reads the cache, evaluated: L1D1 going off-normal activates L1D2 through the client seam.
         [Fact]
@@ -244,7 +244,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(text, new NetLogicEquationSerializer().Convert(logic));
         }
 
-        // Job 5. Loading the explorer sends the root tree request that IxdaRenMessageWriter writes (marker, the root id, packet 1,
+        // Loading the explorer sends the root tree request that IxdaRenMessageWriter writes (marker, the root id, packet 1,
         // type tree) to the node; the reply read by IxdaRenMessageReader lists its objects, named with the node at the root, a
         // sub-tree object waiting to load.
         [Fact]

@@ -75,7 +75,7 @@ namespace Matrix.Tests.Workstation
 
         private IDialogService Dialog() => new DataInitializationTests.Double<IDialogService>((n, a) => { messages.Add((string)a[0]); return n == "OpenPrompt" ? answers.Dequeue() : null; }).Object;
 
-        // Job 6. The pane opens on General loaded from the settings; an edit enables Save, and switching page asks and saves it
+        // The pane opens on General loaded from the settings; an edit enables Save, and switching page asks and saves it
         // to WsConfig. The printer page saves to Workstation.mdb; without a monitoring profile it refuses and stays dirty.
         [Fact]
         public void TheOptionPagesLoadAndSaveTheWorkstationSettings()
@@ -105,7 +105,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Monitoring Profile required.", messages.Last());
         }
 
-        // Job 6. Without a licence the key events report at once that one is required, as an off-normal trouble event sent
+        // Without a licence the key events report at once that one is required, as an off-normal trouble event sent
         // through the seam. The key monitor polls only a key valid at start, and publishes when it turns invalid.
         [Fact]
         public void KeyEventsReportTheLicenceAndTheMonitorPublishesAKeyChange()
@@ -127,7 +127,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 6. A kernel event becomes the cache's event through EventFactory as the updater adds it: off-normal (manual state)
+        // A kernel event becomes the cache's event through EventFactory as the updater adds it: off-normal (manual state)
         // with its off-normal name, monitored under the active profile; its delete removes it.
         [Fact]
         public void AKernelEventUpdatesTheCacheThroughEventFactory()
@@ -152,7 +152,7 @@ namespace Matrix.Tests.Workstation
             Assert.Empty(cache.Events);
         }
 
-        // Issue 27, job 4. The user-feature and automatic-printing groups save to WsConfig and a new load reads the values back.
+        // The user-feature and automatic-printing groups save to WsConfig and a new load reads the values back.
         [Fact]
         public void EachOptionsGroupSavesAndReadsBack()
         {

@@ -68,7 +68,7 @@ namespace Matrix.Tests.Workstation
                 return db.GetNetworkList().Select(n => n.Description).ToArray();
         }
 
-        // Job 1. The hardware monitor sends the fan and CPU temperature states at start and on each change until disposed;
+        // The hardware monitor sends the fan and CPU temperature states at start and on each change until disposed;
         // the software monitor starts with the buzzer off; the file server serves the live data folder; the web server
         // writes its page (no configuration tools: a message) and serves it over HTTP.
         [Fact]
@@ -100,7 +100,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 1. The PC report names this computer and, with no hardware key, the missing licence, then lists the
+        // The PC report names this computer and, with no hardware key, the missing licence, then lists the
         // programs and libraries found under the install folder with their versions.
         [Fact]
         public void ThePCReportNamesTheComputerTheLicenceAndTheInstalledBinaries()
@@ -113,7 +113,7 @@ namespace Matrix.Tests.Workstation
             Assert.Contains("Matrix.Common.dll: \t\t1.0.0.0", report);
         }
 
-        // Job 2. A backup of the live data (with its marker file, in a folder the file dialog chose) restored after the system changed brings the system back.
+        // A backup of the live data (with its marker file, in a folder the file dialog chose) restored after the system changed brings the system back.
         [Fact]
         public void DataBackupThenDataRestoreRoundTripsTheSystem()
         {
@@ -140,7 +140,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(100, progress.Last());
         }
 
-        // Job 2. Backup refuses a folder that overlaps the live data and keeps an existing backup unless the user agrees;
+        // Backup refuses a folder that overlaps the live data and keeps an existing backup unless the user agrees;
         // restore goes ahead only when the user agrees and no other suite program runs.
         [Fact]
         public void BackupAndRestoreRefuseWhatTheirRulesForbid()
@@ -166,7 +166,7 @@ namespace Matrix.Tests.Workstation
                 messages.Where(m => !m.StartsWith("Other applications")));
         }
 
-        // Job 2. Export sends the database update to all workstations only when the user confirms.
+        // Export sends the database update to all workstations only when the user confirms.
         [Fact]
         public void ExportSendsTheDatabaseUpdateOnlyWhenConfirmed()
         {

@@ -30,10 +30,10 @@ using Seam = Matrix.Common.Client;
 
 namespace Matrix.Tests.Workstation
 {
-    // Issue 15, jobs 4 and 5 below the WPF windows and panes (which can't load under Mono): walk test, linked media, the device
+    // The feature panes below the WPF windows and panes (which can't load under Mono): walk test, linked media, the device
     // popup and context menu, the security log; the system and NFN explorer lists and event audio. The system: network 1 (Site)
     // and 2 (North, an NFN gateway network at 10.0.0.5) with node N001 and its device L1D1, which links a picture and a message
-    // for the fire status class; the screen Lobby with the background picture lobby.png. Issue 27's device menu and floor plan
+    // for the fire status class; the screen Lobby with the background picture lobby.png. The device menu and floor plan
     // are followed here too.
     [Collection("MatrixApplication")]
     public sealed class PopupAndExplorerTests : IDisposable
@@ -115,7 +115,7 @@ namespace Matrix.Tests.Workstation
 
         private static IDialogService Dialog(Func<string, object[], object> answer) => new DataInitializationTests.Double<IDialogService>(answer).Object;
 
-        // Job 4, walk test. WalkTestService keeps the offnormal, reliable, monitored walk-test events that EventUpdateEvent brings;
+        // Walk test. WalkTestService keeps the offnormal, reliable, monitored walk-test events that EventUpdateEvent brings;
         // the pane lists them from Load (its saved layout puts Node first) and then as they come. A filter built from a row's
         // column (by or excluding the selection) hides the rows that fail it until the filters are cleared; clearing the events (after the prompt) empties the
         // service; Close saves the layout.
@@ -171,7 +171,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 4, linked media. The device's links for the fire status class become menu commands as the context menu's factory
+        // Linked media. The device's links for the fire status class become menu commands as the context menu's factory
         // builds them (the factory is a cycle file): a command names and enables itself by its file and the user's right to view.
         // While a page is attempted, a message or a video does not play (the null player and view would throw), and a pane of an
         // NFN audio system link asks to close.
@@ -201,7 +201,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(1, exits);
         }
 
-        // Job 4, device popup. The popup of L1D1 lists its monitored events, selects the one asked for, and steps round them;
+        // Device popup. The popup of L1D1 lists its monitored events, selects the one asked for, and steps round them;
         // an update moves the event to the end, a delete drops it and the selection falls back to the first.
         [Fact]
         public void ThePopupListsTheMonitoredEventsOfTheDeviceAndFollowsTheirUpdates()
@@ -228,7 +228,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(1, popup.SelectedEventIndex);
         }
 
-        // Job 4, context menu. Its user responses (the workstation's preset ones and Custom..., as the factory adds them) need
+        // Context menu. Its user responses (the workstation's preset ones and Custom..., as the factory adds them) need
         // local control and write a history record of the device; a blank custom response writes none.
         [Fact]
         public void TheContextMenusUserResponsesGoToTheDevicesHistory()
@@ -268,7 +268,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Issue 27, job 2. The menu of an event row and of the device's icon on the floor plan (their Context, from the factory
+        // The menu of an event row and of the device's icon on the floor plan (their Context, from the factory
         // with the parts EventListModule gives it) offers L1D1's plug-in commands (node type 9's NFN.cfg) beside its linked
         // media: Activate needs the control licence, which the test's key lacks; the NFN explorer item is an application.
         // Panes open through the dock, whose WPF types Mono lacks: the device history hands the history pane's view model
@@ -306,7 +306,7 @@ namespace Matrix.Tests.Workstation
             Assert.IsType<TypeLoadException>(Record.Exception(() => explorer.Execute(null)));
         }
 
-        // Job 4, security log. The Configuration Tool's log (SecurityLogDB writes it) delivered with the system is read into the
+        // Security log. The Configuration Tool's log (SecurityLogDB writes it) delivered with the system is read into the
         // pane's rows by a user with the security-log right; a user without it, or a system without the file, gets no rows.
         [Fact]
         public void TheSecurityLogPaneReadsTheSystemsLog()
@@ -340,7 +340,7 @@ namespace Matrix.Tests.Workstation
             Assert.True(DateTime.TryParse(pane.SecurityLogsCollection[0].TimeStamp, out _));
         }
 
-        // Job 5, system explorer (issue 27, job 5: its pane's Load). Networks above 1 by name, each with its gateway and node
+        // System explorer (its pane's Load). Networks above 1 by name, each with its gateway and node
         // lists, then the clients; a gateway, when selected, shows its address and the connections that the client has to it
         // (same network and address), read anew at each selection.
         [Fact]
@@ -376,7 +376,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(7, gateway.Properties.Count);
         }
 
-        // Job 5, NFN explorer, below its dispatcher layer: the pane's requests go out through the WPF dispatcher (which Mono
+        // NFN explorer, below its dispatcher layer: the pane's requests go out through the WPF dispatcher (which Mono
         // lacks), so the test asks the service as the pane does, answers through the NFN properties stand-in, and hands the
         // pane each answer as the dispatcher would. The root network item takes the cache's name and waits for its sub-tree;
         // the answer puts the node (named with the cache's description) and the other items in name order, and the children
@@ -423,7 +423,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Job 5, event audio. The highest priority event's status-class sound, when its file is there, plays on the speaker
+        // Event audio. The highest priority event's status-class sound, when its file is there, plays on the speaker
         // (stand-in) and again each time it ends; an acknowledged event stops it.
         [Fact]
         public void TheHighestPriorityEventsSoundRepeatsUntilItIsAcknowledged()
@@ -452,7 +452,7 @@ namespace Matrix.Tests.Workstation
             }
         }
 
-        // Issue 27, job 3. A screen loads into the floor plan as its UI subscription to the selected screen does it: the picture
+        // A screen loads into the floor plan as its UI subscription to the selected screen does it: the picture
         // the screen names and its drawing (Screen<id>.draw), found under the live system folder, are the files
         // FloorplanPane.xaml binds to the control's BackgroundSource and DrawingSource.
         [Fact]

@@ -18,7 +18,7 @@ using static Matrix.Tests.Workstation.WithoutUiThread;
 
 namespace Matrix.Tests.Workstation
 {
-    // Issue 16, jobs 1 and 2 below the navigation pane and the printers' WPF and WinForms print paths (which can't load under
+    // Floor plans and printing below the navigation pane and the printers' WPF and WinForms print paths (which can't load under
     // Mono): the screen tree and its view model as ScreenModule wires them, F3, auto-navigation, and the choice of alarms that
     // automatic printing prints. Screens: Home > Building > Floor, Home > Annex (Floor and Annex link an image). Devices on
     // network 1, node N1: D1 on Floor (auto-navigation -3), D2 on Annex (to Building), D3 without an icon. The printing
@@ -130,7 +130,7 @@ namespace Matrix.Tests.Workstation
             return s.Name + ":" + (Part("A") == 0 ? "-" : new[] { fire, trouble }.SingleOrDefault(c => c.Color == win32)?.Name ?? "?");
         }));
 
-        // Job 1. The navigation tree holds the cache's screens under Home, and loading selects Home. An alarm colours the screen of
+        // The navigation tree holds the cache's screens under Home, and loading selects Home. An alarm colours the screen of
         // its device's icon and every screen above it by its status class; its deletion clears them.
         [Fact]
         public void TheNavigationTreeHoldsTheScreensAndColoursThoseOfAnAlarm()
@@ -166,7 +166,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal("Home:trouble Building:- Floor:- Annex:trouble", Colours(navigation));
         }
 
-        // Job 1. F3 (HomeScreenCommand, as ScreenModule binds it) selects Home and publishes it; the ancestry of the selected
+        // F3 (HomeScreenCommand, as ScreenModule binds it) selects Home and publishes it; the ancestry of the selected
         // screen is shown; Back and Forward step through the visited screens, Up goes to the parent (dropping what lay ahead),
         // and a selection published elsewhere is followed.
         [Fact]
@@ -193,7 +193,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { floor, DbScreen.HomeScreenId }, published.Take(2));
         }
 
-        // Job 1. A new unacknowledged alarm at the top moves the navigation after a pause by its device's setting: -3 to the
+        // A new unacknowledged alarm at the top moves the navigation after a pause by its device's setting: -3 to the
         // screen of its first icon, a screen id to that screen, -2 focuses the device; a burst moves once, to the last. Each
         // alarm that must not move it is published after a good one, whose move it would cancel: acknowledged, normal, deleted,
         // outside the main list, on a device without a screen (D3: -3, -2, -1), or auto-navigation off.
@@ -247,7 +247,7 @@ namespace Matrix.Tests.Workstation
             return new AutomaticPrintingService(aggregator, cache, files, data, advise, new ScreenLinkPrinter());
         }
 
-        // Job 2. With linked-image printing on, an alarm that the printing profile includes prints the image linked to its
+        // With linked-image printing on, an alarm that the printing profile includes prints the image linked to its
         // device's screen, looked up on a print thread (a missing file prints nothing). Without a printer (none under Mono) the
         // service warns when it starts.
         [Fact]

@@ -133,7 +133,7 @@ namespace Matrix.Tests.Workstation
         private void Publish(string device, int status, bool offnormal = true, bool deleted = false) =>
             aggregator.Publish(new EventUpdateEvent(new Event((Device)Point(device), status) { IsOffnormal = offnormal, IsDeleted = deleted }));
 
-        // Job 3. The smoke-control pane's control command switches the workstation's local-control lockout point (the first
+        // The smoke-control pane's control command switches the workstation's local-control lockout point (the first
         // local one) through the seam, logged in the user's name (CommandLogger's records carry it as their action); it has
         // node control while the cache's node of that point has, following that node's updates only. With no local-control
         // point it has control and sends nothing.
@@ -161,7 +161,7 @@ namespace Matrix.Tests.Workstation
                 Records().Select(r => r.ActionDescription));
         }
 
-        // Issue 28, job 3. A switch button of the operation's widget (the operations pane) runs the widget's command with
+        // A switch button of the operation's widget (the operations pane) runs the widget's command with
         // Switch2Command: the commander's operation command releases the other switches' points (C3, C4) and activates C2
         // through the seam.
         [Fact]
@@ -188,7 +188,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"{north} N1 C3 0", $"{north} N1 C4 0", $"{north} N1 C2 255" }, Sent("Activate", 0, 1, 2, 3));
         }
 
-        // Job 3. A command left unverified past the timeout raises one trouble event of the icon's verification timer (the
+        // A command left unverified past the timeout raises one trouble event of the icon's verification timer (the
         // other kind of verification doesn't count) and its verification clears it; every start first clears the icon's
         // event, and a command already verified starts no timer.
         [Fact]
@@ -212,7 +212,7 @@ namespace Matrix.Tests.Workstation
             Assert.All(client.Sent.Where(c => c.Name == "SendEvent"), c => Assert.Equal(new object[] { DeviceType.Clock, Status.Trouble, "Smoke control verification timer expired" }, new[] { c.Arguments[1], c.Arguments[2], c.Arguments[5] }));
         }
 
-        // Job 3. At start the trouble service raises a configuration trouble, through the seam, for each smoke-control device
+        // At start the trouble service raises a configuration trouble, through the seam, for each smoke-control device
         // lacking its switch points: a fan or operation needs a switch 2 or 3 point, a damper the control points of switches 2
         // and 3, and of switch 4 too when it has a fourth mode.
         [Fact]
@@ -235,7 +235,7 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { "D1", "O1" }, Sent("AddEvent", 3).Skip(1).OrderBy(d => d));
         }
 
-        // Job 3. The trouble service follows the assigned devices' events: the fault indicator's activation raises the fan's
+        // The trouble service follows the assigned devices' events: the fault indicator's activation raises the fan's
         // fault and its restoral clears it (its other off-normal events don't); any assigned point's trouble raises it and its
         // restoral or deletion clears it. Other activations, and events of points with no assigned device, change nothing.
         [Fact]
@@ -255,7 +255,7 @@ namespace Matrix.Tests.Workstation
             Assert.All(client.Sent.Where(c => c.Name == "AddEvent"), c => Assert.Equal(new object[] { "Fan 1", "Fan Fault" }, new[] { c.Arguments[9], c.Arguments[10] }));
         }
 
-        // Job 3. Smoke-control history: a command's execution is logged under the device in the user's name; a point's
+        // Smoke-control history: a command's execution is logged under the device in the user's name; a point's
         // activation logs the state of the devices assigned to it (the fault indicator's LED text, open while the open
         // monitor is active, an operation's switch text), restorals as restored, closed or Off (...). A monitor point's
         // off-normal event that is no activation is not logged.

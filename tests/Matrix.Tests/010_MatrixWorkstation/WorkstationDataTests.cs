@@ -174,7 +174,7 @@ namespace Matrix.Tests.Workstation
             Assert.False(MatrixDBVersion.Verify(file, true));
         }
 
-        // Job 2: a network with a gateway, a node, devices, and screens with
+        // A network with a gateway, a node, devices, and screens with
         // an icon placed on one of them.
         [Fact]
         public void TheCacheLoadsNetworksNodesDevicesAndScreens()
