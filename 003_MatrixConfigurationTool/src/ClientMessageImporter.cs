@@ -54,15 +54,15 @@ namespace Matrix.ConfigurationTool
             // other message is ignored.
             if (msg.MsgCode == ProtEnumMsgCode.peMcDbData && msg.Action == (UInt32)AppType.pnClient)
             {
-                var objName = msg.GetUnicode(255);
-                if (!String.IsNullOrEmpty(objName))
+                var address = msg.GetUnicode(255);
+                if (!String.IsNullOrEmpty(address))
                 {
-                    var fld2 = msg.GetValue();
+                    var nodeType = msg.GetValue();
                     // The third field is read only to advance the reader to the description, and
                     // its value is dropped.
                     msg.GetUnicode(255);
-                    var fld4 = msg.GetUnicode(255);
-                    Messages.Add(new ClientNode(e.Net, objName, fld2, fld4));
+                    var description = msg.GetUnicode(255);
+                    Messages.Add(new ClientNode(e.Net, address, nodeType, description));
                 }
             }
         }

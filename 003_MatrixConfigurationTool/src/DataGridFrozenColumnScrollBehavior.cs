@@ -33,7 +33,7 @@ namespace Matrix.ConfigurationTool
         {
             // Only the first ScrollViewer found under the grid is hooked; if none is found when
             // the grid loads, scrolling is never corrected.
-            if (sender is System.Windows.Controls.DataGrid dgots && dgots.GetChildOfType<ScrollViewer>() is ScrollViewer sv)
+            if (sender is System.Windows.Controls.DataGrid dataGrid && dataGrid.GetChildOfType<ScrollViewer>() is ScrollViewer sv)
             {
                 sv.ScrollChanged += OnScrollChanged;
             }

@@ -120,7 +120,7 @@ namespace Matrix.IncidentMonitorDataMigration {
             // address "7". Fewer than two fields, or a first field shorter than three characters,
             // throws.
             string[] parameters = fvObject.Data.Split(' ');
-            string lcin = $"N{parameters[0].Substring(0, 3)}";
+            string nodeAddress = $"N{parameters[0].Substring(0, 3)}";
             string address = parameters[1];
             // Without a network field the first imported network is used. A non-numeric network
             // field throws inside the lookup.
@@ -130,15 +130,15 @@ namespace Matrix.IncidentMonitorDataMigration {
             int networkNum = networkConversion.New.NetworkNum;
             // The node is added before the floor check, so a device whose floor is missing still
             // leaves its node behind.
-            MatrixDb.AddNode(networkNum, lcin);
+            MatrixDb.AddNode(networkNum, nodeAddress);
             // An object with no screen id is treated as legacy floor 1.
             var floorConversion = FloorConversions.FirstOrDefault(f => f.Legacy.Id == fvObject.ScreenId.GetValueOrDefault(1));
             if ( floorConversion == null ) { return null; }
             int deviceType = GetDeviceType(fvObject.ObjectType);
-            MatrixDb.AddDevice(networkNum, lcin, address, fvObject.LocationLabel, deviceType, 0, 0, 0, 0, 0, 0, 0, string.Empty);
+            MatrixDb.AddDevice(networkNum, nodeAddress, address, fvObject.LocationLabel, deviceType, 0, 0, 0, 0, 0, 0, 0, string.Empty);
 
             DbIcon icon = MatrixDb.AddIcon(GetIconFileName(Path.GetFileName(fvObject.IconImageFile), fvObject.ObjectType), string.Empty);
-            MatrixDb.AddDeviceIcon(icon.IconKey, networkNum, lcin, address);
+            MatrixDb.AddDeviceIcon(icon.IconKey, networkNum, nodeAddress, address);
 
             return AddIconScreen(icon.IconKey, floorConversion.New.ScreenKey, fvObject.Height, fvObject.Width, fvObject.Top, fvObject.Left);
         }

@@ -211,7 +211,7 @@ namespace Matrix.Workstation
                 // event that the profile includes.
                 foreach (var icon in screen.Icons.Where(i => (i.Device?.EventCount ?? 0) > 0))
                 {
-                    foreach (var iEvent in icon.Device.Events.Where(eee=>eee.IsOffnormal&&!eee.IsTestMonitored))
+                    foreach (var iEvent in icon.Device.Events.Where(deviceEvent=>deviceEvent.IsOffnormal&&!deviceEvent.IsTestMonitored))
                     {
                         // Unlike OnEventUpdate, a missing profile here includes the event, because
                         // of the ?? true.

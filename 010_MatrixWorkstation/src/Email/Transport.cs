@@ -109,10 +109,10 @@ namespace Matrix.Workstation.Email
             {
                 // Only the first off-normal event per icon that passes the profile draws it; the
                 // break stops duplicates for that icon.
-                foreach (var eee in icon.Device.Events.Where(eee => eee.IsOffnormal && !e.IsTestMonitored))
+                foreach (var deviceEvent in icon.Device.Events.Where(deviceEvent => deviceEvent.IsOffnormal && !e.IsTestMonitored))
                 {
                     // With no profile found, every off-normal event counts as included.
-                    if (profile?.IsIncluded(eee.StatusId, eee.Network.Address, eee.Node.Address) ?? true)
+                    if (profile?.IsIncluded(deviceEvent.StatusId, deviceEvent.Network.Address, deviceEvent.Node.Address) ?? true)
                     {
                         // Add the icon to the floorplan
                         var screenIcon = icon.Screens.First(s => s.Screen.Id == screen.Id);
@@ -120,8 +120,8 @@ namespace Matrix.Workstation.Email
                         {
                             Title = icon.Device.ToString(WorkstationData.DeviceLabelFormat),
                             Rectangle = new Rect(screenIcon.X, screenIcon.Y, screenIcon.Width, screenIcon.Height),
-                            Color = eee.StatusClass?.Color ?? 0,
-                            IconImagePath = FileSystem.GetIconFileOrDefault(icon, eee),
+                            Color = deviceEvent.StatusClass?.Color ?? 0,
+                            IconImagePath = FileSystem.GetIconFileOrDefault(icon, deviceEvent),
                         });
 
                         break;

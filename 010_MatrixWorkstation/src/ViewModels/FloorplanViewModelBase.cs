@@ -571,10 +571,10 @@ namespace Matrix.Workstation.ViewModels
         // The first cached event that passes the same filter as above is treated as the top event.
         // Only the incoming event is marked against it; the flags on other listed events stay as
         // they are.
-        var iev = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
+        var topEvent = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
                                                               !ev.StatusId.In(Status.InternalStatuses) && !ev.IsTestMonitored);
 
-        device.Events.InsertSorted(CreateEvent(e, iev?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
+        device.Events.InsertSorted(CreateEvent(e, topEvent?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
       }
 
       foreach (var icon in e.Device.Icons)
@@ -655,15 +655,15 @@ namespace Matrix.Workstation.ViewModels
             eventClone.OffnormalStatusClass = statusClass;
             eventClone.Status = "Trouble";
 
-            var iev = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
+            var topEvent = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
                                                               !ev.StatusId.In(Status.InternalStatuses) && !ev.IsTestMonitored);
 
-            d.Events.InsertSorted(CreateEvent(eventClone, iev?.Key == eventClone.Key), FloorplanIconEventViewModel.Comparer);
+            d.Events.InsertSorted(CreateEvent(eventClone, topEvent?.Key == eventClone.Key), FloorplanIconEventViewModel.Comparer);
           }
           else if (!e.IsDeleted && e.Device.DeviceId == d.Model.SmokeControlDevice.FaultIndictorDeviceID
             && !e.IsSmokeControlEvent())
           {
-            var iev = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
+            var topEvent = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
                                                               !ev.StatusId.In(Status.InternalStatuses) && !ev.IsTestMonitored);
 
             var eventClone = (Event)e;
@@ -672,13 +672,13 @@ namespace Matrix.Workstation.ViewModels
             eventClone.OffnormalStatusClass = statusClass;
             eventClone.Status = "Trouble Restored";
 
-            d.Events.InsertSorted(CreateEvent(eventClone, iev?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
+            d.Events.InsertSorted(CreateEvent(eventClone, topEvent?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
           }
           else if (!e.IsDeleted && !e.IsSmokeControlEvent())
           {
-            var iev = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
+            var topEvent = MatrixDataCache.Events.FirstOrDefault(ev => ev.IsMonitored && !ev.IsAdvise && !ev.IsWalkTest &&
                                                               !ev.StatusId.In(Status.InternalStatuses) && !ev.IsTestMonitored);
-            d.Events.InsertSorted(CreateEvent(e, iev?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
+            d.Events.InsertSorted(CreateEvent(e, topEvent?.Key == e.Key), FloorplanIconEventViewModel.Comparer);
           }
         }
       }
@@ -694,16 +694,16 @@ namespace Matrix.Workstation.ViewModels
         var eventDeviceId = e.Device.DeviceId;
         // Missing switch ids become -1. That value is outside the range reached past the DeviceId
         // > 0 guard, so an icon with no smoke control data never matches.
-        var icos = Screen.Icons.Where(ico => eventDeviceId.In(
+        var matchingIcons = Screen.Icons.Where(ico => eventDeviceId.In(
                                               ico.Device?.Model?.SmokeControlDevice?.Switch2ControlDeviceID ?? -1,
                                               ico.Device?.Model?.SmokeControlDevice?.Switch2MonitorDeviceID ?? -1,
                                               ico.Device?.Model?.SmokeControlDevice?.Switch3ControlDeviceID ?? -1,
                                               ico.Device?.Model?.SmokeControlDevice?.Switch3MonitorDeviceID ?? -1,
                                               ico.Device?.Model?.SmokeControlDevice?.Switch4ControlDeviceID ?? -1,
                                               ico.Device?.Model?.SmokeControlDevice?.Switch4MonitorDeviceID ?? -1));
-        if (icos.Any())
+        if (matchingIcons.Any())
         {
-          foreach (var ico in icos)
+          foreach (var ico in matchingIcons)
           {
             bool isOpen = false;
             var switch2ControlDevice = ico.Device.Model;
