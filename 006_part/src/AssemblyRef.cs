@@ -3,7 +3,7 @@
 /// </summary>
 internal class AssemblyRef
 {
-    internal const string AssemblyName = "LordeDex.DragDrop.v17.1";
+    internal const string AssemblyName = "InfragisticsWPF4.DragDrop.v17.1";
 	internal const string AssemblyProduct = "Infragistics Ultimate";
 	internal const string AssemblyDescriptionBase = "DragDrop Library for WPF";
 
