@@ -1,22 +1,16 @@
-using System.Globalization;
-using Matrix.Common;
-
 namespace Matrix.ConfigurationTool.ViewModels
 {
-    internal sealed class HealthHazardViewModel : NamedEnumViewModel<DbChemicalHealthHazardEnum>
+    using Matrix.Common;
+    using System.Globalization;
+
+    internal sealed class ReactivityViewModel : NamedEnumViewModel<DbChemicalReactivityEnum>
     {
         /// <summary>
-        /// The label starts with the numeric rating, for example "2 - May cause injury" when the
-        /// value is 2.
+        /// Display text puts the numeric enum value before the name, e.g. value 3 with name "Water"
+        /// shows as "3 - Water".
         /// </summary>
-        public HealthHazardViewModel(DbChemicalHealthHazardEnum value, string name) : base(value, ((int) value).ToString(CultureInfo.CurrentCulture) + " - " + name)
-        {
-        }
-    }
-
-    internal sealed class FlammabilityViewModel : NamedEnumViewModel<DbChemicalFlammabilityEnum>
-    {
-        public FlammabilityViewModel(DbChemicalFlammabilityEnum value, string name) : base(value, ((int) value).ToString(CultureInfo.CurrentCulture) + " - " + name)
+        public ReactivityViewModel(DbChemicalReactivityEnum value, string name)
+            : base(value, $"{((int)value).ToString(CultureInfo.CurrentCulture)} - {name}")
         {
         }
     }
