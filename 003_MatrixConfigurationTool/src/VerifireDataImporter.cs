@@ -163,7 +163,7 @@ namespace Matrix.ConfigurationTool
         {
             // Nodes of type 131 are skipped entirely, so they get no node record, no label entry
             // and no panel device.
-            if (vNode.NodeType == 131)
+            if (vNode.NodeType == (int)NfnNodeType.Udact)
             {
                 return;
             }
@@ -393,7 +393,7 @@ namespace Matrix.ConfigurationTool
 
             public Afp400SystemData(IRecordset rs)
             {
-                NodeType = 9;
+                NodeType = (int)NfnNodeType.Afp400;
                 NodeNumber = ToInt(rs["Node ID"]);
                 PanelLabel = rs["Label"].ToString().Trim();
             }
@@ -409,7 +409,7 @@ namespace Matrix.ConfigurationTool
                 PanelLabel = rs["Job Name"].ToString().Trim();
                 // The "2020 Database" flag picks node type 3, otherwise 4; a null column value
                 // makes the cast throw.
-                NodeType = is2020Db ? 3 : 4;
+                NodeType = is2020Db ? (int)NfnNodeType.Am2020 : (int)NfnNodeType.Afp1010;
             }
         }
         private sealed class Afp400DeviceData : VerifireDevice

@@ -148,7 +148,7 @@ namespace Matrix.ConfigurationTool.ViewModels
                 bs.BuildingSchematicLayout = new ObservableCollection<Column>();
                 _dataStore.MatrixDb.BuildingSchematicsLayoutGetList().Where(x => x.BuildingID == bs.ID).OrderBy((DbBuildingSchematicsLayout a) => a.ColumnNumber).ForEach(delegate (DbBuildingSchematicsLayout y)
                 {
-                    bs.BuildingSchematicLayout.Add(new Column(y.ColumnNumber, y.ColumnType, y.ColumnName, y.ID, y.ColumnType == 1 ? GetImageResource(GetStairImageBasedOnBrand()) : string.Empty));
+                    bs.BuildingSchematicLayout.Add(new Column(y.ColumnNumber, y.ColumnType, y.ColumnName, y.ID, y.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Staircase ? GetImageResource(GetStairImageBasedOnBrand()) : string.Empty));
                 });
             }
             // Assigns the backing field directly, so no change notification is raised for

@@ -110,7 +110,7 @@ namespace Matrix.ConfigurationTool.ViewModels
                 
                 // Column type 5 is the label column: sized to its content and held between 40 and
                 // 120 pixels, while all other columns share the remaining width equally.
-                if (item.ColumnType == 5)
+                if (item.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Floor_Labels)
                 {
                     column.Width = DataGridLength.Auto;
                     column.MaxWidth = 120;
@@ -122,15 +122,15 @@ namespace Matrix.ConfigurationTool.ViewModels
                 }
                 
                 column.CellTemplateName = "FloorArea";
-                if (item.ColumnType == 1)
+                if (item.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Staircase)
                 {
                     column.CellTemplateName = "FloorAreaStairs";
                 }
-                else if (item.ColumnType == 6)
+                else if (item.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Shaft)
                 {
                     column.CellTemplateName = "FloorAreaShaft";
                 }
-                else if (item.ColumnType == 5)
+                else if (item.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Floor_Labels)
                 {
                     column.CellTemplateName = "FloorAreaLabel";
                 }
@@ -370,7 +370,7 @@ namespace Matrix.ConfigurationTool.ViewModels
                     var stairImage = string.Empty;
                     // Stair columns (type 1) show the staircase image on every floor except the
                     // roof (level 9999).
-                    if (areaLayout.ColumnType == 1 && floor.FloorNmuber != 9999)
+                    if (areaLayout.ColumnType == (int)LayoutCustomizationViewModel.FloorTypes.Staircase && floor.FloorNmuber != 9999)
                     {
                         stairImage = StairImageResource;
                     }
