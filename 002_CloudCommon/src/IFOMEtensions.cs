@@ -133,8 +133,7 @@ namespace Cloud.Common
     public static int UpdateToTestEvent(int matrixEventCode)
     {
       // The code is returned unchanged.
-      int eventCode = matrixEventCode;
-      return eventCode;
+      return matrixEventCode;
     }
     /// <summary>
     /// This method is used to get system trouble point address to be appended to the created events.
@@ -150,8 +149,7 @@ namespace Cloud.Common
       // Example: status 4, module type 1, module "7", point type 2 and address "15" give
       // "T4P0100702015". Padding never truncates, so longer parts widen the string. A null
       // moduleAddress or systemTroublePointAddress throws.
-      string systemTroublePointDevice = $"T{eventTroubleStatus}P{moduleType.ToString().PadLeft(2, '0')}{moduleAddress.PadLeft(3, '0')}{pointType.ToString().PadLeft(2, '0')}{systemTroublePointAddress.PadLeft(3, '0')}";
-      return systemTroublePointDevice;
+      return $"T{eventTroubleStatus}P{moduleType.ToString().PadLeft(2, '0')}{moduleAddress.PadLeft(3, '0')}{pointType.ToString().PadLeft(2, '0')}{systemTroublePointAddress.PadLeft(3, '0')}";
     }
 
     /// <summary>

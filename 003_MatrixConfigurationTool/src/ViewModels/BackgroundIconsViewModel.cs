@@ -260,8 +260,7 @@ internal sealed class BackgroundIconsViewModel : BindableBase
         if (node is not null)
         {
             // Materialised so both loops in FindDevice walk the same list.
-            var nodes = this.Database.GetNodes().Where(n => n.Address == node).ToList();
-            return nodes;
+            return this.Database.GetNodes().Where(n => n.Address == node).ToList();
         }
 
         return this.Database.GetNodes();

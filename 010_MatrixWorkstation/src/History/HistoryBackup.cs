@@ -142,8 +142,7 @@ namespace Matrix.Workstation.History
         {
             // Named after today's local date; GetUniqueFilePath takes care of more than one backup
             // on the same day.
-            var filePath = fileSystem.LiveData.Workstation.GetUniqueFilePath(string.Format("{0:yyyyMMdd}.HIS", DateTime.Now));
-            return filePath;
+            return fileSystem.LiveData.Workstation.GetUniqueFilePath(string.Format("{0:yyyyMMdd}.HIS", DateTime.Now));
         }
     }
 }

@@ -109,8 +109,7 @@ namespace Matrix.Workstation.NetLogic
 
                 var converter = new NetLogicConditionViewModelToStringConverter();
                 // Only the first root group is summarised.
-                var summary = converter.Convert(EquationTree.First());
-                return summary;
+                return converter.Convert(EquationTree.First());
             }
         }
 

@@ -24,12 +24,10 @@ namespace Matrix.Workstation.NodeControl
 		{
 			// A user with no control profile is skipped, and each node in a profile is passed to
 			// requestControl separately. The same nodes are requested again on every user change.
-			// Casting to object compares the reference, so any overloaded equality on the profile
-			// type is bypassed.
 			return userChangedEvent
 				.Select(e => e.User)
 				.Select(user => user.ControlProfile)
-				.Where(controlProfile => (object)controlProfile != null)
+				.Where(controlProfile => controlProfile != null)
 				.SelectMany(controlProfile => controlProfile.Nodes)
 				.Subscribe(requestControl);
 		}
