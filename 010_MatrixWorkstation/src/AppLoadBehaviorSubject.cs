@@ -19,9 +19,9 @@ namespace Matrix.Workstation
         /// Before load only the latest value is kept; it starts as the initial value and is
         /// replayed once at load.
         /// </summary>
-        public AppLoadBehaviorSubject(T intitialValue)
+        public AppLoadBehaviorSubject(T initialValue)
         {
-            Value = intitialValue;
+            Value = initialValue;
             HasValue = true;
             _base = new Subject<T>();
 

@@ -12,7 +12,7 @@ using Matrix.Workstation.DataImport;
 /// </summary>
 internal sealed class ImportStatusReporter : IImportStatusReporter
 {
-    private IProgressReporter ProgessUpdater { get; set; }
+    private IProgressReporter ProgressReporter { get; set; }
     private Window ProgressWindow { get; set; }
     private string Source { get; set; }
     private List<string> AdviserEventsDesc { get; set; }
@@ -31,7 +31,7 @@ internal sealed class ImportStatusReporter : IImportStatusReporter
             ProgressWindow = new Matrix.Common.Ui.Views.ProgressWindow(viewModel);
             ProgressWindow.Show();
         });
-        ProgessUpdater = viewModel;
+        ProgressReporter = viewModel;
         Report("Importing system database".Translate(5939));
     }
 
@@ -44,12 +44,12 @@ internal sealed class ImportStatusReporter : IImportStatusReporter
     {
         // Null-conditional so progress reports after the window is closed, or before OnStarted,
         // are ignored.
-        ProgessUpdater?.SetProgress(percent);
+        ProgressReporter?.SetProgress(percent);
     }
 
     public void Report(string status)
     {
-        ProgessUpdater?.SetStatus(status);
+        ProgressReporter?.SetStatus(status);
     }
 
     public void OnFailure(string errorMessage)
@@ -75,6 +75,6 @@ internal sealed class ImportStatusReporter : IImportStatusReporter
             ProgressWindow?.Close();
         });
         ProgressWindow = null;
-        ProgessUpdater = null;
+        ProgressReporter = null;
     }
 }

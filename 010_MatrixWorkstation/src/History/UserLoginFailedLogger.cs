@@ -10,14 +10,14 @@ namespace Matrix.Workstation.History
     {
         public UserLoginFailedLogger(IEventAggregator eventAggregator)
         {
-            EvetnEventAggregator = eventAggregator;
+            EventAggregator = eventAggregator;
         }
 
-        private IEventAggregator EvetnEventAggregator { get; }
+        private IEventAggregator EventAggregator { get; }
 
         public void LogFailure(string user)
         {
-            EvetnEventAggregator.Publish(new UserChangeFailedEvent(user));
+            EventAggregator.Publish(new UserChangeFailedEvent(user));
         }
     }
 }

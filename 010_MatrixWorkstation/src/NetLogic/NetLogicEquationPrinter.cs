@@ -276,7 +276,7 @@ namespace Matrix.Workstation.NetLogic
             // After the conditions are done, the walk goes on here from a pending output, or else
             // from the first output.
             NetLogicOutputViewModel output = NextPrintElement as NetLogicOutputViewModel ?? Equation.Outputs.FirstOrDefault();
-            int rowIndexx = 1;
+            int outputRowIndex = 1;
 
             while (output != null)
             {
@@ -285,49 +285,49 @@ namespace Matrix.Workstation.NetLogic
                 SetCellValue(outputGrid,
                              output.Network?.Name ?? string.Empty,
                              0,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.Node?.Name ?? string.Empty,
                              1,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.Device?.Name ?? string.Empty,
                              2,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.DeviceType?.Name ?? string.Empty,
                              3,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.Action?.Name ?? string.Empty,
                              4,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.IsTracking ? "Yes".Translate() : "No".Translate(),
                              5,
-                             rowIndexx);
+                             outputRowIndex);
 
                 SetCellValue(outputGrid,
                              output.IsMultiUse ? "Yes".Translate() : "No".Translate(),
                              6,
-                             rowIndexx);
+                             outputRowIndex);
 
                 // Same rule as for condition rows: the first row of a page is always kept.
                 if (output != NextPrintElement
                     && !IsFitVertically(contents))
                 {
-                    RemoveRow(outputGrid, rowIndexx);
+                    RemoveRow(outputGrid, outputRowIndex);
                     NextPrintElement = output;
                     AddPage(Document, contents);
                     return true;
                 }
 
-                rowIndexx++;
+                outputRowIndex++;
 
                 // Stops after the last output. The next one is found by its index, so two equal
                 // entries in Outputs would make this walk loop back.

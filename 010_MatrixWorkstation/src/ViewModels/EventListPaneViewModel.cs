@@ -38,7 +38,7 @@ namespace Matrix.Workstation.ViewModels
             EventAggregator = eventAggregator;
             EventListReportPrinter = eventListReportPrinter;
             WorkstationData = workstationData;
-            DeviceContextDeviceContextMenuViewModelFactory = deviceContextMenuViewModelFactory;
+            DeviceContextMenuViewModelFactory = deviceContextMenuViewModelFactory;
             ClientTransport = clientTransport;
             CommandLogger = commandLogger;
             UserLoginService = userLoginService;
@@ -69,7 +69,7 @@ namespace Matrix.Workstation.ViewModels
         private KeyPermissions KeyPermissions { get; }
         private IPromptDialog PromptDialog { get; }
         private IEventListEventSource EventListEventSource { get; }
-        private DeviceContextMenuViewModelFactory DeviceContextDeviceContextMenuViewModelFactory { get; }
+        private DeviceContextMenuViewModelFactory DeviceContextMenuViewModelFactory { get; }
         public ViewPermission ViewPermission { get; }
 
         public ObservableCollectionExtended<EventListEventViewModel> Events { get; } = new ObservableCollectionExtended<EventListEventViewModel>();
@@ -208,7 +208,7 @@ namespace Matrix.Workstation.ViewModels
 
         private EventListEventViewModel CreateEvent(IEvent e)
         {
-            return new EventListEventViewModel(DeviceContextDeviceContextMenuViewModelFactory, this, e.Device, e)
+            return new EventListEventViewModel(DeviceContextMenuViewModelFactory, this, e.Device, e)
             {
                 Key = e.Key,
                 Network = e.Network.Name,

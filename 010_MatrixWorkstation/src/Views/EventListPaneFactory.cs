@@ -11,7 +11,7 @@ namespace Matrix.Workstation.Views
   /// </summary>
   internal sealed class EventListPaneFactory
   {
-    public EventListPaneFactory(EventListReportPrinter eventListReportPrinter, WorkstationData workstationData, IMatrixDataCache matrixDataCache, IEventAggregator eventAggregator, IClientController clientTransport, CommandLogger commandLogger, IUserLoginService userLoginService, KeyPermissions keyPermissions, IPromptDialog promptDialog, DeviceContextMenuViewModelFactory deviceContextDeviceContextMenuViewModelFactory)
+    public EventListPaneFactory(EventListReportPrinter eventListReportPrinter, WorkstationData workstationData, IMatrixDataCache matrixDataCache, IEventAggregator eventAggregator, IClientController clientTransport, CommandLogger commandLogger, IUserLoginService userLoginService, KeyPermissions keyPermissions, IPromptDialog promptDialog, DeviceContextMenuViewModelFactory deviceContextMenuViewModelFactory)
     {
       EventListReportPrinter = eventListReportPrinter;
       WorkstationData = workstationData;
@@ -22,7 +22,7 @@ namespace Matrix.Workstation.Views
       UserLoginService = userLoginService;
       KeyPermissions = keyPermissions;
       PromptDialog = promptDialog;
-      DeviceContextDeviceContextMenuViewModelFactory = deviceContextDeviceContextMenuViewModelFactory;
+      DeviceContextMenuViewModelFactory = deviceContextMenuViewModelFactory;
     }
 
     private EventListReportPrinter EventListReportPrinter { get; }
@@ -43,14 +43,14 @@ namespace Matrix.Workstation.Views
 
     private IPromptDialog PromptDialog { get; }
 
-    private DeviceContextMenuViewModelFactory DeviceContextDeviceContextMenuViewModelFactory { get; }
+    private DeviceContextMenuViewModelFactory DeviceContextMenuViewModelFactory { get; }
 
     public EventListPane Create(EventListDisplayConfiguration configuration, IEventListEventSource eventSource)
     {
       // Every call builds a new view model and pane. Nothing is cached, so two calls with the same
       // configuration give independent panes that share only the injected services.
       var viewModel = new EventListPaneViewModel(MatrixDataCache, EventAggregator, EventListReportPrinter, 
-        WorkstationData, DeviceContextDeviceContextMenuViewModelFactory, ClientTransport, CommandLogger, 
+        WorkstationData, DeviceContextMenuViewModelFactory, ClientTransport, CommandLogger, 
         UserLoginService, KeyPermissions, PromptDialog, eventSource, configuration);
       
       return new EventListPane(viewModel);
