@@ -67,8 +67,8 @@ namespace Matrix.Workstation.NetLogic
             var status          = condition.Status.HasValue ? condition.Status.Value.ToStringInvariant() : "*";
 
             // For network 1, node "2", device "3", type 4, offnormal, status 5, this gives
-            // "(X1.N2.D3.T4.E255005)". Null fields become "*", and a null status gives "000*" or
-            // "255*".
+            // "(X1.N2.D3.T4.E2555)", the status unpadded. Null fields become "*", and a null status
+            // gives "000*" or "255*".
             return $"{notIndicator}(X{network}.N{node}.D{device}.T{deviceType}.E{offnormal}{status})";
         }
     }
