@@ -415,6 +415,7 @@ namespace Matrix.CertificateManager
         /// </summary>
         private string ValidateExecDosCmd(ref string errMsg, string parameters, string csrFile, string pemFile, ref string cmd)
         {
+            const string KeyPasswordVariable = "MATRIX_CSR_KEY_PASSWORD";
             string cmdResult;
             if (Common.UtilityConstants.ExecuteDOSCommand(cmd, out cmdResult))
             {
@@ -422,8 +423,10 @@ namespace Matrix.CertificateManager
                 // key always belongs to the latest request.
                 File.Delete(CertManager.WsCsrkeyFileName);
                 // The pending key is written encrypted with the workstation key password; Activate
-                // later copies this same key file to the installed key location.
-                cmd = @"""""C:\Program Files\OpenSSL-Win64\bin\openssl"" req -passout pass:" + $"\"{CertManager.WsKeyPassword}\" -newkey ec:\"{pemFile}\" -keyout \"{CertManager.WsCsrkeyFileName}\" -out " + $@"""{csrFile}"" -subj ""{parameters}""""";
+                // later copies this same key file to the installed key location. OpenSSL reads the
+                // password from the environment it inherits, not from its command line.
+                Environment.SetEnvironmentVariable(KeyPasswordVariable, CertManager.WsKeyPassword);
+                cmd = @"""""C:\Program Files\OpenSSL-Win64\bin\openssl"" req -passout env:" + $"{KeyPasswordVariable} -newkey ec:\"{pemFile}\" -keyout \"{CertManager.WsCsrkeyFileName}\" -out " + $@"""{csrFile}"" -subj ""{parameters}""""";
                 if (Common.UtilityConstants.ExecuteDOSCommand(cmd, out cmdResult))
                 {
                     Directory.Delete(TempFolderPath, true);
@@ -451,6 +454,7 @@ namespace Matrix.CertificateManager
             {
                 Common.LoggerProvider.Current.Log("Unable To Generate pem File from cmd", true);
             }
+            Environment.SetEnvironmentVariable(KeyPasswordVariable, null);
             return cmdResult;
         }
 
