@@ -34,7 +34,8 @@ namespace Matrix.IncidentMonitorDataMigration
         {
             var annotations = IncidentMonitorDb.GetObjects()
                 .Where(fvObj => fvObj.ObjectType == "Annotation")
-                .GroupBy(fvObj => fvObj.ScreenId)
+                // A missing screen id is treated as 1, so those annotations join screen 1's.
+                .GroupBy(fvObj => fvObj.ScreenId.GetValueOrDefault(1))
                 .ToDictionary(fvObj => fvObj.Key, fvObj => fvObj.ToList());
 
             using (var draw = new Draw())
@@ -45,9 +46,8 @@ namespace Matrix.IncidentMonitorDataMigration
 
                 foreach (var annotationGroup in annotations)
                 {
-                    // A missing screen id is treated as 1, and an id with no matching floor falls
-                    // back to the campus screen.
-                    IBackgroundImageConversion floorConversion = (IBackgroundImageConversion)FloorConversions.FirstOrDefault(fvFloor => fvFloor.Legacy.Id == annotationGroup.Key.GetValueOrDefault(1)) ?? CampusConversion;
+                    // An id with no matching floor falls back to the campus screen.
+                    IBackgroundImageConversion floorConversion = (IBackgroundImageConversion)FloorConversions.FirstOrDefault(fvFloor => fvFloor.Legacy.Id == annotationGroup.Key) ?? CampusConversion;
 
                     // Only reached when CampusConversion itself is null.
                     if (floorConversion == null)
@@ -87,8 +87,12 @@ namespace Matrix.IncidentMonitorDataMigration
                     ? TextOrientation.Horizontal
                     : TextOrientation.Vertical;
 
-            // The font size is taken from LocationLabel; if it is not a number it becomes 0.
-            int.TryParse(fvAnnotation.LocationLabel, out int fontSize);
+            // The font size is taken from LocationLabel; if it is not a positive number the text
+            // starts at 1 point and grows to the box width below.
+            if (!int.TryParse(fvAnnotation.LocationLabel, out int fontSize) || fontSize < 1)
+            {
+                fontSize = 1;
+            }
 
             using (Font font = new Font(fontName, fontSize))
             {

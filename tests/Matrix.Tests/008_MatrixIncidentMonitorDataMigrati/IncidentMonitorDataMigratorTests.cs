@@ -114,23 +114,28 @@ namespace Matrix.Tests.IncidentMonitorDataMigration
                 return rs.Select(r => Enumerable.Range(0, r.FieldCount).Select(i => r[i]).ToArray()).ToList();
         }
 
-        // A shutoff whose use is 0 is imported without that use, and a second legacy chemical of a name already migrated
-        // joins the first.
+        // A shutoff whose use is 0 is imported without that use, a second legacy chemical of a name already migrated
+        // joins the first, an annotation with no screen is drawn on the campus screen (screen 1) and one with no font
+        // size is drawn too.
         [Fact]
-        public void AShutoffUseOfZeroAndARepeatedChemicalNameDoNotStopTheImport()
+        public void AShutoffUseOfZeroARepeatedChemicalNameAndAnnotationsWithNoScreenOrSizeDoNotStopTheImport()
         {
             var legacy = LegacyDataFolder.Create(Path.Combine(root, "Legacy", "North"));
             using (var db = new DaoDatabase(Path.Combine(legacy, "data", "North", "fit.mdb")))
             {
                 db.Execute("INSERT INTO [Object] VALUES ('G1', 2, NULL, 'Gas', 'Gas valve', 800, 800, 300, 300, 'GasShutoff', '3', 'Shutoff.BuildingID|Main Hall|Shutoff.Uses|0')");
                 db.Execute("INSERT INTO [Hazardous Chemical] VALUES ('C2', 'Acetone', '2', '3', '0', '', 0, NULL, NULL)");
+                db.Execute("INSERT INTO [Object] VALUES ('A2', NULL, NULL, 'Welcome', '10', 10, 10, 200, 60, 'Annotation', '3', 'Annotation.FontName|Arial'), "
+                    + "('A3', 2, NULL, 'Assembly point', '', 10, 10, 200, 60, 'Annotation', '3', 'Annotation.FontName|Arial')");
             }
 
             var result = Import(legacy);
 
             Assert.True(result.IsSuccess, result.ErrorMessage);
-            using (var db = new MatrixDb(new SystemDirectory(Path.Combine(LiveData, "System-North Campus")).MatrixDbFile))
+            var directory = new SystemDirectory(Path.Combine(LiveData, "System-North Campus"));
+            using (var db = new MatrixDb(directory.MatrixDbFile))
                 Assert.Single(db.GetChemicalList().Where(c => c.Name == "Acetone"));
+            Assert.Contains("text=Welcome", File.ReadAllText(directory.BackgroundObjects.GetFilePath($"screen{DbScreen.HomeScreenId}.draw")));
         }
 
         [Fact]
