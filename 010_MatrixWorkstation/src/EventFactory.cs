@@ -25,9 +25,9 @@ namespace Matrix.Workstation
         {
             IGateway gateway = MatrixDataCache.GetGateway(Gateway.GetKey(data.Addr.Net, data.SrcAddr.IP.ToIPAddressString()));
             Device device = MatrixDataCache.GetDevice(Device.GetKey(data.Addr.Net, data.Addr.Node, data.Addr.Point)) as Device;
-            // Manual states count as offnormal; the same test also sets IsNodeAcknowledged, so
-            // both flags always agree.
-            bool isOffnormal = data.State.In(EvntPlEnumState.MOManualNff, EvntPlEnumState.MOManual);
+            // The offnormal states, waiting or acknowledged, and the manual states count as
+            // offnormal; only the manual states set IsNodeAcknowledged.
+            bool isOffnormal = data.State.In(EvntPlEnumState.kEvntPlOffNormWait, EvntPlEnumState.kEvntPlAckedOffNorm, EvntPlEnumState.MOManualNff, EvntPlEnumState.MOManual);
             EvntPlEnumEventType eventType = data.Status.Num.GetEventType();
             // Events from this workstation's own node are always monitored, whatever the active
             // profile.

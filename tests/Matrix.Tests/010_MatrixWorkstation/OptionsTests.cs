@@ -128,7 +128,8 @@ namespace Matrix.Tests.Workstation
         }
 
         // A kernel event becomes the cache's event through EventFactory as the updater adds it: off-normal (manual state)
-        // with its off-normal name, monitored under the active profile; its delete removes it.
+        // with its off-normal name, monitored under the active profile; its delete removes it. A plain off-normal state
+        // is off-normal too, and a normal state takes the normal name.
         [Fact]
         public void AKernelEventUpdatesTheCacheThroughEventFactory()
         {
@@ -150,6 +151,12 @@ namespace Matrix.Tests.Workstation
             Assert.True(delete.IsDeleted);
             cache.RemoveEvent(delete);
             Assert.Empty(cache.Events);
+
+            alarm.State = EvntPlEnumState.kEvntPlOffNormWait;
+            var plain = factory.Create(alarm, false);
+            alarm.State = EvntPlEnumState.kEvntPlNormWait;
+            var normal = factory.Create(alarm, false);
+            Assert.Equal(new object[] { "Fire Alarm", true, "Fire Normal", false }, new object[] { plain.Status, plain.IsOffnormal, normal.Status, normal.IsOffnormal });
         }
 
         // The user-feature and automatic-printing groups save to WsConfig and a new load reads the values back.
