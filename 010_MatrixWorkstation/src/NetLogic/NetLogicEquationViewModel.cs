@@ -345,8 +345,6 @@ namespace Matrix.Workstation.NetLogic
             // Raising ConditionSummary reaches OnPropertyChanged, which rebuilds LogicEquation and
             // re-evaluates IsActive, so this line also refreshes the active state.
             OnPropertyChanged(new PropertyChangedEventArgs(nameof(ConditionSummary)));
-            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsSingleSided)));
-            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsPartialSingleSided)));
 
             // Each condition is used as its own key, so a condition listed twice among the
             // descendants throws here; the tree must hold each condition once.
@@ -370,6 +368,10 @@ namespace Matrix.Workstation.NetLogic
                     Conditions.Add(c);
                 }
             }
+
+            // The single-sided flags are read from Conditions, so they are announced once it is updated.
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsSingleSided)));
+            OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsPartialSingleSided)));
         }
     }
 }

@@ -98,11 +98,9 @@ namespace Matrix.Workstation.NetLogic
                         // Delete uncommited new equations when swapping
                         if (CurrentEquation.IsNew)
                         {
-                            // Returning here leaves CurrentEquation on the removed item, so the
-                            // requested selection does not take effect on this call.
+                            // The requested selection then takes effect below.
                             CurrentEquation.PropertyChanged -= OnEquationPropertyChanged;
                             Equations.Remove(CurrentEquation);
-                            return;
                         }
                         else
                         {

@@ -223,6 +223,24 @@ namespace Matrix.Tests.Workstation
             evaluator.EvaluateEquations(saved.ToList());
 
             Assert.Equal(new[] { $"7 {north} N1 9 L1D2 0" }, Commands(seam));
+
+            // A new equation not saved is dropped when the user picks another and declines to save; the pick is current.
+            var gates = new DataInitializationTests.Double<IDialogService>((n, a) => n == "OpenTextInputPrompt" ? "Gates" : (object)false).Object;
+            var pane2 = new NetLogicPaneViewModel(gates, Equations(), new NetLogicEditorOptionCache(cache, factory, mstStat), data, null);
+            pane2.LoadCommand.Execute(null);
+            var doors = pane2.Equations.Single();
+            pane2.AddEquationCommand.Execute(null);
+            pane2.CurrentEquation = doors;
+            Assert.Equal((doors, 1), (pane2.CurrentEquation, pane2.Equations.Count));
+
+            // The single-sided flags are announced with the conditions already changed: a condition added beside the "any"
+            // one, then the "any" one removed, leaves none partly single-sided.
+            var partial = new List<bool>();
+            doors.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(doors.IsPartialSingleSided)) partial.Add(doors.IsPartialSingleSided); };
+            var any = doors.Conditions.Single();
+            ((System.Windows.Input.ICommand)any.AddCommand).Execute(null);
+            ((System.Windows.Input.ICommand)any.RemoveCommand).Execute(null);
+            Assert.Equal(new[] { true, false }, partial);
         }
 
         // A stored equation whose NOT covers a group, shown in the pane and converted back to be saved unchanged, keeps that NOT
