@@ -96,13 +96,13 @@ namespace Matrix.Workstation
         {
             // Detached first, so each successful Play gets exactly one DonePlaying.
             NfnAudioClient.AudioDonePlaying -= OnAudioFileDonePlaying;
+            // Cleared before DonePlaying, so a handler that plays the next file leaves it set.
+            IsPlaying = false;
 
             lock (StopLock)
             {
                 DonePlaying?.Invoke(this, filePath);
             }
-
-            IsPlaying = false;
         }
     }
 }

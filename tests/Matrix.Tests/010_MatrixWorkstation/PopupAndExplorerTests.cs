@@ -452,6 +452,27 @@ namespace Matrix.Tests.Workstation
             }
         }
 
+        // The player no longer reports playing when DonePlaying is raised, so a handler that chains the next file (as the
+        // paging preview does after the stopped sound) leaves it playing that one: the stand-in ends it at once.
+        [Fact]
+        public void TheNextFilePlayedFromDonePlayingKeepsThePlayerPlaying()
+        {
+            using (var client = new NfnAudioClientService(new NfnAudioClient(), permissions))
+            {
+                var player = new NfnAudioClientAudioPlayer(client);
+                var sound = Touch(fs.LiveSystem.Audio.GetFile("fire.wav"));
+                var states = new ConcurrentQueue<string>();
+                player.DonePlaying += (s, f) =>
+                {
+                    var ended = !player.IsPlaying;
+                    states.Enqueue($"{ended} {states.IsEmpty && player.Play(sound) && player.IsPlaying}");
+                };
+                player.Play(sound);
+                WaitFor(() => states.Count >= 2);
+                Assert.Equal(new[] { "True True", "True False" }, states);
+            }
+        }
+
         // A screen loads into the floor plan as its UI subscription to the selected screen does it: the picture
         // the screen names and its drawing (Screen<id>.draw), found under the live system folder, are the files
         // FloorplanPane.xaml binds to the control's BackgroundSource and DrawingSource.
