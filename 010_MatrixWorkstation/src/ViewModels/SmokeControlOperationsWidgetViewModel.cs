@@ -14,7 +14,8 @@ namespace Matrix.Workstation.ViewModels
         private SmokeControlDeviceType _widgetType;
         private bool _canControl;
         private string _widgetIcon;
-        private SmokeControlDeviceStatus _widgetStatus;
+        // Starts off, as IsWidgetStatusOn does, so a device found on when the widget is made shows on.
+        private SmokeControlDeviceStatus _widgetStatus = SmokeControlDeviceStatus.Off_Close;
         private SmokeControlDeviceState _widgetState;
         private SmokeControlOperationMode _widgetMode;
         private bool _isWidgetStatusOn;
@@ -63,12 +64,12 @@ namespace Matrix.Workstation.ViewModels
         }
         public string SmokeControlDeviceName => WidgetDevice?.Description ?? WidgetDevice?.Address;
 
-        public IDevice Switch2ControlDevice { get; }
-        public IDevice Switch2MonitorDevice { get; }
-        public IDevice Switch3ControlDevice { get; }
-        public IDevice Switch3MonitorDevice { get; }
-        public IDevice Switch4ControlDevice { get; }
-        public IDevice Switch4MonitorDevice { get; }
+        public IDevice Switch2ControlDevice => WidgetDevice?.SmokeControlDevice?.Switch2ControlDevice;
+        public IDevice Switch2MonitorDevice => WidgetDevice?.SmokeControlDevice?.Switch2MonitorDevice;
+        public IDevice Switch3ControlDevice => WidgetDevice?.SmokeControlDevice?.Switch3ControlDevice;
+        public IDevice Switch3MonitorDevice => WidgetDevice?.SmokeControlDevice?.Switch3MonitorDevice;
+        public IDevice Switch4ControlDevice => WidgetDevice?.SmokeControlDevice?.Switch4ControlDevice;
+        public IDevice Switch4MonitorDevice => WidgetDevice?.SmokeControlDevice?.Switch4MonitorDevice;
 
         public SmokeControlDeviceType WidgetType
         {

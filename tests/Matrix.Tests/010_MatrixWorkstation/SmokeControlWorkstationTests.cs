@@ -188,6 +188,18 @@ namespace Matrix.Tests.Workstation
             Assert.Equal(new[] { $"{north} N1 C3 0", $"{north} N1 C4 0", $"{north} N1 C2 255" }, Sent("Activate", 0, 1, 2, 3));
         }
 
+        // The operations widget of a device reads the device's switch points: F1's monitor M2 active shows it on, and its
+        // control points let it be controlled.
+        [Fact]
+        public void TheOperationsWidgetShowsAndControlsTheDeviceThroughItsSwitchPoints()
+        {
+            Configure();
+            cache.AddEvent(new Event((Device)Point("M2"), Status.PointActive) { IsOffnormal = true });
+            var widget = new SmokeControlOperationsWidgetViewModel(fs, cache, null, aggregator, null, Point("F1"));
+            widget.CanControl = true;
+            Assert.Equal((true, true), (widget.IsWidgetStatusOn, widget.CanControl));
+        }
+
         // A command left unverified past the timeout raises one trouble event of the icon's verification timer (the
         // other kind of verification doesn't count) and its verification clears it; every start first clears the icon's
         // event, and a command already verified starts no timer.
