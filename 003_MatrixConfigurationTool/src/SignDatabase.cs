@@ -59,7 +59,11 @@ namespace Matrix.ConfigurationTool
 
         public AppType GetAppType() => MstStatDb.GetAppType(12);
 
-        public IEnumerable<DbOutputAppliance> GetSigns() => MatrixDb.GetOutputApplianceList().ToList();
+        public IEnumerable<DbOutputAppliance> GetSigns()
+        {
+            var appType = GetAppType().Id;
+            return MatrixDb.GetOutputApplianceList().Where(appliance => appliance.AType == appType).ToList();
+        }
 
         public int Add(string name, string ipAddress)
         {
