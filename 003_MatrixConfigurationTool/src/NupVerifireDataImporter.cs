@@ -448,8 +448,7 @@ namespace Matrix.ConfigurationTool
 
             daaSystemData.ForEach(daaSysData =>
             {
-                // Version 2 boards expose 8 circuits while the rest expose 4. Circuits 5 to 8 are
-                // never read from the database, so their HasSpeaker flags stay false.
+                // Version 2 boards expose 8 circuits while the rest expose 4.
                 bool isV2 = Version >= 6.0 && daaSysData.BoardId == "12289";
                 int circuitsPerDaa = isV2 ? 8 : 4;
 
@@ -763,9 +762,10 @@ namespace Matrix.ConfigurationTool
                 this.Daa = ToInt(rs["DaaNumber"]);
                 this.BoardId = rs["BoardID"].ToString();
 
-                for (int i = 0; i < 4; ++i)
+                // A version 2 board (12289) has circuits E through H as well.
+                for (int i = 0; i < (this.BoardId == "12289" ? 8 : 4); ++i)
                 {
-                    // 65 + i gives the circuit letters A through D, which name the circuit
+                    // 65 + i gives the circuit letters A through H, which name the circuit
                     // columns.
                     string circuit = ((char)(65 + i)).ToString();
                     this.HasSpeaker[i] = (bool)rs["SpeakerCircuit" + circuit + "Installed"];
