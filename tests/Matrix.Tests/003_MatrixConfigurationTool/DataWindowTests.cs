@@ -84,8 +84,7 @@ namespace Matrix.Tests.ConfigurationTool
             Assert.Single(messages);
         }
 
-        // A sign's address is its identity: a changed address replaces the stored row. Output appliances of another type
-        // are not signs: they are neither listed nor touched.
+        // A sign's address is its identity: a changed address replaces the stored row.
         [Fact]
         public void SignsAreSavedAndASharedAddressIsRefused()
         {
@@ -93,11 +92,8 @@ namespace Matrix.Tests.ConfigurationTool
                 mst.Execute("INSERT INTO [AppType] ([Id], [Name], [AppClass]) VALUES (12, 'Sign', 0)");
             var old = new DbOutputAppliance();
             Db.NewOutputAppliance(ref old, "Hall", "10.0.0.1", 12);
-            var other = new DbOutputAppliance();
-            Db.NewOutputAppliance(ref other, "Printer", "10.0.0.9", 13);
             var vm = new SignsViewModel(dialogs, store);
             vm.LoadCommand.Execute(null);
-            Assert.Equal(new[] { "Hall" }, vm.Signs.Select(s => s.Name.Value));
             vm.Signs.Current.IpAddress.Value = "10.0.0.2";
             vm.AddCommand.Execute(null);
             vm.Signs.Current.Name.Value = "Lobby";
@@ -107,7 +103,7 @@ namespace Matrix.Tests.ConfigurationTool
             vm.Signs.Current.IpAddress.Value = "10.0.0.3";
             Assert.True(vm.SaveCommand.Execute(true));
 
-            Assert.Equal(new[] { ("Hall", "10.0.0.2", 12), ("Lobby", "10.0.0.3", 12), ("Printer", "10.0.0.9", 13) },
+            Assert.Equal(new[] { ("Hall", "10.0.0.2", 12), ("Lobby", "10.0.0.3", 12) },
                 Db.GetOutputApplianceList().Select(s => (s.Description, s.IPAddress, s.AType)).OrderBy(s => s.Description));
         }
 

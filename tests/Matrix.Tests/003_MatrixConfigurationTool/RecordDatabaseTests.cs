@@ -68,9 +68,10 @@ namespace Matrix.Tests.ConfigurationTool
             signs.Update("Foyer", "10.0.0.5");
             signs.Update("Ghost", "10.0.0.9");
 
-            Assert.Equal(new[] { ("Strobe", 7), ("Foyer", 12) }, signs.GetSigns().Select(s => (s.Description, s.AType)));
+            Assert.Equal(new[] { ("Foyer", 12) }, signs.GetSigns().Select(s => (s.Description, s.AType)));
             signs.Delete("10.0.0.5");
-            Assert.Equal("Strobe", Assert.Single(signs.GetSigns()).Description);
+            Assert.Empty(signs.GetSigns());
+            Assert.Equal("Strobe", Assert.Single(db.GetOutputApplianceList()).Description);
         }
 
         [Fact]
